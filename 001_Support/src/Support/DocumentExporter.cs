@@ -1,0 +1,47 @@
+using System.IO;
+
+namespace Support
+{
+    /// <summary>
+    /// Writes a whole database as text through the session's log writer and reports where it went.
+    /// </summary>
+    public class DocumentExporter
+    {
+        private DatabaseContext database;
+        private ISyncSession session;
+        private DatabaseDocumenter documenter;
+
+        internal DocumentExporter(DatabaseContext database, ISyncSession session)
+        {
+            this.database = database;
+            this.session = session;
+            this.documenter = new DatabaseDocumenter(database);
+        }
+
+        // Interface
+
+        /// <summary>
+        /// Write a textual representation of the entire database and return the storage root path.
+        /// </summary>
+        public string ExportText()
+        {
+            // The writer is disposed before RootPath is read, so the text is flushed before the
+            // path is handed back.
+            using (TextWriter writer = this.session.OpenLogWriter())
+            {
+                this.documenter.WriteDocument(writer);
+            }
+
+            return this.session.RootPath;
+        }
+        /// <summary>
+        /// Export the entire database and return the root path followed by the display name of a single table.
+        /// </summary>
+        public string ExportTable(CymeNex.Database.Table table)
+        {
+            // The whole database is exported even though one table is named; only the returned
+            // string refers to that table.
+            return this.ExportText() + StringTable.GetString(14706) + this.documenter.GetTableDisplayName(table);
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using CymeNex;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+
+namespace Support
+{
+	/// <summary>
+	/// Storage access backed by the server REST client. Every call blocks on its response, and
+	/// responses that report a state must be plain boolean text.
+	/// </summary>
+	class RemoteStore : CommandWriter, ISyncSession, IDisposable, IStorageAccess
+	{
+		private IServerRestClient client;
+
+		public RemoteStore(IServerRestClient a)
+		{
+			this.client = a;
+		}
+
+		/// <summary>
+		/// Failures become ReportStateException carrying only the message, so the inner exception
+		/// is lost.
+		/// </summary>
+		protected override void WriteCommand(String a)
+		{
+			try
+			{
+				this.client.SetServerName(a);
+			}
+			catch (System.Exception ex)
+			{
+				throw new ReportStateException(StringTable.GetString(85243) + ex.Message);
+			}
+		}
+
+		public string RootPath2
+		{
+			get
+			{
+				throw new System.NotSupportedException();
+			}
+		}
+
+		public string Name
+		{
+			get
+			{
+				throw new System.NotSupportedException();
+			}
+		}
+
+		public void ImportData(System.Guid a, System.Guid b, System.IO.BinaryReader c)
+		{
+			try
+			{
+				// The reader's base stream is passed directly; the caller keeps ownership of it.
+				this.client.UploadFile(a, b, c.BaseStream);
+			}
+			catch (System.Exception ex)
+			{
+				throw new System.ApplicationException(StringTable.GetString(85128) + b.ToString() + StringTable.GetString(85246) + ex.Message, ex);
+			}
+		}
+
+		public bool AttachmentExists(System.Guid a, System.Guid b)
+		{
+			return Boolean.Parse(this.client.GetRecord(a, b).Content.ReadAsStringAsync().Result);
+		}
+
+		public System.IO.Stream OpenStream(System.Guid a, System.Guid b)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public string ReadText(Guid a, Guid b)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public IReadOnlyList<System.Guid> ListIds(System.Guid a)
+		{
+			// The response body is split into ids by GuidListSerializer.
+			return GuidListSerializer.Split(this.client.GetRows(a).Content.ReadAsStringAsync().Result);
+		}
+
+		public bool IsLinked(System.Guid a, System.Guid b)
+		{
+			return Boolean.Parse(this.client.GetChildRows(a, b).Content.ReadAsStringAsync().Result);
+		}
+
+		public System.IO.TextReader OpenLinkedReader(System.Guid a, System.Guid b)
+		{
+			return new System.IO.StringReader(this.client.GetRelatedRows(a, b).Content.ReadAsStringAsync().Result);
+		}
+
+		/// <summary>
+		/// Nothing is sent until the returned writer is disposed; the whole buffered text is sent
+		/// in one call then.
+		/// </summary>
+		public System.IO.TextWriter OpenLinkedWriter(System.Guid a, System.Guid b)
+		{
+			CallbackStringWriter.WriteCallback d = delegate(string c) { this.client.SaveLinkedData(a, b, c); };
+			return new CallbackStringWriter(d);
+		}
+
+		public bool HasSettings
+		{
+			get
+			{
+				return Boolean.Parse(this.client.GetDatabases().Content.ReadAsStringAsync().Result);
+			}
+		}
+
+		public System.IO.TextReader OpenInputReader()
+		{
+			return new System.IO.StringReader(this.client.GetSettings().Content.ReadAsStringAsync().Result);
+		}
+
+		public System.IO.TextWriter OpenOutputWriter()
+		{
+			// Disposing the returned writer sends its content once through CreateDatabase.
+			return new CallbackStringWriter(this.client.CreateDatabase);
+		}
+
+		public bool Exists(System.Guid a)
+		{
+			return Boolean.Parse(this.client.GetTable(a).Content.ReadAsStringAsync().Result);
+		}
+
+		public System.IO.TextReader OpenItemReader(System.Guid a)
+		{
+			return new System.IO.StringReader(this.client.GetItem(a).Content.ReadAsStringAsync().Result);
+		}
+
+		public System.IO.TextWriter OpenItemWriter(System.Guid a)
+		{
+			CallbackStringWriter.WriteCallback b = delegate(string c) { this.client.RenameTable(a, c); };
+			return new CallbackStringWriter(b);
+		}
+
+		public bool IsLocked(System.Guid a)
+		{
+			return Boolean.Parse(this.client.IsLocked(a).Content.ReadAsStringAsync().Result);
+		}
+
+		public System.IO.TextReader OpenLockedReader(Guid a)
+		{
+			return new System.IO.StringReader(this.client.GetField(a).Content.ReadAsStringAsync().Result);
+		}
+
+		public System.IO.TextWriter OpenLockedWriter(Guid a)
+		{
+			CallbackStringWriter.WriteCallback b = delegate(string c) { this.client.RenameField(a, c); };
+			return new CallbackStringWriter(b);
+		}
+
+		/// <summary>
+		/// The remote store is always writable.
+		/// </summary>
+		public bool IsReadOnly
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		public System.IO.TextReader OpenDefaultReader()
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public System.IO.TextWriter OpenDefaultWriter()
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public System.IO.TextWriter OpenLogWriter()
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public string ContainerPath
+		{
+			get
+			{
+				throw new System.NotSupportedException();
+			}
+		}
+
+		public string ContainerName
+		{
+			get
+			{
+				throw new System.NotSupportedException();
+			}
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+}

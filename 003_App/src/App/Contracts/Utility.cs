@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows;
+
+namespace App.Contracts
+{
+    class ErrorReporter
+    {
+        /// <summary>
+        /// This lazy singleton is not thread-safe. Callers here are all on the UI thread; the
+        /// worker passes its errors back through Result.
+        /// </summary>
+        static private ErrorReporter _Instance = null;
+
+        static public ErrorReporter Instance
+        {
+            get
+            {
+                if (_Instance == null)
+                {
+                    _Instance = new ErrorReporter();
+                }
+                return _Instance;
+            }
+        }
+        private ErrorReporter()
+        {
+        }
+
+        /// <summary>
+        /// UserException and CancelledException are expected outcomes: they are shown with a milder
+        /// icon and are not logged. Anything else is treated as unexpected, shown as an error and
+        /// logged.
+        /// </summary>
+        public void ReportError(Exception ex)
+        {
+            if (ex is UserException)
+            {
+                MessageBox.Show(ex.Message, AssemblyTitleProvider.AssemblyTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+            else if (ex is CancelledException)
+            {
+                MessageBox.Show(ex.Message, AssemblyTitleProvider.AssemblyTitle, MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            else
+            {
+                MessageBox.Show("Oops, let's tell Alviria about this problem that was not expected: " + ex.Message, "Uncontrolled Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                LogException(ex);
+            }
+        }
+        /// <summary>
+        /// Each nesting level of inner exceptions gets one more leading semicolon, so the log shows
+        /// depth. For example, the second inner exception's lines start with ";;".
+        /// </summary>
+        public void LogException(Exception ex)
+        {
+            ActivityLog.Current.Log("MessageOrigin: " + ex.Message);
+            ActivityLog.Current.Log("Stack dump:");
+            ActivityLog.Current.Log(ex.StackTrace);
+            // Flushing after each exception block keeps what was already written even if a later
+            // write fails.
+            ActivityLog.Current.Flush();
+
+            Exception ex2 = ex.InnerException;
+            string semiColons = "";
+            while (ex2 != null)
+            {
+                semiColons += ";";
+                ActivityLog.Current.Log(semiColons + "InnerException.Message: " + ex2.Message);
+                ActivityLog.Current.Log(semiColons + "Stack dump:");
+                ActivityLog.Current.Log(semiColons + ex2.StackTrace);
+                ActivityLog.Current.Flush();
+                ex2 = ex2.InnerException;
+            }
+        }
+    }
+
+    class AssemblyTitleProvider
+    {
+        public static string AssemblyTitle
+        {
+            get
+            {
+                // This relies on the entry assembly having an AssemblyTitle attribute; if it has
+                // none, the cast result is null and Title throws.
+                return ((AssemblyTitleAttribute)Attribute.GetCustomAttribute(Assembly.GetEntryAssembly(), typeof(AssemblyTitleAttribute), false)).Title;
+            }
+        }
+    }
+}
