@@ -6,7 +6,6 @@ using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.Database.FieldDefinitions.Calculated;
 using CymeNex.DataEntry;
-using CymeNex.ExcelFunctions;
 
 namespace Support
 {

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.Database.FieldDefinitions.Calculated;
-using CymeNex.ExcelFunctions;
 using CymeNex.DataEntry;
 
 namespace Support

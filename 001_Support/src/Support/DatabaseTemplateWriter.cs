@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using CymeNex.Database;
-using CymeNex.Database.Meta;
 using CymeNex.Design.Form;
 using CymeNex.Design.View;
 

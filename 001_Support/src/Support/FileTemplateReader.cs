@@ -1,6 +1,5 @@
 using System.IO;
 using CymeNex.Database.FieldDefinitions;
-using CymeNex.Database.Meta;
 using CymeNex.DatabaseTemplate.File;
 
 namespace Support

@@ -2,7 +2,6 @@ using System;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.DataEntry;
-using CymeNex.Design.DesignDatabase;
 using Support;
 
 namespace Support

@@ -4,7 +4,6 @@ using System.IO;
 
 using CymeNex;
 using CymeNex.Database;
-using CymeNex.Business;
 using CymeNex.Import;
 
 namespace Support

@@ -3,13 +3,11 @@ using System.Data;
 using System.Collections.Generic;
 
 using CymeNex;
-using CymeNex.Foundation;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.DatabaseTemplate;
 using CymeNex.DatabaseTemplate.Base;
 using CymeNex.Import;
-using CymeNex.Import.DatabaseTemplates;
 
 namespace Support
 {

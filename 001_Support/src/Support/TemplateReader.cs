@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows;
-using CymeNex.Database.Meta;
 using CymeNex.DatabaseTemplate.Base;
 
 namespace Support

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using CymeNex.Foundation;
 
 namespace CymeNex.Import
 {

@@ -1,8 +1,6 @@
 using Support;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
-using CymeNex.Database.Meta;
-using CymeNex.Database.Values;
 using CymeNex.Design.Form;
 using CymeNex.Design.View;
 using Brushes = System.Windows.Media.Brushes;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.DataEntry;
-using CymeNex.Design.DesignDatabase;
 
 namespace CymeNex.Design.Form
 {
