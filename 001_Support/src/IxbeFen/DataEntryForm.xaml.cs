@@ -60,7 +60,7 @@ namespace IxbeFen
       RowEntryForm formDataEntry;
 
       //NOTE when Table has no Form, the user is asked if they wish to auto-generate one.
-      if (table.AssociatedStorage.FormExists == false)
+      if (table.AssociatedStorage.HasForm == false)
       {
         MessageBoxResult boxResult =
         MessageBox.Show(
@@ -84,7 +84,7 @@ namespace IxbeFen
           }
           // The form is read back from storage after the designer, so it includes what was just
           // designed.
-          formDataEntry = table.AssociatedStorage.GetFormDataEntry(rowId);
+          formDataEntry = table.AssociatedStorage.LoadViewDetails(rowId);
         }
         else
         {
@@ -96,7 +96,7 @@ namespace IxbeFen
       }
       else
       {
-        formDataEntry = table.AssociatedStorage.GetFormDataEntry(rowId);
+        formDataEntry = table.AssociatedStorage.LoadViewDetails(rowId);
       }
 
       // The defaults and filters are applied after every branch, so all three ways of getting a

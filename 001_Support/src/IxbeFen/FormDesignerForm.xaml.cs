@@ -49,7 +49,7 @@ namespace IxbeFen
         {
             // The form must be loaded before InitializeComponent, because handlers raised while
             // the XAML is built can read this.form.
-            this.form = table.AssociatedStorage.GetForm();
+            this.form = table.AssociatedStorage.LoadForm();
 
             InitializeComponent();
             WindowHelper.ApplyWindowSize(this, true);
@@ -382,7 +382,7 @@ namespace IxbeFen
                 // Validation runs before the write. If it throws, nothing is saved and the window
                 // stays open.
                 form.Validate();
-                form.AssociatedTable.AssociatedStorage.FormWriteToDatabase(form);
+                form.AssociatedTable.AssociatedStorage.SaveForm(form);
                 DialogResult = true;
                 this.Close();
             }

@@ -46,7 +46,7 @@ namespace IxbeFen
                 };
                 this.viewMenuRoot.Items.Add(menuItemViewGroup);
 
-                foreach (ViewListItem view in table.AssociatedStorage.ViewsInViewGroup(viewGroup.Identifier))
+                foreach (ViewListItem view in table.AssociatedStorage.GetViewsInGroup(viewGroup.Identifier))
                 {
                     // Tag carries the view id that LoadDataGrid loads.
                     MenuItem menuItemView = new MenuItem()

@@ -120,12 +120,12 @@ namespace IxbeFen
 
                 if (_syncLocation == null)
                 {
-                    _tabsControl.Database.Options.AddSyncLocation(sl);
+                    _tabsControl.Database.Options.AddLocation(sl);
                 }
                 else
                 {
                     // The link being edited is passed together with the new values.
-                    _tabsControl.Database.Options.UpdateSyncLocation(_syncLocation, sl);
+                    _tabsControl.Database.Options.ReplaceLocation(_syncLocation, sl);
                 }
 
                 // This form must be opened with ShowDialog, because setting DialogResult otherwise

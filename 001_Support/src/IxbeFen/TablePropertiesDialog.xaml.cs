@@ -20,12 +20,12 @@ namespace IxbeFen
 			this.table = table;
 			this.Title = table.Name + StringTable.GetString( 14341) + this.Title;
 
-			IIdentifierProvider storage = this.table.AssociatedStorage.StorageHelper;
-			ViewSettings tableProperties = storage.TablePropertiesRead();
+			IIdentifierProvider storage = this.table.AssociatedStorage.Storage;
+			ViewSettings tableProperties = storage.GetSyncContext();
 
 			this.cboAccessoryTypeReferenceField.SelectedValuePath = StringTable.GetString( 15659);
 			this.cboAccessoryTypeReferenceField.DisplayMemberPath = StringTable.GetString( 15656);
-			this.cboAccessoryTypeReferenceField.ItemsSource = storage.GetReferenceFieldsList(tableProperties.Id);
+			this.cboAccessoryTypeReferenceField.ItemsSource = storage.GetIdentifiers(tableProperties.Id);
 			this.chkAccessoryTypeTableContainsItemsAndAccessories.IsChecked = tableProperties.IsEnabled;
 			// The value paths and ItemsSource are set first so that SelectedValue is matched
 			// against the loaded items.
@@ -97,10 +97,10 @@ namespace IxbeFen
 		{
 			try
 			{
-				IIdentifierProvider storage = this.table.AssociatedStorage.StorageHelper;
+				IIdentifierProvider storage = this.table.AssociatedStorage.Storage;
 				// The settings are read again, and only the fields shown in this dialog are
 				// overwritten before they are written back.
-				ViewSettings tableProperties = storage.TablePropertiesRead();
+				ViewSettings tableProperties = storage.GetSyncContext();
 
 				// These check boxes are two-state, so IsChecked is not null when read through
 				// Value.

@@ -301,7 +301,7 @@ namespace Support
             {
                 // The last table holding the view wins if more than one does. Finding none leaves
                 // TableId empty, which throws below.
-                if (localDatabase.GetTable(id.Id).AssociatedStorage.HasView(ViewId))
+                if (localDatabase.GetTable(id.Id).AssociatedStorage.ViewExists(ViewId))
                 {
                     TableId = id.Id;
                 }
@@ -319,7 +319,7 @@ namespace Support
             {
                 connection.Open();
 
-                View exportView = _localDatabase.GetTable(TableId).AssociatedStorage.GetView(ViewId);
+                View exportView = _localDatabase.GetTable(TableId).AssociatedStorage.LoadView(ViewId);
 
                 //CREATE THE TABLE
                 SqlExportScript sqlTable = new SqlExportScript(TargetTableName, exportView);

@@ -72,7 +72,7 @@ namespace Support
 			foreach (IdentifierListItem instance in database.ListTables())
 			{
 			    // Each use looks the table up again by the Id taken from ListTables.
-			    if (database.GetTable(instance.Id).AssociatedStorage.dhr)
+			    if (database.GetTable(instance.Id).AssociatedStorage.IsActive)
 			    {
 			        Table table = database.GetTable(instance.Id);
 			        writer.WriteLine(StringTable.GetString(113271) + GetTableDisplayName(table) + StringTable.GetString(83957) + HtmlText.HtmlEncodeText(table.Name) + StringTable.GetString(113252));
@@ -128,7 +128,7 @@ namespace Support
 			{
 			    // Uses the same order and the same dhr test as the contents list, so every
 			    // contents link has a matching section at heading depth 2.
-			    if (database.GetTable(instance.Id).AssociatedStorage.dhr)
+			    if (database.GetTable(instance.Id).AssociatedStorage.IsActive)
 			    {
 			        TableDocumenter descriptionCreator = new TableDocumenter(database.GetTable(instance.Id));
 			        descriptionCreator.WriteTable(writer, 2);
@@ -145,7 +145,7 @@ namespace Support
 			}
 			foreach (IdentifierListItem instance in database.ListTables())
 			{
-				if (!database.GetTable(instance.Id).AssociatedStorage.dhr)
+				if (!database.GetTable(instance.Id).AssociatedStorage.IsActive)
 				{
 					TableDocumenter descriptionCreator=new TableDocumenter(database.GetTable(instance.Id));
 					// Depth 3 nests these sections under the heading written above.

@@ -86,7 +86,7 @@ namespace Support
                     Table table = database.GetTable(tableIdObj.Id);
                     foreach (Guid viewId in database.Store.ListViewIds(table.Id))
                     {
-                        View view = table.AssociatedStorage.GetView(viewId);
+                        View view = table.AssociatedStorage.LoadView(viewId);
                         if (!view.IsDeleted)
                         {
                             // Deleted views are skipped. Fields are tab-separated, so each value
@@ -150,7 +150,7 @@ namespace Support
             StringBuilder sb = new StringBuilder();
             using (StringWriter writer = new StringWriter(sb))
             {
-                FormLayoutWriter formWriter = new FormLayoutWriter(table.AssociatedStorage.GetForm());
+                FormLayoutWriter formWriter = new FormLayoutWriter(table.AssociatedStorage.LoadForm());
                 formWriter.Save(writer);
                 return sb.ToString();
             }

@@ -31,7 +31,7 @@ namespace Support
             var textFields = new List<Field>();
             // Only fields whose definition is stored as text are listed. The true argument is
             // passed through to GetFields unchanged.
-            foreach (Field field in table.AssociatedStorage.GetSchema().GetFields(true))
+            foreach (Field field in table.AssociatedStorage.LoadForm().GetAllFields(true))
             {
                 if (field.FieldDefinition.IsStoredAsText)
                     textFields.Add(field);

@@ -38,7 +38,7 @@ namespace Support
             // stale field or row ids in storage stay there until SetReference is called.
             this._table = tableToUse;
 
-            Guid groupingFieldId = this._table.AssociatedStorage.CurrentViewBulkUpdateGroupingFieldId;
+            Guid groupingFieldId = this._table.AssociatedStorage.DefaultFormId;
             // The grouping field is kept only if it still exists and is a reference whose
             // referenced table is non-null. Otherwise both ids stay Guid.Empty.
             if (this._table.DoesTableFieldExist(groupingFieldId))
@@ -52,7 +52,7 @@ namespace Support
                     {
                         this._groupingFieldId = foreignReferenceField.Id;
 
-                        Guid groupingRowId = this._table.AssociatedStorage.CurrentViewBulkUpdateGroupingValue;
+                        Guid groupingRowId = this._table.AssociatedStorage.DefaultTabId;
 
                         // A saved row that no longer exists, or is marked deleted, leaves the row
                         // id at Guid.Empty while the field id is still kept. This makes "field
@@ -186,8 +186,8 @@ namespace Support
         {
             // Both ids are written exactly as given, with no checks. The constructor is what later
             // discards a field or row that has become invalid.
-            this._table.AssociatedStorage.CurrentViewBulkUpdateGroupingFieldId = groupingFieldId;
-            this._table.AssociatedStorage.CurrentViewBulkUpdateGroupingValue = groupingRowId;
+            this._table.AssociatedStorage.DefaultFormId = groupingFieldId;
+            this._table.AssociatedStorage.DefaultTabId = groupingRowId;
         }
 
         #endregion Methods

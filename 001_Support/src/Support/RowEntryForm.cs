@@ -228,7 +228,7 @@ namespace Support
                 {
                     return fieldDefaultRule.ResolveDefaultValue(valueProvider, callDepth);
                 }
-                return field.Field.StoredDefinition.__nf581dfef8831c1633ffe6f53(field.Field);
+                return field.Field.StoredDefinition.TestValue(field.Field);
             }
             // Throws if the row has no value entry for this field.
             return AssociatedTable.GetTableRow(RowId).Values[field.FieldId].StoredValueLatest;

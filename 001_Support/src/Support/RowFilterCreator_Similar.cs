@@ -49,7 +49,7 @@ namespace Support
         /// Constructor to create a default set of comparison values.
         /// </summary>
         public SimilarityRowFilter(Row row)
-            : this(row, 1, 4, 6, row == null ? int.MaxValue : row.ParentTable.AssociatedStorage.Settings.GetViewSettings().ColumnCount)
+            : this(row, 1, 4, 6, row == null ? int.MaxValue : row.ParentTable.AssociatedStorage.Storage.GetSyncContext().ColumnCount)
         { }
 
         /// <summary>

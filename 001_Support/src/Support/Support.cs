@@ -237,9 +237,9 @@ namespace CymeNex.DatabaseTemplate
             CymeNex.Database.Table table = database.GetOrAddTable(CollectionItemTableId);
             table.AddNameUpdate(StringTable.GetString(55965));
             table.AssociatedStorage.IsActive = true;
-            var settings = table.AssociatedStorage.Storage.GetViewSettings();
+            var settings = table.AssociatedStorage.Storage.GetSyncContext();
             settings.Layout = StringTable.GetString(55943);
-            table.AssociatedStorage.Storage.SetViewSettings(settings);
+            table.AssociatedStorage.Storage.SetSyncContext(settings);
             // A category must be picked from the categories table before an item can be saved.
             TableBuilder.AddLookupField(database, table, FieldId_CollectionItems_Category, TableId_Categories, FieldId_Category_Description, StringTable.GetString(55819), StringTable.GetString(55477), CymeNex.Database.FieldDefinitions.FieldDefinitionOptions.Mandatory);
             TableBuilder.AddField2(table, FieldId_CollectionItems_Item, new CymeNex.Database.FieldDefinitions.FieldDefinition_Text(CymeNex.Database.FieldDefinitions.FieldDefinitionOptions.Mandatory), StringTable.GetString(55459), StringTable.GetString(55470));
@@ -313,9 +313,9 @@ namespace CymeNex.DatabaseTemplate
             table.AddNameUpdate(StringTable.GetString(8488));
             table.AssociatedStorage.IsActive = true;
             CymeNex.Database.Field referenceTypeField;
-            var settings = table.AssociatedStorage.Storage.GetViewSettings();
+            var settings = table.AssociatedStorage.Storage.GetSyncContext();
             settings.Layout = StringTable.GetString(55745);
-            table.AssociatedStorage.Storage.SetViewSettings(settings);
+            table.AssociatedStorage.Storage.SetSyncContext(settings);
             // The reference type field is kept in a variable because the three calculated flag
             // fields below read through it.
             referenceTypeField = TableBuilder.AddLookupField(database, table, FieldId_References_ReferenceType, Support.CheckBoxTableBuilder.CheckTableId, Support.CheckBoxTableBuilder.TitleFieldId, StringTable.GetString(54846), StringTable.GetString(54831), CymeNex.Database.FieldDefinitions.FieldDefinitionOptions.Mandatory);

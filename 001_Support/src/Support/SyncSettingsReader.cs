@@ -79,7 +79,7 @@ namespace Support
             }
             // All option attributes and child elements are applied to the object from GetSettings.
             // It is stored back only after the whole root has been read.
-            var formatting = viewStore.GetSettings();
+            var formatting = viewStore.GetSyncContext();
             if (HasAttribute(reader, SyncSettingsWriter.OptionFlagAttribute))
             {
                 formatting.IsEnabled = ReadBoolAttribute(reader, SyncSettingsWriter.OptionFlagAttribute);

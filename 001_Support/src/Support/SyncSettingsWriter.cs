@@ -33,7 +33,7 @@ namespace Support
                 xw.WriteAttributeString(SettingsPrimaryIdAttribute, FormatGuid(viewStore.DefaultViewId));
                 xw.WriteAttributeString(SettingsSecondaryIdAttribute, FormatGuid(viewStore.DefaultFormId));
                 xw.WriteAttributeString(SettingsTertiaryIdAttribute, FormatGuid(viewStore.DefaultTabId));
-                ViewSettings tvf = viewStore.GetSettings();
+                ViewSettings tvf = viewStore.GetSyncContext();
                 xw.WriteAttributeString(OptionFlagAttribute, FormatBool(tvf.IsEnabled));
                 xw.WriteAttributeString(OptionIdAttribute, FormatGuid(tvf.Id));
                 xw.WriteAttributeString(OptionLabelAttribute, tvf.Name);

@@ -51,8 +51,8 @@ namespace Support
 			// The status heading is written after the table heading and before the first group,
 			// through a wrapper over the same writer.
 			HtmlDocumentWriter statusWriter=new HtmlDocumentWriter(writer);
-			statusWriter.WriteHeading(table.AssociatedStorage.dhz.__neff8cf1c8c7be4f5905ec17b().din);
-			Form form=table.AssociatedStorage.byf();
+			statusWriter.WriteHeading(table.AssociatedStorage.Storage.GetSyncContext().din);
+			Form form=table.AssociatedStorage.LoadForm();
 			// Groups are written in form order, and each group's heading always comes before its
 			// field rows.
 			foreach (FormFieldContainer group in form.Groups)
@@ -65,7 +65,7 @@ namespace Support
 			}
 
 			// Show related tables
-			if (table.AssociatedStorage.dhr)
+			if (table.AssociatedStorage.IsActive)
 			{
 				// Relationships are listed only when the storage flag dhr is set.
 				// DatabaseDocumenter uses the same flag to split tables into two sections.

@@ -16,7 +16,7 @@ namespace Support
         /// <returns>The most appropriate View for this table.</returns>
         public CymeNex.Design.View.View GetViewForTable(CymeNex.Database.Table ownerTable)
         {
-            CymeNex.Design.Form.Form form = ownerTable.AssociatedStorage.GetAssociatedForm();
+            CymeNex.Design.Form.Form form = ownerTable.AssociatedStorage.LoadForm();
 
             // A form with its own fields is used directly. A form without fields falls back to its
             // second group if that group has fields, and otherwise to all table fields.

@@ -35,6 +35,33 @@ namespace Support
                 this.Store.IsEnabled = value;
             }
         }
+        /// <summary>
+        /// An archived table is one taken out of the main tables, so the flag is the inverse of
+        /// IsActive.
+        /// </summary>
+        public bool ArchivedFlag
+        {
+            get
+            {
+                return !this.IsActive;
+            }
+            set
+            {
+                this.IsActive = !value;
+            }
+        }
+        private bool debugCalculation;
+        public bool DebugCalculation
+        {
+            get
+            {
+                return this.debugCalculation;
+            }
+            set
+            {
+                this.debugCalculation = value;
+            }
+        }
         public string Group
         {
             get
@@ -85,7 +112,7 @@ namespace Support
             {
                 // Any one view that cannot be read is logged and skipped, so a broken file does
                 // not stop the search.
-                System.Collections.Generic.List<System.Guid> ids = this.Session.ListIds(this.table.Id);
+                System.Collections.Generic.IReadOnlyList<System.Guid> ids = this.Session.ListIds(this.table.Id);
                 for(int index = 0; index < ids.Count; index++)
                 {
                     try
@@ -110,7 +137,7 @@ namespace Support
             get
             {
                 System.Collections.Generic.List<ViewGroupListItem> groups = new System.Collections.Generic.List<ViewGroupListItem>();
-                System.Collections.Generic.List<System.Guid> ids = this.Session.ListIds(this.table.Id);
+                System.Collections.Generic.IReadOnlyList<System.Guid> ids = this.Session.ListIds(this.table.Id);
                 for(int index = 0; index < ids.Count; index++)
                 {
                     try
@@ -162,7 +189,7 @@ namespace Support
         {
             System.Collections.Generic.List<ViewListItem> items = new System.Collections.Generic.List<ViewListItem>();
 
-            System.Collections.Generic.List<System.Guid> ids = this.Session.ListIds(this.table.Id);
+            System.Collections.Generic.IReadOnlyList<System.Guid> ids = this.Session.ListIds(this.table.Id);
             for(int index = 0; index < ids.Count; index++)
             {
                 try

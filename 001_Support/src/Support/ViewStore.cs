@@ -227,14 +227,14 @@ namespace Support
 
         // Design core
 
-        public System.Collections.Generic.IReadOnlyList<IdentifierListItem> GetReferenceFields(System.Guid id)
+        public System.Collections.Generic.IReadOnlyList<IdentifierListItem> GetIdentifiers(System.Guid id)
         {
             return this.table.GetFieldsOfDefinitionType(typeof(FieldDefinition_Reference), id);
         }
 
         // Preset
 
-        public ViewSettings GetSettings()
+        public ViewSettings GetSyncContext()
         {
             // Returns a copy, so changes only count once they are passed to SetSyncContext.
             return new ViewSettings(this.settings);

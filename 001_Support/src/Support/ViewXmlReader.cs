@@ -68,7 +68,7 @@ namespace Support
 		{
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.IdAttributeName))
 			{
-				Guid viewId = XmlAttributeParser.ReadGuidAttribute(reader, ViewXmlWriter.IdAttributeName);
+				Guid viewId = this.ReadGuidAttribute(reader, ViewXmlWriter.IdAttributeName);
 
 				if (viewId != b)
 					throw new System.ApplicationException(ViewXmlWriter.IdAttributeName + StringTable.GetString(86794) + ViewXmlWriter.ViewElementName + StringTable.GetString(86843));
@@ -82,30 +82,30 @@ namespace Support
 
 
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.NameAttributeName))
-				view.Name = XmlAttributeParser.ReadAttribute(reader, ViewXmlWriter.NameAttributeName);
+				view.Name = this.ReadAttribute(reader, ViewXmlWriter.NameAttributeName);
 
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.ParentTableAttributeName))
 			{
 				// The parent table attribute is only checked against the table passed to the
 				// constructor; it never selects a different table.
-				if (XmlAttributeParser.ReadGuidAttribute(reader, ViewXmlWriter.ParentTableAttributeName) != view.ParentTable.Id)
+				if (this.ReadGuidAttribute(reader, ViewXmlWriter.ParentTableAttributeName) != view.ParentTable.Id)
 					throw new System.ApplicationException(ViewXmlWriter.ParentTableAttributeName + StringTable.GetString(86309));
 			}
 
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.ViewGroupFieldAttributeName))
-				view.ViewGroupFieldId = XmlAttributeParser.ReadGuidAttribute(reader, ViewXmlWriter.ViewGroupFieldAttributeName);
+				view.ViewGroupFieldId = this.ReadGuidAttribute(reader, ViewXmlWriter.ViewGroupFieldAttributeName);
 
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.ViewGroupValueAttributeName))
-				view.ViewGroupStoredValue = XmlAttributeParser.ReadAttribute(reader, ViewXmlWriter.ViewGroupValueAttributeName);
+				view.ViewGroupStoredValue = this.ReadAttribute(reader, ViewXmlWriter.ViewGroupValueAttributeName);
 
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.LastSavedAttributeName))
 				view.LastDateTimeSaved = XmlAttributeParser.ReadUtcDateAttribute(reader, ViewXmlWriter.LastSavedAttributeName);
 
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.IsDeletedAttributeName))
-				view.IsDeleted = XmlAttributeParser.ReadBoolAttribute(reader, ViewXmlWriter.IsDeletedAttributeName);
+				view.IsDeleted = this.ReadBoolAttribute(reader, ViewXmlWriter.IsDeletedAttributeName);
 
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.GroupByFirstAttributeName))
-				view.GroupByFirstViewField = XmlAttributeParser.ReadBoolAttribute(reader, ViewXmlWriter.GroupByFirstAttributeName);
+				view.GroupByFirstViewField = this.ReadBoolAttribute(reader, ViewXmlWriter.GroupByFirstAttributeName);
 
 			// Attributes-only mode leaves the reader positioned on the start tag.
 			if (a)
@@ -160,7 +160,7 @@ namespace Support
 
 						if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.FieldAttributeName))
 						{
-							Guid fieldId = XmlAttributeParser.ReadGuidAttribute(reader, ViewXmlWriter.FieldAttributeName);
+							Guid fieldId = this.ReadGuidAttribute(reader, ViewXmlWriter.FieldAttributeName);
 							// The field id is resolved against the reader's table, so columns
 							// refer to fields of that table only.
 							field = this.table.GetTableField(fieldId);
@@ -170,13 +170,13 @@ namespace Support
 
 
 						if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.SortAscendingAttributeName))
-							sortAscending = XmlAttributeParser.ReadBoolAttribute(reader, ViewXmlWriter.SortAscendingAttributeName);
+							sortAscending = this.ReadBoolAttribute(reader, ViewXmlWriter.SortAscendingAttributeName);
 
 						if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.ShowOnReportAttributeName))
-							showOnReport = XmlAttributeParser.ReadBoolAttribute(reader, ViewXmlWriter.ShowOnReportAttributeName);
+							showOnReport = this.ReadBoolAttribute(reader, ViewXmlWriter.ShowOnReportAttributeName);
 
 						if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.ColumnGroupIdAttributeName))
-							langugeExpId = XmlAttributeParser.ReadGuidAttribute(reader, ViewXmlWriter.ColumnGroupIdAttributeName);
+							langugeExpId = this.ReadGuidAttribute(reader, ViewXmlWriter.ColumnGroupIdAttributeName);
 
 						// Empty column elements have no end tag and carry no value lists.
 						if (!reader.IsEmptyElement)
@@ -238,7 +238,7 @@ namespace Support
 					if (reader.Name == b)
 					{
 						if (XmlAttributeParser.HasAttribute(reader, c))
-							d.Add(XmlAttributeParser.ReadAttribute(reader, c));
+							d.Add(this.ReadAttribute(reader, c));
 						else
 							throw new System.ApplicationException(c + StringTable.GetString(87001) + b + StringTable.GetString(86984));
 					}

@@ -96,11 +96,11 @@ namespace Support
 			writer.WriteAttributeString(ViewXmlWriter.SortAscendingAttributeName, FormatBool(gridColumn.SortAscending));
 			writer.WriteAttributeString(ViewXmlWriter.ShowOnReportAttributeName, FormatBool(gridColumn.ShowOnReport));
 			// PreFilter is read unconditionally, so every column written here must have one.
-			writer.WriteAttributeString(ViewXmlWriter.ColumnGroupIdAttributeName, FormatGuid(gridColumn.PreFilter.LanguageExpressionId));
+			writer.WriteAttributeString(ViewXmlWriter.ColumnGroupIdAttributeName, FormatGuid(gridColumn.PreFilter.CriterionId));
 
 			writer.WriteStartElement(ViewXmlWriter.ValuesElementName);
 
-			foreach (string filterStoredValue in gridColumn.PreFilter.FilterStoredValues)
+			foreach (string filterStoredValue in gridColumn.PreFilter.Values)
 			{
 				writer.WriteStartElement(ViewXmlWriter.ValueElementName);
 				writer.WriteAttributeString(ViewXmlWriter.ValueAttributeName, filterStoredValue);

@@ -162,9 +162,9 @@ namespace CymeNex.DatabaseTemplate
 
             // Storage items are created with AddNewItem and only take part once they are passed
             // back to AddExistingItem, after their properties are set.
-            var t = itemsTable.AssociatedStorage.Storage.AddNewItem();
+            var t = itemsTable.AssociatedStorage.Storage.GetSyncContext();
             t.Layout = "Producers";
-            itemsTable.AssociatedStorage.Storage.AddExistingItem(t);
+            itemsTable.AssociatedStorage.Storage.SetSyncContext(t);
 
             TableBuilder.AddLookupField(db, itemsTable, FieldId_Models_Type, TableId_ModelTypes,
               FieldId_ModelType_Description, "Type", "", FieldDefinitionOptions.Mandatory);
@@ -195,11 +195,11 @@ namespace CymeNex.DatabaseTemplate
 
             // This hidden, locked storage item holds three fixed producer names; it is set up
             // fully before AddExistingItem is called, the same way as the layout item above.
-            var pm = itemsTable.AssociatedStorage.Storage.AddNewItem();
+            var pm = itemsTable.AssociatedStorage.Storage.GetSyncContext();
             pm.IsHidden = true;
             pm.FieldNames = new string[] { "Producer 1", "Producer 2", "Producer 3" };
             pm.IsLocked = true;
-            itemsTable.AssociatedStorage.Storage.AddExistingItem(pm);
+            itemsTable.AssociatedStorage.Storage.SetSyncContext(pm);
 
             AddItemsViews(itemsTable);
             AddItemsGroupedViews(itemsTable);
@@ -440,9 +440,9 @@ namespace CymeNex.DatabaseTemplate
             refTable.AddNameUpdate("Reference");
             refTable.AssociatedStorage.IsActive = true;
 
-            var dataEntryUserList = refTable.AssociatedStorage.Storage.AddNewItem();
+            var dataEntryUserList = refTable.AssociatedStorage.Storage.GetSyncContext();
             dataEntryUserList.Layout = "Received From/Given To";
-            refTable.AssociatedStorage.Storage.AddExistingItem(dataEntryUserList);
+            refTable.AssociatedStorage.Storage.SetSyncContext(dataEntryUserList);
 
             // The field returned here is kept because the three calculated "show" fields below
             // follow this lookup.

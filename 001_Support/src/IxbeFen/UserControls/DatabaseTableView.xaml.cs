@@ -346,7 +346,7 @@ namespace IxbeFen.UserControls
                 if (selectedRow != null)
                 {
                     // Copying is refused until the database has been saved.
-                    if (!_selectedTable.AssociatedStorage.IsDatabaseSaved)
+                    if (!_selectedTable.ParentDatabase.IsLinked)
                     {
                         MessageBox.Show("Database must be saved first.", "Copy Selected Record To New",
                             MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -845,7 +845,7 @@ namespace IxbeFen.UserControls
         {
             try
             {
-                _selectedTable.AssociatedStorage.DefaultViewGroupIdentifier = CurrentViewGroupIdentifier;
+                _selectedTable.AssociatedStorage.Group = CurrentViewGroupIdentifier;
                 LoadViewButtons(CurrentViewGroupIdentifier);
             }
             catch (Exception error)
@@ -879,7 +879,7 @@ namespace IxbeFen.UserControls
                     {
                         // Yes: the designer gets a new View built from the saved one, columns and
                         // view group included.
-                        View view = _selectedTable.AssociatedStorage.LoadViewMetadata(currentViewIdentifier);
+                        View view = _selectedTable.AssociatedStorage.LoadView(currentViewIdentifier);
                         ViewGroupNavigationButton_Add(new ViewDesigner(new View(view)));
                         return;
                     }
@@ -887,7 +887,7 @@ namespace IxbeFen.UserControls
                     {
                         // No: only the view group field and stored value carry over to a fresh
                         // View of the table.
-                        View view = _selectedTable.AssociatedStorage.LoadViewMetadata(currentViewIdentifier);
+                        View view = _selectedTable.AssociatedStorage.LoadView(currentViewIdentifier);
                         var newView = new View(_selectedTable);
                         newView.ViewGroupFieldId = view.ViewGroupFieldId;
                         newView.ViewGroupStoredValue = view.ViewGroupStoredValue;
@@ -908,7 +908,7 @@ namespace IxbeFen.UserControls
             try
             {
                 Guid currentViewIdentifier = CurrentViewIdentifier;
-                View view = _selectedTable.AssociatedStorage.LoadViewMetadata(currentViewIdentifier);
+                View view = _selectedTable.AssociatedStorage.LoadView(currentViewIdentifier);
                 ViewGroupNavigationButton_Add(new ViewDesigner(view));
             }
             catch (Exception error)
@@ -923,7 +923,7 @@ namespace IxbeFen.UserControls
             {
                 // Sets the default view for the current group, then rebuilds the list to move the
                 // "*" marker.
-                _selectedTable.AssociatedStorage.SetDefaultViewGroup(CurrentViewGroupIdentifier, CurrentViewIdentifier);
+                _selectedTable.AssociatedStorage.SetIdByName(CurrentViewGroupIdentifier, CurrentViewIdentifier);
                 RefreshViewButtonsSelections(CurrentViewIdentifier);
             }
             catch (Exception error)
@@ -942,7 +942,7 @@ namespace IxbeFen.UserControls
             bool? result = viewDesigner.ShowDialog();
             if (result == true)
             {
-                _selectedTable.AssociatedStorage.SaveViewMetadata(viewDesigner.View);
+                _selectedTable.AssociatedStorage.SaveView(viewDesigner.View);
                 // LoadViewButtons may already rebuild the view list with the group's default view
                 // when the group changes. The next line then checks the view just saved, so it
                 // ends up selected either way.
@@ -961,7 +961,7 @@ namespace IxbeFen.UserControls
                     "Remove Current View", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (result == MessageBoxResult.Yes)
                 {
-                    _selectedTable.AssociatedStorage.DeleteViewMetadata(currentViewIdentifier);
+                    _selectedTable.AssociatedStorage.DeleteView(currentViewIdentifier);
                     // The deleted view's radio button is still in panelViews, so its neighbour is
                     // found from the panel. With views A, B and C: if B is checked this gives C,
                     // if C is checked it gives B, and if A is the only view it gives Guid.Empty.
@@ -1004,7 +1004,7 @@ namespace IxbeFen.UserControls
             try
             {
                 var radioButton = (RadioButton) s;
-                var view = _selectedTable.AssociatedStorage.LoadViewMetadata((Guid) radioButton.Tag);
+                var view = _selectedTable.AssociatedStorage.LoadView((Guid) radioButton.Tag);
                 dgRecords.Load(view, CreateViewQueryParameters(), null);
 
                 SetButtonStates();
@@ -1114,7 +1114,7 @@ namespace IxbeFen.UserControls
         private void LoadViewButtons(string newViewGroupIdentifier)
         {
             string previousViewGroupIdentifier = CurrentViewGroupIdentifier;
-            string defaultViewGroupIdentifier = _selectedTable.AssociatedStorage.DefaultViewGroupIdentifier;
+            string defaultViewGroupIdentifier = _selectedTable.AssociatedStorage.Group;
 
             if (newViewGroupIdentifier == null)
             {
@@ -1126,7 +1126,7 @@ namespace IxbeFen.UserControls
             panelViewGroups.Children.Clear();
 
             ViewGroupNavigationButton firstButton = null;
-            IList<ViewGroupListItem> viewGroupList = _selectedTable.AssociatedStorage.ViewGroupList;
+            IReadOnlyList<ViewGroupListItem> viewGroupList = _selectedTable.AssociatedStorage.ViewGroups;
             foreach (ViewGroupListItem viewGroupListItem in viewGroupList)
             {
                 SeparatorAdd();
@@ -1185,8 +1185,8 @@ namespace IxbeFen.UserControls
         {
             // The list and the default both come from the group checked right now, so callers must
             // set the group first.
-            IReadOnlyList<ViewListItem> viewList = _selectedTable.AssociatedStorage.GetViewList(CurrentViewGroupIdentifier);
-            Guid defaultViewId = _selectedTable.AssociatedStorage.GetDefaultViewIdentifier(CurrentViewGroupIdentifier);
+            IReadOnlyList<ViewListItem> viewList = _selectedTable.AssociatedStorage.GetViewsInGroup(CurrentViewGroupIdentifier);
+            Guid defaultViewId = _selectedTable.AssociatedStorage.GetIdByName(CurrentViewGroupIdentifier);
 
             // Guid.Empty means "select the group's default view".
             if (newViewIdentifier == Guid.Empty)
@@ -1245,7 +1245,7 @@ namespace IxbeFen.UserControls
         private void CreateRelationshipTabs()
         {
             IReadOnlyList<RelationshipInfo> relationshipList = _selectedTable.Relationships;
-            ViewSettings viewListSettings = _selectedTable.AssociatedStorage.LoadViewTableSettings();
+            ViewSettings viewListSettings = _selectedTable.AssociatedStorage.Storage.GetSyncContext();
 
             // Create Gallery tab
             if (viewListSettings.IsHidden)
@@ -1298,7 +1298,7 @@ namespace IxbeFen.UserControls
                 var tabItem = new TabItem();
                 tabItem.Header = "References (imports)";
 
-                Table referencesParentTable = _selectedTable.ParentDatabase.GetTableMetadata(viewListSettings.ParentId);
+                Table referencesParentTable = _selectedTable.ParentDatabase.GetTable(viewListSettings.ParentId);
                 tabItem.Content = new ReferencesTab(_owningWindow, _selectedTable, referencesParentTable, dgRecords);
 
                 tabControl.Items.Add(tabItem);

@@ -114,7 +114,7 @@ namespace IxbeFen.UserControls
         {
             foreach (IdentifierListItem item in this.database.ListTables())
             {
-                if (this.database.GetTable(item.Id).AssociatedStorage.SortInDatabaseMainTablesPanel)
+                if (this.database.GetTable(item.Id).AssociatedStorage.IsActive)
                 {
                     this.CreateTabForNewTable(item.Id);
                 }
@@ -275,7 +275,7 @@ namespace IxbeFen.UserControls
             // the panel.
             panelSyncLocations.Children.Clear();
 
-            foreach (SyncLocation syncLocation in this.database.Options.SyncLocations)
+            foreach (SyncLocation syncLocation in this.database.Options.Locations)
             {
                 panelSyncLocations.Children.Add(new SyncManagementButton(this.owningWindow, this, syncLocation));
             }
@@ -396,7 +396,7 @@ namespace IxbeFen.UserControls
                 button.OpenTable += new RoutedEventHandler(MainTableOpenTable);
                 button.Changed += new RoutedEventHandler(DatabaseTabsChanged);
 
-                if (this.database.GetTable(item.Id).AssociatedStorage.SortInDatabaseMainTablesPanel)
+                if (this.database.GetTable(item.Id).AssociatedStorage.IsActive)
                 {
                     panelMainTables.Children.Add(button);
                 }
@@ -673,7 +673,7 @@ namespace IxbeFen.UserControls
                 {
                     // The flag is set before refreshing, so the new table lands in the main panel.
                     // Add other table leaves the flag untouched.
-                    this.database.GetTable(tableId).AssociatedStorage.SortInDatabaseMainTablesPanel = true;
+                    this.database.GetTable(tableId).AssociatedStorage.IsActive = true;
                     RefreshStartPage();
                 }
             }

@@ -456,7 +456,7 @@ namespace IxbeFen.UserControls
         {
             // The view is fetched again from storage by id, which drops unsaved changes to the
             // view's filters and settings.
-            var view = filteredDataGridView.ParentTable.AssociatedStorage.GetView(filteredDataGridView.Id);
+            var view = filteredDataGridView.ParentTable.AssociatedStorage.LoadView(filteredDataGridView.Id);
             Load(view, viewParameters); 
         }
 
@@ -468,7 +468,7 @@ namespace IxbeFen.UserControls
             if (MessageBox.Show("Do you want to save this updated view to storage?", "Save View", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
-            filteredDataGridView.ParentTable.AssociatedStorage.UpdateView(filteredDataGridView);
+            filteredDataGridView.ParentTable.AssociatedStorage.SaveView(filteredDataGridView);
         }
 
         /// <summary>

@@ -108,7 +108,7 @@ namespace IxbeFen.UserControls
                 {
                     // The setting is removed from the database file before the refresh, so the
                     // rebuilt list no longer includes this location.
-                    parent.Database.DbFile.RemovePredefinedSynchronsationSetting(synchronisation);
+                    parent.Database.Options.RemoveLocation(synchronisation);
 
                     parent.RefreshSyncLocations();
                 }

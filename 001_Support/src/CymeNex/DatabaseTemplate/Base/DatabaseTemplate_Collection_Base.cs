@@ -174,9 +174,9 @@ namespace CymeNex.DatabaseTemplate.Base
             tableTraders.AddNameUpdate(KitBase.Resources.DatabaseTemplateString_Table_Traders__Plural);
             // The associated data is read, changed and written back in that order. Without the
             // final SetAssociatedData, the icon set on Layout would not be stored.
-            ViewSettings tableTradersAssociatedData = tableTraders.AssociatedStorage.Storage.GetAssociatedDataValues();
+            ViewSettings tableTradersAssociatedData = tableTraders.AssociatedStorage.Storage.GetSyncContext();
             tableTradersAssociatedData.Layout = KitBase.Resources.DatabaseTemplateString_Table_Traders__IconResourceName;
-            tableTraders.AssociatedStorage.Storage.SetAssociatedData(tableTradersAssociatedData);
+            tableTraders.AssociatedStorage.Storage.SetSyncContext(tableTradersAssociatedData);
 
             // The trader type lookup needs the trader types table created just above. The trader
             // type is mandatory for every trader.

@@ -29,7 +29,7 @@ namespace CymeNex.Design.Form
             fieldDefaultRules = new Support.KeyedRegistry<Support.DefaultValueSource>();
             // Read once at construction; later changes to the view settings do not update this
             // flag.
-            copiedIntoAccessoryVisible = AssociatedTable.AssociatedStorage.dhz.__neff8cf1c8c7be4f5905ec17b().IsEnabled;
+            copiedIntoAccessoryVisible = AssociatedTable.AssociatedStorage.Storage.GetSyncContext().IsEnabled;
         }
 
 
@@ -472,7 +472,7 @@ namespace CymeNex.Design.Form
             // Kept so later refreshes, including those caused by value changes, can show or hide
             // the log button.
             logButtonHost = dataEntryForm.FormErrorDisplay;
-            Support.ViewSettings viewSettings = AssociatedTable.AssociatedStorage.dhz.__neff8cf1c8c7be4f5905ec17b();
+            Support.ViewSettings viewSettings = AssociatedTable.AssociatedStorage.Storage.GetSyncContext();
             bool flag = false;
             foreach (FormFieldContainer formFieldContainer in Groups)
             {
@@ -550,7 +550,7 @@ namespace CymeNex.Design.Form
             Support.IDataEntryControl result;
             if (field.Field.IsCalculated)
             {
-                result = field.Field.CalculatedDefinition.__n18ee7070c1f0d51074705149(container, field.Field.Name);
+                result = field.Field.CalculatedDefinition.CreateReadOnlyControl(container, field.Field.Name);
             }
             else if (viewSettings.IsEnabled && viewSettings.Id == field.FieldId && viewSettings.IsReadOnly && field.Field.FieldDefinition is FieldDefinition_Reference)
             {

@@ -298,14 +298,14 @@ namespace IxbeFen.UserControls.DataEntry
 			RowEntryForm form;
 			// Configuration storage supplies its own form; ordinary tables get a generic form plus
 			// a group for unused fields.
-			if (!this.ReferencedTable.AssociatedStorage.IsConfigurationStorage)
+			if (!this.ReferencedTable.AssociatedStorage.HasForm)
 			{
 				form = new RowEntryForm(this.ReferencedTable, rowId);
 				form.AddUnusedFieldsGroup();
 			}
 			else
 			{
-				form = this.ReferencedTable.AssociatedStorage.CreateDataEntryForm(rowId);
+				form = this.ReferencedTable.AssociatedStorage.LoadViewDetails(rowId);
 			}
 			new DataEntryForm(form, this)
 			{

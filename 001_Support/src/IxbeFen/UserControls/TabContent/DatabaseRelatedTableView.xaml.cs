@@ -76,8 +76,8 @@ namespace IxbeFen.UserControls.TabContent
         // IViewSelectorPopupParent interface
         Guid IViewSelectorPopupParent.DefaultViewId
         {
-            get { return mTable.AssociatedStorage.ReferenceViewLibrary_GetDefaultViewId(mReferenceField.Id); }
-            set { mTable.AssociatedStorage.ReferenceViewLibrary_SetDefaultViewId(mReferenceField.Id, value); }
+            get { return mTable.AssociatedStorage.GetMappedId(mReferenceField.Id); }
+            set { mTable.AssociatedStorage.SetMappedId(mReferenceField.Id, value); }
         }
 
         public void EnableSave(Action saveFunction)
@@ -90,12 +90,12 @@ namespace IxbeFen.UserControls.TabContent
         {
             // The message panel shows unless AllowsCreationOfNewViews is exactly true, so a null
             // value also shows it.
-            createViewMessagePanel.Visibility = mTable.AssociatedStorage.AllowsCreationOfNewViews == true ? Visibility.Collapsed : Visibility.Visible;
+            createViewMessagePanel.Visibility = mTable.AssociatedStorage.HasViews == true ? Visibility.Collapsed : Visibility.Visible;
             // RefreshScreen runs before mCanAddNewRecords is set. Nothing it calls may read
             // mAddNewRecordsCanSelectReferenced.
             RefreshScreen();
 
-            ViewSettings linkageInfo = mTable.AssociatedStorage.AssociatedDatabase.DatabaseRelatedTableView_Linkage_Load();
+            ViewSettings linkageInfo = mTable.AssociatedStorage.Storage.GetSyncContext();
 
             mCanAddNewRecords = linkageInfo.IsEnabled;
 
@@ -170,7 +170,7 @@ namespace IxbeFen.UserControls.TabContent
             }
             else
             {
-                view = mTable.AssociatedStorage.GetView(theViewSelectorPopupContent.SelectedViewId);
+                view = mTable.AssociatedStorage.LoadView(theViewSelectorPopupContent.SelectedViewId);
                 txtViewGroup.Content = view.ViewGroup.Name;
                 txtViewName.Content = view.Name;
                 txtViewName.BorderThickness = new System.Windows.Thickness(1.0, 0.0, 0.0, 0.0);
@@ -284,12 +284,12 @@ namespace IxbeFen.UserControls.TabContent
         {
             // Edit View is enabled only while a valid view is selected, so GetView here receives
             // an existing id.
-            ViewDesigner viewDesigner = new ViewDesigner(mTable.AssociatedStorage.GetView(theViewSelectorPopupContent.SelectedViewId));
+            ViewDesigner viewDesigner = new ViewDesigner(mTable.AssociatedStorage.LoadView(theViewSelectorPopupContent.SelectedViewId));
             viewDesigner.Owner = mOwningWindow;
             bool? result = viewDesigner.ShowDialog();
             if ((result == true))
             {
-                mTable.AssociatedStorage.AddOrUpdateView(viewDesigner.View);
+                mTable.AssociatedStorage.SaveView(viewDesigner.View);
                 RefreshScreen(true);
             }
         }

@@ -108,7 +108,7 @@ namespace IxbeFen.UserControls.TabContent
         public void Load()
         {
             // The hint is shown while the storage has no connector.
-            createViewMessagePanel.Visibility = _referencesTable.AssociatedStorage.ConnectorExists ? Visibility.Collapsed : Visibility.Visible;
+            createViewMessagePanel.Visibility = _referencesTable.AssociatedStorage.HasViews ? Visibility.Collapsed : Visibility.Visible;
 
             updateViewControls();
         }
@@ -174,12 +174,12 @@ namespace IxbeFen.UserControls.TabContent
         {
             // The button is enabled only when a defined view is selected, so the id here resolves
             // to a view.
-            ViewDesigner viewDesigner = new ViewDesigner(_referencesTable.AssociatedStorage.GetView(_viewSelectorContent.SelectedViewId));
+            ViewDesigner viewDesigner = new ViewDesigner(_referencesTable.AssociatedStorage.LoadView(_viewSelectorContent.SelectedViewId));
             viewDesigner.Owner = _owningWindow;
 
             if (viewDesigner.ShowDialog() == true)
             {
-                _referencesTable.AssociatedStorage.UpsertView(viewDesigner.View);
+                _referencesTable.AssociatedStorage.SaveView(viewDesigner.View);
                 // The view id is unchanged, so without forcing, updateViewControls would only
                 // Refresh and would keep the old view definition.
                 updateViewControls(true);
@@ -416,7 +416,7 @@ namespace IxbeFen.UserControls.TabContent
         {
             View view = null;
             // A selected id whose definition no longer exists in storage is treated as no view.
-            if (_viewSelectorContent.SelectedViewId == Guid.Empty || !_referencesTable.AssociatedStorage.GetHasViewDef(_viewSelectorContent.SelectedViewId))
+            if (_viewSelectorContent.SelectedViewId == Guid.Empty || !_referencesTable.AssociatedStorage.ViewExists(_viewSelectorContent.SelectedViewId))
             {
                 txtViewGroup.Content = Global.DataGridView_NoViewSelectedMessage;
                 txtViewName.Content = "";
@@ -426,7 +426,7 @@ namespace IxbeFen.UserControls.TabContent
             }
             else
             {
-                view = _referencesTable.AssociatedStorage.GetView(_viewSelectorContent.SelectedViewId);
+                view = _referencesTable.AssociatedStorage.LoadView(_viewSelectorContent.SelectedViewId);
                 txtViewGroup.Content = view.ViewGroup.Name;
                 txtViewName.Content = view.Name;
                 txtViewName.BorderThickness = new Thickness(1, 0, 0, 0);

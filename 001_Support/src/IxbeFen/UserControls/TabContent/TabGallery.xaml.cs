@@ -70,7 +70,7 @@ namespace IxbeFen.UserControls.TabContent
             }
 
             //Get the list of thumbnails for the row
-            ViewSettings storage = table.AssociatedStorage.GetImageLibrary();
+            ViewSettings storage = table.AssociatedStorage.Storage.GetSyncContext();
             var galleryGroup = new GalleryThumbnailBuilder(row, storage);
             var thumbs = galleryGroup.CreateThumbnails();
             for (int i = 0; i < thumbs.Count; i++)

@@ -47,7 +47,7 @@ namespace IxbeFen.UserControls.TabContent
 
         public void RefreshViewGroupList()
         {
-            var viewGroups = this.table.AssociatedStorage.ViewGroupList;
+            var viewGroups = this.table.AssociatedStorage.ViewGroups;
             this.lstViewGroups.DisplayMemberPath = "Name";
             this.lstViewGroups.SelectedValuePath = "Identifier";
             // Clearing ItemsSource first forces the list to rebind even when ViewGroupList returns
@@ -56,9 +56,9 @@ namespace IxbeFen.UserControls.TabContent
             this.lstViewGroups.ItemsSource = viewGroups;
 
             //Select the view group of the currently selected view, if possible
-            if (this.viewId != Guid.Empty && this.table.AssociatedStorage.ViewIdValidForDisplay(this.viewId))
+            if (this.viewId != Guid.Empty && this.table.AssociatedStorage.ViewExists(this.viewId))
             {
-                var currentView = this.table.AssociatedStorage.ViewFromGuid(this.viewId);
+                var currentView = this.table.AssociatedStorage.LoadView(this.viewId);
                 foreach (var viewGroup in viewGroups)
                 {
                     if (currentView.ViewGroup.Identifier == viewGroup.Identifier)
@@ -84,10 +84,10 @@ namespace IxbeFen.UserControls.TabContent
                     this.viewId = this.viewSelectorPopupParent.DefaultViewId;
                     if (viewId == Guid.Empty)
                     {
-                        string viewGroupIdentifierDefaultForThisTable = this.table.AssociatedStorage.DefaultViewGroupIdentifier;
-                        this.viewId = this.table.AssociatedStorage.DefaultViewIdRelativeToViewGroup(viewGroupIdentifierDefaultForThisTable);
+                        string viewGroupIdentifierDefaultForThisTable = this.table.AssociatedStorage.Group;
+                        this.viewId = this.table.AssociatedStorage.GetIdByName(viewGroupIdentifierDefaultForThisTable);
                     }
-                    if (!this.table.AssociatedStorage.ViewIdValidForDisplay(this.viewId))
+                    if (!this.table.AssociatedStorage.ViewExists(this.viewId))
                     {
                         this.viewId = Guid.Empty;
                     }
@@ -219,7 +219,7 @@ namespace IxbeFen.UserControls.TabContent
             }
             // The selection is saved because replacing ItemsSource clears it.
             var selectedValue = this.lstViews.SelectedValue; //Save the selection to restore it after fetching the views
-            var viewsInGroup = this.table.AssociatedStorage.GetViewListOfViewGroup(viewGroupIdentifier);
+            var viewsInGroup = this.table.AssociatedStorage.GetViewsInGroup(viewGroupIdentifier);
 
             //Add "**Default" to the default view
             var idOfDefaultView = this.viewSelectorPopupParent.DefaultViewId;
