@@ -97,7 +97,7 @@ namespace IxbeFen
                 DatabaseCreation databaseStorage = new DatabaseCreation(txtLocationOfDatabaseFolder.Text, this.txtNewDatabaseName.Text);
                 // If creation throws, nothing is promoted to the jump list, CreatedDatabase stays
                 // null and the dialog stays open.
-                DatabaseContext newDatabase = databaseStorage.CreateNewDatabaseFolder(mNewDatabaseId, LicenseManager.Instance);
+                DatabaseContext newDatabase = databaseStorage.OpenDocument(mNewDatabaseId, LicenseManager.Instance);
 
                 JumpListHost jumpListHost = new JumpListHost();
                 jumpListHost.Promote(databaseStorage.DatabaseFilePath);

@@ -78,7 +78,7 @@ namespace IxbeFen
                 // The paths are rebuilt from the inputs, so they match what UpdateDirectoryPaths
                 // last showed.
                 var kdPaths = new DatabaseCreation(txtLocationOfDatabaseFolder.Text, txtName.Text);
-                kdPaths.CreateNewKitBaseSyncCopy(_databaseToCopy);
+                kdPaths.OpenDocument(_databaseToCopy.DatabaseId, null).Dispose();
                 // If creation throws, the dialog stays open and DialogResult is left unset.
                 this.DialogResult = true;
                 this.Close();
