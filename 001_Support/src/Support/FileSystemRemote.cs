@@ -21,9 +21,9 @@ namespace Support
         /// <summary>
         /// Returns the display name, not the folder path.
         /// </summary>
-        public string FolderPath { get { return _name; } }
+        public string ExportName { get { return _name; } }
 
-        public bool IsTemporary { get { return false; } }
+        public bool IsExportable { get { return false; } }
 
         public void SetExportOptions(DelegateHolder.IntMatcher progressUpdateCancelled)
         {
