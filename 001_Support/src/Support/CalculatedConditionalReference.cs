@@ -245,10 +245,10 @@ namespace Support
 		/// These two check referenceField for null because they may be asked before the field is
 		/// set; the other delegating members are not.
 		/// </summary>
-		internal override bool IsTextBased(uint callDepth)
+		internal override bool SupportsSearch(uint callDepth)
 		{
 			FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
-			return referenceField!=null && referenceField.FieldDefinition.IsTextBased(callDepth);
+			return referenceField!=null && referenceField.FieldDefinition.SupportsSearch(callDepth);
 		}
 
 		internal override bool SupportsDefaults(uint callDepth)

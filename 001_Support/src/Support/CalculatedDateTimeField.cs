@@ -73,7 +73,7 @@ namespace Support
 
         public Field Field
         {
-            get { return field; }
+            get { return this.field; }
         }
 
         internal override IReadOnlyList<IdPair> ParameterIdPairs
@@ -81,9 +81,9 @@ namespace Support
             get
             {
                 List<IdPair> parameters = new List<IdPair>(1);
-                if (field != null)
+                if (this.field != null)
                 {
-                    parameters.Add(new IdPair(DateParameterId, field.Id));
+                    parameters.Add(new IdPair(DateParameterId, this.field.Id));
                 }
                 return parameters;
             }
@@ -94,7 +94,7 @@ namespace Support
             get
             {
                 return new List<FieldDefinitionProperty>(1) {
-					new FieldDefinitionProperty(properties_Field_Name, DateParameterId, field == null ? Guid.Empty : field.Id)
+					new FieldDefinitionProperty(properties_Field_Name, DateParameterId, this.field == null ? Guid.Empty : this.field.Id)
 				};
             }
         }

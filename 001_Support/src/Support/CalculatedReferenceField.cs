@@ -15,6 +15,10 @@ namespace Support
     /// </summary>
     internal class CalculatedReferenceField : FieldDefinitionCalculated
     {
+        /// <summary>
+        /// What the Format* members give with no referenced field, as FieldDefinition's own do.
+        /// </summary>
+        private static readonly string StaticMinimimumStoredValue = StringTable.GetString(45373);
 
         #region "Field Definition Instance Properties"
 
@@ -278,14 +282,14 @@ namespace Support
             return referencedTableField.FieldDefinition.CompareValues(comparisonField1, comparisonField2, callDepth);
         }
 
-        internal override bool IsTextual(uint callDepth)
+        internal override bool SupportsSearch(uint callDepth)
         {
             FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
             if (referencedTableField == null)
             {
                 return false;
             }
-            return referencedTableField.FieldDefinition.IsTextual(callDepth);
+            return referencedTableField.FieldDefinition.SupportsSearch(callDepth);
         }
 
         internal override bool SupportsDefaults(uint callDepth)

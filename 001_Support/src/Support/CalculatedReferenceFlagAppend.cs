@@ -185,7 +185,7 @@ namespace Support
 			return string.Compare(first, second, true);
 		}
 
-		internal override bool IsTextBased(uint callDepth)
+		internal override bool SupportsSearch(uint callDepth)
 		{
 			return true;
 		}

@@ -68,7 +68,7 @@ namespace Support
 
         public Field SourceField
         {
-            get { return field; }
+            get { return this.field; }
         }
 
         internal override IReadOnlyList<IdPair> ParameterIdPairs
@@ -76,9 +76,9 @@ namespace Support
             get
             {
                 List<IdPair> parameters = new List<IdPair>(1);
-                if (field != null)
+                if (this.field != null)
                 {
-                    parameters.Add(new IdPair(SourceParameterId, field.Id));
+                    parameters.Add(new IdPair(SourceParameterId, this.field.Id));
                 }
                 return parameters;
             }
@@ -89,7 +89,7 @@ namespace Support
             get
             {
                 return new List<FieldDefinitionProperty>(1) {
-					new FieldDefinitionProperty(properties_Field_Name, SourceParameterId, field == null ? Guid.Empty : field.Id)
+					new FieldDefinitionProperty(properties_Field_Name, SourceParameterId, this.field == null ? Guid.Empty : this.field.Id)
 				};
             }
         }
@@ -108,11 +108,11 @@ namespace Support
         {
             get
             {
-                if (field == null)
+                if (this.field == null)
                 {
                     return TextAlignment.Left;
                 }
-                return field.FieldTextAlignment;
+                return this.field.FieldTextAlignment;
             }
         }
 
@@ -120,11 +120,11 @@ namespace Support
         {
             get
             {
-                if (field == null)
+                if (this.field == null)
                 {
                     return false;
                 }
-                return field.FieldFillsRemainingSpace;
+                return this.field.FieldFillsRemainingSpace;
             }
         }
 
@@ -132,11 +132,11 @@ namespace Support
         {
             get
             {
-                if (field == null)
+                if (this.field == null)
                 {
                     return false;
                 }
-                return field.FieldIsHyperlink;
+                return this.field.FieldIsHyperlink;
             }
         }
 
@@ -206,7 +206,7 @@ namespace Support
             return a_ControlContainer.CreateTextControl(a_TableRowFieldId, FormatChecked(a_CommittedValue), FieldTextAlignment, FieldFillsRemainingSpace, false, FieldIsHyperlink);
         }
 
-        internal override bool IsTextual(uint unused_callDepth)
+        internal override bool SupportsSearch(uint unused_callDepth)
         {
             return true;
         }

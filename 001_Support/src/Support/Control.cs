@@ -256,7 +256,15 @@ namespace Support
         /// Import is bit 5 (value 32); the next added right would take 1 &lt;&lt; 6 (64) so that it
         /// never overlaps an existing bit.
         /// </summary>
-        Import = 1 << 5
+        Import = 1 << 5,
+        // The kind of value a field definition holds (FieldDefinition.ValueAlignment); names that
+        // callers use for the same kind share one bit. Text fields hold no kind bit.
+        Text = None,
+        Boolean = 1 << 6, CheckBox = Boolean, YesNo = Boolean,
+        Integer = 1 << 7, Right = Integer,
+        Float = 1 << 8, FloatA = Float, Number = Float,
+        Currency = 1 << 9, CurrencyA = Currency,
+        Date = 1 << 10, DateTime = Date
     }
 
     internal interface IActivatableItem
@@ -287,7 +295,7 @@ namespace Support
         /// </summary>
         void WriteFieldTextValue(Guid fieldId, UpdateStamp stamp, string value);
         void WriteFieldFlagValue(Guid fieldId, UpdateStamp stamp, bool value);
-        void WriteTableFieldRemoval(Guid tableId, Guid fieldId);
+        void WriteFieldAddition(Guid tableId, Guid fieldId);
         void WriteRowTextValue(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
         void WriteRowTextUpdate(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
         void WriteRowFlagUpdate(Guid tableId, Guid rowId, UpdateStamp stamp, bool value);
@@ -299,7 +307,7 @@ namespace Support
         void WriteTableRemoval(Guid databaseId, Guid tableId);
         void WriteRowFlagSet(Guid tableId, Guid rowId, UpdateStamp stamp, bool value);
         void WriteAttachmentTextSet(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, string value);
-        void WriteAttachmentRemoval(Guid tableId, Guid rowId, Guid attachmentId);
+        void WriteAttachmentAddition(Guid tableId, Guid rowId, Guid attachmentId);
         void WriteAttachmentTextUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, string value);
         void WriteAttachmentFlagUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, bool value);
         string TargetName { get; }
@@ -308,7 +316,7 @@ namespace Support
     internal interface IStorageAccess
     {
         void ImportData(Guid tableId, Guid rowId, System.IO.BinaryReader reader);
-        bool ContainsData(Guid tableId, Guid rowId);
+        bool AttachmentExists(Guid tableId, Guid rowId);
         System.IO.Stream OpenStream(Guid tableId, Guid rowId);
         string ReadText(Guid tableId, Guid rowId);
         bool IsOpen { get; }

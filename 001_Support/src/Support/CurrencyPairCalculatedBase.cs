@@ -145,10 +145,10 @@ namespace Support
             return _fieldDefinitionCurrency.ParseObject(formattedString, callDepth);
         }
 
-        internal override int ParameterCompareForSortingOrSearching(string formattedStringValueA, string formattedStringValueB, uint callDepth)
+        internal override int CompareValues(string formattedStringValueA, string formattedStringValueB, uint callDepth)
         {
             FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
-            return _fieldDefinitionCurrency.ParameterCompareForSortingOrSearching(formattedStringValueA, formattedStringValueB, callDepth);
+            return _fieldDefinitionCurrency.CompareValues(formattedStringValueA, formattedStringValueB, callDepth);
         }
 
         /// <summary>

@@ -136,10 +136,10 @@ namespace Support
             return dateTime.FormatDate(row.GetEarliestValueUpdate(dateTimeField.Id));
         }
 
-        internal override int __CompareStoredValueWith_SQLQueryFieldValue_OR_StoredValueIn_SetClause(
+        internal override int CompareValues(
             string storedValueA, string storedValueB, uint callDepth = 0)
         {
-            return dateTime.__CompareStoredValueWith_SQLQueryFieldValue_OR_StoredValueIn_SetClause(storedValueA, storedValueB, callDepth);
+            return dateTime.CompareValues(storedValueA, storedValueB, callDepth);
         }
 
         internal override bool SupportsDefaults(uint callDepth = 0)

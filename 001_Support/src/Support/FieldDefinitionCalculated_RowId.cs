@@ -52,10 +52,10 @@ namespace Support
             return row.Id.ToString("D");
         }
 
-        internal override int __CompareStoredValueWith_SQLQueryFieldValue_OR_StoredValueIn_SetClause(
+        internal override int CompareValues(
             string storedValueA, string storedValueB, uint callDepth = 0)
         {
-            return fieldDefinition_Text.__CompareStoredValueWith_SQLQueryFieldValue_OR_StoredValueIn_SetClause(
+            return fieldDefinition_Text.CompareValues(
                 storedValueA, storedValueB, callDepth);
         }
 
@@ -87,7 +87,7 @@ namespace Support
                 description, FormatChecked(controlValue_AKA_FieldValueAsString), FieldTextAlignment, false, false, false);
         }
 
-        internal override bool __RepresentsSingleValuedFieldOrList(uint callDepth = 0)
+        internal override bool SupportsSearch(uint callDepth = 0)
         {
             return true;
         }

@@ -290,7 +290,7 @@ namespace Support
                         // The dependency id is resolved against the form's own table. Rules are
                         // keyed by the form field id.
                         var databaseField = targetForm.AssociatedTable.GetTableField(columnDependency);
-                        targetForm.FieldAvailabilityRules.AddItem(columnId, new FieldAvailabilityRule(databaseField, andOtherwiseInheritsPermissions, unavailableStyle, thessDependenciesMustAllSatisfiedToBeAvailable));
+                        targetForm.FieldAvailabilityRules.Register(columnId, new FieldAvailabilityRule(databaseField, andOtherwiseInheritsPermissions, unavailableStyle, thessDependenciesMustAllSatisfiedToBeAvailable));
                     }
                     else
                     {
@@ -343,12 +343,12 @@ namespace Support
                         {
                             // Will be defaulting from another column in its row.
                             var defaultFromField = targetForm.AssociatedTable.GetTableField(nominatedId.Value);
-                            targetForm.FieldDefaultRules.AddItem(columnId, new DefaultValueSource(defaultFromField));
+                            targetForm.FieldDefaultRules.Register(columnId, new DefaultValueSource(defaultFromField));
                         }
                         else if (customValue != null)
                         {
                             // Always use this value
-                            targetForm.FieldDefaultRules.AddItem(columnId, new DefaultValueSource(customValue));
+                            targetForm.FieldDefaultRules.Register(columnId, new DefaultValueSource(customValue));
                         }
                     }
                     else

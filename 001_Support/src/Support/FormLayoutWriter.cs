@@ -55,17 +55,17 @@ namespace Support
                 xw.WriteEndElement();
 
                 xw.WriteStartElement(AvailabilityRulesElement);
-                foreach (Guid k in form.FieldAvailabilityRules.Items.Keys)
+                foreach (Guid k in form.FieldAvailabilityRules.Entries.Keys)
                 {
-                    FieldAvailabilityRule v = form.FieldAvailabilityRules.Items[k];
+                    FieldAvailabilityRule v = form.FieldAvailabilityRules.Entries[k];
                     WriteAvailabilityRule(xw, k, v);
                 }
                 xw.WriteEndElement();
 
                 xw.WriteStartElement(DefaultRulesElement);
-                foreach (Guid k in form.FieldDefaultRules.Items.Keys)
+                foreach (Guid k in form.FieldDefaultRules.Entries.Keys)
                 {
-                    DefaultValueSource v = form.FieldDefaultRules.Items[k];
+                    DefaultValueSource v = form.FieldDefaultRules.Entries[k];
                     WriteDefaultRule(xw, k, v);
                 }
                 xw.WriteEndElement();

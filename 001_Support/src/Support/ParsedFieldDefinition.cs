@@ -80,7 +80,7 @@ namespace Support
         /// The order is: valid parsed values sort first, by CompareParsedValues; then unparsable
         /// non-blank text, ordinal; then blanks last. For example, "5" &lt; "abc" &lt; "".
         /// </summary>
-        internal override int __CompareStoredValueWith_SQLQueryFieldValue_OR_StoredValueIn_SetClause(
+        internal override int CompareValues(
             string storedValueA, string storedValueB, uint callDepth = 0)
         {
             // callDepth is bumped before CompareParsedValues, so a nested comparison keeps

@@ -49,17 +49,17 @@ namespace Support
         /// Constructor to create a default set of comparison values.
         /// </summary>
         public SimilarityRowFilter(Row row)
-            : this(row, 1, 4, 6, row == null ? int.MaxValue : row.ParentTable.AssociatedStorage.Settings.GetViewSettings().ColumnCount)
+            : this(row, 1, 4, 6, row == null ? int.MaxValue : row.ParentTable.AssociatedStorage.Storage.GetSyncContext().ColumnCount)
         { }
 
         /// <summary>
-        /// A row is included only while its score is below Threshold. For example, with a threshold
-        /// of 5, a row scoring 6 from one exact text match is left out.
+        /// A row is left out while its score is below Threshold. For example, with a threshold
+        /// of 5, a row scoring 6 from one exact text match is kept.
         /// </summary>
-        public override bool IncludesRow(Row value)
+        public override bool ExcludesRow(Row value)
         { return ScoreRow(value) < Threshold; }
 
-        public override IComparer<Row> CreateComparer(CancellationToken? cancellationToken)
+        public override IComparer<Row> GetRowComparer(CancellationToken? cancellationToken)
         { return new RelevanceComparer(this, cancellationToken); }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Support
         }
 
         /// <summary>
-        /// The maximum value for a Row that is to be accepted as "similar" to the comparison Row.
+        /// The minimum value for a Row that is to be accepted as "similar" to the comparison Row.
         /// </summary>
         internal int Threshold
         {

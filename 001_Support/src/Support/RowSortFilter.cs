@@ -10,13 +10,13 @@ namespace Support
     public abstract class RowSortFilter
     {
         /// <summary>
-        /// Function to test if a row has a value within range of other rows of the table.
+        /// Function to test if a row is left out of the rows shown.
         /// </summary>
-        public abstract bool IncludesRow(Row p0);
+        public abstract bool ExcludesRow(Row p0);
 
         /// <summary>
         /// Create a comparer that orders rows for this filter.
         /// </summary>
-        public abstract IComparer<Row> CreateComparer(CancellationToken? p0);
+        public abstract IComparer<Row> GetRowComparer(CancellationToken? p0);
     }
 }

@@ -365,15 +365,15 @@ namespace CymeNex.DatabaseTemplate
             subjectGroup.AddField(FieldId_References_SubjectItem, 9U, false, false);
             // Each rule removes the field from the form when its flag field is not set; the web
             // link and description both depend on the same flag.
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Weblink, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Description, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Publisher, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Publication, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_PublicationDate, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_PageNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Weblink, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Description, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Publisher, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Publication, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_PublicationDate, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_PageNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
             // The issue number has its own flag, so it can be hidden while the other publication
             // fields are shown.
-            form.FieldAvailabilityRules.AddRule(FieldId_References_IssueNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_IssueNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
             table.AssociatedStorage.SaveForm(form);
         }
         /// <summary>

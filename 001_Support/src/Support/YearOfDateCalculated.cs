@@ -84,7 +84,7 @@ namespace Support
 
             // For example, a stored date in 2021 yields 2021 formatted as a non-additive integer,
             // so years are never summed.
-            return _intFieldDefinition.ParameterGetDataEntryFormattedInteger(n.Value.Year);
+            return _intFieldDefinition.FormatInteger(n.Value.Year);
         }
 
         public override IReadOnlyList<IdentifierListItem> GetParameterValueList(Table table, IEnumerable<FieldDefinitionProperty> properties, Guid parameterId, Guid currentParameterValue)
@@ -109,11 +109,11 @@ namespace Support
             return _intFieldDefinition.ParseObject(formattedString, callDepth);
         }
 
-        internal override int ParameterCompareForSortingOrSearching(string formattedStringValueA, string formattedStringValueB, uint callDepth)
+        internal override int CompareValues(string formattedStringValueA, string formattedStringValueB, uint callDepth)
         {
             FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
 
-            return _intFieldDefinition.ParameterCompareForSortingOrSearching(formattedStringValueA, formattedStringValueB, callDepth);
+            return _intFieldDefinition.CompareValues(formattedStringValueA, formattedStringValueB, callDepth);
         }
 
         internal override bool SupportsDefaults(uint callDepth) => true;

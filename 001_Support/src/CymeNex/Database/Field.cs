@@ -144,7 +144,7 @@ namespace CymeNex.Database
                 _DescriptionUpdates.Add(stamp, description);
                 if (Persistence != null)
                 {
-                    Persistence.WriteDescriptionValue(_ParentTable.Id, _Id, stamp, description);
+                    Persistence.WriteRowTextUpdate(_ParentTable.Id, _Id, stamp, description);
                 }
             }
         }

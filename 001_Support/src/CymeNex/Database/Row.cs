@@ -147,7 +147,7 @@ namespace CymeNex.Database
             get
             {
                 if (ChangeLog == null) { throw new ApplicationException("Attachment existence cannot be checked when no database is open"); }
-                return ChangeLog.RowAttachmentExists(_parentRow.Id, Id);
+                return ChangeLog.AttachmentExists(_parentRow.Id, Id);
             }
         }
 
@@ -294,7 +294,7 @@ namespace CymeNex.Database
             RowAttachment returnAttachment;
             if (_attachmentIds.ContainsKey(attachmentRowId))
             {
-                if (ChangeLog != null && !ChangeLog.RowAttachmentExists(Id, attachmentRowId) && attachmentSource.IsCompressed)
+                if (ChangeLog != null && !ChangeLog.AttachmentExists(Id, attachmentRowId) && attachmentSource.IsCompressed)
                 {
                     using (BinaryReader reader = attachmentSource.OpenReader())
                     {
@@ -323,7 +323,7 @@ namespace CymeNex.Database
                 }
                 returnAttachment = new RowAttachment(this, attachmentRowId);
                 _attachmentIds.Add(attachmentRowId, returnAttachment);
-                if (ChangeLog != null) { ChangeLog.RowAttachmentIdAdd(_parentTable.Id, Id, returnAttachment.Id); }
+                if (ChangeLog != null) { ChangeLog.WriteAttachmentAddition(_parentTable.Id, Id, returnAttachment.Id); }
                 return returnAttachment;
             }
         }

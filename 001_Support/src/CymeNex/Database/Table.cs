@@ -81,7 +81,7 @@ namespace CymeNex.Database
             if (_tableFields.ContainsKey(fieldId)) { return _tableFields[fieldId]; }
             Field newField = new Field(this, fieldId);
             _tableFields.Add(fieldId, newField);
-            if (ChangeLog != null) { _parentDatabase.Store.TableAddTableField(this.Id, newField.Id); }
+            if (ChangeLog != null) { _parentDatabase.Store.WriteFieldAddition(this.Id, newField.Id); }
             return newField;
         }
 

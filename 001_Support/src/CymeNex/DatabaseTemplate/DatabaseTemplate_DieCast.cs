@@ -619,29 +619,29 @@ namespace CymeNex.DatabaseTemplate
             // Each rule ties a field to one calculated flag; when the rule is not met the field is
             // removed from the form rather than just disabled. The web link and description share
             // the web-link flag.
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Weblink,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Weblink,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Description,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Description,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink),
               true, UnavailableStyle.Removed, true));
 
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Publisher,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Publisher,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Publication,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Publication,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_PublicationDate,
+            frm.FieldAvailabilityRules.Register(FieldId_References_PublicationDate,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_PageNumber,
+            frm.FieldAvailabilityRules.Register(FieldId_References_PageNumber,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
 
             // The issue number has its own flag, so it can be hidden while the other publication
             // fields remain shown.
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_IssueNumber,
+            frm.FieldAvailabilityRules.Register(FieldId_References_IssueNumber,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber),
               true, UnavailableStyle.Removed, true));
 

@@ -384,7 +384,7 @@ namespace CymeNex.DatabaseTemplate
             Field builtField = r.FindField(FieldId_CollectionItems_Built);
             // Date Finished stays disabled, not removed, until Built is ticked. The field is
             // looked up through r because Built comes from the standard components added earlier.
-            kitsForm.FieldAvailabilityRules.Add(FieldId_CollectionItems_DateFinished, new FieldAvailabilityRule(builtField, true, UnavailableStyle.Disabled, true));
+            kitsForm.FieldAvailabilityRules.Register(FieldId_CollectionItems_DateFinished, new FieldAvailabilityRule(builtField, true, UnavailableStyle.Disabled, true));
             // The standard rules are added after the template-specific Date Finished rule.
             AddStandardFormRules(kitsForm);
             // The form is saved only after all groups and rules are attached, so nothing added
@@ -797,16 +797,16 @@ namespace CymeNex.DatabaseTemplate
             subjectGroup.AddField(FieldId_References_SubjectScale, 3, false, false);
             // Weblink and Description are removed from the form, not just disabled, unless the
             // selected reference type sets the web-link flag.
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Weblink, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Description, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Weblink, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Description, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
             // Publisher, publication, date and page number all follow the publication-fields flag.
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Publisher, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Publication, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_PublicationDate, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_PageNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Publisher, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Publication, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_PublicationDate, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_PageNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
             // Issue number has its own flag, so it can be hidden while the other publication
             // fields stay visible.
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_IssueNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_IssueNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, UnavailableStyle.Removed, true));
             t.AssociatedStorage.SaveForm(referencesForm);
         }
 

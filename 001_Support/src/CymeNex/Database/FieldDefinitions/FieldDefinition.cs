@@ -66,7 +66,7 @@ namespace CymeNex.Database.FieldDefinitions
 
 		public virtual IReadOnlyList<IdentifierListItem> GetParameterValueList(Table table, IEnumerable<FieldDefinitionProperty> properties, Guid parameterId, Guid currentParameterValue)
 		{
-			throw new ApplicationException(StringTable.GetString(45414));
+			throw new ApplicationException(InternalErrorMessage);
 		}
 
 		internal string FormatDefault(string storedValue) { return FormatWithPrefix(storedValue, 0); }
@@ -96,6 +96,11 @@ namespace CymeNex.Database.FieldDefinitions
 		/// </summary>
 		protected static CultureInfo StorageCulture { get { if (storageCulture == null) { storageCulture = new CultureInfo(StringTable.GetString(3052)); } return storageCulture; } }
 
+		/// <summary>
+		/// Given when a value or parameter reaches a type that cannot take it, as the default
+		/// GetParameterValueList does.
+		/// </summary>
+		internal static readonly string InternalErrorMessage = StringTable.GetString(45414);
 		protected readonly string UnrecognisedConstructionParameterMessage = StringTable.GetString(45526);
 		protected readonly string CannotBeBlankMessage = StringTable.GetString(45550);
 		protected readonly string NotSupportedForImport = StringTable.GetString(45469);

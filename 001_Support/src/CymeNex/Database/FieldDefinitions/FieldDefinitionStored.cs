@@ -226,7 +226,7 @@ namespace CymeNex.Database.FieldDefinitions
                     string ToFind = FormatChecked(target);
                     // The current row is passed in, presumably so it is not counted against
                     // itself.
-                    if (field.ParentTable.RowCountForFieldWithValue(field, row, ToFind) > 0)
+                    if (field.ParentTable.CountDuplicateValues(field, row, ToFind) > 0)
                     {
                         report = "Another row in the database has this field containing the same value '" + ToFind.Trim() + "'. This field requires a unique value.";
                         return false;

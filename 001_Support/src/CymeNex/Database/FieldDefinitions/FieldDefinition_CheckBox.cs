@@ -81,7 +81,7 @@ namespace CymeNex.Database.FieldDefinitions
             }
         }
 
-        internal override string TryConvertDataObjectValueToStoredValue(Field field)
+        internal override string TestValue(Field field)
         {
             return valueInDataGrid;
         }
@@ -103,7 +103,7 @@ namespace CymeNex.Database.FieldDefinitions
         /// Both sides are folded to either "1" or blank before comparing. For example, "0", "x" and
         /// "" all compare equal to each other, and they all sort before "1".
         /// </summary>
-        internal override int __CompareStoredValueWith_SQLQueryFieldValue_OR_StoredValueIn_SetClause(
+        internal override int CompareValues(
             string storedValueA, string storedValueB, uint callDepth = 0)
         {
             if (storedValueA != dbTrue)

@@ -160,7 +160,7 @@ namespace CymeNex.Database.FieldDefinitions
             if (value == null || value.GetType() != typeof(String))
             {
                 storedValue = "";
-                report = InvalidInputMessage;
+                report = InternalErrorMessage;
                 return false;
             }
             if (IsMandatory && ((string)value).Trim() == "")

@@ -14,6 +14,7 @@ namespace CymeNex.Database.FieldDefinitions
         /// Dates are stored as date-only text with no time part, and shown with UserDateFormat.
         /// </summary>
         private const string DateFormat = "yyyy-MM-dd";
+        internal static string UserDateFormat { get { return CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern; } }
         private const string InvalidDateMessage = "Must be a valid date or year";
         private const string InvalidDateOrBlankMessage = "Must be a valid date, year or blank";
         private const string InvalidDateMessageForImport = "Must be a valid date or year.";
@@ -126,7 +127,7 @@ namespace CymeNex.Database.FieldDefinitions
             // Picks a midnight UTC date from 1999-01-01 onward, at most 729 days later.
             var dateBase = new DateTime(1999, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             dateBase = dateBase.AddDays(random.Next(365*2));
-            return dateBase.ToString(DateStorageFormat, StorageCulture);
+            return dateBase.ToString(DateFormat, StorageCulture);
         }
         /// <summary>
         /// Exact match on the storage format only; on failure the output is MinValue, not an unset
@@ -135,7 +136,7 @@ namespace CymeNex.Database.FieldDefinitions
         protected override bool TryParseStoredValue(string value, out System.DateTime dOut)
         {
             DateTime iParsed;
-            if (!System.DateTime.TryParseExact(value, DateStorageFormat, StorageCulture, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out iParsed))
+            if (!System.DateTime.TryParseExact(value, DateFormat, StorageCulture, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out iParsed))
             {
                 dOut = DateTime.MinValue;
                 return false;
@@ -157,7 +158,7 @@ namespace CymeNex.Database.FieldDefinitions
             if (value == null || value.GetType() != typeof(String))
             {
                 storedValue = "";
-                report = InvalidInputMessage;
+                report = InternalErrorMessage;
                 return false;
             }
             if (IsMandatory && ((string)value).Trim() == "")
@@ -201,7 +202,7 @@ namespace CymeNex.Database.FieldDefinitions
 
         internal static string FormatDate(DateTime value)
         {
-            return value.ToString(DateStorageFormat, StorageCulture);
+            return value.ToString(DateFormat, StorageCulture);
         }
 
 

@@ -130,7 +130,7 @@ namespace CymeNex.Database.FieldDefinitions
             // about two years from 1999-01-01 with any time of day.
             var dtBase = new DateTime(1999, 1, 1, random.Next(24), random.Next(60), random.Next(60), DateTimeKind.Utc);
             dtBase = dtBase.AddDays(random.Next(365 * 2));
-            return dtBase.ToString(DateTimeStorageFormat, StorageCulture);
+            return dtBase.ToString(DateTimeFormat, StorageCulture);
         }
         /// <summary>
         /// AssumeUniversal with AdjustToUniversal returns a UTC value, which matches the UTC
@@ -138,7 +138,7 @@ namespace CymeNex.Database.FieldDefinitions
         /// </summary>
         protected override bool TryParseStoredValue(string value, out DateTime iOut)
         {
-            return DateTime.TryParseExact(value, DateTimeStorageFormat, StorageCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out iOut);
+            return DateTime.TryParseExact(value, DateTimeFormat, StorageCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out iOut);
         }
         protected override int CompareParsedValues(DateTime x, DateTime y, uint callDepth)
         {
@@ -156,7 +156,7 @@ namespace CymeNex.Database.FieldDefinitions
             if (value == null || value.GetType() != typeof(String))
             {
                 storedValue = "";
-                report = InvalidInputMessage;
+                report = InternalErrorMessage;
                 return false;
             }
             // The mandatory check comes before the blank-passes check; if the two were swapped, a
@@ -194,7 +194,7 @@ namespace CymeNex.Database.FieldDefinitions
 
         internal static string FormatDateTime(DateTime value)
         {
-            return value.ToString(DateTimeStorageFormat, StorageCulture);
+            return value.ToString(DateTimeFormat, StorageCulture);
         }
 
         internal override bool SupportsDefaults(uint iff)

@@ -10,6 +10,10 @@ namespace CymeNex.Database.FieldDefinitions
     /// </summary>
     public class FieldDefinition_FloatNonAdditive : ParsedFieldDefinition<double>
     {
+        /// <summary>
+        /// Display format; stored text uses the storage culture instead.
+        /// </summary>
+        private const string FastFormat = "G";
         private const string InvalidNumberMessage = "Must be a decimal number (e.g. 1.517)";
         private const string InvalidNumberOrBlankMessage = "Must be a decimal number (e.g. 1.517) or blank";
         private const string InvalidNumberMessageForImport = "Must be a decimal number (e.g. 1.517).";
@@ -149,7 +153,7 @@ namespace CymeNex.Database.FieldDefinitions
             if (value == null || value.GetType() != typeof(String))
             {
                 storedValue = "";
-                report = InvalidInputMessage;
+                report = InternalErrorMessage;
                 return false;
             }
             if (IsMandatory && ((string)value).Trim() == "")

@@ -80,26 +80,26 @@ namespace CymeNex.Database.FieldDefinitions
                 {
                     if (!xValue.HasValue)
                     {
-                        return this.ValueToStoredValue(yValue);
+                        return this.FormatInteger(yValue);
                     }
 
                     if (!yValue.HasValue)
                     {
-                        return this.ValueToStoredValue(xValue);
+                        return this.FormatInteger(xValue);
                     }
 
                     // The sum is unchecked int arithmetic, so two values whose total passes
                     // int.MaxValue wrap round to a negative number instead of throwing.
-                    return this.ValueToStoredValue(xValue.Value + yValue.Value);
+                    return this.FormatInteger(xValue.Value + yValue.Value);
                 }
                 else
                 {
-                    return this.ValueToStoredValue(xValue);
+                    return this.FormatInteger(xValue);
                 }
             }
             else
             {
-                return this.ValueToStoredValue(yValue);
+                return this.FormatInteger(yValue);
             }
         }
     }

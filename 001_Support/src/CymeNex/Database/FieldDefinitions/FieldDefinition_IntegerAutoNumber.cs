@@ -58,7 +58,7 @@ namespace CymeNex.Database.FieldDefinitions
         /// Returns one more than the largest parseable value among non-deleted rows, for example 7
         /// when the highest is 6, or "1" when there are none.
         /// </summary>
-        internal override string GenerateExampleTableRowStoredValue(Field field)
+        internal override string TestValue(Field field)
         {
             int? maxValue = null;
             
@@ -112,7 +112,7 @@ namespace CymeNex.Database.FieldDefinitions
         /// </summary>
         internal override bool TryParseValue(string text, out string validDisplayValueOut, out string displayValueErrorMessageOut, bool isForImport)
         {
-            throw new System.ApplicationException(CymeNex.DataEntry.Control.NotEditableErrorMessage);
+            throw new System.ApplicationException(NotSupportedForImport);
         }
     }
 }

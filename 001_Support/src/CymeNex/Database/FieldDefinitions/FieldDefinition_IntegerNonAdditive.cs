@@ -130,7 +130,7 @@ namespace CymeNex.Database.FieldDefinitions
         /// <summary>
         /// Plain integers have no natural next value, so example rows start blank.
         /// </summary>
-        internal override string GenerateExampleTableRowStoredValue(Field field)
+        internal override string TestValue(Field field)
         {
             return "";
         }
@@ -287,7 +287,7 @@ namespace CymeNex.Database.FieldDefinitions
         /// <summary>
         /// Inverse of ParseInteger: null becomes the empty stored value.
         /// </summary>
-        internal override string ValueToStoredValue(int? value)
+        internal override string FormatInteger(int? value)
         {
             if (!value.HasValue)
             {

@@ -141,7 +141,7 @@ namespace CymeNex.Database.FieldDefinitions
             }
         }
 
-        internal override string TryConvertDataObjectValueToStoredValue(Field field)
+        internal override string TestValue(Field field)
         {
             return "";
         }
@@ -167,7 +167,7 @@ namespace CymeNex.Database.FieldDefinitions
             return results.ToString();
         }
 
-        internal override int __CompareStoredValueWith_SQLQueryFieldValue_OR_StoredValueIn_SetClause(
+        internal override int CompareValues(
             string storedValueA, string storedValueB, uint callDepth = 0)
         {
             // This is an ordinal-culture, case-insensitive compare, so "abc" and "ABC" sort as
@@ -175,7 +175,7 @@ namespace CymeNex.Database.FieldDefinitions
             return string.Compare(storedValueA, storedValueB, true);
         }
 
-        internal override bool __RepresentsSingleValuedFieldOrList(uint callDepth = 0)
+        internal override bool SupportsSearch(uint callDepth = 0)
         {
             return true;
         }

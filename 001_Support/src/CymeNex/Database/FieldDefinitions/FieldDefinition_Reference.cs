@@ -464,7 +464,7 @@ namespace CymeNex.Database.FieldDefinitions
             return this.referencedSortField.FieldDefinition.ParseObject(referencedFieldStoredValue, callDepth);
         }
 
-        internal override string GenerateExampleTableRowStoredValue(Field field)
+        internal override string TestValue(Field field)
         {
             return "";
         }
@@ -544,7 +544,7 @@ namespace CymeNex.Database.FieldDefinitions
                 {
                     if (yRowExists)
                     {
-                        return sortField.FieldDefinition.CompareStoredValues(this.referencedTable.GetTableRow(guidX).Values[sortField.Id].StoredValueLatest, this.referencedTable.GetTableRow(guidY).Values[sortField.Id].StoredValueLatest, callDepth);
+                        return sortField.FieldDefinition.CompareValues(this.referencedTable.GetTableRow(guidX).Values[sortField.Id].StoredValueLatest, this.referencedTable.GetTableRow(guidY).Values[sortField.Id].StoredValueLatest, callDepth);
                     }
                     else
                     {
@@ -780,10 +780,10 @@ namespace CymeNex.Database.FieldDefinitions
             return true;
         }
         
-        internal override bool EditValueIsInitiallyEditable(uint callDepth)
+        internal override bool SupportsSearch(uint callDepth)
         {
             FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
-            return referencedDisplayField == null || referencedDisplayField.FieldDefinition.EditValueIsInitiallyEditable(callDepth);
+            return referencedDisplayField == null || referencedDisplayField.FieldDefinition.SupportsSearch(callDepth);
         }
 
         internal override bool SupportsDefaults(uint callDepth)

@@ -159,7 +159,7 @@ namespace CymeNex.Database.FieldDefinitions
         
         /// <summary>
         /// Upper-cases the value so objects compare without regard to case, matching
-        /// CompareStoredValues; an empty string gives null.
+        /// CompareValues; an empty string gives null.
         /// </summary>
         internal override object ParseObject(string storedValue, uint callDepth)
         {
@@ -173,7 +173,7 @@ namespace CymeNex.Database.FieldDefinitions
             }
         }
 
-        internal override string GenerateExampleTableRowStoredValue(Field field)
+        internal override string TestValue(Field field)
         {
             return "";
         }
@@ -203,12 +203,12 @@ namespace CymeNex.Database.FieldDefinitions
         /// Ordering ignores case, which is consistent with the upper-cased objects from
         /// ParseObject.
         /// </summary>
-        internal override int CompareStoredValues(string value1, string value2, uint callDepth)
+        internal override int CompareValues(string value1, string value2, uint callDepth)
         {
             return string.Compare(value1, value2, true);
         }
         
-        internal override bool EditValueIsInitiallyEditable(uint callDepth)
+        internal override bool SupportsSearch(uint callDepth)
         {
             return true;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
-using System.Windows.Forms;
 using System.ComponentModel;
 
 namespace CymeNex.Design.View
@@ -184,7 +183,7 @@ namespace CymeNex.Design.View
         {
             // The checks run in a fixed order and the first one that fails throws, so the user
             // sees only one message at a time.
-            if (!ParentTable.ParentDatabase.SupportsMultipleSimultaneousRowTransactions)
+            if (!ParentTable.ParentDatabase.IsLinked)
             {
                 throw new Support.ReportDisabledException(Support.StringTable.GetString(18327));
             }
@@ -448,10 +447,10 @@ namespace CymeNex.Design.View
             IEnumerable<CymeNex.Database.Field> fields;
 
             // Use form list if the order is supposed to follow the associated form, and if there is a form that has fields.
-            if (formOrder && this._name_parentTable.AssociatedStorage.HasAssociatedForm)
+            if (formOrder && this._name_parentTable.AssociatedStorage.HasForm)
             {
                 // Will be sorted already.
-                fields = this._name_parentTable.AssociatedStorage.GetAssociatedForm().GetAllFields(includeHidden);
+                fields = this._name_parentTable.AssociatedStorage.LoadForm().GetAllFields(includeHidden);
             }
             else
             {
@@ -507,7 +506,7 @@ namespace CymeNex.Design.View
         {
             try
             {
-                if (this.ParentTable.ParentDatabase.SupportsMultipleSimultaneousRowTransactions)
+                if (this.ParentTable.ParentDatabase.IsLinked)
                 {
                     return this.GetRowCountText_specific(viewParameters);
                 }
@@ -1272,7 +1271,7 @@ namespace CymeNex.Design.View
         {
             // If the database does not support simultaneous row transactions, a fixed string-table
             // text is shown instead of the actual number.
-            if (this.ParentTable.ParentDatabase.SupportsMultipleSimultaneousRowTransactions)
+            if (this.ParentTable.ParentDatabase.IsLinked)
             {
                 return number.ToString();
             }

@@ -21,6 +21,10 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
         protected const string ErrorPrefix = "*ERROR: ";
         internal const string OverflowMarker = "*OVERFLOW";
         internal const string CircularReferenceMarker = "*CIRCULAR REFERENCE";
+        /// <summary>
+        /// Name of the one source-field property, as the blank indicators name theirs.
+        /// </summary>
+        protected static readonly string properties_Field_Name = StringTable.GetString(36430);
 
         internal abstract string CalculateStoredValue(IValueHistory row, uint callDepth);
 

@@ -207,10 +207,10 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
             return _childAdditiveField.FieldDefinition.ParseObject(formattedString, callDepth);
         }
 
-        internal override int ParameterCompareForSortingOrSearching(string formattedStringValueA, string formattedStringValueB, uint callDepth)
+        internal override int CompareValues(string formattedStringValueA, string formattedStringValueB, uint callDepth)
         {
             FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
-            return _childAdditiveField.FieldDefinition.ParameterCompareForSortingOrSearching(formattedStringValueA, formattedStringValueB, callDepth);
+            return _childAdditiveField.FieldDefinition.CompareValues(formattedStringValueA, formattedStringValueB, callDepth);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
 
         internal override string NormalizeValue(string s1, string s2) => _childAdditiveField.FieldDefinition.NormalizeValue(s1, s2);
 
-        internal override bool ProtectStoredValueSupportsProtectFunction(uint callDepth) => false;
+        internal override bool SupportsSearch(uint callDepth) => false;
 
         internal override bool SupportsDefaults(uint callDepth) => true;
 
@@ -274,10 +274,10 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
             return _childAdditiveField.FieldDefinition.ParseInteger(value, out inputValueValid);
         }
 
-        internal override string ParameterGetDataEntryFormattedInteger(int? value)
+        internal override string FormatInteger(int? value)
         {
             if (_childAdditiveField == null) return StringTable.GetString(45373);
-            return _childAdditiveField.FieldDefinition.ParameterGetDataEntryFormattedInteger(value);
+            return _childAdditiveField.FieldDefinition.FormatInteger(value);
         }
 
         internal override double? ParseDouble(string value, out bool inputValueValid)

@@ -47,7 +47,7 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
         /// </summary>
         internal override object ParseObject(string formattedString, uint callDepth) => formattedString;
 
-        internal override int ParameterCompareForSortingOrSearching(string formattedStringValueA, string formattedStringValueB, uint callDepth) => formattedStringValueA.CompareTo(formattedStringValueB);
+        internal override int CompareValues(string formattedStringValueA, string formattedStringValueB, uint callDepth) => formattedStringValueA.CompareTo(formattedStringValueB);
 
         /// <summary>
         /// Data entry uses a text field's control and conversion.

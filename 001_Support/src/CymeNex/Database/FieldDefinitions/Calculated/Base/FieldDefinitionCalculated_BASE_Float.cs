@@ -132,10 +132,10 @@ namespace CymeNex.Database.FieldDefinitions.Calculated.Base
             return _fieldDefinitionFloat.ParseObject(formattedString, callDepth);
         }
 
-        internal override int ParameterCompareForSortingOrSearching(string formattedStringValueA, string formattedStringValueB, uint callDepth)
+        internal override int CompareValues(string formattedStringValueA, string formattedStringValueB, uint callDepth)
         {
             FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
-            return _fieldDefinitionFloat.ParameterCompareForSortingOrSearching(formattedStringValueA, formattedStringValueB, callDepth);
+            return _fieldDefinitionFloat.CompareValues(formattedStringValueA, formattedStringValueB, callDepth);
         }
 
         /// <summary>
