@@ -21,7 +21,7 @@ namespace IxbeFen
 					TempFolderState.EnsureTempFolder();
 				}
 
-				LogWriter.ErrorLogger errorLogger = LogWriter.Current;
+				LogWriter errorLogger = LogWriter.Current;
 
 				if(!MailingListForm.IsMailingListPromptSuppressed)
 				{

@@ -595,7 +595,7 @@ namespace IxbeFen
                 mnuRecentDatabases.Items.Clear();
                 var userSettings = new JumpListHost();
 
-                foreach (RecentDatabase recentDB in userSettings.DatabasesLoaded)
+                foreach (RecentDatabase recentDB in userSettings.Items)
                 {
                     var menuItem = new MenuItem();
                     menuItem.Header = recentDB.Name;

@@ -92,14 +92,14 @@ namespace Support
             SetColour(ColourId.SelectedCellBorder, new CymeNex.ApplicationSettings.Colour(0.1f, 0.2f, 1.0f));
 
             // Load from file
-            if (loadFromFile && AppContext.Instance.LogStorage.__n0b3edbad315b449626d018b2(StringTable.GetString(112846)))
+            if (loadFromFile && AppContext.Instance.LogStorage.FileExists(StringTable.GetString(112846)))
             {
                 try
                 {
                     // Any read or parse failure, such as an unknown element or an unknown colour
                     // name, is wrapped in an ApplicationException with the original as its inner
                     // exception.
-                    using (System.IO.StreamReader textReader = AppContext.Instance.LogStorage.__n8707693bebfd057dd6720e18(StringTable.GetString(112846)))
+                    using (System.IO.StreamReader textReader = AppContext.Instance.LogStorage.OpenRead(StringTable.GetString(112846)))
                     {
                         ApplicationOptionsReader loader = new ApplicationOptionsReader(textReader, this);
                         loader.Read();
@@ -127,12 +127,35 @@ namespace Support
             }
             // Opening the writer replaces the whole file, and every value is written from this
             // object.
-            using (System.IO.StreamWriter textWriter = AppContext.Instance.LogStorage.__n484a6faa015631815fedf69a(StringTable.GetString(112846)))
+            using (System.IO.StreamWriter textWriter = AppContext.Instance.LogStorage.CreateTextWriter(StringTable.GetString(112846)))
             {
                 SettingsXmlWriter writer = new SettingsXmlWriter(this);
                 writer.Write(textWriter);
             }
         }
+
+		/// <summary>
+		/// The options hold no template source of their own, so templates are always listed from
+		/// the default source.
+		/// </summary>
+		bool IActivatableItem.IsActive
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// Template source used when IsActive is false; the options hold none.
+		/// </summary>
+		string IActivatableItem.DisplayName
+		{
+			get
+			{
+				return "";
+			}
+		}
 
 		/// <summary>
 		/// Default path of databases.

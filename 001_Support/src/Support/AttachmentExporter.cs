@@ -39,7 +39,7 @@ namespace Support
 
 				// The attachment id prefix keeps exports of same-named attachments from colliding.
 				string privateTempFileName = c.ToString(StringTable.GetString(8457)) + StringTable.GetString(9954) + privateAttachmentNameOnly + privateAttachmentExtension;
-				filePath = AppContext.Instance.LogStorage.GetFolderPath(StringTable.GetString(30291)) + privateTempFileName;
+				filePath = AppContext.Instance.LogStorage.ResolvePath(StringTable.GetString(30291)) + privateTempFileName;
 
 				// A previous export is read-only; its attribute is reset so it can be overwritten.
 				if (File.Exists(filePath))

@@ -281,7 +281,7 @@ namespace Support
       Field field = database.GetTable(table_id).GetTableField(field_id);
 
       database.GetTable(table_id).GetTableRow(row_id)
-                                      .bea(field, value_id, dt, value_definition_as_text);
+                                      .ApplyValueUpdate(field, value_id, dt, value_definition_as_text);
     }
 
     protected void SetRowFlag(string[] line, DatabaseContext database)
@@ -294,7 +294,7 @@ namespace Support
       DateTime dt = CommandFormat.ParseDate(line[4]);
       bool flag = CommandFormat.ParseBool(line[5]);
 
-      database.GetTable(table_id).GetTableRow(row_id).bec(definition_id, dt, flag);
+      database.GetTable(table_id).GetTableRow(row_id).ApplyDeletedFlagUpdate(definition_id, dt, flag);
     }
 
     /// <summary>
@@ -316,7 +316,7 @@ namespace Support
       }
 
       database.GetTable(table_id).GetTableRow(row_id)
-                                        .beb(attachment_id, file);
+                                        .GetOrAddAttachment(attachment_id, file);
     }
 
     /// <summary>
@@ -335,7 +335,7 @@ namespace Support
 
       database.GetTable(table_id).GetTableRow(row_id)
                                         .GetAttachment(attachment_id)
-                                        .b(definition_id, dt, txt);
+                                        .ApplyNameUpdate(definition_id, dt, txt);
     }
 
     /// <summary>
@@ -354,7 +354,7 @@ namespace Support
 
       database.GetTable(table_id).GetTableRow(row_id)
                                         .GetAttachment(attachment_id)
-                                        .c(definition_id, dt, flag);
+                                        .ApplyDeletedFlagUpdate(definition_id, dt, flag);
     }
 
 

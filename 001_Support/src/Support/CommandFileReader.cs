@@ -28,7 +28,7 @@ namespace Support
     /// </summary>
     public static string DefaultFolder
     {
-      get { return AppContext.Instance.SettingsStore.dku; }
+      get { return AppContext.Instance.SettingsStore.DefaultLocation; }
     }
 
     /// <summary> Read database identifier from database file.

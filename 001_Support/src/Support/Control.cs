@@ -83,6 +83,15 @@ namespace Support
         bool CanEdit { get; }
     }
 
+    /// <summary>
+    /// Holds the callback type that long-running reads and synchronisation steps call with their
+    /// progress in percent; a true result asks the caller to cancel.
+    /// </summary>
+    public static class DelegateHolder
+    {
+        public delegate bool IntMatcher(int percent);
+    }
+
     internal interface IServerRestClient
     {
         /// <summary>
@@ -120,7 +129,7 @@ namespace Support
         /// <summary>
         /// Looks up one server database by its id; the return type is ef.
         /// </summary>
-        ef GetDatabase(System.Guid databaseId);
+        CymeNex.Sync.Web.Server.IServerDatabase GetDatabase(System.Guid databaseId);
     }
 
     internal interface IImportHelper
@@ -287,9 +296,9 @@ namespace Support
         /// </summary>
         void WriteFieldTextValue(Guid fieldId, UpdateStamp stamp, string value);
         void WriteFieldFlagValue(Guid fieldId, UpdateStamp stamp, bool value);
-        void WriteTableFieldRemoval(Guid tableId, Guid fieldId);
+        void TableAddTableField(Guid tableId, Guid fieldId);
         void WriteRowTextValue(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
-        void WriteRowTextUpdate(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
+        void WriteDescriptionValue(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
         void WriteRowFlagUpdate(Guid tableId, Guid rowId, UpdateStamp stamp, bool value);
         /// <summary>
         /// Writes several field values for one record under a single stamp; values holds IdPair
@@ -299,7 +308,7 @@ namespace Support
         void WriteTableRemoval(Guid databaseId, Guid tableId);
         void WriteRowFlagSet(Guid tableId, Guid rowId, UpdateStamp stamp, bool value);
         void WriteAttachmentTextSet(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, string value);
-        void WriteAttachmentRemoval(Guid tableId, Guid rowId, Guid attachmentId);
+        void RowAttachmentIdAdd(Guid tableId, Guid rowId, Guid attachmentId);
         void WriteAttachmentTextUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, string value);
         void WriteAttachmentFlagUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, bool value);
         string TargetName { get; }
@@ -308,7 +317,7 @@ namespace Support
     internal interface IStorageAccess
     {
         void ImportData(Guid tableId, Guid rowId, System.IO.BinaryReader reader);
-        bool ContainsData(Guid tableId, Guid rowId);
+        bool RowAttachmentExists(Guid tableId, Guid rowId);
         System.IO.Stream OpenStream(Guid tableId, Guid rowId);
         string ReadText(Guid tableId, Guid rowId);
         bool IsOpen { get; }

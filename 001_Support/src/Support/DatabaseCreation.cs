@@ -27,7 +27,7 @@ namespace Support
     /// </summary>
     public static string DefaultRootFolder
     {
-      get { return AppContext.Instance.SettingsStore.dku; }
+      get { return AppContext.Instance.SettingsStore.DefaultLocation; }
     }
 
     /// <summary> Null or list of recently used locations for documents attached to fields of type
@@ -35,7 +35,7 @@ namespace Support
     /// </summary>
     public static IList<DocumentStorageLocation> DocumentLocations
     {
-      get { return AppContext.Instance.SettingsStore.dkt; }
+      get { return AppContext.Instance.SettingsStore.Locations; }
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ namespace Support
         throw new ReportDisabledException(StringTable.GetString(84609));
       }
 
-      if (!AppContext.Instance.SettingsStore.__ndda48569bfc6d60795556a5d(DatabaseFolder))
+      if (!AppContext.Instance.SettingsStore.HasLocation(DatabaseFolder))
       {
         throw new ReportDisabledException(StringTable.GetString(84816) + DatabaseFolder);
       }

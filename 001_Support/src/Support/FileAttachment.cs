@@ -14,7 +14,7 @@ namespace Support
 		{
 			this.filePath = a;
 
-			if (this.Exists == false)
+			if (this.IsCompressed == false)
 				throw new System.ApplicationException(StringTable.GetString(85261) + a);
 		}
 
@@ -25,11 +25,11 @@ namespace Support
 		{
 			this.filePath = a;
 
-			if (b == false && this.Exists == false)
+			if (b == false && this.IsCompressed == false)
 				throw new System.ApplicationException(StringTable.GetString(85261) + a);
 		}
 
-		public string FileName
+		public string ContentType
 		{
 			get
 			{
@@ -37,7 +37,7 @@ namespace Support
 			}
 		}
 
-		public bool Exists
+		public bool IsCompressed
 		{
 			get
 			{

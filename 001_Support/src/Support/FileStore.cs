@@ -40,7 +40,7 @@ namespace Support
 			}
 		}
 
-		public string RootPath3
+		public string Description
 		{
 			get
 			{
@@ -132,7 +132,7 @@ namespace Support
 		{
 			try
 			{
-				string d = BuildAttachmentPath(this.RootPath3, a, b);
+				string d = BuildAttachmentPath(this.Description, a, b);
 
 				StreamCopier e = new StreamCopier();
 
@@ -156,19 +156,19 @@ namespace Support
 			}
 		}
 
-		public bool AttachmentExists(System.Guid a, System.Guid b)
+		public bool RowAttachmentExists(System.Guid a, System.Guid b)
 		{
-			return File.Exists(BuildAttachmentPath(this.RootPath3, a, b));
+			return File.Exists(BuildAttachmentPath(this.Description, a, b));
 		}
 
 		public System.IO.Stream OpenStream(System.Guid a, System.Guid b)
 		{
-			return new FileStream(BuildAttachmentPath(this.RootPath3, a, b), FileMode.Open, FileAccess.Read);
+			return new FileStream(BuildAttachmentPath(this.Description, a, b), FileMode.Open, FileAccess.Read);
 		}
 
 		public String ReadText(Guid a, Guid b)
 		{
-			return BuildAttachmentPath(this.RootPath3, a, b);
+			return BuildAttachmentPath(this.Description, a, b);
 		}
 
 		/// <summary>
@@ -210,7 +210,7 @@ namespace Support
 
 		public IReadOnlyList<System.Guid> ListIds(System.Guid a)
 		{
-			String path = EnsureDirectory(this.RootPath3, StringTable.GetString(85411));
+			String path = EnsureDirectory(this.Description, StringTable.GetString(85411));
 			String prefix = CommandFormat.FormatGuid(a);
 			String pattern = prefix + StringTable.GetString(85421);
 			String[] files = Directory.GetFiles(path, pattern, SearchOption.TopDirectoryOnly);
@@ -250,7 +250,7 @@ namespace Support
 			return new StreamWriter(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(9954) + CommandFormat.FormatGuid(b) + StringTable.GetString(87273)));
 		}
 
-		public bool HasSettings
+		public bool IsOpen
 		{
 			get
 			{
@@ -298,7 +298,7 @@ namespace Support
 			return new StreamWriter(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(a) + StringTable.GetString(87178)));
 		}
 
-		public bool HasLog
+		public bool IsDirty
 		{
 			get
 			{
@@ -353,15 +353,15 @@ namespace Support
 
 		private String BuildPath(String folder, String fileName)
 		{
-			return EnsureDirectory(this.RootPath3, folder) + fileName;
+			return EnsureDirectory(this.Description, folder) + fileName;
 		}
 
 		public TextWriter OpenLogWriter()
 		{
-			return new StreamWriter(this.OutputFilePath);
+			return new StreamWriter(this.RootPath);
 		}
 
-		public String OutputFilePath
+		public String RootPath
 		{
 			get
 			{
@@ -369,7 +369,7 @@ namespace Support
 			}
 		}
 
-		public String OutputText
+		public String TargetName
 		{
 			get
 			{

@@ -95,6 +95,15 @@ namespace Support
             }
         }
 
+        /// <summary>
+        /// A database linked to this manager may be edited without limits only while the stored
+        /// keys are valid.
+        /// </summary>
+        bool IEditPermission.CanEdit
+        {
+            get { return IsValid; }
+        }
+
         void ApplyKeys(IReadOnlyList<string> keys, out string message)
         {
             var r = ParseKeys(keys);

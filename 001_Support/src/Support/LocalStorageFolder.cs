@@ -17,6 +17,17 @@ namespace Support
 		}
 
 		/// <summary>
+		/// The folder of this storage, ending with a separator.
+		/// </summary>
+		public string RootDirectory
+		{
+			get
+			{
+				return this.FolderPath;
+			}
+		}
+
+		/// <summary>
 		/// Determines if a settings file with the given name exists in the file system.
 		/// </summary>
 		/// <param name="fileName">Name of the settings file to find.</param>

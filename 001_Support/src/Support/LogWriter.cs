@@ -1,7 +1,5 @@
 using System;
 using System.Text;
-using System.Windows;
-using System.Windows.Automation;
 using System.IO;
 
 
@@ -83,7 +81,7 @@ namespace Support
             CheckOldFilesFor7DayStorage(now);
 
             _errorFileName = FormatErrorFileName(now, universalID);
-            _stream = AppContext.Instance.LogStorage.AppendText(_errorFileName);
+            _stream = AppContext.Instance.LogStorage.CreateTextWriter(_errorFileName);
             // Flushes every line, so the log survives a crash without a call to Close.
             _stream.AutoFlush = true;
 

@@ -62,13 +62,13 @@ namespace Support
 		private MobileOptions(bool loadFromFile)
         {
             // Load from file
-            if (loadFromFile && AppContext.Instance.LogStorage.__n0b3edbad315b449626d018b2(StringTable.GetString(112989)))
+            if (loadFromFile && AppContext.Instance.LogStorage.FileExists(StringTable.GetString(112989)))
             {
                 try
                 {
                     // Any read or parse failure is wrapped in an ApplicationException with the
                     // original as its inner exception.
-                    using (System.IO.StreamReader textReader = AppContext.Instance.LogStorage.__n8707693bebfd057dd6720e18(StringTable.GetString(112989)))
+                    using (System.IO.StreamReader textReader = AppContext.Instance.LogStorage.OpenRead(StringTable.GetString(112989)))
                     {
                         MobileOptionsReader loader = new MobileOptionsReader(textReader, this);
                         loader.Read();
@@ -95,7 +95,7 @@ namespace Support
                 throw new System.ApplicationException(StringTable.GetString(112795));
             }
             // Opening the writer replaces the whole file, and every option is written each time.
-            using (System.IO.StreamWriter textWriter = AppContext.Instance.LogStorage.__n484a6faa015631815fedf69a(StringTable.GetString(112989)))
+            using (System.IO.StreamWriter textWriter = AppContext.Instance.LogStorage.CreateTextWriter(StringTable.GetString(112989)))
             {
                 MobileOptionsWriter writer = new MobileOptionsWriter(this);
                 writer.Write(textWriter);

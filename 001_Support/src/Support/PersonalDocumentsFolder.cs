@@ -18,7 +18,7 @@ namespace Support
 		/// <summary>
 		/// A list of additional external storage location that may have been attached. 
 		/// </summary>
-		public IList<DocumentStorageLocation> DocumentLocations
+		public IList<DocumentStorageLocation> Locations
 		{
 			// A new list holding one read-only location for this folder is built on every access.
 			get
@@ -31,11 +31,22 @@ namespace Support
 		}
 
 		/// <summary>
+		/// The folder of this storage is the default location.
+		/// </summary>
+		public string DefaultLocation
+		{
+			get
+			{
+				return this.FolderPath;
+			}
+		}
+
+		/// <summary>
 		/// Checks if the supplied file path relates to a document contained within this storage.
 		/// </summary>
 		/// <param name="path">File System path to check.</param>
 		/// <returns>A value indicating if the supplied path is contained within this storage.</returns>
-		public bool ContainsPath(string path)
+		public bool HasLocation(string path)
 		{
 			if (!Path.IsPathRooted(path))
 			{

@@ -21,11 +21,11 @@ namespace Support
 			items=new List<RecentDatabase>(MaxRecentDatabases);
 			// The file is read only when it exists. A read failure is wrapped in an
 			// ApplicationException with the original as its inner exception.
-			if (AppContext.Instance.LogStorage.__n0b3edbad315b449626d018b2(StringTable.GetString(112926)))
+			if (AppContext.Instance.LogStorage.FileExists(StringTable.GetString(112926)))
 			{
 				try
 				{
-					using (StreamReader textReader=AppContext.Instance.LogStorage.__n8707693bebfd057dd6720e18(StringTable.GetString(112926)))
+					using (StreamReader textReader=AppContext.Instance.LogStorage.OpenRead(StringTable.GetString(112926)))
 					{
 						RecentDatabasesXmlReader loader=new RecentDatabasesXmlReader(textReader, this);
 						loader.Read();
@@ -55,7 +55,7 @@ namespace Support
         {
             // Used while loading. It converts the path from its stored form and neither trims the
             // list nor saves.
-            fullPath = AppContext.Instance.SettingsStore.__na98de7d29da133e80e43a44c(fullPath);
+            fullPath = AppContext.Instance.SettingsStore.GetLocationPath(fullPath);
             this.items.Add(new RecentDatabase(fullPath));
         }
 
@@ -143,7 +143,7 @@ namespace Support
         private void Save()
         {
             // The whole file is rewritten from the current list.
-            using (System.IO.StreamWriter textWriter = AppContext.Instance.LogStorage.__n484a6faa015631815fedf69a(StringTable.GetString(112926)))
+            using (System.IO.StreamWriter textWriter = AppContext.Instance.LogStorage.CreateTextWriter(StringTable.GetString(112926)))
             {
                 RecentDatabasesXmlWriter writer = new RecentDatabasesXmlWriter(this);
                 writer.Write(textWriter);

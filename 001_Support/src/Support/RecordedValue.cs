@@ -19,7 +19,7 @@ namespace Support
 			{
 				// A call chain deeper than the limit raises ReportUnavailableException; it is
 				// shown as a fixed message instead of failing the display.
-				try { return field.FormatStoredValue(StoredValueLatest); } catch (ReportUnavailableException) { return StringTable.GetString(48713); }
+				try { return this.field.FormatStoredValue(StoredValueLatest); } catch (ReportUnavailableException) { return StringTable.GetString(48713); }
 			}
 		}
 
@@ -27,7 +27,7 @@ namespace Support
 		{
 			get
 			{
-				try { return field.FormatDisplayValue(StoredValueLatest); } catch (ReportUnavailableException) { return StringTable.GetString(48713); }
+				try { return this.field.FormatDisplayValue(StoredValueLatest); } catch (ReportUnavailableException) { return StringTable.GetString(48713); }
 			}
 		}
 
@@ -36,7 +36,7 @@ namespace Support
 			get
 			{
 				// An unavailable value sorts as null rather than throwing.
-				try { return field.ParseStoredValue(StoredValueLatest); } catch (ReportUnavailableException) { return null; }
+				try { return this.field.ParseStoredValue(StoredValueLatest); } catch (ReportUnavailableException) { return null; }
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Support
 				var update = new UpdateStamp(updateId, updateTime); storedValues.Add(update, storedValue);
 				// Saving happens only when the field has a persistence target, which lets values
 				// load without being written back.
-				if (field.Persistence != null) { field.Persistence.SaveValueUpdate(field.ParentTable.Id, rowId, field.Id, update, storedValue); }
+				if (field.Persistence != null) { field.Persistence.WriteAttachmentTextSet(field.ParentTable.Id, rowId, field.Id, update, storedValue); }
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace Support
 			attachmentId = c;
 		}
 
-		public string DisplayName
+		public string ContentType
 		{
 			get
 			{
@@ -28,7 +28,7 @@ namespace Support
 			}
 		}
 
-		public bool Exists
+		public bool IsCompressed
 		{
 			get
 			{

@@ -34,7 +34,7 @@ namespace Support
 			}
 		}
 
-		public string RootPath2
+		public string Description
 		{
 			get
 			{
@@ -63,7 +63,7 @@ namespace Support
 			}
 		}
 
-		public bool AttachmentExists(System.Guid a, System.Guid b)
+		public bool RowAttachmentExists(System.Guid a, System.Guid b)
 		{
 			return Boolean.Parse(this.client.GetRecord(a, b).Content.ReadAsStringAsync().Result);
 		}
@@ -100,11 +100,11 @@ namespace Support
 		/// </summary>
 		public System.IO.TextWriter OpenLinkedWriter(System.Guid a, System.Guid b)
 		{
-			CallbackStringWriter.WriteCallback d = delegate(string c) { this.client.SaveLinkedData(a, b, c); };
+			CallbackStringWriter.WriteCallback d = delegate(string c) { this.client.UpdateRecord(a, b, c); };
 			return new CallbackStringWriter(d);
 		}
 
-		public bool HasSettings
+		public bool IsOpen
 		{
 			get
 			{
@@ -114,7 +114,7 @@ namespace Support
 
 		public System.IO.TextReader OpenInputReader()
 		{
-			return new System.IO.StringReader(this.client.GetSettings().Content.ReadAsStringAsync().Result);
+			return new System.IO.StringReader(this.client.GetUserInfo().Content.ReadAsStringAsync().Result);
 		}
 
 		public System.IO.TextWriter OpenOutputWriter()
@@ -130,7 +130,7 @@ namespace Support
 
 		public System.IO.TextReader OpenItemReader(System.Guid a)
 		{
-			return new System.IO.StringReader(this.client.GetItem(a).Content.ReadAsStringAsync().Result);
+			return new System.IO.StringReader(this.client.GetDatabaseTables(a).Content.ReadAsStringAsync().Result);
 		}
 
 		public System.IO.TextWriter OpenItemWriter(System.Guid a)
@@ -141,7 +141,7 @@ namespace Support
 
 		public bool IsLocked(System.Guid a)
 		{
-			return Boolean.Parse(this.client.IsLocked(a).Content.ReadAsStringAsync().Result);
+			return Boolean.Parse(this.client.GetTableFields(a).Content.ReadAsStringAsync().Result);
 		}
 
 		public System.IO.TextReader OpenLockedReader(Guid a)
@@ -156,9 +156,9 @@ namespace Support
 		}
 
 		/// <summary>
-		/// The remote store is always writable.
+		/// The remote store holds no sync-location file, so this is always false.
 		/// </summary>
-		public bool IsReadOnly
+		public bool IsDirty
 		{
 			get
 			{
@@ -181,7 +181,7 @@ namespace Support
 			throw new System.NotSupportedException();
 		}
 
-		public string ContainerPath
+		public string RootPath
 		{
 			get
 			{
@@ -189,7 +189,7 @@ namespace Support
 			}
 		}
 
-		public string ContainerName
+		public string TargetName
 		{
 			get
 			{

@@ -35,7 +35,7 @@ namespace Support
             string lastGroupValue = null;
             IReadOnlyList<ViewColumn> reportColumns = view.ViewColumnsReport;
                                                               
-            bool isRegistered = view.ParentTable.ParentDatabase.IsRegistered;
+            bool isRegistered = view.ParentTable.ParentDatabase.IsLinked;
             // When grouping is on, the first report column becomes the group key and is left out
             // of the data columns.
             if (view.GroupByFirstViewField && (reportColumns.Count > 0))
@@ -149,7 +149,7 @@ namespace Support
         /// </summary>
         private static List<string> FormatTotals (CymeNex.Design.View.View view, IReadOnlyList<ViewColumn> columns, IReadOnlyList<string> totals)
         {
-            bool isRegistered = view.ParentTable.ParentDatabase.IsRegistered;
+            bool isRegistered = view.ParentTable.ParentDatabase.IsLinked;
             var formatted = new List<string>(totals.Count);
             for (int index = 0; index < totals.Count; index++)
             {

@@ -31,8 +31,8 @@ namespace Support
             var s = StringTable.GetString(29569) + table.Id.ToString(StringTable.GetString(8457)) + StringTable.GetString(29621);
             // OutputPath is set before the file is written, so it holds the path even if writing
             // fails.
-            OutputPath = AppContext.Instance.LogStorage.GetFolderPath(StringTable.GetString(30291)) + s;
-            using (StreamWriter sw = AppContext.Instance.LogStorage.CreateStreamWriter(StringTable.GetString(30291), s))
+            OutputPath = AppContext.Instance.LogStorage.ResolvePath(StringTable.GetString(30291)) + s;
+            using (StreamWriter sw = AppContext.Instance.LogStorage.CreateTextWriter(StringTable.GetString(30291), s))
             {
                 using (var xw = XmlRowWriter.CreateXmlWriter(sw))
                 {

@@ -25,7 +25,7 @@ namespace Support
         public int WriteCsv (System.IO.TextWriter writer, SortOptions options)
         {
             // Export is refused for unregistered databases, before anything is written.
-            if (view.ParentTable.ParentDatabase.IsRegistered == false)
+            if (view.ParentTable.ParentDatabase.IsLinked == false)
                 throw new ReportDisabledException(StringTable.GetString(19099));
             
             // Header row of field names, with the separator placed only between cells.

@@ -29,9 +29,9 @@ namespace Support
             // The file name depends only on the view id, so a later export of the same view reuses
             // the same name.
             string fileName = StringTable.GetString(18285) + view.Id.ToString(StringTable.GetString(8457)) + StringTable.GetString(29621);
-            FilePath = AppContext.Instance.LogStorage.GetFolderPath(StringTable.GetString(30291)) + fileName;
+            FilePath = AppContext.Instance.LogStorage.ResolvePath(StringTable.GetString(30291)) + fileName;
             int count;
-            using (System.IO.StreamWriter streamWriter = AppContext.Instance.LogStorage.CreateFile(StringTable.GetString(30291), fileName))
+            using (System.IO.StreamWriter streamWriter = AppContext.Instance.LogStorage.CreateTextWriter(StringTable.GetString(30291), fileName))
             {
                 // Registration is not checked here, so an unregistered database still gets a
                 // report, with masked totals.

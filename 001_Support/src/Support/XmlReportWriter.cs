@@ -61,7 +61,7 @@ namespace Support
         /// </summary>
         internal int WriteReportTo(System.IO.TextWriter textWriter, CymeNex.Design.View.View view, SortOptions options, bool checkRegistration)
         {
-            if (checkRegistration && (view.ParentTable.ParentDatabase.IsRegistered == false))
+            if (checkRegistration && (view.ParentTable.ParentDatabase.IsLinked == false))
                 throw new ReportDisabledException(StringTable.GetString(19099));
 
             var settings = new System.Xml.XmlWriterSettings();

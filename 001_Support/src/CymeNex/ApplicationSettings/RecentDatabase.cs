@@ -37,7 +37,7 @@ namespace CymeNex.ApplicationSettings
 			{
 				// The settings store does the conversion. The result, passed back to the
 				// constructor, must give an equal FullPath.
-				return Support.AppContext.Instance.SettingsStore.__n2f0101afe4fda3446c0d65a5(path);
+				return Support.AppContext.Instance.SettingsStore.GetLocationName(path);
 			}
 		}
 
