@@ -43,7 +43,7 @@ namespace Support
                    + StringTable.GetString(94630) + CommandFormat.FormatBool(value));
     }
 
-    public void TableAddTableField(Guid tableId, Guid id)
+    public void WriteFieldAddition(Guid tableId, Guid id)
     {
       WriteCommand(StringTable.GetString(83690) + CommandFormat.FormatGuid(tableId)
                    + StringTable.GetString(94630) + CommandFormat.FormatGuid(id));
@@ -58,7 +58,7 @@ namespace Support
                    + StringTable.GetString(94630) + CommandFormat.EscapeValue(txt));
     }
 
-    public void WriteDescriptionValue(Guid tableId, Guid id, UpdateStamp stamp, string txt)
+    public void WriteRowTextUpdate(Guid tableId, Guid id, UpdateStamp stamp, string txt)
     {
       WriteCommand(StringTable.GetString(83603) + CommandFormat.FormatGuid(tableId)
                    + StringTable.GetString(94630) + CommandFormat.FormatGuid(id)
@@ -133,7 +133,7 @@ namespace Support
                    + StringTable.GetString(94630) + CommandFormat.EscapeValue(txt));
     }
 
-    public void RowAttachmentIdAdd(Guid tableId, Guid rowId, Guid id)
+    public void WriteAttachmentAddition(Guid tableId, Guid rowId, Guid id)
     {
       WriteCommand(StringTable.GetString(83597) + CommandFormat.FormatGuid(tableId)
                    + StringTable.GetString(94630) + CommandFormat.FormatGuid(rowId)

@@ -127,7 +127,7 @@ namespace Support
         /// <summary>Returns all server databases that the user has access to. This might also fetch the server database list from the server.</summary>
         System.Collections.Generic.IList<CymeNex.Sync.Web.Server.IServerDatabase> Databases { get; }
         /// <summary>
-        /// Looks up one server database by its id; the return type is ef.
+        /// Looks up one server database by its id.
         /// </summary>
         CymeNex.Sync.Web.Server.IServerDatabase GetDatabase(System.Guid databaseId);
     }
@@ -296,9 +296,9 @@ namespace Support
         /// </summary>
         void WriteFieldTextValue(Guid fieldId, UpdateStamp stamp, string value);
         void WriteFieldFlagValue(Guid fieldId, UpdateStamp stamp, bool value);
-        void TableAddTableField(Guid tableId, Guid fieldId);
+        void WriteFieldAddition(Guid tableId, Guid fieldId);
         void WriteRowTextValue(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
-        void WriteDescriptionValue(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
+        void WriteRowTextUpdate(Guid tableId, Guid rowId, UpdateStamp stamp, string value);
         void WriteRowFlagUpdate(Guid tableId, Guid rowId, UpdateStamp stamp, bool value);
         /// <summary>
         /// Writes several field values for one record under a single stamp; values holds IdPair
@@ -308,7 +308,7 @@ namespace Support
         void WriteTableRemoval(Guid databaseId, Guid tableId);
         void WriteRowFlagSet(Guid tableId, Guid rowId, UpdateStamp stamp, bool value);
         void WriteAttachmentTextSet(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, string value);
-        void RowAttachmentIdAdd(Guid tableId, Guid rowId, Guid attachmentId);
+        void WriteAttachmentAddition(Guid tableId, Guid rowId, Guid attachmentId);
         void WriteAttachmentTextUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, string value);
         void WriteAttachmentFlagUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, bool value);
         string TargetName { get; }
@@ -317,7 +317,7 @@ namespace Support
     internal interface IStorageAccess
     {
         void ImportData(Guid tableId, Guid rowId, System.IO.BinaryReader reader);
-        bool RowAttachmentExists(Guid tableId, Guid rowId);
+        bool AttachmentExists(Guid tableId, Guid rowId);
         System.IO.Stream OpenStream(Guid tableId, Guid rowId);
         string ReadText(Guid tableId, Guid rowId);
         bool IsOpen { get; }

@@ -156,7 +156,7 @@ namespace Support
 			}
 		}
 
-		public bool RowAttachmentExists(System.Guid a, System.Guid b)
+		public bool AttachmentExists(System.Guid a, System.Guid b)
 		{
 			return File.Exists(BuildAttachmentPath(this.Description, a, b));
 		}

@@ -63,7 +63,7 @@ namespace Support
 			}
 		}
 
-		public bool RowAttachmentExists(System.Guid a, System.Guid b)
+		public bool AttachmentExists(System.Guid a, System.Guid b)
 		{
 			return Boolean.Parse(this.client.GetRecord(a, b).Content.ReadAsStringAsync().Result);
 		}
