@@ -44,9 +44,9 @@ namespace Support
                     commandWriter.WriteFieldTextValue(table.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), table.NameOriginal);
                     foreach (Field f in table.GetTableFields(false))
                     {
-                        commandWriter.WriteFieldCreation(table.Id, f.Id);
+                        commandWriter.WriteFieldAddition(table.Id, f.Id);
                         commandWriter.WriteRowTextValue(table.Id, f.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), f.NameOriginal);
-                        commandWriter.WriteFieldDescription(table.Id, f.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), f.Description);
+                        commandWriter.WriteRowTextUpdate(table.Id, f.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), f.Description);
                     }
                 }
                 // Second pass: field definitions, then the latest stored value of every field for
@@ -84,7 +84,7 @@ namespace Support
                 foreach (IdentifierListItem tableIdObj in database.ListTables())
                 {
                     Table table = database.GetTable(tableIdObj.Id);
-                    foreach (Guid viewId in database.Store.ListViewIds(table.Id))
+                    foreach (Guid viewId in database.Store.ListIds(table.Id))
                     {
                         View view = table.AssociatedStorage.GetView(viewId);
                         if (!view.IsDeleted)
