@@ -83,6 +83,15 @@ namespace Support
         bool CanEdit { get; }
     }
 
+    /// <summary>
+    /// Holds the callback type that long-running reads and synchronisation steps call with their
+    /// progress in percent; a true result asks the caller to cancel.
+    /// </summary>
+    public static class DelegateHolder
+    {
+        public delegate bool IntMatcher(int percent);
+    }
+
     internal interface IServerRestClient
     {
         /// <summary>
@@ -118,9 +127,9 @@ namespace Support
         /// <summary>Returns all server databases that the user has access to. This might also fetch the server database list from the server.</summary>
         System.Collections.Generic.IList<CymeNex.Sync.Web.Server.IServerDatabase> Databases { get; }
         /// <summary>
-        /// Looks up one server database by its id; the return type is ef.
+        /// Looks up one server database by its id.
         /// </summary>
-        ef GetDatabase(System.Guid databaseId);
+        CymeNex.Sync.Web.Server.IServerDatabase GetDatabase(System.Guid databaseId);
     }
 
     internal interface IImportHelper
