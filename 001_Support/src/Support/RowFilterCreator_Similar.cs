@@ -53,13 +53,13 @@ namespace Support
         { }
 
         /// <summary>
-        /// A row is included only while its score is below Threshold. For example, with a threshold
-        /// of 5, a row scoring 6 from one exact text match is left out.
+        /// A row is left out while its score is below Threshold. For example, with a threshold
+        /// of 5, a row scoring 6 from one exact text match is kept.
         /// </summary>
-        public override bool IncludesRow(Row value)
+        public override bool ExcludesRow(Row value)
         { return ScoreRow(value) < Threshold; }
 
-        public override IComparer<Row> CreateComparer(CancellationToken? cancellationToken)
+        public override IComparer<Row> GetRowComparer(CancellationToken? cancellationToken)
         { return new RelevanceComparer(this, cancellationToken); }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Support
         }
 
         /// <summary>
-        /// The maximum value for a Row that is to be accepted as "similar" to the comparison Row.
+        /// The minimum value for a Row that is to be accepted as "similar" to the comparison Row.
         /// </summary>
         internal int Threshold
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
-using System.Windows.Forms;
 using System.ComponentModel;
 
 namespace CymeNex.Design.View
