@@ -67,7 +67,7 @@ namespace Support
 
 			// Writes contents of tables
 			bool noSynchroniserTables=false;
-			// The first pass builds the contents list. Tables with dhr set get a link; the others
+			// The first pass builds the contents list. Tables with IsActive set get a link; the others
 			// only raise a flag, so a single note covers all of them.
 			foreach (IdentifierListItem instance in database.ListTables())
 			{
@@ -126,7 +126,7 @@ namespace Support
 			// First, describe the tables listed in the contents
 			foreach (IdentifierListItem instance in database.ListTables())
 			{
-			    // Uses the same order and the same dhr test as the contents list, so every
+			    // Uses the same order and the same IsActive test as the contents list, so every
 			    // contents link has a matching section at heading depth 2.
 			    if (database.GetTable(instance.Id).AssociatedStorage.IsActive)
 			    {
@@ -139,7 +139,7 @@ namespace Support
 			if (noSynchroniserTables)
 			{
 				// The heading for the remaining tables is written only when at least one table
-				// lacks dhr.
+				// lacks IsActive.
 				writer.WriteLine(StringTable.GetString(112660));
 				writer.WriteLine(StringTable.GetString(112693));
 			}

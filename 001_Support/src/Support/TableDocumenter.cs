@@ -51,7 +51,7 @@ namespace Support
 			// The status heading is written after the table heading and before the first group,
 			// through a wrapper over the same writer.
 			HtmlDocumentWriter statusWriter=new HtmlDocumentWriter(writer);
-			statusWriter.WriteHeading(table.AssociatedStorage.Storage.GetSyncContext().din);
+			statusWriter.WriteHeading(table.AssociatedStorage.Storage.GetSyncContext().Layout);
 			Form form=table.AssociatedStorage.LoadForm();
 			// Groups are written in form order, and each group's heading always comes before its
 			// field rows.
@@ -67,7 +67,7 @@ namespace Support
 			// Show related tables
 			if (table.AssociatedStorage.IsActive)
 			{
-				// Relationships are listed only when the storage flag dhr is set.
+				// Relationships are listed only when the storage flag IsActive is set.
 				// DatabaseDocumenter uses the same flag to split tables into two sections.
 				foreach(RelationshipInfo item in form.AssociatedTable.Relationships)
 				{
