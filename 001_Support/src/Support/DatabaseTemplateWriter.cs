@@ -44,9 +44,9 @@ namespace Support
                     commandWriter.WriteFieldTextValue(table.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), table.NameOriginal);
                     foreach (Field f in table.GetTableFields(false))
                     {
-                        commandWriter.WriteFieldCreation(table.Id, f.Id);
+                        commandWriter.WriteFieldAddition(table.Id, f.Id);
                         commandWriter.WriteRowTextValue(table.Id, f.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), f.NameOriginal);
-                        commandWriter.WriteFieldDescription(table.Id, f.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), f.Description);
+                        commandWriter.WriteRowTextUpdate(table.Id, f.Id, new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), f.Description);
                     }
                 }
                 // Second pass: field definitions, then the latest stored value of every field for
@@ -84,9 +84,9 @@ namespace Support
                 foreach (IdentifierListItem tableIdObj in database.ListTables())
                 {
                     Table table = database.GetTable(tableIdObj.Id);
-                    foreach (Guid viewId in database.Store.ListViewIds(table.Id))
+                    foreach (Guid viewId in database.Store.ListIds(table.Id))
                     {
-                        View view = table.AssociatedStorage.GetView(viewId);
+                        View view = table.AssociatedStorage.LoadView(viewId);
                         if (!view.IsDeleted)
                         {
                             // Deleted views are skipped. Fields are tab-separated, so each value
@@ -150,7 +150,7 @@ namespace Support
             StringBuilder sb = new StringBuilder();
             using (StringWriter writer = new StringWriter(sb))
             {
-                FormLayoutWriter formWriter = new FormLayoutWriter(table.AssociatedStorage.GetForm());
+                FormLayoutWriter formWriter = new FormLayoutWriter(table.AssociatedStorage.LoadForm());
                 formWriter.Save(writer);
                 return sb.ToString();
             }

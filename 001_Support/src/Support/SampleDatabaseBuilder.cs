@@ -46,11 +46,11 @@ namespace Support
             table.AddNameUpdate("Policy_");
             // The sync settings are read, changed and written back as a whole. Setting Layout
             // alone without SetSyncContext would not be stored.
-            ViewSettings syncSettings = table.AssociatedStorage.IdentifierProvider.GetSyncContext();
+            ViewSettings syncSettings = table.AssociatedStorage.Storage.GetSyncContext();
             // The row number pattern matches the sample values below, for example "Policy_000001"
             // for the first row.
             syncSettings.Layout = "Policy_000000";
-            table.AssociatedStorage.IdentifierProvider.SetSyncContext(syncSettings);
+            table.AssociatedStorage.Storage.SetSyncContext(syncSettings);
 
             Field rowNumberField = table.GetOrAddField(AutoNumberFieldId); // Row number (Field ID).
             rowNumberField.AddNameUpdate("Policy_");
@@ -146,11 +146,11 @@ namespace Support
             view.AddColumn(new ViewColumn(table.GetTableField(FlagCFieldId), true)); // Insurance type (Field ID).
             view.AddColumn(new ViewColumn(table.GetTableField(FlagDFieldId), true)); // Policy premium (Field ID).
             view.AddColumn(new ViewColumn(table.GetTableField(FlagEFieldId), true)); // Policy number (Field ID).
-            table.AssociatedStorage.AddView(view);
-            // DefaultViewName refers to a view by name, so the name must also be mapped to this
+            table.AssociatedStorage.WriteView(view);
+            // Group refers to a view by name, so the name must also be mapped to this
             // view's ID on the next line.
-            table.AssociatedStorage.DefaultViewName = "view_default";
-            table.AssociatedStorage.AssignViewName("view_default", view.Id);
+            table.AssociatedStorage.Group = "view_default";
+            table.AssociatedStorage.SetIdByName("view_default", view.Id);
 
             // Fields added directly to the form come first. The group that follows holds the
             // contact and policy fields.
@@ -164,7 +164,7 @@ namespace Support
             group.AddField(FlagCFieldId).Size = 4;  // Insurance type (Field ID).
             group.AddField(FlagDFieldId).Size = 4;  // Policy premium (Field ID).
             group.AddField(FlagEFieldId).Size = 12; // Policy number (Field ID).
-            table.AssociatedStorage.SetForm(form);
+            table.AssociatedStorage.SaveForm(form);
         }
     }
 }

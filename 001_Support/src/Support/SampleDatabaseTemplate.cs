@@ -98,7 +98,7 @@ namespace Support
             view1.AddColumn(new ViewColumn(field2, true));
             // The view is stored only after all its columns are added. The form below is handled
             // the same way.
-            table1.AssociatedStorage.byb(view1);
+            table1.AssociatedStorage.WriteView(view1);
             Form form1 = new Form(table1);
             // The number passed with each field is a size setting for the form. Number fields get
             // 3, long text gets 9, and the remaining fields get 6.
@@ -107,7 +107,7 @@ namespace Support
             form1.AddField(integer2.Id, 3U, false, false);
             form1.AddField(text1.Id, 9U, false, false);
             form1.AddField(field2.Id, 6U, false, false);
-            table1.AssociatedStorage.byg(form1);
+            table1.AssociatedStorage.SaveForm(form1);
             // This table reuses the same name string as table1 but has its own id and gets no
             // fields, rows, view or form. The tables at 128 and 129 do the same with table2's
             // name.
@@ -131,7 +131,7 @@ namespace Support
             view2.AddColumn(new ViewColumn(text4, true));
             view2.AddColumn(new ViewColumn(text5, true));
             view2.AddColumn(new ViewColumn(text6, true));
-            table2.AssociatedStorage.byb(view2);
+            table2.AssociatedStorage.WriteView(view2);
             Form form2 = new Form(table2);
             form2.AddField(reference.Id, 6U, false, false);
             form2.AddField(field3.Id, 6U, false, false);
@@ -140,7 +140,7 @@ namespace Support
             form2.AddField(text4.Id, 6U, false, false);
             form2.AddField(text5.Id, 6U, false, false);
             form2.AddField(text6.Id, 6U, false, false);
-            table2.AssociatedStorage.byg(form2);
+            table2.AssociatedStorage.SaveForm(form2);
             this.CreateTable(context, new Guid(StringTable.GetString(77795)), StringTable.GetString(77446));
             this.CreateTable(context, new Guid(StringTable.GetString(77710)), StringTable.GetString(77446));
             // Generator seed is fixed at 123, so every database built from this template gets the

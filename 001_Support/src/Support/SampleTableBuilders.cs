@@ -21,9 +21,9 @@ namespace Support
         {
             Table table = context.GetOrAddTable(SampleTableId);
             table.AddNameUpdate(StringTable.GetString(97853));
-            ViewSettings uiGroup = table.AssociatedStorage.StorageUi.CreateGroup();
+            ViewSettings uiGroup = table.AssociatedStorage.Storage.GetSyncContext();
             uiGroup.Layout = StringTable.GetString(97835);
-            table.AssociatedStorage.StorageUi.CreateGroup(uiGroup);
+            table.AssociatedStorage.Storage.SetSyncContext(uiGroup);
             Field nameField = table.GetOrAddField(NameFieldId);
             nameField.AddNameUpdate(StringTable.GetString(98197));
             nameField.AddDescriptionUpdate(StringTable.GetString(98180));
@@ -43,16 +43,16 @@ namespace Support
             view.Name = table.Name;
             view.AddColumn(new CymeNex.Design.View.ViewColumn(table.GetTableField(NameFieldId), true));
             view.AddColumn(new CymeNex.Design.View.ViewColumn(table.GetTableField(ActiveFieldId), true));
-            table.AssociatedStorage.AddView(view);
-            table.AssociatedStorage.CompleteTableViewStandard = StringTable.GetString(9954);
-            table.AssociatedStorage.SetCompleteTableView(StringTable.GetString(9954), view.Id);
+            table.AssociatedStorage.WriteView(view);
+            table.AssociatedStorage.Group = StringTable.GetString(9954);
+            table.AssociatedStorage.SetIdByName(StringTable.GetString(9954), view.Id);
             CymeNex.Design.Form.Form form = new CymeNex.Design.Form.Form(table);
             // The name field is added directly to the form and only the active flag goes into the
             // group.
             CymeNex.Design.Form.FormGroup formGroup = form.AddGroup(StringTable.GetString(97506));
             form.AddField(NameFieldId).Size = 12;
             formGroup.AddField(ActiveFieldId).Size = 12;
-            table.AssociatedStorage.AddForm(form);
+            table.AssociatedStorage.SaveForm(form);
         }
 
         /// <summary>
@@ -80,9 +80,9 @@ namespace Support
             Table childTable = TableBuilder.CreateTableWithRows(context, ChildTableId, StringTable.GetString(96869), ChildKeyFieldId, StringTable.GetString(55278), StringTable.GetString(96799), new string[] { StringTable.GetString(97018), StringTable.GetString(97005) });
             Table linkTable = context.GetOrAddTable(LinkTableId);
             linkTable.AddNameUpdate(StringTable.GetString(96903));
-            ViewSettings uiGroup = linkTable.AssociatedStorage.StorageUi.CreateGroup();
+            ViewSettings uiGroup = linkTable.AssociatedStorage.Storage.GetSyncContext();
             uiGroup.Layout = StringTable.GetString(96906);
-            linkTable.AssociatedStorage.StorageUi.CreateGroup(uiGroup);
+            linkTable.AssociatedStorage.Storage.SetSyncContext(uiGroup);
             Field nameField = linkTable.GetOrAddField(LinkNameFieldId);
             nameField.AddFieldDefinitionUpdate(new FieldDefinition_Text(FieldDefinitionOptions.Mandatory | FieldDefinitionOptions.Unique));
             nameField.AddNameUpdate(StringTable.GetString(54967));
@@ -100,9 +100,9 @@ namespace Support
             view.AddColumn(new CymeNex.Design.View.ViewColumn(viewTable.GetTableField(LinkNameFieldId), true));
             view.AddColumn(new CymeNex.Design.View.ViewColumn(viewTable.GetTableField(LinkParentFieldId), true));
             view.AddColumn(new CymeNex.Design.View.ViewColumn(viewTable.GetTableField(LinkChildFieldId), true));
-            viewTable.AssociatedStorage.AddView(view);
-            viewTable.AssociatedStorage.SetCompleteTableView(StringTable.GetString(9954), view.Id);
-            viewTable.AssociatedStorage.CompleteTableViewStandard = StringTable.GetString(9954);
+            viewTable.AssociatedStorage.WriteView(view);
+            viewTable.AssociatedStorage.SetIdByName(StringTable.GetString(9954), view.Id);
+            viewTable.AssociatedStorage.Group = StringTable.GetString(9954);
             Table formTable = context.GetTable(LinkTableId);
             CymeNex.Design.Form.Form form = new CymeNex.Design.Form.Form(formTable);
             // The name field takes the full width 12; parent and child share a group at 6 each.
@@ -110,7 +110,7 @@ namespace Support
             CymeNex.Design.Form.FormGroup formGroup = form.AddGroup(StringTable.GetString(97050));
             formGroup.AddField(LinkParentFieldId, 6, false, false);
             formGroup.AddField(LinkChildFieldId, 6, true, false);
-            formTable.AssociatedStorage.AddForm(form);
+            formTable.AssociatedStorage.SaveForm(form);
         }
 
         public LinkedTablesBuilder()
@@ -144,9 +144,9 @@ namespace Support
             Table table = context.GetOrAddTable(CheckTableId);
             table.AddNameUpdate(StringTable.GetString(96298));
             Field titleField, firstFlagField, secondFlagField, thirdFlagField;
-            ViewSettings uiGroup = table.AssociatedStorage.StorageUi.CreateGroup();
+            ViewSettings uiGroup = table.AssociatedStorage.Storage.GetSyncContext();
             uiGroup.Layout = StringTable.GetString(96474);
-            table.AssociatedStorage.StorageUi.CreateGroup(uiGroup);
+            table.AssociatedStorage.Storage.SetSyncContext(uiGroup);
             titleField = table.GetOrAddField(TitleFieldId);
             titleField.AddFieldDefinitionUpdate(new FieldDefinition_Text());
             titleField.AddNameUpdate(StringTable.GetString(54846));
@@ -181,9 +181,9 @@ namespace Support
             view.AddColumn(new CymeNex.Design.View.ViewColumn(viewTable.GetTableField(FirstFlagFieldId), true));
             view.AddColumn(new CymeNex.Design.View.ViewColumn(viewTable.GetTableField(SecondFlagFieldId), true));
             view.AddColumn(new CymeNex.Design.View.ViewColumn(viewTable.GetTableField(ThirdFlagFieldId), true));
-            viewTable.AssociatedStorage.AddView(view);
-            viewTable.AssociatedStorage.SetCompleteTableView(StringTable.GetString(9954), view.Id);
-            viewTable.AssociatedStorage.CompleteTableViewStandard = StringTable.GetString(9954);
+            viewTable.AssociatedStorage.WriteView(view);
+            viewTable.AssociatedStorage.SetIdByName(StringTable.GetString(9954), view.Id);
+            viewTable.AssociatedStorage.Group = StringTable.GetString(9954);
             Table formTable = context.GetTable(CheckTableId);
             CymeNex.Design.Form.Form form = new CymeNex.Design.Form.Form(formTable);
             form.AddField(TitleFieldId, 12, false, false);
@@ -192,7 +192,7 @@ namespace Support
             formGroup.AddField(FirstFlagFieldId, 3, false, false);
             formGroup.AddField(SecondFlagFieldId, 3, true, false);
             formGroup.AddField(ThirdFlagFieldId, 3, false, false);
-            formTable.AssociatedStorage.AddForm(form);
+            formTable.AssociatedStorage.SaveForm(form);
         }
 
         public static readonly Guid CheckTableId = new Guid(StringTable.GetString(96718));

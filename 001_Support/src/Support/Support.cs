@@ -237,9 +237,9 @@ namespace CymeNex.DatabaseTemplate
             CymeNex.Database.Table table = database.GetOrAddTable(CollectionItemTableId);
             table.AddNameUpdate(StringTable.GetString(55965));
             table.AssociatedStorage.IsActive = true;
-            var settings = table.AssociatedStorage.Storage.GetViewSettings();
+            var settings = table.AssociatedStorage.Storage.GetSyncContext();
             settings.Layout = StringTable.GetString(55943);
-            table.AssociatedStorage.Storage.SetViewSettings(settings);
+            table.AssociatedStorage.Storage.SetSyncContext(settings);
             // A category must be picked from the categories table before an item can be saved.
             TableBuilder.AddLookupField(database, table, FieldId_CollectionItems_Category, TableId_Categories, FieldId_Category_Description, StringTable.GetString(55819), StringTable.GetString(55477), CymeNex.Database.FieldDefinitions.FieldDefinitionOptions.Mandatory);
             TableBuilder.AddField2(table, FieldId_CollectionItems_Item, new CymeNex.Database.FieldDefinitions.FieldDefinition_Text(CymeNex.Database.FieldDefinitions.FieldDefinitionOptions.Mandatory), StringTable.GetString(55459), StringTable.GetString(55470));
@@ -313,9 +313,9 @@ namespace CymeNex.DatabaseTemplate
             table.AddNameUpdate(StringTable.GetString(8488));
             table.AssociatedStorage.IsActive = true;
             CymeNex.Database.Field referenceTypeField;
-            var settings = table.AssociatedStorage.Storage.GetViewSettings();
+            var settings = table.AssociatedStorage.Storage.GetSyncContext();
             settings.Layout = StringTable.GetString(55745);
-            table.AssociatedStorage.Storage.SetViewSettings(settings);
+            table.AssociatedStorage.Storage.SetSyncContext(settings);
             // The reference type field is kept in a variable because the three calculated flag
             // fields below read through it.
             referenceTypeField = TableBuilder.AddLookupField(database, table, FieldId_References_ReferenceType, Support.CheckBoxTableBuilder.CheckTableId, Support.CheckBoxTableBuilder.TitleFieldId, StringTable.GetString(54846), StringTable.GetString(54831), CymeNex.Database.FieldDefinitions.FieldDefinitionOptions.Mandatory);
@@ -365,15 +365,15 @@ namespace CymeNex.DatabaseTemplate
             subjectGroup.AddField(FieldId_References_SubjectItem, 9U, false, false);
             // Each rule removes the field from the form when its flag field is not set; the web
             // link and description both depend on the same flag.
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Weblink, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Description, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Publisher, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_Publication, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_PublicationDate, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
-            form.FieldAvailabilityRules.AddRule(FieldId_References_PageNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Weblink, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Description, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Publisher, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_Publication, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_PublicationDate, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_PageNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
             // The issue number has its own flag, so it can be hidden while the other publication
             // fields are shown.
-            form.FieldAvailabilityRules.AddRule(FieldId_References_IssueNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
+            form.FieldAvailabilityRules.Register(FieldId_References_IssueNumber, new FieldAvailabilityRule(table.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, CymeNex.DataEntry.UnavailableStyle.Removed, true));
             table.AssociatedStorage.SaveForm(form);
         }
         /// <summary>

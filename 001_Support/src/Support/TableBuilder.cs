@@ -20,25 +20,25 @@ namespace Support
             Table table = context.GetOrAddTable(tableId);
             table.AddNameUpdate(tableName);
             Field nameField;
-            // The group is configured before it is passed back to CreateGroup, so the layout is
+            // The group is configured before it is passed back to SetSyncContext, so the layout is
             // set when it is added.
-            ViewSettings uiGroup = table.AssociatedStorage.StorageUi.CreateGroup();
+            ViewSettings uiGroup = table.AssociatedStorage.Storage.GetSyncContext();
             uiGroup.Layout = groupLayout;
-            table.AssociatedStorage.StorageUi.CreateGroup(uiGroup);
+            table.AssociatedStorage.Storage.SetSyncContext(uiGroup);
             nameField = table.GetOrAddField(nameFieldId);
             nameField.AddNameUpdate(nameFieldName);
             nameField.AddFieldDefinitionUpdate(new FieldDefinition_Text(FieldDefinitionOptions.Mandatory | FieldDefinitionOptions.Unique));
             CymeNex.Design.View.View view = new CymeNex.Design.View.View(table);
             view.Name = table.Name;
             view.AddColumn(new CymeNex.Design.View.ViewColumn(nameField, true));
-            table.AssociatedStorage.AddView(view);
-            table.AssociatedStorage.CompleteTableViewStandard = StringTable.GetString(9954);
+            table.AssociatedStorage.WriteView(view);
+            table.AssociatedStorage.Group = StringTable.GetString(9954);
             // The standard complete-table view name must match the one registered here.
-            table.AssociatedStorage.SetCompleteTableView(StringTable.GetString(9954), view.Id);
+            table.AssociatedStorage.SetIdByName(StringTable.GetString(9954), view.Id);
             CymeNex.Design.Form.Form form = new CymeNex.Design.Form.Form(table);
             // The name field takes a form width of 12.
             form.AddGroup(nameFieldName).AddField(nameField.Id).Size = 12;
-            table.AssociatedStorage.AddForm(form);
+            table.AssociatedStorage.SaveForm(form);
             return table;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Windows;
 using CymeNex.DatabaseTemplate.Base;
 
 namespace Support
@@ -47,7 +46,7 @@ namespace Support
                 while (aLine != null)
                 {
                     // Split at tab-delimits.
-                    string[] parts = SplitLine(aLine);
+                    string[] parts = aLine.Split('\t');
 
                     // Decipher the line prefix.
                     string command = GetCommandName(parts);
@@ -143,7 +142,7 @@ namespace Support
 
             // The whole settings text is written in one go, so it replaces the stored settings
             // rather than merging with them.
-            using (TextWriter writer = database.Store.OpenDatabaseSettingsWriter())
+            using (TextWriter writer = database.Store.OpenOutputWriter())
             {
                 writer.Write(value);
                 writer.Close();
@@ -159,7 +158,7 @@ namespace Support
             System.Guid tableId = CommandFormat.ParseGuid(parts[1]);
             string value = CommandFormat.UnescapeValue(parts[2]);
 
-            using (TextWriter writer = database.Store.OpenTableSettingsWriter(tableId))
+            using (TextWriter writer = database.Store.OpenItemWriter(tableId))
             {
                 writer.Write(value);
                 writer.Close();
@@ -178,7 +177,7 @@ namespace Support
             System.Guid viewId = CommandFormat.ParseGuid(parts[2]);
             string value = CommandFormat.UnescapeValue(parts[3]);
 
-            using (TextWriter writer = database.Store.OpenViewWriter(tableId, viewId))
+            using (TextWriter writer = database.Store.OpenLinkedWriter(tableId, viewId))
             {
                 writer.Write(value);
                 writer.Close();
@@ -196,7 +195,7 @@ namespace Support
             System.Guid tableId = CommandFormat.ParseGuid(parts[1]);
             string value = CommandFormat.UnescapeValue(parts[2]);
 
-            using (TextWriter writer = database.Store.OpenFormWriter(tableId))
+            using (TextWriter writer = database.Store.OpenLockedWriter(tableId))
             {
                 writer.Write(value);
                 writer.Close();

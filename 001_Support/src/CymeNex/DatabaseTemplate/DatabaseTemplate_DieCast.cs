@@ -160,11 +160,11 @@ namespace CymeNex.DatabaseTemplate
             itemsTable.AddNameUpdate("Die-cast");
             itemsTable.AssociatedStorage.IsActive = true;
 
-            // Storage items are created with AddNewItem and only take part once they are passed
-            // back to AddExistingItem, after their properties are set.
-            var t = itemsTable.AssociatedStorage.Storage.AddNewItem();
+            // Storage items are created with GetSyncContext and only take part once they are passed
+            // back to SetSyncContext, after their properties are set.
+            var t = itemsTable.AssociatedStorage.Storage.GetSyncContext();
             t.Layout = "Producers";
-            itemsTable.AssociatedStorage.Storage.AddExistingItem(t);
+            itemsTable.AssociatedStorage.Storage.SetSyncContext(t);
 
             TableBuilder.AddLookupField(db, itemsTable, FieldId_Models_Type, TableId_ModelTypes,
               FieldId_ModelType_Description, "Type", "", FieldDefinitionOptions.Mandatory);
@@ -194,12 +194,12 @@ namespace CymeNex.DatabaseTemplate
             AddStandardDatabaseComponents(itemsTable, "Image", new string[] { "Image type", "No image file found" });
 
             // This hidden, locked storage item holds three fixed producer names; it is set up
-            // fully before AddExistingItem is called, the same way as the layout item above.
-            var pm = itemsTable.AssociatedStorage.Storage.AddNewItem();
+            // fully before SetSyncContext is called, the same way as the layout item above.
+            var pm = itemsTable.AssociatedStorage.Storage.GetSyncContext();
             pm.IsHidden = true;
             pm.FieldNames = new string[] { "Producer 1", "Producer 2", "Producer 3" };
             pm.IsLocked = true;
-            itemsTable.AssociatedStorage.Storage.AddExistingItem(pm);
+            itemsTable.AssociatedStorage.Storage.SetSyncContext(pm);
 
             AddItemsViews(itemsTable);
             AddItemsGroupedViews(itemsTable);
@@ -440,9 +440,9 @@ namespace CymeNex.DatabaseTemplate
             refTable.AddNameUpdate("Reference");
             refTable.AssociatedStorage.IsActive = true;
 
-            var dataEntryUserList = refTable.AssociatedStorage.Storage.AddNewItem();
+            var dataEntryUserList = refTable.AssociatedStorage.Storage.GetSyncContext();
             dataEntryUserList.Layout = "Received From/Given To";
-            refTable.AssociatedStorage.Storage.AddExistingItem(dataEntryUserList);
+            refTable.AssociatedStorage.Storage.SetSyncContext(dataEntryUserList);
 
             // The field returned here is kept because the three calculated "show" fields below
             // follow this lookup.
@@ -619,29 +619,29 @@ namespace CymeNex.DatabaseTemplate
             // Each rule ties a field to one calculated flag; when the rule is not met the field is
             // removed from the form rather than just disabled. The web link and description share
             // the web-link flag.
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Weblink,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Weblink,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Description,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Description,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink),
               true, UnavailableStyle.Removed, true));
 
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Publisher,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Publisher,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_Publication,
+            frm.FieldAvailabilityRules.Register(FieldId_References_Publication,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_PublicationDate,
+            frm.FieldAvailabilityRules.Register(FieldId_References_PublicationDate,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_PageNumber,
+            frm.FieldAvailabilityRules.Register(FieldId_References_PageNumber,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields),
               true, UnavailableStyle.Removed, true));
 
             // The issue number has its own flag, so it can be hidden while the other publication
             // fields remain shown.
-            frm.FieldAvailabilityRules.AddNewRule(FieldId_References_IssueNumber,
+            frm.FieldAvailabilityRules.Register(FieldId_References_IssueNumber,
               new FieldAvailabilityRule(toTable.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber),
               true, UnavailableStyle.Removed, true));
 

@@ -244,9 +244,9 @@ namespace CymeNex.DatabaseTemplate
             t.AssociatedStorage.IsActive = true;
 
             // A settings entry holding the upgrade note text in its Layout.
-            ViewSettings upgradeNote = t.AssociatedStorage.Storage.CreateSettings();
+            ViewSettings upgradeNote = t.AssociatedStorage.Storage.GetSyncContext();
             upgradeNote.Layout = "This field was added during an automatic database upgrade procedure";
-            t.AssociatedStorage.Storage.AddSettings(upgradeNote);
+            t.AssociatedStorage.Storage.SetSyncContext(upgradeNote);
 
             // The legacy record number is a mandatory, unique auto-number field. It is added only
             // for legacy builds, and every later use of it is guarded by the same flag.
@@ -321,7 +321,7 @@ namespace CymeNex.DatabaseTemplate
             // This settings entry is enabled but hidden, read-only and locked. It lists the
             // statuses that carry the accessory warning text, and its Id ties it to the accessory
             // type field.
-            ViewSettings accessoryStatusAlert = t.AssociatedStorage.Storage.CreateSettings();
+            ViewSettings accessoryStatusAlert = t.AssociatedStorage.Storage.GetSyncContext();
             accessoryStatusAlert.IsEnabled = true;
             accessoryStatusAlert.Id = FieldId_CollectionItems_AccessoryType;
             accessoryStatusAlert.Name = "Normal statuses are not used for accessories. Recommendations:\r\n\r\n• The status can be indicated in the Reference Notes, and ideally by changing the kit accessory type; or\r\n\r\n• If the part has been replaced with a different one from the same set, consider creating another Kit & Accessory that holds the replacement part.";
@@ -330,7 +330,7 @@ namespace CymeNex.DatabaseTemplate
             accessoryStatusAlert.IsHidden = true;
             accessoryStatusAlert.FieldNames = new String[] { "Missing", "Broken", "Fixed", "Replaced", "Rebuilt", "Not with box!" };
             accessoryStatusAlert.IsLocked = true;
-            t.AssociatedStorage.Storage.AddSettings(accessoryStatusAlert);
+            t.AssociatedStorage.Storage.SetSyncContext(accessoryStatusAlert);
 
             CreateViews_KitsAndAccessoriesByStatus(t);
             CreateViews_KitsAndAccessoriesGrouped(t);
@@ -384,7 +384,7 @@ namespace CymeNex.DatabaseTemplate
             Field builtField = r.FindField(FieldId_CollectionItems_Built);
             // Date Finished stays disabled, not removed, until Built is ticked. The field is
             // looked up through r because Built comes from the standard components added earlier.
-            kitsForm.FieldAvailabilityRules.Add(FieldId_CollectionItems_DateFinished, new FieldAvailabilityRule(builtField, true, UnavailableStyle.Disabled, true));
+            kitsForm.FieldAvailabilityRules.Register(FieldId_CollectionItems_DateFinished, new FieldAvailabilityRule(builtField, true, UnavailableStyle.Disabled, true));
             // The standard rules are added after the template-specific Date Finished rule.
             AddStandardFormRules(kitsForm);
             // The form is saved only after all groups and rules are attached, so nothing added
@@ -671,9 +671,9 @@ namespace CymeNex.DatabaseTemplate
             t.AddNameUpdate(StringTable.GetString(8488));
             t.AssociatedStorage.IsActive = true;
 
-            ViewSettings settings = t.AssociatedStorage.Storage.CreateSettings();
+            ViewSettings settings = t.AssociatedStorage.Storage.GetSyncContext();
             settings.Layout = StringTable.GetString(69035);
-            t.AssociatedStorage.Storage.AddSettings(settings);
+            t.AssociatedStorage.Storage.SetSyncContext(settings);
 
             // The returned field is kept because the three calculated flag fields below each read
             // a flag column through this lookup.
@@ -797,16 +797,16 @@ namespace CymeNex.DatabaseTemplate
             subjectGroup.AddField(FieldId_References_SubjectScale, 3, false, false);
             // Weblink and Description are removed from the form, not just disabled, unless the
             // selected reference type sets the web-link flag.
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Weblink, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Description, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Weblink, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Description, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowWebLink), true, UnavailableStyle.Removed, true));
             // Publisher, publication, date and page number all follow the publication-fields flag.
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Publisher, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_Publication, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_PublicationDate, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_PageNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Publisher, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_Publication, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_PublicationDate, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_PageNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowPublicationFields), true, UnavailableStyle.Removed, true));
             // Issue number has its own flag, so it can be hidden while the other publication
             // fields stay visible.
-            referencesForm.FieldAvailabilityRules.Add(FieldId_References_IssueNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, UnavailableStyle.Removed, true));
+            referencesForm.FieldAvailabilityRules.Register(FieldId_References_IssueNumber, new FieldAvailabilityRule(t.GetTableField(FieldId_References_ReferenceTypeLookupShowIssueNumber), true, UnavailableStyle.Removed, true));
             t.AssociatedStorage.SaveForm(referencesForm);
         }
 
@@ -822,9 +822,9 @@ namespace CymeNex.DatabaseTemplate
             t.AddNameUpdate("Paints");
             t.AssociatedStorage.IsActive = true;
 
-            ViewSettings settings = t.AssociatedStorage.Storage.CreateSettings();
+            ViewSettings settings = t.AssociatedStorage.Storage.GetSyncContext();
             settings.Layout = StringTable.GetString(67670);
-            t.AssociatedStorage.Storage.AddSettings(settings);
+            t.AssociatedStorage.Storage.SetSyncContext(settings);
 
             TableBuilder.AddLookupField(r, t, FieldId_Paints_PaintType, TableId_PaintTypes, FieldId_PaintType_Description, StringTable.GetString(72052), StringTable.GetString(67769), FieldDefinitionOptions.Mandatory);
             TableBuilder.AddLookupField(r, t, FieldId_Paints_PaintManufacturer, TableId_PaintManufacturers, FieldId_PaintManufacturer_Description, StringTable.GetString(72173), StringTable.GetString(67906), FieldDefinitionOptions.Mandatory);

@@ -3,7 +3,6 @@ using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.Design.Form;
 using CymeNex.Design.View;
-using Brushes = System.Windows.Media.Brushes;
 
 namespace CymeNex.DatabaseTemplate.Base
 {

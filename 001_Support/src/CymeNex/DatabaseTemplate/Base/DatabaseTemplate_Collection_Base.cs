@@ -86,7 +86,7 @@ namespace CymeNex.DatabaseTemplate.Base
         public static readonly System.Guid FieldId_CollectionItems_Built = new System.Guid("12ab94ec-f50e-11e5-a1f9-6b2048e37f9a");
         public static readonly System.Guid FieldId_CollectionItems_DateFinished = new System.Guid("15519034-f6ef-11e5-a2a5-07f563b4c260");
 
-        public static readonly System.Guid FieldId_Status_Description = SampleDatabaseBuilder.FieldId_Description;
+        public static readonly System.Guid FieldId_Status_Description = SampleDatabaseBuilder.AutoNumberFieldId;
         public static readonly System.Guid FieldId_Status_SortOrder = SampleDatabaseBuilder.NumberFieldId;
         /// <summary>
         /// The five status flags map in order to the builder's flags A to E. The status lookups
@@ -173,10 +173,10 @@ namespace CymeNex.DatabaseTemplate.Base
             // The table name is added through an update rather than assigned directly.
             tableTraders.AddNameUpdate(KitBase.Resources.DatabaseTemplateString_Table_Traders__Plural);
             // The associated data is read, changed and written back in that order. Without the
-            // final SetAssociatedData, the icon set on Layout would not be stored.
-            ViewSettings tableTradersAssociatedData = tableTraders.AssociatedStorage.Storage.GetAssociatedDataValues();
+            // final SetSyncContext, the icon set on Layout would not be stored.
+            ViewSettings tableTradersAssociatedData = tableTraders.AssociatedStorage.Storage.GetSyncContext();
             tableTradersAssociatedData.Layout = KitBase.Resources.DatabaseTemplateString_Table_Traders__IconResourceName;
-            tableTraders.AssociatedStorage.Storage.SetAssociatedData(tableTradersAssociatedData);
+            tableTraders.AssociatedStorage.Storage.SetSyncContext(tableTradersAssociatedData);
 
             // The trader type lookup needs the trader types table created just above. The trader
             // type is mandatory for every trader.
@@ -643,20 +643,20 @@ namespace CymeNex.DatabaseTemplate.Base
             // values (false here, true below). For a given location, only one of the two is
             // present. Both use the Removed style rather than Disabled, so the other field drops
             // out of the form.
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_LocationNumber,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_LocationNumber,
                 new FieldAvailabilityRule(fieldLocationLookup, false, UnavailableStyle.Removed, true));
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_WithCollectionItemId,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_WithCollectionItemId,
                 new FieldAvailabilityRule(fieldLocationLookup, true, UnavailableStyle.Removed, true));
 
             // Acquisition Type Available
             Field fieldAcquisitionTypeLookupAllowAcquisitionFields = databaseCurrent.FindField(FieldId_CollectionItems_StatusLookupAllowAcquisitionFields);
             // The acquisition type, date and trader follow the status flag for acquisition fields,
             // even though the variable name mentions the acquisition type.
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_AcquisitionType,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_AcquisitionType,
                 new FieldAvailabilityRule(fieldAcquisitionTypeLookupAllowAcquisitionFields, true, UnavailableStyle.Disabled, true));
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_DateAcquired,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_DateAcquired,
                 new FieldAvailabilityRule(fieldAcquisitionTypeLookupAllowAcquisitionFields, true, UnavailableStyle.Disabled, true));
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_AcquiredFromTrader,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_AcquiredFromTrader,
                 new FieldAvailabilityRule(fieldAcquisitionTypeLookupAllowAcquisitionFields, true, UnavailableStyle.Disabled, true));
 
 
@@ -664,30 +664,30 @@ namespace CymeNex.DatabaseTemplate.Base
             // type rather than on the status. The amount paid can therefore be off while the rest
             // of the acquisition group is on.
             Field fieldAcquisitionCostLookupAllowCashFields = databaseCurrent.FindField(FieldId_CollectionItems_AcquisitionTypeLookupAllowCashValueFields);
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_AmountPaid,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_AmountPaid,
                 new FieldAvailabilityRule(fieldAcquisitionCostLookupAllowCashFields, true, UnavailableStyle.Disabled, true));
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_ShippingPaidAcquisition,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_ShippingPaidAcquisition,
                 new FieldAvailabilityRule(fieldAcquisitionCostLookupAllowCashFields, true, UnavailableStyle.Disabled, true));
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_TotalPaid,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_TotalPaid,
                 new FieldAvailabilityRule(fieldAcquisitionCostLookupAllowCashFields, true, UnavailableStyle.Disabled, true));
 
             // Status Lookup fields
             Field fieldStatusLookupAllowDisposalField = databaseCurrent.FindField(FieldId_CollectionItems_StatusLookupAllowDisposalFields);
             // Disposal date, disposal trader and disposal cash fields each follow their own status
             // flag. A status can allow a disposal date without allowing a trader or amounts.
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_DisposedDate,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_DisposedDate,
                 new FieldAvailabilityRule(fieldStatusLookupAllowDisposalField, true, UnavailableStyle.Disabled, true));
 
             Field fieldStatusLookupAllowDisposalTraderField = databaseCurrent.FindField(FieldId_CollectionItems_StatusLookupAllowDisposalTraderFields);
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_DisposedToTrader,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_DisposedToTrader,
                 new FieldAvailabilityRule(fieldStatusLookupAllowDisposalTraderField, true, UnavailableStyle.Disabled, true));
 
             Field fieldStatusLookupAllowDisposalCashValueField = databaseCurrent.FindField(FieldId_CollectionItems_StatusLookupAllowDisposalCashValueFields);
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_AmountReceived,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_AmountReceived,
                 new FieldAvailabilityRule(fieldStatusLookupAllowDisposalCashValueField, true, UnavailableStyle.Disabled, true));
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_ShippingPaidDisposal,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_ShippingPaidDisposal,
                 new FieldAvailabilityRule(fieldStatusLookupAllowDisposalCashValueField, true, UnavailableStyle.Disabled, true));
-            f.FieldAvailabilityRules.AddRule(FieldId_CollectionItems_NetReceived,
+            f.FieldAvailabilityRules.Register(FieldId_CollectionItems_NetReceived,
                  new FieldAvailabilityRule(fieldStatusLookupAllowDisposalCashValueField, true, UnavailableStyle.Disabled, true));
 
             // Default Rules
@@ -695,7 +695,7 @@ namespace CymeNex.DatabaseTemplate.Base
             // The default location is taken from LocationDefault_Hidden. When the "with item"
             // reference is filled, that field yields RowId_Location_WithCollectionItem. Otherwise
             // it yields null.
-            f.FieldDefaultRules.AddRule(FieldId_CollectionItems_Location, new DefaultValueSource(fieldLocationDefaultHidden));
+            f.FieldDefaultRules.Register(FieldId_CollectionItems_Location, new DefaultValueSource(fieldLocationDefaultHidden));
         }
 
         /// <summary>
