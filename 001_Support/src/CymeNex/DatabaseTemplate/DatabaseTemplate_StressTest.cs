@@ -69,7 +69,7 @@ namespace CymeNex.DatabaseTemplate
                 // The table name is a fresh Guid, so repeated applies never collide on the name.
                 Table t = storage.CreateTable(System.Guid.NewGuid().ToString());
                 ex.CreateTestTable(t, sz, 10, 500, 2, 10, 2, 15);
-                t.AssociatedStorage.IsActive = true;
+                t.AssociatedStorage.DebugCalculation = true;
             }
 
             // Die "Root"-Tabelle
@@ -129,7 +129,7 @@ namespace CymeNex.DatabaseTemplate
             // The main table gets MainTableRows rows, e.g. 250000 for the largest registered
             // instance.
             var randFields = ex.PopulateTable(table, new string[] { }, fieldlist, MainTableRows, 2, 10, 2, 15);
-            randFields.AssociatedStorage.IsActive = true;
+            randFields.AssociatedStorage.DebugCalculation = true;
 
         }
 
