@@ -147,7 +147,7 @@ namespace Support
             view.AddColumn(new ViewColumn(table.GetTableField(FlagDFieldId), true)); // Policy premium (Field ID).
             view.AddColumn(new ViewColumn(table.GetTableField(FlagEFieldId), true)); // Policy number (Field ID).
             table.AssociatedStorage.WriteView(view);
-            // DefaultViewName refers to a view by name, so the name must also be mapped to this
+            // Group refers to a view by name, so the name must also be mapped to this
             // view's ID on the next line.
             table.AssociatedStorage.Group = "view_default";
             table.AssociatedStorage.SetIdByName("view_default", view.Id);

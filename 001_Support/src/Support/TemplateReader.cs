@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Windows;
 using CymeNex.DatabaseTemplate.Base;
 
 namespace Support
@@ -47,7 +46,7 @@ namespace Support
                 while (aLine != null)
                 {
                     // Split at tab-delimits.
-                    string[] parts = SplitLine(aLine);
+                    string[] parts = aLine.Split('\t');
 
                     // Decipher the line prefix.
                     string command = GetCommandName(parts);
