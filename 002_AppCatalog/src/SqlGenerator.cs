@@ -1,5 +1,9 @@
 using System;
 using System.Data.SqlClient;
+using CymeNex.Database;
+using CymeNex.Database.FieldDefinitions;
+using CymeNex.Design.View;
+using Support;
 
 namespace App.Catalog
 {
@@ -10,48 +14,48 @@ namespace App.Catalog
     internal class ValueConverter
     {
         /// <summary>
-        /// Returns the SQL type for the given FieldType.
+        /// Returns the SQL type for the given FieldDefinition.
         /// </summary>
         /// <param name='type'>
         /// The type.
         /// </param>
-        public string GetSqlType(FieldType type)
+        public string GetSqlType(FieldDefinition type)
         {
             // Reference and record-number fields are tested before the flag checks, so they get
             // this type whatever flags they carry.
-            if ((type is ListReferenceField) || (type is RecordNumberField))
+            if ((type is FieldDefinition_Reference) || (type is FieldDefinitionCalculated_RowId))
             {
                 return "MEDIUMTEXT";
             }
 
             // The flag checks run in a fixed order, and the first flag set wins. A field with both
             // Timestamp and Date flags is typed as a timestamp.
-            if ((type.FieldFlags & AccessFlags.Timestamp) != 0)
+            if ((type.ValueAlignment & AccessFlags.DateTime) != 0)
             {
                 return ResourceStrings.Get(38310);
             }
 
-            if ((type.FieldFlags & AccessFlags.Date) != 0)
+            if ((type.ValueAlignment & AccessFlags.Date) != 0)
             {
                 return ResourceStrings.Get(38317);
             }
 
-            if ((type.FieldFlags & AccessFlags.Cash) != 0)
+            if ((type.ValueAlignment & AccessFlags.Currency) != 0)
             {
                 return ResourceStrings.Get(38312);
             }
 
-            if ((type.FieldFlags & AccessFlags.Decimal) != 0)
+            if ((type.ValueAlignment & AccessFlags.Float) != 0)
             {
                 return ResourceStrings.Get(38322);
             }
 
-            if ((type.FieldFlags & AccessFlags.Boolean) != 0)
+            if ((type.ValueAlignment & AccessFlags.Boolean) != 0)
             {
                 return ResourceStrings.Get(38332);
             }
 
-            if ((type.FieldFlags & AccessFlags.Integer) != 0)
+            if ((type.ValueAlignment & AccessFlags.Number) != 0)
             {
                 return ResourceStrings.Get(38328);
             }
@@ -61,15 +65,15 @@ namespace App.Catalog
         }
 
         /// <summary>
-        /// Converts from a string value to a native SQL value, per the given FieldType.
+        /// Converts from a string value to a native SQL value, per the given FieldDefinition.
         /// </summary>
-        public object ConvertValue(FieldType type, string value)
+        public object ConvertValue(FieldDefinition type, string value)
         {
             // Boolean is checked before the blank test, so an empty boolean value becomes 0, never
             // DBNull.
-            if ((type.FieldFlags & AccessFlags.Boolean) != 0)
+            if ((type.ValueAlignment & AccessFlags.Boolean) != 0)
             {
-                return new BooleanField().IsTrue(value) ? (object)1 : 0;
+                return new FieldDefinition_CheckBox().IsValidValue(value) ? (object)1 : 0;
             }
             // Whitespace-only input is stored as NULL for every non-boolean type. Trim throws if
             // value is null.
@@ -79,7 +83,7 @@ namespace App.Catalog
             }
             // A value that does not parse as a Guid is stored as NULL rather than raising an
             // error.
-            if ((type is ListReferenceField) || (type is RecordNumberField))
+            if ((type is FieldDefinition_Reference) || (type is FieldDefinitionCalculated_RowId))
             {
                 Guid guid;
 
@@ -93,25 +97,25 @@ namespace App.Catalog
             // The flag order here differs from GetSqlType: Integer is tested before nothing else
             // but after Decimal, and Boolean is handled above. Keep both methods in step when
             // adding flags.
-            if ((type.FieldFlags & AccessFlags.Timestamp) != 0)
+            if ((type.ValueAlignment & AccessFlags.DateTime) != 0)
             {
-                return Nulled(new DateFieldDefinition().GetObjectValue(value));
+                return Nulled(new FieldDefinition_DateTime().ParseDefault(value));
             }
-            if ((type.FieldFlags & AccessFlags.Date) != 0)
+            if ((type.ValueAlignment & AccessFlags.Date) != 0)
             {
-                return Nulled(new DateFieldType().GetObjectValue(value));
+                return Nulled(new FieldDefinition_Date().ParseDefault(value));
             }
-            if ((type.FieldFlags & AccessFlags.Cash) != 0)
+            if ((type.ValueAlignment & AccessFlags.Currency) != 0)
             {
-                return Nulled(new CashFieldType().GetObjectValue(value));
+                return Nulled(new FieldDefinition_Currency().ParseDefault(value));
             }
-            if ((type.FieldFlags & AccessFlags.Decimal) != 0)
+            if ((type.ValueAlignment & AccessFlags.Float) != 0)
             {
-                return Nulled(new DecimalTotalFieldDefinition().GetObjectValue(value));
+                return Nulled(new FieldDefinition_Float().ParseDefault(value));
             }
-            if ((type.FieldFlags & AccessFlags.Integer) != 0)
+            if ((type.ValueAlignment & AccessFlags.Number) != 0)
             {
-                return Nulled(new IntegerTotalFieldDefinition().GetObjectValue(value));
+                return Nulled(new FieldDefinition_Integer().ParseDefault(value));
             }
 
             // No conversion needed
@@ -208,9 +212,9 @@ namespace App.Catalog
         private IdentifierSanitizer sanitizer;
         private ValueConverter converter;
         private string tableName;
-        private ViewFilterSet filterSet;
+        private View filterSet;
 
-        public TableScriptBuilder(string tableName, ViewFilterSet filterSet)
+        public TableScriptBuilder(string tableName, View filterSet)
         {
             this.validator = new IdentifierValidator();
             // The table name is validated but not sanitized, and it is used unbracketed in the
@@ -221,7 +225,7 @@ namespace App.Catalog
 
             // A filter set with no filters is rejected here, so a table with zero columns is never
             // scripted.
-            if (filterSet.Filters.Count == 0)
+            if (filterSet.ViewColumns.Count == 0)
             {
                 throw new ApplicationException("EntityType " + filterSet.Name + " has no fields.");
             }
@@ -238,21 +242,21 @@ namespace App.Catalog
             string result = ResourceStrings.Get(38040) + this.tableName + ResourceStrings.Get(38113) +
                 this.tableName + ResourceStrings.Get(37919) + this.tableName + ResourceStrings.Get(37931);
             bool hasPrimaryKey = false;
-            for (int i = 0; i < this.filterSet.FilterFields.Count; i++)
+            for (int i = 0; i < this.filterSet.ViewFields.Count; i++)
             {
-                FieldRecord field = this.filterSet.FilterFields[i];
+                Field field = this.filterSet.ViewFields[i];
                 if (i > 0) result += ", ";
-                string type = converter.GetSqlType(field.CurrentLink);
+                string type = converter.GetSqlType(field.FieldDefinition);
                 // Only the first record-number field becomes the primary key. Later ones are plain
                 // columns of the same type.
-                if ((field.CurrentLink is RecordNumberField) && (!hasPrimaryKey))
+                if ((field.FieldDefinition is FieldDefinitionCalculated_RowId) && (!hasPrimaryKey))
                 {
-                    result = result + "[" + SafeSqlString(field.DisplayName) + "] " + type + "  PRIMARY KEY NONCLUSTERED";
+                    result = result + "[" + SafeSqlString(field.Name) + "] " + type + "  PRIMARY KEY NONCLUSTERED";
                     hasPrimaryKey = true;
                 }
                 else
                 {
-                    result = result + "[" + SafeSqlString(field.DisplayName) + "] " + type + " ";
+                    result = result + "[" + SafeSqlString(field.Name) + "] " + type + " ";
                 }
             }
             result += "); ";
@@ -266,15 +270,15 @@ namespace App.Catalog
         public string CreateInsertScript()
         {
             string result = "INSERT INTO " + this.tableName + " ( ";
-            for (int i = 0; i < this.filterSet.FilterFields.Count; i++)
+            for (int i = 0; i < this.filterSet.ViewFields.Count; i++)
             {
-                FieldRecord field = this.filterSet.FilterFields[i];
+                Field field = this.filterSet.ViewFields[i];
                 if (i > 0) result += ", ";
-                result = result + "[" + SafeSqlString(field.DisplayName) + "]";
+                result = result + "[" + SafeSqlString(field.Name) + "]";
             }
             result += ") VALUES ( ";
 
-            for (int i = 0; i < this.filterSet.FilterFields.Count; i++)
+            for (int i = 0; i < this.filterSet.ViewFields.Count; i++)
             {
                 if (i > 0) result += ", ";
                 // The index i must match the one used in AddParameters, or values land in the
@@ -289,14 +293,14 @@ namespace App.Catalog
         /// <summary>
         /// Copies the data of the given record entry into the given SqlCommand object.
         /// </summary>
-        public void AddParameters(RecordEntry entry, SqlCommand command)
+        public void AddParameters(Row entry, SqlCommand command)
         {
-            for (int i = 0; i < this.filterSet.FilterFields.Count; i++)
+            for (int i = 0; i < this.filterSet.ViewFields.Count; i++)
             {
-                FieldRecord field = this.filterSet.FilterFields[i];
+                Field field = this.filterSet.ViewFields[i];
                 // Each call adds one parameter per field, so a fresh SqlCommand is needed per row,
                 // or the names repeat.
-                object v = converter.ConvertValue(field.CurrentLink, entry.GetText(field.ItemId));
+                object v = converter.ConvertValue(field.FieldDefinition, entry.GetStoredValueLatest(field.Id));
                 command.Parameters.Add(new SqlParameter(ParameterName(i), v));
             }
         }

@@ -1,11 +1,8 @@
 #pragma warning disable 1635
 
 using System;
-using System.Windows;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using System.Windows.Interop;
-using System.Windows.Threading;
 using System.Collections.Generic;
 using System.IO;
 using System.Collections;
@@ -14,6 +11,7 @@ using Newtonsoft.Json;
 using System.Runtime;
 using System.Text;
 using System.Data.SqlClient;
+using App.Catalog;
 using CymeNex.Design.View;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
@@ -46,7 +44,7 @@ namespace Support
             List<ExportCommand> commands = new List<ExportCommand>();
             try
             {
-                foreach (CommandLine line in commandBatch.Commands)
+                foreach (ParsedCommand line in commandBatch.Commands)
                 {
                     // Command names are matched case-insensitively by upper-casing them. Any
                     // unrecognised name aborts the whole batch.
@@ -128,7 +126,7 @@ namespace Support
                     lineNumber++;
                     try
                     {
-                        CommandLine scriptLine = lineParser.ParseLine(readLine);
+                        ParsedCommand scriptLine = lineParser.ParseLine(readLine);
                         if (scriptLine != null) commandBatch.AddCommand(scriptLine);
                     }
                     catch (ApplicationException aex)
@@ -150,14 +148,14 @@ namespace Support
     /// </summary>
     internal class CommandBatch
     {
-        public IReadOnlyList<CommandLine> Commands { get { return commandsInOrder; } }
+        public IReadOnlyList<ParsedCommand> Commands { get { return commandsInOrder; } }
 
-        internal void AddCommand(CommandLine command)
+        internal void AddCommand(ParsedCommand command)
         {
             commandsInOrder.Add(command);
         }
 
-        private List<CommandLine> commandsInOrder = new List<CommandLine>();
+        private List<ParsedCommand> commandsInOrder = new List<ParsedCommand>();
     }
 
     internal class CommandLineParser
@@ -166,17 +164,17 @@ namespace Support
         /// Parses one line into a name followed by values. A line that is empty after trimming
         /// returns null.
         /// </summary>
-        public CommandLine ParseLine(string s)
+        public ParsedCommand ParseLine(string s)
         {
             s = s.Trim();
             int pointerInS = 0;
             string resultS;
             if (!nextWordExists(s, ref pointerInS, out resultS)) return null;
 
-            CommandLine scriptLine = new CommandLine(resultS);
+            ParsedCommand scriptLine = new ParsedCommand(resultS);
             while (nextWordExists(s, ref pointerInS, out resultS))
             {
-                scriptLine.AddValue(resultS);
+                scriptLine.AddArgument(resultS);
             }
 
             return scriptLine;
@@ -241,7 +239,7 @@ namespace Support
     /// </summary>
     internal abstract class ExportCommand
     {
-        public ExportCommand(DatabaseContext database, CommandLine command)
+        public ExportCommand(DatabaseContext database, ParsedCommand command)
         {
             Database = database;
             Command = command;
@@ -251,7 +249,7 @@ namespace Support
 
         protected DatabaseContext Database { get; private set; }
 
-        protected CommandLine Command { get; private set; }
+        protected ParsedCommand Command { get; private set; }
     }
 
     /// <summary>
@@ -277,23 +275,23 @@ namespace Support
         /// Checks the name and exactly four values: view id, server, database and target table. The
         /// view is located here, so that a bad script fails before anything runs.
         /// </summary>
-        public ExportToSqlCommand(DatabaseContext localDatabase, CommandLine line) : base(localDatabase, line)
+        public ExportToSqlCommand(DatabaseContext localDatabase, ParsedCommand line) : base(localDatabase, line)
         {
             _localDatabase = localDatabase;
             if (line.Name != StringTable.GetString(32475)) throw new ApplicationException(StringTable.GetString(32582));
-            if (line.Values.Count != 4) throw new ApplicationException(StringTable.GetString(32639));
+            if (line.Arguments.Count != 4) throw new ApplicationException(StringTable.GetString(32639));
 
             Guid viewId;
-            if (!Guid.TryParse(line.Values[0], out viewId)) throw new ApplicationException(StringTable.GetString(32720));
+            if (!Guid.TryParse(line.Arguments[0], out viewId)) throw new ApplicationException(StringTable.GetString(32720));
             ViewId = viewId;
 
-            ServerName = line.Values[1];
+            ServerName = line.Arguments[1];
             if (ServerName == "") throw new ApplicationException(StringTable.GetString(32748));
 
-            DatabaseName = line.Values[2];
+            DatabaseName = line.Arguments[2];
             if (DatabaseName == "") throw new ApplicationException(StringTable.GetString(32684));
 
-            TargetTableName = line.Values[3];
+            TargetTableName = line.Arguments[3];
             if (TargetTableName == "") throw new ApplicationException(StringTable.GetString(31851));
 
             //Get the table that holds the view
@@ -322,12 +320,12 @@ namespace Support
                 View exportView = _localDatabase.GetTable(TableId).AssociatedStorage.GetView(ViewId);
 
                 //CREATE THE TABLE
-                SqlExportScript sqlTable = new SqlExportScript(TargetTableName, exportView);
+                TableScriptBuilder sqlTable = new TableScriptBuilder(TargetTableName, exportView);
 
                 // Each checkifCancelled call shows a message and throws a ReportException if the
                 // user has cancelled.
                 checkifCancelled(displayMessageAndCheckIfCancelled, StringTable.GetString(31930) + TargetTableName + StringTable.GetString(32087));
-                using (SqlCommand sqlCommand = new SqlCommand(sqlTable.getSqlForCreate(), connection))
+                using (SqlCommand sqlCommand = new SqlCommand(sqlTable.CreateTableScript(), connection))
                 {
                     sqlCommand.ExecuteNonQuery();
                 }
@@ -336,7 +334,7 @@ namespace Support
                 //SET UP ALL THE DATA ROWS
                 checkifCancelled(displayMessageAndCheckIfCancelled, "");
                 // The fill SQL is built once and reused, with one parameterised command per row.
-                string sqlForTable = sqlTable.getSqlForFill();
+                string sqlForTable = sqlTable.CreateInsertScript();
                 checkifCancelled(displayMessageAndCheckIfCancelled, StringTable.GetString(32094) + exportView.Name + StringTable.GetString(32087));
                 int rowsProcessed = 0;
                 foreach (Row row in exportView.GetViewRows(new SortOptions(false), default(CancellationToken?)))
@@ -350,7 +348,7 @@ namespace Support
                             checkifCancelled(displayMessageAndCheckIfCancelled, String.Format(StringTable.GetString(32077), rowsProcessed, exportView.Rows.Count));
                         }
 
-                        sqlTable.setRowValues(row, sqlCommand);
+                        sqlTable.AddParameters(row, sqlCommand);
 
                         // Each row is inserted separately with no transaction. Rows inserted
                         // before a cancellation or failure remain in the target table.

@@ -29,19 +29,19 @@ namespace Support
 
     internal interface ILogWriter
     {
-        void WriteInfo(string message);
-        void WriteWarning(string message);
+        void WriteTitle(string message);
+        void WriteSubtitle(string message);
         /// <summary>
-        /// Takes a numeric level, alongside the fixed-level methods such as WriteInfo and
+        /// Takes a numeric level, alongside the fixed-level methods such as WriteTitle and
         /// WriteError.
         /// </summary>
-        void WriteEntry(int level, string message);
+        void WriteHeading(int level, string message);
         void WriteError(string message);
         void WriteDebug(string message);
         /// <summary>
         /// indent is a flag for the section text.
         /// </summary>
-        void WriteSection(string heading, string text, bool indent);
+        void WriteLink(string heading, string text, bool indent);
         void WriteLines(System.Collections.Generic.IEnumerable<string> lines);
         void Flush();
         void WriteList(System.Collections.Generic.IEnumerable<string> items);
@@ -134,12 +134,12 @@ namespace Support
 
     internal interface IViewDesigner
     {
-        void AddView(string name, System.Collections.Generic.IReadOnlyList<CymeNex.Design.View.ViewColumn> columns);
+        void BeginReport(string name, System.Collections.Generic.IReadOnlyList<CymeNex.Design.View.ViewColumn> columns);
         void RenameView(string oldName, string newName);
         void HideColumns(System.Collections.Generic.IReadOnlyList<string> columnNames);
-        void RemoveView(string name);
+        void WriteNote(string name);
         void ReorderColumns(System.Collections.Generic.IReadOnlyList<CymeNex.Design.View.ViewColumn> columns);
-        void SetColumnWidth(string columnName, int width);
+        void WriteGroupHeader(string columnName, int width);
         void SetColumnFilters(System.Collections.Generic.IReadOnlyList<CymeNex.Design.View.ViewColumn> columns, System.Collections.Generic.IReadOnlyList<string> filters);
         void ShowColumns(System.Collections.Generic.IReadOnlyList<string> columnNames);
         void SetGroupBy(System.Collections.Generic.IReadOnlyList<string> columnNames);
