@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Data;
 using System.Text;
-using System.Windows.Forms;
 
 
 namespace Support
