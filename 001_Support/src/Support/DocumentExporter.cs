@@ -23,7 +23,7 @@ namespace Support
         /// <summary>
         /// Write a textual representation of the entire database and return the storage root path.
         /// </summary>
-        public string ExportText()
+        public string PathToDocumentationFile()
         {
             // The writer is disposed before RootPath is read, so the text is flushed before the
             // path is handed back.
@@ -37,11 +37,11 @@ namespace Support
         /// <summary>
         /// Export the entire database and return the root path followed by the display name of a single table.
         /// </summary>
-        public string ExportTable(CymeNex.Database.Table table)
+        public string PathToDocumentationFile(CymeNex.Database.Table table)
         {
             // The whole database is exported even though one table is named; only the returned
             // string refers to that table.
-            return this.ExportText() + StringTable.GetString(14706) + this.documenter.GetTableDisplayName(table);
+            return this.PathToDocumentationFile() + StringTable.GetString(14706) + this.documenter.GetTableDisplayName(table);
         }
     }
 }
