@@ -1,4 +1,5 @@
 using System;
+using Support;
 
 
 
@@ -135,7 +136,7 @@ namespace App.Catalog
 
                 // we only provide limited help
                 if ( arg == c_constHELP_SHORT )
-                    throw new UnlicensedException( c_msgHELP );
+                    throw new ReportDisabledException( c_msgHELP );
 
                 if ( arg == c_constDATABASE_FILENAME ) {
                     // The next argument is taken as the value whatever it is, so "/OPEN /PORT"
@@ -164,21 +165,21 @@ namespace App.Catalog
                 }
 
                 // we get here commnad line is invalid
-                throw new UnlicensedException( arg + CommandLineArgs.c_msgINVALID_PARAMETER );
+                throw new ReportDisabledException( arg + CommandLineArgs.c_msgINVALID_PARAMETER );
             }
 
             // Checks run after the whole line is read, so switch order does not matter. Only the
             // first missing switch is reported.
             if ( this.mDatabaseFilename == null )
-                throw new UnlicensedException( "To use the kitBase 2 Sync Server the " + c_constDATABASE_FILENAME +
+                throw new ReportDisabledException( "To use the kitBase 2 Sync Server the " + c_constDATABASE_FILENAME +
                      c_msgMISSING_PARAMETER );
 
             if ( !this.mPortNumber.HasValue )
-                throw new UnlicensedException( "To use the kitBase 2 Sync Server the " + CommandLineArgs.c_constPORT +
+                throw new ReportDisabledException( "To use the kitBase 2 Sync Server the " + CommandLineArgs.c_constPORT +
                      c_msgMISSING_PARAMETER );
 
             if ( !this.mBroadcastPortNumber.HasValue )
-                throw new UnlicensedException( "To use the kitBase 2 Sync Server the " + CommandLineArgs.c_constBROADCAST_PORT +
+                throw new ReportDisabledException( "To use the kitBase 2 Sync Server the " + CommandLineArgs.c_constBROADCAST_PORT +
                      c_msgMISSING_PARAMETER );
         }
 
@@ -227,7 +228,7 @@ namespace App.Catalog
             int nextIndex = currentIndex + 1;
             // A switch in last position has no value to take.
             if ( nextIndex >= args.Length )
-                throw new UnlicensedException( args[currentIndex] + CommandLineArgs.c_msgSTRING_PARAMETER_EXPECTED );
+                throw new ReportDisabledException( args[currentIndex] + CommandLineArgs.c_msgSTRING_PARAMETER_EXPECTED );
 
             // get the parameter
             return args[nextIndex];
@@ -237,7 +238,7 @@ namespace App.Catalog
         /// Gets the integer parameter.
         /// </summary>
         /// <returns></returns>
-        /// <exception cref="UnlicensedException">
+        /// <exception cref="ReportDisabledException">
         ///   The parameter is missing or not an integer.
         /// </exception>
         private int GetIntegerParameter( string[] args, int currentIndex ) {
@@ -246,7 +247,7 @@ namespace App.Catalog
             // GetStringParameter, not the integer message. The switch is echoed as typed: "/port
             // abc" gives "/port must be followed by an integer parameter."
             if ( !int.TryParse( GetStringParameter( args, currentIndex ), out i ) )
-                throw new UnlicensedException( args[currentIndex] + CommandLineArgs.c_msgINTEGER_PARAMETER_EXPECTED );
+                throw new ReportDisabledException( args[currentIndex] + CommandLineArgs.c_msgINTEGER_PARAMETER_EXPECTED );
 
             return i;
         }

@@ -1,6 +1,7 @@
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Collections.Generic;
+using Support;
 
 namespace App.Catalog
 {
@@ -43,14 +44,14 @@ namespace App.Catalog
 
 		private void LogInterface(string title, NetworkInterface networkInterface, IList<string> addresses)
 		{
-			SessionLogger.Current.WriteLine(title);
-			SessionLogger.Current.WriteLine(ResourceStrings.Get(125236) + networkInterface.Name);
-			SessionLogger.Current.WriteLine(ResourceStrings.Get(125241) + networkInterface.Description);
-			SessionLogger.Current.WriteLine(ResourceStrings.Get(125271) + networkInterface.OperationalStatus.ToString());
-			SessionLogger.Current.WriteLine(ResourceStrings.Get(125294) + networkInterface.NetworkInterfaceType.ToString());
-			SessionLogger.Current.WriteLine(ResourceStrings.Get(125057) + networkInterface.SupportsMulticast.ToString());
-			SessionLogger.Current.WriteLine(ResourceStrings.Get(125080) + string.Join(ResourceStrings.Get(34402), addresses));
-			SessionLogger.Current.WriteBlankLine();
+			LogWriter.Current.WriteLine(title);
+			LogWriter.Current.WriteLine(ResourceStrings.Get(125236) + networkInterface.Name);
+			LogWriter.Current.WriteLine(ResourceStrings.Get(125241) + networkInterface.Description);
+			LogWriter.Current.WriteLine(ResourceStrings.Get(125271) + networkInterface.OperationalStatus.ToString());
+			LogWriter.Current.WriteLine(ResourceStrings.Get(125294) + networkInterface.NetworkInterfaceType.ToString());
+			LogWriter.Current.WriteLine(ResourceStrings.Get(125057) + networkInterface.SupportsMulticast.ToString());
+			LogWriter.Current.WriteLine(ResourceStrings.Get(125080) + string.Join(ResourceStrings.Get(34402), addresses));
+			LogWriter.Current.WriteBlankLine();
 		}
     }
 }

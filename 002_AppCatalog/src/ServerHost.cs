@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Microsoft.Owin.Hosting;
+using Support;
 
 namespace App.Catalog
 {
@@ -36,7 +37,7 @@ namespace App.Catalog
 			}
 		}
 
-		public void Start(string url, IDocumentIndex index, ILogSink log, string source)
+		public void Start(string url, IServerDatabaseRegistry index, ILogSink log, string source)
 		{
 			if (webApp != null)
 			{

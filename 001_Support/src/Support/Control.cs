@@ -118,9 +118,9 @@ namespace Support
         /// <summary>Returns all server databases that the user has access to. This might also fetch the server database list from the server.</summary>
         System.Collections.Generic.IList<CymeNex.Sync.Web.Server.IServerDatabase> Databases { get; }
         /// <summary>
-        /// Looks up one server database by its id; the return type is ef.
+        /// Looks up one server database by its id.
         /// </summary>
-        ef GetDatabase(System.Guid databaseId);
+        App.Catalog.DatabaseCache GetDatabase(System.Guid databaseId);
     }
 
     internal interface IImportHelper

@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Http.Headers;
 
 using App.Catalog;
+using Support;
 using CymeNex.Sync.Web.Models;
 
 namespace KitBase2SyncService.Controllers
@@ -45,7 +46,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -60,7 +61,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -80,7 +81,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -97,7 +98,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -112,7 +113,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -142,7 +143,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -174,7 +175,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -191,7 +192,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -206,7 +207,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -222,7 +223,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -239,7 +240,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -254,7 +255,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -270,7 +271,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -287,7 +288,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -302,7 +303,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -318,7 +319,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -330,12 +331,12 @@ namespace KitBase2SyncService.Controllers
 		{
 			try
 			{
-				string viewIdListXml = GuidListCodec.JoinGuids(RequestSyncSession.Database.GetViewIds(tableid));
+				string viewIdListXml = GuidListSerializer.Join(RequestSyncSession.Database.GetViewIds(tableid));
 				return GetStringResponse(viewIdListXml);
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -350,7 +351,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -365,7 +366,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -381,7 +382,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}

@@ -3,6 +3,7 @@ using System.Net.Http;
 using System.Web.Http;
 
 using App.Catalog;
+using Support;
 
 namespace KitBase2SyncService.Controllers
 {
@@ -14,12 +15,12 @@ namespace KitBase2SyncService.Controllers
 		{
 			try
 			{
-				Guid databaseId = ServerHost.Instance.Sessions.Databases[0].Id;
+				Guid databaseId = ServerHost.Instance.Sessions.Databases[0].DatabaseId;
 				return GetStringResponse(databaseId.ToString("N"));
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -34,7 +35,7 @@ namespace KitBase2SyncService.Controllers
 			}
 			catch (Exception e)
 			{
-				SessionLogger.Current.LogException(e);
+				LogWriter.Current.LogException(e);
 				throw;
 			}
 		}

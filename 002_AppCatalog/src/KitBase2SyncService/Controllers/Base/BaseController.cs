@@ -20,7 +20,7 @@ namespace KitBase2SyncService.Controllers.Base
 			}
 			catch(Exception e)
 			{
-				App.Catalog.SessionLogger.Current.LogException(e);
+				Support.LogWriter.Current.LogException(e);
 				throw;
 			}
 		}
@@ -52,7 +52,7 @@ namespace KitBase2SyncService.Controllers.Base
 				}
 				catch(Exception)
 				{
-					App.Catalog.SessionLogger.Current.Write("Request did not contain sync session id");
+					Support.LogWriter.Current.Write("Request did not contain sync session id");
                     throw new HttpResponseException(HttpStatusCode.BadRequest);
 
                 }
@@ -60,12 +60,12 @@ namespace KitBase2SyncService.Controllers.Base
 				{
 					if (result != Guid.Empty)
 					{
-						App.Catalog.SessionLogger.Current.Write("Request contained multiple sync session id's");
+						Support.LogWriter.Current.Write("Request contained multiple sync session id's");
                         throw new HttpResponseException(HttpStatusCode.BadRequest);
 					}
 					else if (!Guid.TryParse(item, out result))
 					{
-						App.Catalog.SessionLogger.Current.Write("Request contained non-GUID sync session id's");
+						Support.LogWriter.Current.Write("Request contained non-GUID sync session id's");
                         throw new HttpResponseException(HttpStatusCode.BadRequest);
 
                     }
