@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using App.Catalog;
+using Support;
 
 
 
@@ -13,7 +14,7 @@ namespace BriteVan
     {
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            // CommandLineArgs throws UnlicensedException for /HELP and for bad or missing
+            // CommandLineArgs throws ReportDisabledException for /HELP and for bad or missing
             // switches. Report shows its text in a message box, and the application then shuts
             // down.
             try
@@ -30,7 +31,7 @@ namespace BriteVan
             }
             catch (Exception X)
             {
-                ErrorReporter.Instance.Report(X);
+                ErrorHandler.Instance.HandleException(X);
             }
 
             // shutdown application

@@ -5,6 +5,7 @@ using System.Windows;
 using Microsoft.Win32;
 
 using App.Catalog;
+using Support;
 
  
 namespace BriteVan {
@@ -65,7 +66,7 @@ namespace BriteVan {
                 mBackgroundWorker.RunWorkerAsync();
             }
             catch ( Exception X ) {
-                ErrorReporter.Instance.Report( X );
+                ErrorHandler.Instance.HandleException( X );
             }
         }
 
@@ -136,11 +137,11 @@ namespace BriteVan {
         /// </summary>
         /// <param name="X">The X.</param>
         private void ExceptionHandler( Exception X ) {
-            // A ReportException is dropped silently here, unlike in ErrorReporter.Report, which
+            // A ReportException is dropped silently here, unlike in ErrorHandler.HandleException, which
             // shows it.
             if ( X is ReportException ) return;
 
-            ErrorReporter.Instance.Report( X );
+            ErrorHandler.Instance.HandleException( X );
         }
 
         /// <summary>
@@ -175,7 +176,7 @@ namespace BriteVan {
                 if (mBackgroundWorker != null) mBackgroundWorker.CancelAsync();
                 this.Close();
             } catch ( Exception X ) {
-                ErrorReporter.Instance.Report( X );
+                ErrorHandler.Instance.HandleException( X );
             }
         }
     }

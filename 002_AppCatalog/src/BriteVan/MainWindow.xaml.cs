@@ -11,6 +11,7 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 
 using App.Catalog;
+using Support;
 
 using System.Windows.Media;
 using System.Net.Sockets;
@@ -66,7 +67,7 @@ namespace BriteVan {
                 // add to the session log
                 var l = message.Split( new char[] { '\n' } );
                 foreach ( var i in l ) {
-                    SessionLogger.Current.WriteLine( i );
+                    LogWriter.Current.WriteLine( i );
                 }
             } );
         }
@@ -99,7 +100,7 @@ namespace BriteVan {
                 this.StartSyncServer( this.mPortNumber, this.mBroadcastPortNumber, this.mDatabaseFilename );
             }
             catch ( Exception X ) {
-                ErrorReporter.Instance.Report( X );
+                ErrorHandler.Instance.HandleException( X );
             }
         }
         
@@ -112,10 +113,10 @@ namespace BriteVan {
             try {
                 // The session log is written with AutoFlush, so the file opened here holds
                 // everything logged so far.
-                Process.Start("notepad.exe", SessionLogger.Current.LogFilePath);
+                Process.Start("notepad.exe", LogWriter.Current.LogFilePath);
             }
             catch ( Exception X ) {
-                ErrorReporter.Instance.Report( X );
+                ErrorHandler.Instance.HandleException( X );
             }
         }
 
@@ -130,7 +131,7 @@ namespace BriteVan {
                 this.Close();
             }
             catch ( Exception X ) {
-                ErrorReporter.Instance.Report( X );
+                ErrorHandler.Instance.HandleException( X );
             }
         }
 
@@ -168,7 +169,7 @@ namespace BriteVan {
                 }
             }
             catch ( Exception X ) {
-                ErrorReporter.Instance.Report( X );
+                ErrorHandler.Instance.HandleException( X );
             }
         }
 
@@ -183,7 +184,7 @@ namespace BriteVan {
                 this.StopSyncServer();
             }
             catch ( Exception X ) {
-                ErrorReporter.Instance.Report( X );
+                ErrorHandler.Instance.HandleException( X );
             }
         }
 
@@ -197,10 +198,10 @@ namespace BriteVan {
             
             // This escapes to the caller's catch, which shows it in a message box.
             if ( ServerHost.Instance.IsRunning ) {
-				throw new UnlicensedException( "Database is locked from previous action.  Cowardly refusing to attach sync server to database." );
+				throw new ReportDisabledException( "Database is locked from previous action.  Cowardly refusing to attach sync server to database." );
             }
 
-            string msg = "Connect to server at port #" + portNumber.ToString();
+            string url = "http://+:" + portNumber.ToString() + "/";
 
             try {
                 // configure the local firewall if required
@@ -217,7 +218,7 @@ namespace BriteVan {
                 request.OpenDatabase( databaseFilename );
 
                 // start the sync server
-                ServerHost.Instance.Start( msg, request, this, Utility.VersionHelper.VersionString );
+                ServerHost.Instance.Start( url, request, this, Utility.VersionHelper.VersionString );
             }
             catch ( TargetInvocationException X ) {
                 // The useful text is on the inner exception; an HttpListenerException there gets
@@ -230,14 +231,14 @@ namespace BriteVan {
                 
                 this.ShowFailure( exception );
 
-                ErrorReporter.Instance.LogException( X );
+                ErrorHandler.Instance.LogException( X );
                 // Returning here leaves the broadcaster unstarted, so mCtsTask stays null.
                 return;
             }
             catch ( Exception X ) {
                 this.ShowFailure( X.Message );
 
-                ErrorReporter.Instance.LogException( X );
+                ErrorHandler.Instance.LogException( X );
                 return;
             }
             
@@ -389,7 +390,7 @@ namespace BriteVan {
             catch ( Exception X ) {
                 // Any exception ends broadcasting for the rest of the session and is written only
                 // to the session log.
-                ErrorReporter.Instance.LogException( X );
+                ErrorHandler.Instance.LogException( X );
             }
         }
     }
