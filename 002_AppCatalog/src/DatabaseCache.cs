@@ -70,7 +70,7 @@ namespace App.Catalog
             {
                 using (FileStore store = OpenStore())
                 {
-                    return store.AttachmentExists(rowId, rowAttachmentId);
+                    return store.RowAttachmentExists(rowId, rowAttachmentId);
                 }
             }
         }
@@ -108,7 +108,7 @@ namespace App.Catalog
                 {
                     using (FileStore store = OpenStore())
                     {
-                        return store.HasSettings;
+                        return store.IsOpen;
                     }
                 }
             }
