@@ -129,7 +129,7 @@ namespace Support
         /// <summary>
         /// Looks up one server database by its id.
         /// </summary>
-        CymeNex.Sync.Web.Server.IServerDatabase GetDatabase(System.Guid databaseId);
+        App.Catalog.DatabaseCache GetDatabase(System.Guid databaseId);
     }
 
     internal interface IImportHelper
