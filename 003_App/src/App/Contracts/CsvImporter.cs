@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Text;
+using Support;
 
 namespace App.Contracts
 {
@@ -20,9 +21,9 @@ namespace App.Contracts
         }
 
         /// <summary>
-        /// Column 0 holds the record number from the reader and has an empty name. The remaining
-        /// columns are named A, B, and so on. For example, the line "x;y" becomes ["1","x","y"]
-        /// under the columns "", "A", "B".
+        /// Column 0 holds the record number from the reader under the row-number column name. The
+        /// remaining columns are named A, B, and so on. For example, the line "x;y" becomes
+        /// ["1","x","y"] under that name, "A", "B".
         /// </summary>
         public DataTable ReadTable(TextReader csvSource)
         {
@@ -50,7 +51,7 @@ namespace App.Contracts
             {
                 if (i == -1)
                 {
-                    aColumn.ColumnName = "";
+                    aColumn.ColumnName = StringTable.GetString(14708);
                 }
                 else
                 {
