@@ -81,4 +81,28 @@ namespace Support.Tests
             Assert.Equal(0, t.Columns.Count);
         }
     }
+
+    public class ContractsLicenseKeyTests
+    {
+        [Theory]
+        [InlineData("12345678901234567890123", 29451)]
+        [InlineData("1234567890123456789012345", 29451)]
+        [InlineData("12345678901234567890123G", 29658)]
+        public void MalformedKeyIsRefusedWithTheKeyInTheMessage(string key, int messageId)
+        {
+            var ex = Assert.Throws<ReportDisabledException>(() => new LicenseKey().DecodeKey(key));
+            Assert.Equal(StringTable.GetString(messageId) + key, ex.Message);
+        }
+
+        [Fact]
+        public void KeyDecodingToNoProductCodeMatchesNone()
+        {
+            var key = new LicenseKey();
+            // The two markers are taken out before the length is checked.
+            key.DecodeKey(Resources.GUID_TAG_06B46DA5 + "000000000000000000000000" + Resources.GUID_TAG_B66238C8);
+            Assert.False(key.MatchesPart("9D42BFA1"));
+            Assert.False(key.MatchesPart("56BF1AA8"));
+            Assert.False(key.MatchesPart("9B16A8FF"));
+        }
+    }
 }

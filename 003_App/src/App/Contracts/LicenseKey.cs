@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using Support;
+using UserException = Support.ReportDisabledException;
 
 namespace App.Contracts
 {
@@ -45,8 +47,8 @@ namespace App.Contracts
             tmp2 = text3;
             // Order matters. The second and third words are decrypted first, then the first word
             // with the already decrypted third word, so the third word passes through twice.
-            TeaBlockCipher.TeaDecryptBlock(tmp1, tmp2, out tmp1, out tmp2, key1, key2, key3, key4);
-            TeaBlockCipher.TeaDecryptBlock(tmp0, tmp2, out tmp0, out tmp2, key1, key2, key3, key4);
+            TeaCipher.DecryptBlock(tmp1, tmp2, out tmp1, out tmp2, key1, key2, key3, key4);
+            TeaCipher.DecryptBlock(tmp0, tmp2, out tmp0, out tmp2, key1, key2, key3, key4);
             text1 = tmp0;
             text2 = tmp1;
             text3 = tmp2;

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using Support;
+using ActivityLog = Support.LogWriter;
+using UserException = Support.ReportDisabledException;
 
 namespace App.Contracts
 {
-    internal class LicenseValidator : IActivatable
+    internal class LicenseValidator : IEditPermission
     {
         private static LicenseValidator mInstance;
 
@@ -31,7 +34,7 @@ namespace App.Contracts
             }
             catch (Exception ex)
             {
-                ActivityLog.Current.WriteException(ex);
+                ActivityLog.Current.LogException(ex);
             }
         }
 
@@ -76,7 +79,7 @@ namespace App.Contracts
         {
             get
             {
-                var node = CharRotator.RotateChars(AppConfiguration.Default.ActivationKeys);
+                var node = TextShifter.ShiftText(ApplicationOptions.Instance.DefaultDatabasePath);
                 var servers = node.Split(mServerSeparator, StringSplitOptions.RemoveEmptyEntries);
                 return servers;
             }
@@ -88,12 +91,12 @@ namespace App.Contracts
             // unchanged.
             Update(serverList, out errorText);
 
-            var everything = CharRotator.RotateChars(String.Join(new string(mServerSeparator), serverList));
-            AppConfiguration.Default.ActivationKeys = everything;
-            AppConfiguration.Default.Save();
+            var everything = TextShifter.ShiftText(String.Join(new string(mServerSeparator), serverList));
+            ApplicationOptions.Instance.DefaultDatabasePath = everything;
+            ApplicationOptions.Instance.Save();
         }
 
-        public bool IsValid
+        public bool CanEdit
         {
             get { return mIsValid; }
         }
