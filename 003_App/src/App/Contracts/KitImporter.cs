@@ -1,6 +1,31 @@
 namespace App.Contracts
 {
     using CymeNex.Database.FieldDefinitions;
+    using Support;
+    using BooleanConverter = CymeNex.Database.FieldDefinitions.FieldDefinition_CheckBox;
+    using CancelledException = Support.ReportException;
+    using CoreFieldIds = CymeNex.DatabaseTemplate.DatabaseTemplate_ScaleModel;
+    using DateTimeFieldType = CymeNex.Database.FieldDefinitions.FieldDefinition_Date;
+    using DecimalFieldType = CymeNex.Database.FieldDefinitions.FieldDefinition_Currency;
+    using FieldCollection = CymeNex.Design.Form.FormGroup;
+    using FieldType = CymeNex.Database.FieldDefinitions.FieldDefinition;
+    using GuidFormatter = CymeNex.Database.FieldDefinitions.FieldDefinition_Reference;
+    using ItemDraft = CymeNex.Design.View.View;
+    using KitDatabase = Support.DatabaseCreation;
+    using KitFieldIds = CymeNex.DatabaseTemplate.Base.DatabaseTemplate_Collection_Base;
+    using LocationFieldIds = Support.SampleDatabaseBuilder;
+    using LookupValue = CymeNex.Design.View.ViewGroupListItem;
+    using MigrationDatabase = Support.DatabaseContext;
+    using MigrationField = CymeNex.Database.Field;
+    using MigrationRecord = CymeNex.Database.Row;
+    using MigrationTable = CymeNex.Database.Table;
+    using PhotoAttachment = Support.FileAttachment;
+    using RecordField = CymeNex.Design.View.ViewColumn;
+    using SchemaEditor = CymeNex.Design.Form.Form;
+    using SingleFieldType = CymeNex.Database.FieldDefinitions.FieldDefinition_Float;
+    using TextFieldType = CymeNex.Database.FieldDefinitions.FieldDefinition_Text;
+    using UtcDateTimeFieldType = CymeNex.Database.FieldDefinitions.FieldDefinition_DateTime;
+    using ValueConverter = CymeNex.Database.FieldDefinitions.FieldDefinition_Integer;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -31,7 +56,7 @@ namespace App.Contracts
         {
             get
             {
-                return this.kitDatabase.epi;
+                return this.kitDatabase.DatabaseFolder;
             }
         }
 
@@ -39,11 +64,11 @@ namespace App.Contracts
         {
             get
             {
-                return this.kitDatabase.epj;
+                return this.kitDatabase.DatabaseFilePath;
             }
         }
 
-        public static string LocalStoreName
+        public static string FileFilterDescription
         {
             get
             {
@@ -51,7 +76,7 @@ namespace App.Contracts
             }
         }
 
-        public static string BackupStoreName
+        public static string FileFilterPattern
         {
             get
             {
@@ -63,7 +88,7 @@ namespace App.Contracts
         /// The separator is appended only when the folder path does not already end with it, so it
         /// is never doubled.
         /// </summary>
-        public static string PersonalFolderPath
+        public static string DefaultInitialDirectory
         {
             get
             {
@@ -76,19 +101,19 @@ namespace App.Contracts
             }
         }
 
-        public static string ConfigFilePath
+        public static string DefaultSourcePath
         {
             get
             {
-                return (PersonalFolderPath + StringTable.dhy(0x89e7));
+                return (DefaultInitialDirectory + StringTable.dhy(0x89e7));
             }
         }
 
-        public static string SharedStoreKey
+        public static string DefaultFolderLocation
         {
             get
             {
-                return KitDatabase.epg;
+                return KitDatabase.DefaultRootFolder;
             }
         }
 
@@ -110,7 +135,7 @@ namespace App.Contracts
                 CoreFieldIds streamLabels = new CoreFieldIds(false, true);
                 // The new database is disposed when ImportData returns or throws, including when
                 // the user cancels.
-                using (MigrationDatabase newUserKitBase = this.kitDatabase.cjw(streamLabels, null, 0, 0))
+                using (MigrationDatabase newUserKitBase = this.kitDatabase.CreateDocument(streamLabels, null, 0, 0))
                 {
                     this.ImportData(connection, this.databasePath, newUserKitBase, streamLabels, callback);
                 }
@@ -141,31 +166,31 @@ namespace App.Contracts
             // these importers. Each importer object keeps its mapping for that later use.
             this.ReportStep(StringTable.dhy(0x88b5), 0, 14, progress.callback);
             ReferenceImporter docYears = new ReferenceImporter();
-            docYears.ImportLinkedTable(oleDbCon, StringTable.dhy(0x88a4), StringTable.dhy(0x8895), StringTable.dhy(0x8885), newUserKitBase, KitFieldIds.chk, KitFieldIds.cjo, new ImporterBase.ProgressCallback(progress.CheckProgress1), StringTable.dhy(0x8b77), true);
+            docYears.ImportLinkedTable(oleDbCon, StringTable.dhy(0x88a4), StringTable.dhy(0x8895), StringTable.dhy(0x8885), newUserKitBase, KitFieldIds.TableId_AccessoryTypes, KitFieldIds.FieldId_AccessoryType_Description, new ImporterBase.ProgressCallback(progress.CheckProgress1), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8b69), 1, 14, progress.callback);
             ReferenceImporter locationScores = new ReferenceImporter();
-            locationScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8b5b), StringTable.dhy(0x8b4f), StringTable.dhy(0x8b21), newUserKitBase, CoreFieldIds.bzu, CoreFieldIds.cae, new ImporterBase.ProgressCallback(progress.CheckProgress2), StringTable.dhy(0x8b77), true);
+            locationScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8b5b), StringTable.dhy(0x8b4f), StringTable.dhy(0x8b21), newUserKitBase, CoreFieldIds.TableId_ProductManufacturers, CoreFieldIds.FieldId_ProductManufacturer_Description, new ImporterBase.ProgressCallback(progress.CheckProgress2), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8b28), 2, 14, progress.callback);
             ReferenceImporter condScores = new ReferenceImporter();
-            condScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8b12), StringTable.dhy(0x8b1e), StringTable.dhy(0x8b09), newUserKitBase, CoreFieldIds.bzv, CoreFieldIds.caf, new ImporterBase.ProgressCallback(progress.CheckProgress3), StringTable.dhy(0x8b77), true);
+            condScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8b12), StringTable.dhy(0x8b1e), StringTable.dhy(0x8b09), newUserKitBase, CoreFieldIds.TableId_ProductMedia, CoreFieldIds.FieldId_ProductMedia_Description, new ImporterBase.ProgressCallback(progress.CheckProgress3), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8bf6), 3, 14, progress.callback);
             ReferenceImporter originScores = new ReferenceImporter();
-            originScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8bff), StringTable.dhy(0x8bea), StringTable.dhy(0x8bd4), newUserKitBase, CoreFieldIds.bzw, CoreFieldIds.cag, new ImporterBase.ProgressCallback(progress.CheckProgress4), StringTable.dhy(0x8b77), true);
+            originScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8bff), StringTable.dhy(0x8bea), StringTable.dhy(0x8bd4), newUserKitBase, CoreFieldIds.TableId_KitTypes, CoreFieldIds.FieldId_KitType_Description, new ImporterBase.ProgressCallback(progress.CheckProgress4), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8bc2), 4, 14, progress.callback);
             ReferenceImporter retValScores = new ReferenceImporter();
-            retValScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8bcb), StringTable.dhy(0x8bb7), StringTable.dhy(0x8ba2), newUserKitBase, KitFieldIds.chg, KitFieldIds.cjc, new ImporterBase.ProgressCallback(progress.CheckProgress5), StringTable.dhy(0x8b77), true);
+            retValScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8bcb), StringTable.dhy(0x8bb7), StringTable.dhy(0x8ba2), newUserKitBase, KitFieldIds.TableId_Locations, KitFieldIds.FieldId_Location_Description, new ImporterBase.ProgressCallback(progress.CheckProgress5), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8baf), 5, 14, progress.callback);
             ReferenceImporter markValScores = new ReferenceImporter();
-            markValScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8b97), StringTable.dhy(0x8b82), StringTable.dhy(0x8b8b), newUserKitBase, CoreFieldIds.bzx, CoreFieldIds.cah, new ImporterBase.ProgressCallback(progress.CheckProgress6), StringTable.dhy(0x8b77), true);
+            markValScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8b97), StringTable.dhy(0x8b82), StringTable.dhy(0x8b8b), newUserKitBase, CoreFieldIds.TableId_Nations, CoreFieldIds.FieldId_Nation_Description, new ImporterBase.ProgressCallback(progress.CheckProgress6), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8a77), 6, 14, progress.callback);
             ReferenceImporter buildWithScores = new ReferenceImporter();
-            buildWithScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8a6a), StringTable.dhy(0x8a5f), StringTable.dhy(0x8a32), newUserKitBase, CoreFieldIds.bzy, CoreFieldIds.cai, new ImporterBase.ProgressCallback(progress.CheckProgress7), StringTable.dhy(0x8b77), true);
+            buildWithScores.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8a6a), StringTable.dhy(0x8a5f), StringTable.dhy(0x8a32), newUserKitBase, CoreFieldIds.TableId_RealManufacturers, CoreFieldIds.FieldId_RealManufacturer_Description, new ImporterBase.ProgressCallback(progress.CheckProgress7), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8a38), 7, 14, progress.callback);
             ReferenceImporter acquiredTypes = new ReferenceImporter();
-            acquiredTypes.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8a3e), StringTable.dhy(0x8a27), StringTable.dhy(0x8a2f), newUserKitBase, CoreFieldIds.bzz, CoreFieldIds.caj, new ImporterBase.ProgressCallback(progress.CheckProgress8), StringTable.dhy(0x8b77), true);
+            acquiredTypes.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8a3e), StringTable.dhy(0x8a27), StringTable.dhy(0x8a2f), newUserKitBase, CoreFieldIds.TableId_Scales, CoreFieldIds.FieldId_Scale_Description, new ImporterBase.ProgressCallback(progress.CheckProgress8), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8a19), 8, 14, progress.callback);
             ReferenceImporter linkedValues = new ReferenceImporter();
-            linkedValues.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8a00), StringTable.dhy(0x8a0a), StringTable.dhy(0x8af3), newUserKitBase, KitFieldIds.chj, KitFieldIds.cji, new ImporterBase.ProgressCallback(progress.CheckProgress9), StringTable.dhy(0x8b77), true);
+            linkedValues.ImportLinkedTable(oleDbCon, StringTable.dhy(0x8a00), StringTable.dhy(0x8a0a), StringTable.dhy(0x8af3), newUserKitBase, KitFieldIds.TableId_Traders, KitFieldIds.FieldId_Trader_Name, new ImporterBase.ProgressCallback(progress.CheckProgress9), StringTable.dhy(0x8b77), true);
             this.ReportStep(StringTable.dhy(0x8afe), 9, 14, progress.callback);
             TableImporter kitManufs = new TableImporter();
             kitManufs.Import(oleDbCon, newUserKitBase, new ImporterBase.ProgressCallback(progress.CheckProgress10), StringTable.dhy(0x8b77));
@@ -175,9 +200,9 @@ namespace App.Contracts
             ColumnMappingList attachmentTableInfos = new ColumnMappingList();
             DataTable fieldsToImport = DbHelper.ReadTable(oleDbCon, StringTable.dhy(0x8ad6));
             DataTable userFieldsTable = DbHelper.ReadSchema(oleDbCon, StringTable.dhy(0x8540));
-            MigrationTable importUserKit = newUserKitBase.bcj(CoreFieldIds.cao);
-            SchemaEditor componentsList = importUserKit.dyp.cmi();
-            FieldCollection mainSection = componentsList.awe(StringTable.dhy(0x8548));
+            MigrationTable importUserKit = newUserKitBase.GetTable(CoreFieldIds.TableId_KitsAndAccessories);
+            SchemaEditor componentsList = importUserKit.AssociatedStorage.LoadForm();
+            FieldCollection mainSection = componentsList.AddGroup(StringTable.dhy(0x8548));
             // Each row adds one field to the kit table and to the main section. The mapping keeps
             // the source column, the field number and the new field Guid for the kit pass and the
             // views.
@@ -192,17 +217,17 @@ namespace App.Contracts
                 // being edited and before any kit record exists.
                 TypeInfo propType = DbHelper.FindColumnType(userFieldsTable, attachTableName);
                 FieldType attachFd = ColumnMapping.CreateFormatter(propType);
-                MigrationField attachTable = importUserKit.bhh(attachFd, attachPropName, "");
-                attachmentTableInfos.Add(new ColumnMapping(fieldNumber, attachTableName, attachPropName, propType, attachTable.dwv));
-                mainSection.aza(attachTable.dwv);
+                MigrationField attachTable = importUserKit.AddField(attachFd, attachPropName, "");
+                attachmentTableInfos.Add(new ColumnMapping(fieldNumber, attachTableName, attachPropName, propType, attachTable.Id));
+                mainSection.AddField(attachTable.Id);
             }
             // The copy taken with cmi is handed back with cmj only after every user field has been
             // added.
-            importUserKit.dyp.cmj(componentsList);
+            importUserKit.AssociatedStorage.SaveForm(componentsList);
             GuidRegistry docIdMap = new GuidRegistry();
             this.ReportStep(StringTable.dhy(0x8507), 11, 14, progress.callback);
             string queryForIds = StringTable.dhy(0x85e9) + attachmentTableInfos.ColumnNames + StringTable.dhy(0x8631);
-            MigrationTable kitTable = newUserKitBase.bcj(CoreFieldIds.cao);
+            MigrationTable kitTable = newUserKitBase.GetTable(CoreFieldIds.TableId_KitsAndAccessories);
             DataTable idRanges = DbHelper.ReadTable(oleDbCon, queryForIds);
             int idCounter = 0;
             // This pass only creates an empty record per kit and pairs each source kit number with
@@ -212,8 +237,8 @@ namespace App.Contracts
             foreach (DataRow idRow in idRanges.Rows)
             {
                 int kitrecno = (int) idRow[StringTable.dhy(0x863f)];
-                MigrationRecord doc = kitTable.bhk(Guid.NewGuid());
-                docIdMap.AddMapping(kitrecno, doc.dyl);
+                MigrationRecord doc = kitTable.GetOrAddRow(Guid.NewGuid());
+                docIdMap.AddMapping(kitrecno, doc.Id);
                 idCounter++;
                 if (this.ReportSubProgress(idCounter, idRanges.Rows.Count, progress.callback))
                 {
@@ -230,58 +255,58 @@ namespace App.Contracts
             foreach (DataRow kitRow in kitRows.Rows)
             {
                 int kitrecno = (int) kitRow[StringTable.dhy(0x863f)];
-                MigrationRecord doc = kitTable.bih(docIdMap.GetGuid(kitrecno));
-                this.SetIntegerValue(doc, CoreFieldIds.cap, kitRow[StringTable.dhy(0x863f)]);
-                this.SetLookupValue(doc, CoreFieldIds.car, originScores, kitRow[StringTable.dhy(0x8bea)]);
-                this.SetLookupValue(doc, CoreFieldIds.cas, markValScores, kitRow[StringTable.dhy(0x8b82)]);
-                this.SetLookupValue(doc, CoreFieldIds.cat, buildWithScores, kitRow[StringTable.dhy(0x8a5f)]);
-                this.SetTextValue(doc, CoreFieldIds.cau, kitRow[StringTable.dhy(0x860b)]);
-                this.SetTextValue(doc, CoreFieldIds.cav, kitRow[StringTable.dhy(0x86f2)]);
-                this.SetLookupValue(doc, CoreFieldIds.caw, locationScores, kitRow[StringTable.dhy(0x8b4f)]);
-                this.SetTextValue(doc, CoreFieldIds.cax, kitRow[StringTable.dhy(0x86f7)]);
-                this.SetLookupValue(doc, CoreFieldIds.caz, acquiredTypes, kitRow[StringTable.dhy(0x8a27)]);
+                MigrationRecord doc = kitTable.GetTableRow(docIdMap.GetGuid(kitrecno));
+                this.SetIntegerValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_LegacyRecNo, kitRow[StringTable.dhy(0x863f)]);
+                this.SetLookupValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_KitType, originScores, kitRow[StringTable.dhy(0x8bea)]);
+                this.SetLookupValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_Nation, markValScores, kitRow[StringTable.dhy(0x8b82)]);
+                this.SetLookupValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_RealManufacturer, buildWithScores, kitRow[StringTable.dhy(0x8a5f)]);
+                this.SetTextValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_TypeNo, kitRow[StringTable.dhy(0x860b)]);
+                this.SetTextValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_Name, kitRow[StringTable.dhy(0x86f2)]);
+                this.SetLookupValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_ProductManufacturer, locationScores, kitRow[StringTable.dhy(0x8b4f)]);
+                this.SetTextValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_ProductNo, kitRow[StringTable.dhy(0x86f7)]);
+                this.SetLookupValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_Scale, acquiredTypes, kitRow[StringTable.dhy(0x8a27)]);
                 // When this column holds a value, the kit is linked to another kit through
                 // docIdMap and chl gets the fixed value cjp. Only otherwise are chl and chn taken
                 // from the row, so a linked kit never receives the row's own chl or chn values.
                 if (kitRow[StringTable.dhy(0x86fd)] != DBNull.Value)
                 {
-                    this.SetLookupValue(doc, KitFieldIds.cho, docIdMap, kitRow[StringTable.dhy(0x86fd)]);
-                    doc.bgk(kitTable.bhy(KitFieldIds.chl), DateTime.UtcNow, GuidFormatter.bqc(KitFieldIds.cjp));
+                    this.SetLookupValue(doc, KitFieldIds.FieldId_CollectionItems_WithCollectionItemId, docIdMap, kitRow[StringTable.dhy(0x86fd)]);
+                    doc.AddValueUpdate(kitTable.GetTableField(KitFieldIds.FieldId_CollectionItems_Location), DateTime.UtcNow, GuidFormatter.ReferencedTableRowIdToStoredValue(KitFieldIds.RowId_Location_WithCollectionItem));
                 }
                 else
                 {
-                    this.SetLookupValue(doc, KitFieldIds.chl, retValScores, kitRow[StringTable.dhy(0x8bb7)]);
-                    this.SetIntegerValue(doc, KitFieldIds.chn, kitRow[StringTable.dhy(0x86ed)]);
+                    this.SetLookupValue(doc, KitFieldIds.FieldId_CollectionItems_Location, retValScores, kitRow[StringTable.dhy(0x8bb7)]);
+                    this.SetIntegerValue(doc, KitFieldIds.FieldId_CollectionItems_LocationNumber, kitRow[StringTable.dhy(0x86ed)]);
                 }
-                this.SetBooleanValue(doc, KitFieldIds.cit, kitRow[StringTable.dhy(0x86dc)]);
-                this.SetTextValue(doc, CoreFieldIds.cba, this.NormalizeLineBreaks(kitRow[StringTable.dhy(0x86c2)]));
-                this.SetTextValue(doc, CoreFieldIds.cbb, this.NormalizeLineBreaks(kitRow[StringTable.dhy(0x86b1)]));
-                this.SetTextValue(doc, CoreFieldIds.cbc, this.NormalizeLineBreaks(kitRow[StringTable.dhy(0x86a0)]));
-                this.SetLookupValue(doc, KitFieldIds.chp, traders, kitRow[StringTable.dhy(0x86ae)]);
-                this.SetLookupValue(doc, CoreFieldIds.cay, condScores, kitRow[StringTable.dhy(0x8b1e)]);
-                this.SetDateValue(doc, KitFieldIds.ciu, kitRow[StringTable.dhy(0x8697)]);
-                this.SetDateValue(doc, KitFieldIds.chv, kitRow[StringTable.dhy(0x8684)]);
-                this.SetCurrencyValue(doc, KitFieldIds.chw, kitRow[StringTable.dhy(0x8172)]);
-                this.SetCurrencyValue(doc, KitFieldIds.chx, kitRow[StringTable.dhy(0x8166)]);
-                this.SetLookupValue(doc, KitFieldIds.chy, kitManufs, kitRow[StringTable.dhy(0x8159)]);
-                this.SetDateValue(doc, KitFieldIds.cia, kitRow[StringTable.dhy(0x814b)]);
-                this.SetLookupValue(doc, KitFieldIds.cib, linkedValues, kitRow[StringTable.dhy(0x8138)]);
-                this.SetCurrencyValue(doc, KitFieldIds.cic, kitRow[StringTable.dhy(0x812d)]);
-                this.SetCurrencyValue(doc, KitFieldIds.cid, kitRow[StringTable.dhy(0x8118)]);
-                this.SetDateValue(doc, KitFieldIds.cie, kitRow[StringTable.dhy(0x81f0)]);
-                this.SetLookupValue(doc, KitFieldIds.cif, linkedValues, kitRow[StringTable.dhy(0x81fd)]);
-                this.SetCurrencyValue(doc, KitFieldIds.cig, kitRow[StringTable.dhy(0x81d0)]);
-                this.SetCurrencyValue(doc, KitFieldIds.cih, kitRow[StringTable.dhy(0x81df)]);
-                this.SetLookupValue(doc, KitFieldIds.cir, docYears, kitRow[StringTable.dhy(0x8895)]);
-                this.SetDateValue(doc, KitFieldIds.cis, kitRow[StringTable.dhy(0x81b4)]);
-                this.SetUtcDateTimeValue(doc, CoreFieldIds.caq, kitRow[StringTable.dhy(0x81a0)]);
+                this.SetBooleanValue(doc, KitFieldIds.FieldId_CollectionItems_Built, kitRow[StringTable.dhy(0x86dc)]);
+                this.SetTextValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_AccessoryNotes, this.NormalizeLineBreaks(kitRow[StringTable.dhy(0x86c2)]));
+                this.SetTextValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_ReferenceNotes, this.NormalizeLineBreaks(kitRow[StringTable.dhy(0x86b1)]));
+                this.SetTextValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_PaintReferenceNotes, this.NormalizeLineBreaks(kitRow[StringTable.dhy(0x86a0)]));
+                this.SetLookupValue(doc, KitFieldIds.FieldId_CollectionItems_Status, traders, kitRow[StringTable.dhy(0x86ae)]);
+                this.SetLookupValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_ProductMedia, condScores, kitRow[StringTable.dhy(0x8b1e)]);
+                this.SetDateValue(doc, KitFieldIds.FieldId_CollectionItems_DateFinished, kitRow[StringTable.dhy(0x8697)]);
+                this.SetDateValue(doc, KitFieldIds.FieldId_CollectionItems_DateProductIssued, kitRow[StringTable.dhy(0x8684)]);
+                this.SetCurrencyValue(doc, KitFieldIds.FieldId_CollectionItems_OriginalRetailValue, kitRow[StringTable.dhy(0x8172)]);
+                this.SetCurrencyValue(doc, KitFieldIds.FieldId_CollectionItems_CurrentMarketValue, kitRow[StringTable.dhy(0x8166)]);
+                this.SetLookupValue(doc, KitFieldIds.FieldId_CollectionItems_AcquisitionType, kitManufs, kitRow[StringTable.dhy(0x8159)]);
+                this.SetDateValue(doc, KitFieldIds.FieldId_CollectionItems_DateAcquired, kitRow[StringTable.dhy(0x814b)]);
+                this.SetLookupValue(doc, KitFieldIds.FieldId_CollectionItems_AcquiredFromTrader, linkedValues, kitRow[StringTable.dhy(0x8138)]);
+                this.SetCurrencyValue(doc, KitFieldIds.FieldId_CollectionItems_AmountPaid, kitRow[StringTable.dhy(0x812d)]);
+                this.SetCurrencyValue(doc, KitFieldIds.FieldId_CollectionItems_ShippingPaidAcquisition, kitRow[StringTable.dhy(0x8118)]);
+                this.SetDateValue(doc, KitFieldIds.FieldId_CollectionItems_DisposedDate, kitRow[StringTable.dhy(0x81f0)]);
+                this.SetLookupValue(doc, KitFieldIds.FieldId_CollectionItems_DisposedToTrader, linkedValues, kitRow[StringTable.dhy(0x81fd)]);
+                this.SetCurrencyValue(doc, KitFieldIds.FieldId_CollectionItems_AmountReceived, kitRow[StringTable.dhy(0x81d0)]);
+                this.SetCurrencyValue(doc, KitFieldIds.FieldId_CollectionItems_ShippingPaidDisposal, kitRow[StringTable.dhy(0x81df)]);
+                this.SetLookupValue(doc, KitFieldIds.FieldId_CollectionItems_AccessoryType, docYears, kitRow[StringTable.dhy(0x8895)]);
+                this.SetDateValue(doc, KitFieldIds.FieldId_CollectionItems_DateStarted, kitRow[StringTable.dhy(0x81b4)]);
+                this.SetUtcDateTimeValue(doc, CoreFieldIds.FieldId_KitsAndAccessories_ImportStarted, kitRow[StringTable.dhy(0x81a0)]);
                 // Every user field receives a value, and an empty string when the source is
                 // DBNull.
                 foreach (ColumnMapping attachInfo in attachmentTableInfos.Columns)
                 {
                     object attachmentValue = kitRow[attachInfo.ColumnName];
                     string importString = attachInfo.FormatValue(attachmentValue);
-                    doc.bgk(kitTable.bhy(attachInfo.ColumnGuid), DateTime.UtcNow, importString);
+                    doc.AddValueUpdate(kitTable.GetTableField(attachInfo.ColumnGuid), DateTime.UtcNow, importString);
                 }
                 counter++;
                 if (this.ReportSubProgress(counter, kitRows.Rows.Count, progress.callback))
@@ -291,15 +316,15 @@ namespace App.Contracts
             }
             // If the kit table's dyt differs from the source row count, the import aborts with
             // both numbers in the message.
-            if (kitRows.Rows.Count != kitTable.dyt)
+            if (kitRows.Rows.Count != kitTable.TableRowCount)
             {
                 string[] messageParts = new string[6];
                 messageParts[0] = StringTable.dhy(0x8960).ToString();
-                messageParts[1] = kitTable.dyw;
+                messageParts[1] = kitTable.Name;
                 messageParts[2] = StringTable.dhy(0x894d).ToString();
                 messageParts[3] = kitRows.Rows.Count.ToString();
                 messageParts[4] = StringTable.dhy(0x893f).ToString();
-                messageParts[5] = kitTable.dyt.ToString();
+                messageParts[5] = kitTable.TableRowCount.ToString();
                 throw new ApplicationException(string.Concat(messageParts));
             }
             this.ReportStep(StringTable.dhy(0x81ae), 13, 14, progress.callback);
@@ -319,7 +344,7 @@ namespace App.Contracts
                         {
                             PhotoAttachment attachFile = new PhotoAttachment(filename);
                             Guid docId = docIdMap.GetGuid(kitrecno);
-                            kitTable.bih(docId).bgm(attachFile);
+                            kitTable.GetTableRow(docId).AddAttachment(attachFile);
                         }
                     }
                 }
@@ -337,7 +362,7 @@ namespace App.Contracts
                 importAttachmentTables.Register(attachmentInfo.ColumnIndex, attachmentInfo.ColumnGuid);
             }
             DataTable attachmentTables = DbHelper.ReadTable(oleDbCon, StringTable.dhy(0x805b));
-            MigrationTable viewTable = newUserKitBase.bcj(CoreFieldIds.cao);
+            MigrationTable viewTable = newUserKitBase.GetTable(CoreFieldIds.TableId_KitsAndAccessories);
             foreach (DataRow attachmentRow in attachmentTables.Rows)
             {
                 int fileId = (int) attachmentRow[StringTable.dhy(0x8015)];
@@ -346,13 +371,13 @@ namespace App.Contracts
                 bool isUniversal = (bool) attachmentRow[StringTable.dhy(0x800e)];
                 DataTable attachmentRange = DbHelper.ReadTable(oleDbCon, StringTable.dhy(0x80f8) + fileId.ToString() + StringTable.dhy(0x80a2));
                 ItemDraft attachTable = new ItemDraft(viewTable);
-                attachTable.dqy = attachmentTableName;
+                attachTable.Name = attachmentTableName;
                 // The view is tied to a trader through field chp, with the value taken from
                 // traders, which RunVerification filled in step 10. That step must run before this
                 // loop.
                 string importString = traders.GetGuidString(traderId);
-                attachTable.dre = KitFieldIds.chp;
-                attachTable.drf = importString;
+                attachTable.ViewGroupFieldId = KitFieldIds.FieldId_CollectionItems_Status;
+                attachTable.ViewGroupStoredValue = importString;
                 foreach (DataRow range in attachmentRange.Rows)
                 {
                     int fieldNumber = (int) range[StringTable.dhy(0x8536)];
@@ -362,21 +387,21 @@ namespace App.Contracts
                     // view without error.
                     if (kitTableId.HasValue)
                     {
-                        MigrationField table = viewTable.bhy(kitTableId.Value);
-                        attachTable.aoo(new RecordField(table, isForKit));
+                        MigrationField table = viewTable.GetTableField(kitTableId.Value);
+                        attachTable.AddColumn(new RecordField(table, isForKit));
                     }
                 }
-                viewTable.dyp.cme(attachTable);
+                viewTable.AssociatedStorage.WriteView(attachTable);
                 if (isUniversal)
                 {
-                    viewTable.dyp.clw(attachTable.drg.drv, attachTable.dqw);
+                    viewTable.AssociatedStorage.SetIdByName(attachTable.ViewGroup.Identifier, attachTable.Id);
                 }
             }
-            LookupValue attachmentComponent = new LookupValue(viewTable.bhy(KitFieldIds.chp), GuidFormatter.bqc(LocationFieldIds.cfj));
-            viewTable.dyp.enh = attachmentComponent.drv;
-            streamLabels.cjv(newUserKitBase);
+            LookupValue attachmentComponent = new LookupValue(viewTable.GetTableField(KitFieldIds.FieldId_CollectionItems_Status), GuidFormatter.ReferencedTableRowIdToStoredValue(LocationFieldIds.SecondRowId));
+            viewTable.AssociatedStorage.Group = attachmentComponent.Identifier;
+            streamLabels.AddSpecialRows(newUserKitBase);
             this.ReportStep(StringTable.dhy(0x808b), 14, 14, progress.callback);
-            newUserKitBase.dwm.emy = false;
+            newUserKitBase.Settings.HandleImageOrientation = false;
         }
 
         /// <summary>
@@ -387,13 +412,13 @@ namespace App.Contracts
         {
             if (docYearValue != DBNull.Value)
             {
-                doc.bgk(doc.dyi.bhy(attachName), DateTime.UtcNow, docYears.GetGuidString((int) docYearValue));
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(attachName), DateTime.UtcNow, docYears.GetGuidString((int) docYearValue));
             }
         }
 
         private void SetGuidValue(MigrationRecord doc, Guid fieldDef, Guid enumValue)
         {
-            doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, GuidFormatter.bqc(enumValue));
+            doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, GuidFormatter.ReferencedTableRowIdToStoredValue(enumValue));
         }
 
         /// <summary>
@@ -405,7 +430,7 @@ namespace App.Contracts
             if (memoValue != DBNull.Value)
             {
                 string theMemo = (string) memoValue;
-                doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, theMemo);
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, theMemo);
             }
         }
 
@@ -414,7 +439,7 @@ namespace App.Contracts
             if (boolValue != DBNull.Value)
             {
                 bool theBool = (bool) boolValue;
-                doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, BooleanConverter.bqs(theBool));
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, BooleanConverter.StoredValueFromBool(theBool));
             }
         }
 
@@ -426,7 +451,7 @@ namespace App.Contracts
             if (dateValue != DBNull.Value)
             {
                 DateTime theDate = (DateTime) dateValue;
-                doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, DateTimeFieldType.bor(theDate));
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, DateTimeFieldType.FormatDate(theDate));
             }
         }
 
@@ -441,7 +466,7 @@ namespace App.Contracts
             {
                 DateTime theDatetime = (DateTime) datetimeValue;
                 theDatetime = theDatetime.ToUniversalTime();
-                doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, UtcDateTimeFieldType.boy(theDatetime));
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, UtcDateTimeFieldType.FormatDateTime(theDatetime));
             }
         }
 
@@ -454,10 +479,10 @@ namespace App.Contracts
             {
                 string upNumbers;
                 string loNumbers;
-                string num = DecimalFieldType.bok((decimal) currencyValue);
-                string urToLr = this.currencyType.bjz(num);
-                this.currencyType.bkd(urToLr, out upNumbers, out loNumbers);
-                doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, upNumbers);
+                string num = DecimalFieldType.FormatDecimal((decimal) currencyValue);
+                string urToLr = this.currencyType.FormatChecked(num);
+                this.currencyType.TryConvertToStorageSafely(urToLr, out upNumbers, out loNumbers);
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, upNumbers);
             }
         }
 
@@ -466,7 +491,7 @@ namespace App.Contracts
             if (intValue != DBNull.Value)
             {
                 int theInt = (int) intValue;
-                doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, ValueConverter.bpm(theInt));
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, ValueConverter.IntegerToStoredValue(theInt));
             }
         }
 
@@ -475,7 +500,7 @@ namespace App.Contracts
             if (singleValue != DBNull.Value)
             {
                 float theNum = (float) singleValue;
-                doc.bgk(doc.dyi.bhy(fieldDef), DateTime.UtcNow, SingleFieldType.bpf(theNum));
+                doc.AddValueUpdate(doc.ParentTable.GetTableField(fieldDef), DateTime.UtcNow, SingleFieldType.FormatFloat(theNum));
             }
         }
 
@@ -574,9 +599,9 @@ namespace App.Contracts
                 return this.mappings[oldId];
             }
 
-            public string GetGuidText(int docId)
+            public string GetGuidString(int docId)
             {
-                return GuidFormatter.bqc(this.mappings[docId]);
+                return GuidFormatter.ReferencedTableRowIdToStoredValue(this.mappings[docId]);
             }
 
             private Dictionary<int, Guid> mappings = new Dictionary<int, Guid>();
@@ -662,25 +687,25 @@ namespace App.Contracts
             {
                 throw new ApplicationException(StringTable.dhy(0x8e54).ToString());
             }
-            MigrationTable userComp = newUserKitBase.bcj(LocationFieldIds.cfa);
-            MigrationField compLoc = userComp.bhy(LocationFieldIds.cfb);
+            MigrationTable userComp = newUserKitBase.GetTable(LocationFieldIds.MainTableId);
+            MigrationField compLoc = userComp.GetTableField(LocationFieldIds.FieldId_Description);
             string tradersInfo = StringTable.dhy(0x8379).ToString();
             DataTable tradersTable = DbHelper.ReadTable(oleDbCon, tradersInfo);
-            MigrationField compNames = userComp.bhh(new ValueConverter(), StringTable.dhy(0x8eec), StringTable.dhy(0x8ed7));
-            compNames.bdg(true);
+            MigrationField compNames = userComp.AddField(new ValueConverter(), StringTable.dhy(0x8eec), StringTable.dhy(0x8ed7));
+            compNames.AddDeletedFlagUpdate(true);
             int counter = 0;
             foreach (DataRow row in tradersTable.Rows)
             {
                 int traderID = (int) row[StringTable.dhy(0x86ae)];
                 string traderName = (string) row[StringTable.dhy(0x83dd)];
                 int storedNumber = (int) row[StringTable.dhy(0x83c8)];
-                string diagString = StringTable.dhy(0x8e97) + userComp.dyw + StringTable.dhy(0x8e9f) + traderID.ToString() + StringTable.dhy(0x8e8d);
+                string diagString = StringTable.dhy(0x8e97) + userComp.Name + StringTable.dhy(0x8e9f) + traderID.ToString() + StringTable.dhy(0x8e8d);
                 // Trader records are looked up by name in the target table rather than created
                 // here. The count check after the loop then requires that table to hold exactly as
                 // many records as the source has traders.
-                MigrationRecord doc = this.FindRow(userComp, compLoc.dwv, traderName);
-                doc.bgk(compNames, DateTime.UtcNow, ValueConverter.bpm(traderID));
-                string numInDatabase = doc.Values[LocationFieldIds.cfc].DisplayValueLatest;
+                MigrationRecord doc = this.FindRow(userComp, compLoc.Id, traderName);
+                doc.AddValueUpdate(compNames, DateTime.UtcNow, ValueConverter.IntegerToStoredValue(traderID));
+                string numInDatabase = doc.Values[LocationFieldIds.NumberFieldId].DisplayValueLatest;
                 if (storedNumber.ToString() != numInDatabase)
                 {
                     throw new ApplicationException(diagString + StringTable.dhy(0x83b2) + storedNumber.ToString() + StringTable.dhy(0x839b) + numInDatabase);
@@ -692,21 +717,21 @@ namespace App.Contracts
                 {
                     throw new ApplicationException(diagString + StringTable.dhy(0x8270) + traderID.ToString() + StringTable.dhy(0x839b) + numInDatabase);
                 }
-                this.VerifyStoredValue(row[StringTable.dhy(0x8231)], doc, LocationFieldIds.cfd, diagString);
-                this.VerifyStoredValue(row[StringTable.dhy(0x8228)], doc, LocationFieldIds.cfe, diagString);
-                this.VerifyStoredValue(row[StringTable.dhy(0x821c)], doc, LocationFieldIds.cff, diagString);
-                this.VerifyStoredValue(row[StringTable.dhy(0x82f0)], doc, LocationFieldIds.cfg, diagString);
-                this.VerifyStoredValue(row[StringTable.dhy(0x82e8)], doc, LocationFieldIds.cfh, diagString);
-                this.AddMapping(traderID, doc.dyl);
+                this.VerifyStoredValue(row[StringTable.dhy(0x8231)], doc, LocationFieldIds.FlagAFieldId, diagString);
+                this.VerifyStoredValue(row[StringTable.dhy(0x8228)], doc, LocationFieldIds.FlagBFieldId, diagString);
+                this.VerifyStoredValue(row[StringTable.dhy(0x821c)], doc, LocationFieldIds.FlagCFieldId, diagString);
+                this.VerifyStoredValue(row[StringTable.dhy(0x82f0)], doc, LocationFieldIds.FlagDFieldId, diagString);
+                this.VerifyStoredValue(row[StringTable.dhy(0x82e8)], doc, LocationFieldIds.FlagEFieldId, diagString);
+                this.AddMapping(traderID, doc.Id);
                 counter++;
                 if (callback(counter, tradersTable.Rows.Count))
                 {
                     throw new CancelledException(importCancelledMessage);
                 }
             }
-            if (tradersTable.Rows.Count != userComp.dyt)
+            if (tradersTable.Rows.Count != userComp.TableRowCount)
             {
-                throw new ApplicationException(StringTable.dhy(0x8960) + userComp.dyw + StringTable.dhy(0x894d) + tradersTable.Rows.Count.ToString() + StringTable.dhy(0x893f) + userComp.dyt.ToString());
+                throw new ApplicationException(StringTable.dhy(0x8960) + userComp.Name + StringTable.dhy(0x894d) + tradersTable.Rows.Count.ToString() + StringTable.dhy(0x893f) + userComp.TableRowCount.ToString());
             }
         }
     }
@@ -719,34 +744,34 @@ namespace App.Contracts
     {
         public void ImportLinkedTable(OleDbConnection oleDbCon, string whereClause, string idField, string valueField, MigrationDatabase newUserKitBase, Guid componentId, Guid saveTo, ProgressCallback callback, string importCancelledMessage, bool hasLookup = true)
         {
-            MigrationTable userComp = newUserKitBase.bcj(componentId);
-            MigrationField compLoc = userComp.bhy(saveTo);
+            MigrationTable userComp = newUserKitBase.GetTable(componentId);
+            MigrationField compLoc = userComp.GetTableField(saveTo);
             if (this.HasMappings)
             {
-                throw new ApplicationException(StringTable.dhy(0x82d9).ToString() + userComp.dyw + StringTable.dhy(0x82a5));
+                throw new ApplicationException(StringTable.dhy(0x82d9).ToString() + userComp.Name + StringTable.dhy(0x82a5));
             }
             // The target table must start with dyt equal to zero; any other value aborts before
             // the source is read.
-            if (userComp.dyt != 0)
+            if (userComp.TableRowCount != 0)
             {
-                throw new ApplicationException(StringTable.dhy(0x82a8).ToString() + userComp.dyw + StringTable.dhy(0x8297));
+                throw new ApplicationException(StringTable.dhy(0x82a8).ToString() + userComp.Name + StringTable.dhy(0x8297));
             }
             string theQuery = StringTable.dhy(0x9d70).ToString() + idField + StringTable.dhy(0x9d78) + valueField + StringTable.dhy(0x9d7b) + whereClause;
             DataTable theTable = DbHelper.ReadTable(oleDbCon, theQuery);
-            MigrationField numCompLoc = userComp.bhh(new ValueConverter(), StringTable.dhy(0x8eec), StringTable.dhy(0x8ed7));
+            MigrationField numCompLoc = userComp.AddField(new ValueConverter(), StringTable.dhy(0x8eec), StringTable.dhy(0x8ed7));
             // Every call from KitImporter passes true.
             if (hasLookup)
             {
-                numCompLoc.bdg(true);
+                numCompLoc.AddDeletedFlagUpdate(true);
             }
             else
             {
-                SchemaEditor newCompsList = userComp.dyp.cmi();
-                newCompsList.awe(StringTable.dhy(0x9d62)).azb(numCompLoc.dwv, 3, false, false);
-                userComp.dyp.cmj(newCompsList);
-                ItemDraft propComp = userComp.dyp.cmb(userComp.dyp.clz(StringTable.dhy(0x9d6e))[0].dry);
-                propComp.aoo(new RecordField(numCompLoc, true));
-                userComp.dyp.cmd(propComp);
+                SchemaEditor newCompsList = userComp.AssociatedStorage.LoadForm();
+                newCompsList.AddGroup(StringTable.dhy(0x9d62)).AddField(numCompLoc.Id, 3, false, false);
+                userComp.AssociatedStorage.SaveForm(newCompsList);
+                ItemDraft propComp = userComp.AssociatedStorage.LoadView(userComp.AssociatedStorage.GetViewsInGroup(StringTable.dhy(0x9d6e))[0].ViewId);
+                propComp.AddColumn(new RecordField(numCompLoc, true));
+                userComp.AssociatedStorage.SaveView(propComp);
             }
             int counter = 0;
             foreach (DataRow row in theTable.Rows)
@@ -755,19 +780,19 @@ namespace App.Contracts
                 // text column must be filled in every source row.
                 int docNum = (int) row[idField];
                 string docText = (string) row[valueField];
-                MigrationRecord doc = userComp.bhk(Guid.NewGuid());
-                doc.bgk(numCompLoc, DateTime.UtcNow, ValueConverter.bpm(docNum));
-                doc.bgk(compLoc, DateTime.UtcNow, docText);
-                this.AddMapping(docNum, doc.dyl);
+                MigrationRecord doc = userComp.GetOrAddRow(Guid.NewGuid());
+                doc.AddValueUpdate(numCompLoc, DateTime.UtcNow, ValueConverter.IntegerToStoredValue(docNum));
+                doc.AddValueUpdate(compLoc, DateTime.UtcNow, docText);
+                this.AddMapping(docNum, doc.Id);
                 counter++;
                 if (callback(counter, theTable.Rows.Count))
                 {
                     throw new CancelledException(importCancelledMessage);
                 }
             }
-            if (theTable.Rows.Count != userComp.dyt)
+            if (theTable.Rows.Count != userComp.TableRowCount)
             {
-                throw new ApplicationException(StringTable.dhy(0x8960) + userComp.dyw + StringTable.dhy(0x894d) + theTable.Rows.Count.ToString() + StringTable.dhy(0x893f) + userComp.dyt.ToString());
+                throw new ApplicationException(StringTable.dhy(0x8960) + userComp.Name + StringTable.dhy(0x894d) + theTable.Rows.Count.ToString() + StringTable.dhy(0x893f) + userComp.TableRowCount.ToString());
             }
             // One more callback after the count check gives the caller a last chance to cancel.
             // Counter is now one past the row count, so 5 rows end with the call (6, 5).
@@ -788,43 +813,43 @@ namespace App.Contracts
             this.map = new Dictionary<int, Guid>();
             // Numbers 1 to 38 (0x26) are fixed, and 16 has no entry, so TryGetGuid returns null
             // for it.
-            this.map.Add(1, CoreFieldIds.cbe);
-            this.map.Add(2, KitFieldIds.chp);
-            this.map.Add(3, CoreFieldIds.cap);
-            this.map.Add(4, CoreFieldIds.cas);
-            this.map.Add(5, CoreFieldIds.cat);
-            this.map.Add(6, CoreFieldIds.cau);
-            this.map.Add(7, CoreFieldIds.cav);
-            this.map.Add(8, CoreFieldIds.caw);
-            this.map.Add(9, CoreFieldIds.cax);
-            this.map.Add(10, CoreFieldIds.cay);
-            this.map.Add(11, CoreFieldIds.caz);
-            this.map.Add(12, KitFieldIds.chl);
-            this.map.Add(13, KitFieldIds.chn);
-            this.map.Add(14, KitFieldIds.cit);
-            this.map.Add(15, KitFieldIds.ciu);
-            this.map.Add(0x11, CoreFieldIds.cbf);
-            this.map.Add(0x12, CoreFieldIds.cbg);
-            this.map.Add(0x13, CoreFieldIds.cbh);
-            this.map.Add(20, KitFieldIds.chv);
-            this.map.Add(0x15, KitFieldIds.chw);
-            this.map.Add(0x16, KitFieldIds.chx);
-            this.map.Add(0x17, KitFieldIds.chy);
-            this.map.Add(0x18, KitFieldIds.cia);
-            this.map.Add(0x19, KitFieldIds.cib);
-            this.map.Add(0x1a, KitFieldIds.cic);
-            this.map.Add(0x1b, KitFieldIds.cid);
-            this.map.Add(0x1c, KitFieldIds.cil);
-            this.map.Add(0x1d, KitFieldIds.cie);
-            this.map.Add(30, KitFieldIds.cif);
-            this.map.Add(0x1f, KitFieldIds.cig);
-            this.map.Add(0x20, KitFieldIds.cih);
-            this.map.Add(0x21, KitFieldIds.cim);
-            this.map.Add(0x22, KitFieldIds.cir);
-            this.map.Add(0x23, KitFieldIds.cho);
-            this.map.Add(0x24, KitFieldIds.cis);
-            this.map.Add(0x25, CoreFieldIds.caq);
-            this.map.Add(0x26, KitFieldIds.cik);
+            this.map.Add(1, CoreFieldIds.FieldId_KitsAndAccessories_KitTypeAccessorySuffix);
+            this.map.Add(2, KitFieldIds.FieldId_CollectionItems_Status);
+            this.map.Add(3, CoreFieldIds.FieldId_KitsAndAccessories_LegacyRecNo);
+            this.map.Add(4, CoreFieldIds.FieldId_KitsAndAccessories_Nation);
+            this.map.Add(5, CoreFieldIds.FieldId_KitsAndAccessories_RealManufacturer);
+            this.map.Add(6, CoreFieldIds.FieldId_KitsAndAccessories_TypeNo);
+            this.map.Add(7, CoreFieldIds.FieldId_KitsAndAccessories_Name);
+            this.map.Add(8, CoreFieldIds.FieldId_KitsAndAccessories_ProductManufacturer);
+            this.map.Add(9, CoreFieldIds.FieldId_KitsAndAccessories_ProductNo);
+            this.map.Add(10, CoreFieldIds.FieldId_KitsAndAccessories_ProductMedia);
+            this.map.Add(11, CoreFieldIds.FieldId_KitsAndAccessories_Scale);
+            this.map.Add(12, KitFieldIds.FieldId_CollectionItems_Location);
+            this.map.Add(13, KitFieldIds.FieldId_CollectionItems_LocationNumber);
+            this.map.Add(14, KitFieldIds.FieldId_CollectionItems_Built);
+            this.map.Add(15, KitFieldIds.FieldId_CollectionItems_DateFinished);
+            this.map.Add(0x11, CoreFieldIds.FieldId_KitsAndAccessories_AccessoryNotesFlag);
+            this.map.Add(0x12, CoreFieldIds.FieldId_KitsAndAccessories_ReferenceNotesFlag);
+            this.map.Add(0x13, CoreFieldIds.FieldId_KitsAndAccessories_PaintReferenceNotesFlag);
+            this.map.Add(20, KitFieldIds.FieldId_CollectionItems_DateProductIssued);
+            this.map.Add(0x15, KitFieldIds.FieldId_CollectionItems_OriginalRetailValue);
+            this.map.Add(0x16, KitFieldIds.FieldId_CollectionItems_CurrentMarketValue);
+            this.map.Add(0x17, KitFieldIds.FieldId_CollectionItems_AcquisitionType);
+            this.map.Add(0x18, KitFieldIds.FieldId_CollectionItems_DateAcquired);
+            this.map.Add(0x19, KitFieldIds.FieldId_CollectionItems_AcquiredFromTrader);
+            this.map.Add(0x1a, KitFieldIds.FieldId_CollectionItems_AmountPaid);
+            this.map.Add(0x1b, KitFieldIds.FieldId_CollectionItems_ShippingPaidAcquisition);
+            this.map.Add(0x1c, KitFieldIds.FieldId_CollectionItems_TotalPaid);
+            this.map.Add(0x1d, KitFieldIds.FieldId_CollectionItems_DisposedDate);
+            this.map.Add(30, KitFieldIds.FieldId_CollectionItems_DisposedToTrader);
+            this.map.Add(0x1f, KitFieldIds.FieldId_CollectionItems_AmountReceived);
+            this.map.Add(0x20, KitFieldIds.FieldId_CollectionItems_ShippingPaidDisposal);
+            this.map.Add(0x21, KitFieldIds.FieldId_CollectionItems_NetReceived);
+            this.map.Add(0x22, KitFieldIds.FieldId_CollectionItems_AccessoryType);
+            this.map.Add(0x23, KitFieldIds.FieldId_CollectionItems_WithCollectionItemId);
+            this.map.Add(0x24, KitFieldIds.FieldId_CollectionItems_DateStarted);
+            this.map.Add(0x25, CoreFieldIds.FieldId_KitsAndAccessories_ImportStarted);
+            this.map.Add(0x26, KitFieldIds.FieldId_CollectionItems_YearIssued);
         }
 
         /// <summary>
@@ -1013,19 +1038,19 @@ namespace App.Contracts
                 }
                 if (this.columnType == typeof(int))
                 {
-                    return this.integerType.__n61a23fd1089f683c00b6f4b9(new Nullable<int>((int) theValue));
+                    return this.integerType.FormatInteger(new Nullable<int>((int) theValue));
                 }
                 if (this.columnType == typeof(decimal))
                 {
-                    return this.decimalType.__nbb951a866d9b4ec4e9b24c7b(new Nullable<decimal>((decimal) theValue));
+                    return this.decimalType.FormatDecimal(new Nullable<decimal>((decimal) theValue));
                 }
                 if (this.columnType == typeof(bool))
                 {
-                    return this.booleanType.__ne155a18cf2f389af6a594623((bool) theValue);
+                    return this.booleanType.FormatBoolean((bool) theValue);
                 }
                 if (this.columnType == typeof(DateTime))
                 {
-                    return this.dateType.__n41f1205f05fa29770b205afe(new Nullable<DateTime>((DateTime) theValue));
+                    return this.dateType.FormatDateTime(new Nullable<DateTime>((DateTime) theValue));
                 }
             }
             else

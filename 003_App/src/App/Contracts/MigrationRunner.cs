@@ -4,6 +4,16 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.OleDb;
 using System.Linq;
+using Support;
+using BooleanConverter = CymeNex.Database.FieldDefinitions.FieldDefinition_CheckBox;
+using CancelledException = Support.ReportException;
+using GuidFormatter = CymeNex.Database.FieldDefinitions.FieldDefinition_Reference;
+using MigrationDatabase = Support.DatabaseContext;
+using MigrationField = CymeNex.Database.Field;
+using MigrationRecord = CymeNex.Database.Row;
+using MigrationSchema = Support.SampleTableBuilder;
+using MigrationTable = CymeNex.Database.Table;
+using ValueConverter = CymeNex.Database.FieldDefinitions.FieldDefinition_Integer;
 
 namespace App.Contracts
 {
@@ -24,7 +34,7 @@ namespace App.Contracts
         /// </summary>
         public string GetGuidString(int oldKey)
         {
-            return GuidFormatter.NormalizeGuidAsString(_KeyDictionary[oldKey]);
+            return GuidFormatter.ReferencedTableRowIdToStoredValue(_KeyDictionary[oldKey]);
         }
         protected bool HasMappings
         {
@@ -45,7 +55,7 @@ namespace App.Contracts
         /// </summary>
         protected MigrationRecord FindRow(MigrationTable table, Guid fieldKey, string callerDisplayValue)
         {
-            foreach (MigrationRecord record in table.Records)
+            foreach (MigrationRecord record in table.TableRows)
             {
                 if (record.Values[fieldKey].DisplayValueLatest == callerDisplayValue)
                 {
@@ -58,10 +68,10 @@ namespace App.Contracts
         {
             // The old value must be a boxed bool; DBNull or any other type throws
             // InvalidCastException here.
-            string newCalculatedValueAsString = BooleanConverter.GetStoredFromDisplay((bool)oldValue);
+            string newCalculatedValueAsString = BooleanConverter.StoredValueFromBool((bool)oldValue);
             if (newRecord.Values[newFieldKey].StoredValueLatest != newCalculatedValueAsString)
             {
-                throw new ApplicationException(headerInfo + " is " + newRecord.Table.FindField(newFieldKey).Name);
+                throw new ApplicationException(headerInfo + " is " + newRecord.ParentTable.GetTableField(newFieldKey).Name);
             }
         }
     }
@@ -76,17 +86,17 @@ namespace App.Contracts
             {
                 throw new ApplicationException("This Report has already been migrated. An internal error has occurred.");
             }
-            MigrationTable table = database.GetTable(MigrationSchema.ReportTableKey);
-            MigrationField descriptionField = table.FindField(MigrationSchema.ReportDescriptionKey);
+            MigrationTable table = database.GetTable(MigrationSchema.SampleTableId);
+            MigrationField descriptionField = table.GetTableField(MigrationSchema.NameFieldId);
             // The return value is discarded. The call is kept for its lookup of the field, which
             // VerifyStoredValue relies on later.
-            table.FindField(MigrationSchema.BookInReportKey);
+            table.GetTableField(MigrationSchema.ActiveFieldId);
             string sqlString = @"SELECT * FROM [" + MigrationSourceDef.TableBooksInMigrationReport.TableName + "]";
             DataTable dataTable = DbHelper.ReadTable(sourceConnection, sqlString);
             // The source id is kept on each new record in an extra field named after the source
             // table.
             MigrationField sourceIdField = table.AddField(new ValueConverter(), MigrationSourceDef.TableBooksInMigrationReport.TableName, "");
-            sourceIdField.Cache(true);
+            sourceIdField.AddDeletedFlagUpdate(true);
 
             int rowNum = 0;
             foreach (DataRow row in dataTable.Rows)
@@ -94,11 +104,11 @@ namespace App.Contracts
                 int id = (int)row[MigrationSourceDef.TableBooksInMigrationReport.FieldId.Name];
                 string displayValueToFind = (string)row[MigrationSourceDef.TableBooksInMigrationReport.FieldReportDescription.Name];
                 string newTableBooksSummary = @"Items: " + table.Name + @", Row.Id=" + id.ToString() + @",";
-                MigrationRecord foundRecord = FindRow(table, descriptionField.Key, displayValueToFind);
-                foundRecord.SetValue(sourceIdField, DateTime.UtcNow, ValueConverter.ToStored(id));
-                VerifyStoredValue(row[MigrationSourceDef.TableBooksInMigrationReport.FieldBookInReport.Name], foundRecord, MigrationSchema.BookInReportKey, newTableBooksSummary);
+                MigrationRecord foundRecord = FindRow(table, descriptionField.Id, displayValueToFind);
+                foundRecord.AddValueUpdate(sourceIdField, DateTime.UtcNow, ValueConverter.IntegerToStoredValue(id));
+                VerifyStoredValue(row[MigrationSourceDef.TableBooksInMigrationReport.FieldBookInReport.Name], foundRecord, MigrationSchema.ActiveFieldId, newTableBooksSummary);
 
-                base.AddMapping(id, foundRecord.Key);
+                base.AddMapping(id, foundRecord.Id);
                 rowNum++;
 
                 // Cancellation is checked only after a row is fully processed and mapped, so a
@@ -110,9 +120,9 @@ namespace App.Contracts
             }
             // A row count mismatch means some existing records had no source row. This is caught
             // only after every row matched, because a missing match throws earlier.
-            if (dataTable.Rows.Count != table.Count)
+            if (dataTable.Rows.Count != table.TableRowCount)
             {
-                throw new ApplicationException("Number of Books in " + table.Name + " was expected to be " + dataTable.Rows.Count.ToString() + ", but is " + table.Count.ToString());
+                throw new ApplicationException("Number of Books in " + table.Name + " was expected to be " + dataTable.Rows.Count.ToString() + ", but is " + table.TableRowCount.ToString());
             }
         }
     }

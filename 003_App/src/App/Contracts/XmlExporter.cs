@@ -1,3 +1,9 @@
+using Support;
+using IRecordSource = Support.IImportHelper;
+using MigrationTable = CymeNex.Database.Table;
+using RecordExporter = Support.ImportHelpWriter;
+using XmlRecordWriter = Support.XmlRowWriter;
+
 namespace App.Contracts
 {
     internal class XmlExporter
@@ -12,22 +18,22 @@ namespace App.Contracts
 
         public void Export(MigrationTable db)
         {
-            ExportToFile(db, ExportSettings.Instance);
+            ExportToFile(db, Support.TableImporter.ImportProvider);
         }
 
         internal void ExportToFile(MigrationTable aKitbase, IRecordSource settings)
         {
-            var fileName = CymeNex.Common.Resources.DATABASE_FILE_PREFIX + aKitbase.DatabaseId.ToString("D") + CymeNex.Common.Resources.ZIP_FILE_NAME_SUFFIX;
+            var fileName = StringTable.GetString(29569) + aKitbase.Id.ToString("D") + StringTable.GetString(29621);
             // ExportPath is set before writing, so it is available even if the export throws.
-            ExportPath = FileSystem.GetApplicationDataSubdirectory(TEMPORARY_DIRECTORY_NAME) + fileName;
+            ExportPath = AppContext.Instance.LogStorage.GetFolderPath(TEMPORARY_DIRECTORY_NAME) + fileName;
 
-            using (var streamWriter = FileSystem.CreateVacantTextFile(TEMPORARY_DIRECTORY_NAME, fileName))
+            using (var streamWriter = AppContext.Instance.LogStorage.CreateStreamWriter(TEMPORARY_DIRECTORY_NAME, fileName))
             {
-                using (var xmlWriter = XmlRecordWriter.Create(streamWriter))
+                using (var xmlWriter = XmlRecordWriter.CreateXmlWriter(streamWriter))
                 {
                     XmlRecordWriter xmlWrapper = new XmlRecordWriter(xmlWriter);
                     var database = new RecordExporter();
-                    database.WriteDatabaseToXml(aKitbase, settings, xmlWrapper);
+                    database.WriteImportHelp(aKitbase, settings, xmlWrapper);
                     // Flushed before closing so that buffered XML reaches the file writer.
                     xmlWriter.Flush();
                     xmlWriter.Close();
