@@ -6,6 +6,8 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
+using ActivityLog = Support.LogWriter;
+using UserException = Support.ReportDisabledException;
 
 namespace KitBaseMigrationToolWindows
 {

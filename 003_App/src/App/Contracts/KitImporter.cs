@@ -688,7 +688,7 @@ namespace App.Contracts
                 throw new ApplicationException(StringTable.dhy(0x8e54).ToString());
             }
             MigrationTable userComp = newUserKitBase.GetTable(LocationFieldIds.MainTableId);
-            MigrationField compLoc = userComp.GetTableField(LocationFieldIds.FieldId_Description);
+            MigrationField compLoc = userComp.GetTableField(LocationFieldIds.AutoNumberFieldId);
             string tradersInfo = StringTable.dhy(0x8379).ToString();
             DataTable tradersTable = DbHelper.ReadTable(oleDbCon, tradersInfo);
             MigrationField compNames = userComp.AddField(new ValueConverter(), StringTable.dhy(0x8eec), StringTable.dhy(0x8ed7));

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
+using ActivityLog = Support.LogWriter;
+using CancelledException = Support.ReportException;
+using UserException = Support.ReportDisabledException;
 
 namespace App.Contracts
 {
@@ -55,22 +58,22 @@ namespace App.Contracts
         /// </summary>
         public void LogException(Exception ex)
         {
-            ActivityLog.Current.Log("MessageOrigin: " + ex.Message);
-            ActivityLog.Current.Log("Stack dump:");
-            ActivityLog.Current.Log(ex.StackTrace);
+            ActivityLog.Current.WriteLine("MessageOrigin: " + ex.Message);
+            ActivityLog.Current.WriteLine("Stack dump:");
+            ActivityLog.Current.WriteLine(ex.StackTrace);
             // Flushing after each exception block keeps what was already written even if a later
             // write fails.
-            ActivityLog.Current.Flush();
+            ActivityLog.Current.FlushLog("");
 
             Exception ex2 = ex.InnerException;
             string semiColons = "";
             while (ex2 != null)
             {
                 semiColons += ";";
-                ActivityLog.Current.Log(semiColons + "InnerException.Message: " + ex2.Message);
-                ActivityLog.Current.Log(semiColons + "Stack dump:");
-                ActivityLog.Current.Log(semiColons + ex2.StackTrace);
-                ActivityLog.Current.Flush();
+                ActivityLog.Current.WriteLine(semiColons + "InnerException.Message: " + ex2.Message);
+                ActivityLog.Current.WriteLine(semiColons + "Stack dump:");
+                ActivityLog.Current.WriteLine(semiColons + ex2.StackTrace);
+                ActivityLog.Current.FlushLog("");
                 ex2 = ex2.InnerException;
             }
         }
