@@ -20,7 +20,7 @@ namespace Support
             Table table = context.GetOrAddTable(tableId);
             table.AddNameUpdate(tableName);
             Field nameField;
-            // The group is configured before it is passed back to CreateGroup, so the layout is
+            // The group is configured before it is passed back to SetSyncContext, so the layout is
             // set when it is added.
             ViewSettings uiGroup = table.AssociatedStorage.Storage.GetSyncContext();
             uiGroup.Layout = groupLayout;

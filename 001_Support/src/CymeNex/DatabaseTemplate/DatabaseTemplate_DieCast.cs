@@ -160,8 +160,8 @@ namespace CymeNex.DatabaseTemplate
             itemsTable.AddNameUpdate("Die-cast");
             itemsTable.AssociatedStorage.IsActive = true;
 
-            // Storage items are created with AddNewItem and only take part once they are passed
-            // back to AddExistingItem, after their properties are set.
+            // Storage items are created with GetSyncContext and only take part once they are passed
+            // back to SetSyncContext, after their properties are set.
             var t = itemsTable.AssociatedStorage.Storage.GetSyncContext();
             t.Layout = "Producers";
             itemsTable.AssociatedStorage.Storage.SetSyncContext(t);
@@ -194,7 +194,7 @@ namespace CymeNex.DatabaseTemplate
             AddStandardDatabaseComponents(itemsTable, "Image", new string[] { "Image type", "No image file found" });
 
             // This hidden, locked storage item holds three fixed producer names; it is set up
-            // fully before AddExistingItem is called, the same way as the layout item above.
+            // fully before SetSyncContext is called, the same way as the layout item above.
             var pm = itemsTable.AssociatedStorage.Storage.GetSyncContext();
             pm.IsHidden = true;
             pm.FieldNames = new string[] { "Producer 1", "Producer 2", "Producer 3" };

@@ -86,7 +86,7 @@ namespace CymeNex.DatabaseTemplate.Base
         public static readonly System.Guid FieldId_CollectionItems_Built = new System.Guid("12ab94ec-f50e-11e5-a1f9-6b2048e37f9a");
         public static readonly System.Guid FieldId_CollectionItems_DateFinished = new System.Guid("15519034-f6ef-11e5-a2a5-07f563b4c260");
 
-        public static readonly System.Guid FieldId_Status_Description = SampleDatabaseBuilder.FieldId_Description;
+        public static readonly System.Guid FieldId_Status_Description = SampleDatabaseBuilder.AutoNumberFieldId;
         public static readonly System.Guid FieldId_Status_SortOrder = SampleDatabaseBuilder.NumberFieldId;
         /// <summary>
         /// The five status flags map in order to the builder's flags A to E. The status lookups
@@ -173,7 +173,7 @@ namespace CymeNex.DatabaseTemplate.Base
             // The table name is added through an update rather than assigned directly.
             tableTraders.AddNameUpdate(KitBase.Resources.DatabaseTemplateString_Table_Traders__Plural);
             // The associated data is read, changed and written back in that order. Without the
-            // final SetAssociatedData, the icon set on Layout would not be stored.
+            // final SetSyncContext, the icon set on Layout would not be stored.
             ViewSettings tableTradersAssociatedData = tableTraders.AssociatedStorage.Storage.GetSyncContext();
             tableTradersAssociatedData.Layout = KitBase.Resources.DatabaseTemplateString_Table_Traders__IconResourceName;
             tableTraders.AssociatedStorage.Storage.SetSyncContext(tableTradersAssociatedData);
