@@ -70,7 +70,7 @@ namespace App.Catalog
             {
                 using (FileStore store = OpenStore())
                 {
-                    return store.RowAttachmentExists(rowId, rowAttachmentId);
+                    return store.AttachmentExists(rowId, rowAttachmentId);
                 }
             }
         }
