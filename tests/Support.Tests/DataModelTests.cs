@@ -285,10 +285,16 @@ namespace Support.Tests
             Field name = InMemory.NewField(parts, new FieldDefinition_Text(), "Name");
             Field sum = InMemory.NewField(parts, new FieldDefinitionCalculated_FloatAdd(a, b), "Sum");
             Field wrong = InMemory.NewField(parts, new FieldDefinitionCalculated_FloatAdd(a, name), "Wrong");
-            Field year = InMemory.NewField(parts, new YearOfDateCalculated(InMemory.NewField(parts, new FieldDefinition_Date(), "Made")), "Year");
+            Field made = InMemory.NewField(parts, new FieldDefinition_Date(), "Made");
+            Field year = InMemory.NewField(parts, new YearOfDateCalculated(made), "Year");
+            Field later = InMemory.NewField(parts, new CalculatedDateAddHours(name, a), "Later");
+            Field total = InMemory.NewField(parts, new FieldDefinitionCalculated_CurrencyAdd(InMemory.NewField(parts, new FieldDefinition_Currency(), "Price"), name), "Total");
             Row row = InMemory.NewRow(parts, (a, "1.5"), (b, "2"), (name, "x"));
 
+            // A source of the wrong kind gives a message as the value.
             Assert.StartsWith(StringTable.GetString(60455), row.Values[wrong.Id].StoredValueLatest);
+            Assert.Equal(StringTable.GetString(35207) + "Name" + StringTable.GetString(35259), row.Values[later.Id].StoredValueLatest);
+            Assert.StartsWith(StringTable.GetString(60455), row.Values[total.Id].StoredValueLatest);
             Assert.Equal("", row.Values[year.Id].StoredValueLatest);
             // Stored numbers are read with the culture named by string 3052, which is not held.
             Assert.Throws<CultureNotFoundException>(() => row.Values[sum.Id].StoredValueLatest);
@@ -330,7 +336,7 @@ namespace Support.Tests
             Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
             Field sheet = InMemory.NewField(table, new FieldDefinition_Text(), "Sheet");
             Row target = InMemory.NewRow(table, (name, "Blue Car"), (sheet, "A-12"));
-            Row near = InMemory.NewRow(table, (name, "bluecar"), (sheet, "A12"));
+            Row near = InMemory.NewRow(table, (name, "bluecar"), (sheet, "x1"));
             Row part = InMemory.NewRow(table, (name, "car"), (sheet, "b7"));
             Row other = InMemory.NewRow(table, (name, "tank"), (sheet, "c9"));
 
