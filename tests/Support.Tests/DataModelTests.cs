@@ -79,6 +79,18 @@ namespace Support.Tests
                 Assert.Equal(item.Id, registry.CreateDefault(item.Id).FieldDefinitionTypeId);
             }
             Assert.Throws<ApplicationException>(() => registry.CreateDefault(Guid.NewGuid()));
+
+            // A table takes a field of every stored type; a blank value shows blank in each.
+            Table table = InMemory.NewTable(db, "All types");
+            Row row = InMemory.NewRow(table);
+            foreach (IdentifierListItem item in registry.ListItems)
+            {
+                if (!(registry.CreateDefault(item.Id) is FieldDefinitionStored stored)) { continue; }
+                Field field = InMemory.NewField(table, stored, item.Id.ToString());
+                row.ApplyValueUpdate(field, Guid.NewGuid(), DateTime.UtcNow, "");
+                Assert.Equal("", row.Values[field.Id].DisplayValueLatest);
+            }
+            Assert.Equal(13, table.GetTableFields(false).Count);
         }
 
         [Fact]
