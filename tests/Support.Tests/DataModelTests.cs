@@ -118,17 +118,12 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void ChangesNeedAnOpenStoreAndTheFileStoreStopsOnTheStorageCulture()
+        public void ChangesNeedAnOpenStore()
         {
+            // A database is started on a command file, whose writer stops on string 3052 (see the
+            // database file tests); with no store, new tables and rows are refused.
             Assert.Throws<ApplicationException>(() => db.CreateTable("Parts"));
             Assert.Throws<ApplicationException>(() => InMemory.NewTable(db, "Parts").AddRow());
-
-            // Every command line formats its ids with the culture named by string 3052, which is
-            // not held, so a database on a command file cannot be started.
-            string path = Path.Combine(Path.GetTempPath(), "dm-" + Guid.NewGuid().ToString("N") + ".txt");
-            var store = new FileStore(path, FileStore.Mode.CreateNew);
-            try { Assert.Throws<CultureNotFoundException>(() => new DatabaseContext(Guid.NewGuid(), store)); }
-            finally { store.Dispose(); File.Delete(path); }
         }
     }
 
