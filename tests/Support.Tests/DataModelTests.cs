@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
+using CymeNex.Database.FieldDefinitions.Calculated;
 using CymeNex.Design.View;
 using Support;
 using Xunit;
@@ -237,9 +238,12 @@ namespace Support.Tests
             Field notBlank = InMemory.NewField(kits, new CalculatedNotBlankIndicator(title), "Has title");
             Field rowId = InMemory.NewField(kits, new FieldDefinitionCalculated_RowId(), "Id");
             Field brandCopy = InMemory.NewField(kits, new CalculatedReferenceField(brandRef, brandName), "Brand name");
-            Field template = InMemory.NewField(kits, new CalculatedTemplateField(title), "Label");
+            Field pattern = InMemory.NewField(kits, new FieldDefinition_Text(), "Pattern");
+            Field template = InMemory.NewField(kits, new CalculatedTemplateField(pattern), "Label");
+            Field count = InMemory.NewField(makers, new FieldDefinitionCalculated_SumChildren(brandRef, InMemory.NewField(kits, new FieldDefinition_Integer(), "Parts")), "Parts");
+            Field wrongSum = InMemory.NewField(makers, new FieldDefinitionCalculated_SumChildren(brandRef, title), "Wrong");
 
-            Row titled = InMemory.NewRow(kits, (title, "Spitfire"), (built, "1"), (brandRef, brand.Id.ToString("N")));
+            Row titled = InMemory.NewRow(kits, (title, "Spitfire"), (built, "1"), (brandRef, brand.Id.ToString("N")), (pattern, "Kit: {TITLE} ({Built})"));
             Row untitled = InMemory.NewRow(kits);
 
             // The indicators write string 2762 for "ticked", which the check box shows only when
@@ -250,7 +254,10 @@ namespace Support.Tests
             Assert.Equal("", untitled.Values[notBlank.Id].DisplayValueLatest);
             Assert.Equal(titled.Id.ToString(), titled.Values[rowId.Id].DisplayValueLatest, ignoreCase: true);
             Assert.Equal("Revell", titled.Values[brandCopy.Id].DisplayValueLatest);
-            Assert.Equal("Spitfire", titled.Values[template.Id].DisplayValueLatest);
+            Assert.Equal("Kit: Spitfire (1)", titled.Values[template.Id].DisplayValueLatest);
+            // Sums take only additive child fields; the children's blank parts sum to blank.
+            Assert.Equal(StringTable.GetString(61950) + "Title" + StringTable.GetString(61853), brand.Values[wrongSum.Id].StoredValueLatest);
+            Assert.Equal("", brand.Values[count.Id].StoredValueLatest);
         }
     }
 
