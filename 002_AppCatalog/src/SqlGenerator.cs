@@ -55,7 +55,7 @@ namespace App.Catalog
                 return ResourceStrings.Get(38332);
             }
 
-            if ((type.ValueAlignment & AccessFlags.Number) != 0)
+            if ((type.ValueAlignment & AccessFlags.Integer) != 0)
             {
                 return ResourceStrings.Get(38328);
             }
@@ -113,7 +113,7 @@ namespace App.Catalog
             {
                 return Nulled(new FieldDefinition_Float().ParseDefault(value));
             }
-            if ((type.ValueAlignment & AccessFlags.Number) != 0)
+            if ((type.ValueAlignment & AccessFlags.Integer) != 0)
             {
                 return Nulled(new FieldDefinition_Integer().ParseDefault(value));
             }

@@ -24,9 +24,9 @@ namespace Support
 			if (disposing == false)
 				throw new System.NotSupportedException(StringTable.GetString(85163));
 
-			this.callback(base.GetStringBuilder().ToString());
-			// Cleared so a second dispose does not call it again; a second explicit dispose would
-			// throw on the null callback.
+			// Cleared so a second dispose (Close inside a using block) does not call it again.
+			if (this.callback != null)
+				this.callback(base.GetStringBuilder().ToString());
 			this.callback = null;
 			base.Dispose(disposing);
 		}
