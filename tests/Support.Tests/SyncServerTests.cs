@@ -28,5 +28,16 @@ namespace Support.Tests
             var e = Assert.Throws<ReportDisabledException>(() => new CommandLineArgs(line.Split(' ')));
             Assert.Contains(message, e.Message);
         }
+
+        [Fact]
+        public void FirewallCommandRunnerReturnsExitCodeAndKeepsOutput()
+        {
+            // The server runs netsh this way; here a shell stands in as the command.
+            var runner = new ProcessRunner("sh", "-c \"echo rule added; echo denied >&2; exit 3\"");
+            Assert.Equal(3, runner.Execute());
+            Assert.StartsWith("Run sh with -c", runner.Output);
+            Assert.Contains("rule added\n", runner.Output);
+            Assert.EndsWith("\ndenied\n", runner.Output);
+        }
     }
 }
