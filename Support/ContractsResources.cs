@@ -16,5 +16,22 @@ namespace App.Contracts
         internal static string ERR_DL_UNKNOWN_TAG_1 => StringTable.GetString(29206);
         internal static string ERR_DL_CONFLICT_1 => StringTable.GetString(29221);
         internal static string ERR_DL_NO_V1_TAG => StringTable.GetString(29350);
+
+        // The sync client's names (SyncServerConnection, ServiceClientBase). The api base and the
+        // session header are the route names SyncRoutes holds; the query variables are the
+        // parameter names of the server's actions; the messages are their own names.
+        internal static string SYNCSERVER_API_URI => SyncRoutes.SyncApiBase;
+        internal static string HTTP_HEADER_SYNC_SESSION_ID => SyncRoutes.SyncSessionRoute;
+        internal static string HTTP_SCHEME => "http://";
+        internal static string HTTP_VAR_DBID => "rowid";
+        internal static string HTTP_VAR_COMMITID => "rowattachmentid";
+        internal static string HTTP_VAR_TABLEID => "tableid";
+        internal static string HTTP_VAR_ITEMID => "viewid";
+        internal static string GUID_FORMAT => "N";
+        internal static string ERR_INVALID_HTTP_PORT => nameof(ERR_INVALID_HTTP_PORT);
+        internal static string ERR_INVALID_SYNC_HOST => nameof(ERR_INVALID_SYNC_HOST);
+        internal static string ERR_SYNC_SESSION_ALREADY_OPEN => nameof(ERR_SYNC_SESSION_ALREADY_OPEN);
+        internal static string ERR_SYNC_SESSION_NAK => nameof(ERR_SYNC_SESSION_NAK);
+        internal static string ERR_CLOSING_SYNC_SESSION => nameof(ERR_CLOSING_SYNC_SESSION);
     }
 }

@@ -1,25 +1,32 @@
-namespace App.Contracts
+using CancelledException = Support.ReportException;
+
+namespace Support
 {
     /// <summary>
-    /// Class DatabaseDownloader.
+    /// Class SyncRemoteConnection.
     /// Downloads the database of the sync service into a temporary file.
     /// </summary>
-    /// <seealso cref="IReaderSource" />
-    internal class DatabaseDownloader : SyncTaskBase, IReaderSource, System.IDisposable
+    /// <seealso cref="IExportSource" />
+    internal class SyncRemoteConnection : IExportSource, System.IDisposable
     {
         internal const string TempFolderName = "temp";
         internal const string SyncFolderName = "sync";
         internal const string TempFileExtension = ".kitbase2temp";
 
-        private SyncSessionClient syncSessionClient;
+        private SyncServerConnection syncSessionClient;
         private string downloadedFilePath;
+
+        private static IFileSystem FileSystem
+        {
+            get { return AppContext.Instance.LogStorage; }
+        }
         private bool disposed;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="DatabaseDownloader" /> class.
+        /// Initializes a new instance of the <see cref="SyncRemoteConnection" /> class.
         /// </summary>
         /// <param name="sessionClient">The sync session client.</param>
-        public DatabaseDownloader(SyncSessionClient sessionClient)
+        public SyncRemoteConnection(SyncServerConnection sessionClient)
         {
             syncSessionClient = sessionClient;
         }
@@ -28,7 +35,7 @@ namespace App.Contracts
         /// Gets the display name.
         /// </summary>
         /// <value>The display name.</value>
-        public string DisplayName
+        public string ExportName
         {
             get
             {
@@ -40,7 +47,7 @@ namespace App.Contracts
         /// Determines whether this instance is available.
         /// </summary>
         /// <returns><c>true</c> if this instance is available; otherwise, <c>false</c>.</returns>
-        public bool IsAvailable
+        public bool IsExportable
         {
             get
             {
@@ -52,19 +59,19 @@ namespace App.Contracts
         /// Downloads the database into a temporary file.
         /// </summary>
         /// <param name="buGetNextPercentStatusFunc">The getnextpercentstatusfunc.</param>
-        public void Download(ProgressCallback buGetNextPercentStatusFunc)
+        public void SetExportOptions(DelegateHolder.IntMatcher buGetNextPercentStatusFunc)
         {
             // Leftover temporary files from earlier runs are deleted before a new one is made, so
             // only one download is on disk at a time.
             ClearTempFolder();
 
-            var response = syncSessionClient.GetAll();
+            var response = syncSessionClient.GetServerStatus();
 
             var buFileName = GenerateTempPath();
 
             // Lines are copied one at a time rather than the whole body being loaded, so memory
             // use stays flat for large exports.
-            using (var buFileStream = FileSystem.CreateTextFile(StringTable.GetString(43859), buFileName))
+            using (var buFileStream = FileSystem.CreateTextWriter(StringTable.GetString(43859), buFileName))
             {
                 using (var buContentStream = response.Content.ReadAsStreamAsync().Result)
                 {
@@ -88,9 +95,9 @@ namespace App.Contracts
                 }
             }
 
-            // The full path is set only after the file is closed, so CreateReader and OpenReader
+            // The full path is set only after the file is closed, so CreateExport and OpenTextReader
             // cannot read a partial download.
-            downloadedFilePath = FileSystem.GetFolderPath(StringTable.GetString(43859)) + buFileName;
+            downloadedFilePath = FileSystem.ResolvePath(StringTable.GetString(43859)) + buFileName;
         }
 
         /// <summary>
@@ -99,18 +106,18 @@ namespace App.Contracts
         /// <param name="activation">The activation.</param>
         /// <param name="buGetNextPercentStatusFunc">The getnextpercentstatusfunc.</param>
         /// <returns></returns>
-        public MigrationDatabase CreateReader(IActivatable activation, ProgressCallback buGetNextPercentStatusFunc)
+        public DatabaseContext CreateExport(IEditPermission activation, DelegateHolder.IntMatcher buGetNextPercentStatusFunc)
         {
-            // CreateReader requires Download to have run first, or downloadedFilePath is null.
-            var buInstance = new ReaderFactory();
+            // CreateExport requires SetExportOptions to have run first, or downloadedFilePath is null.
+            var buInstance = new CommandFileReader();
 
-            var buList = buInstance.GenerateListFromFile(downloadedFilePath, buGetNextPercentStatusFunc);
+            var buList = buInstance.ReadCommandFile(downloadedFilePath, buGetNextPercentStatusFunc);
 
             //SET THE LATEST BASE QUERIER
-            buList.Querier = new DatabaseAccessor(syncSessionClient);
+            buList.Store = new RemoteStore(syncSessionClient);
             // The querier uses the same session client, so this object must not be disposed while
             // the returned database is in use.
-            buList.QuerierOption = activation;
+            buList.Link = activation;
 
             return buList;
         }
@@ -119,7 +126,7 @@ namespace App.Contracts
         /// Opens the reader.
         /// </summary>
         /// <returns>StreamReader.</returns>
-        public System.IO.StreamReader OpenReader()
+        public System.IO.StreamReader OpenTextReader()
         {
             return new System.IO.StreamReader(downloadedFilePath, System.Text.Encoding.UTF8);
         }
@@ -129,10 +136,10 @@ namespace App.Contracts
         /// </summary>
         /// <param name="databaseId">The database id.</param>
         /// <param name="syncSessionId">The sync session id.</param>
-        /// <returns>IBinaryPayload.</returns>
-        public IBinaryPayload GetPayload(System.Guid databaseId, System.Guid syncSessionId)
+        /// <returns>IBinaryDataSource.</returns>
+        public IBinaryDataSource GetBinaryData(System.Guid databaseId, System.Guid syncSessionId)
         {
-            return new SyncChangeSet(syncSessionClient, databaseId, syncSessionId);
+            return new RemoteAttachment(syncSessionClient, databaseId, syncSessionId);
         }
 
         internal string GenerateTempPath()
@@ -144,11 +151,11 @@ namespace App.Contracts
 
         internal void ClearTempFolder()
         {
-            foreach (var b in FileSystem.GetFileNames(StringTable.GetString(43859), StringTable.GetString(43834), false))
+            foreach (var b in FileSystem.ListFiles(StringTable.GetString(43859), StringTable.GetString(43834), false))
             {
                 // The extension is added back to each name before deleting, because the listing is
                 // compared with it here.
-                FileSystem.DeleteFile(StringTable.GetString(43859), b + StringTable.GetString(43834));
+                FileSystem.TryCopyFile(StringTable.GetString(43859), b + StringTable.GetString(43834));
             }
         }
 

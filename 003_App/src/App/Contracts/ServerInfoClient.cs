@@ -1,16 +1,19 @@
 using System;
+using App.Contracts;
+using ActivityLog = Support.LogWriter;
+using UserException = Support.ReportDisabledException;
 
-namespace App.Contracts
+namespace Support
 {
     /// <summary>
-    /// Class ServerInfoClient.
+    /// Class SyncServerDatabaseReader.
     /// Implements the <see cref="ServiceClientBase" />
     /// </summary>
     /// <seealso cref="ServiceClientBase" />
-    internal class ServerInfoClient : ServiceClientBase
+    internal class SyncServerDatabaseReader : ServiceClientBase
     {
         [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-        public ServerInfoClient(string serviceAddress, string hostname)
+        public SyncServerDatabaseReader(string serviceAddress, string hostname)
             : base(serviceAddress, hostname, StringTable.GetString(43816))
         {
             // Asking for the server id at construction checks that the server can be reached
@@ -29,24 +32,24 @@ namespace App.Contracts
         }
 
         /// <summary>
-        /// Gets the status of the server.
+        /// Gets the name the server suggests for the database it serves.
         /// </summary>
-        /// <returns>The status.</returns>
-        public string Status
+        /// <returns>The name.</returns>
+        public string SuggestedName
         {
             get
             {
-                // Each read of Status sends a new request and blocks the calling thread until the
+                // Each read of SuggestedName sends a new request and blocks the calling thread until the
                 // body arrives.
                 return RequestStatus().Content.ReadAsStringAsync().Result;
             }
         }
 
         /// <summary>
-        /// Gets the server identifier.
+        /// Gets the identifier of the database the server serves.
         /// </summary>
-        /// <returns>The server identifier.</returns>
-        public Guid ServerId
+        /// <returns>The database identifier.</returns>
+        public Guid DatabaseId
         {
             get
             {

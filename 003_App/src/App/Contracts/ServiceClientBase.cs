@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Text;
+using UserException = Support.ReportDisabledException;
 
 namespace App.Contracts
 {

@@ -2,15 +2,18 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Text;
+using App.Contracts;
 using CymeNex.Sync.Web.Models;
+using ActivityLog = Support.LogWriter;
+using UserException = Support.ReportDisabledException;
 
-namespace App.Contracts
+namespace Support
 {
     /// <summary>
     /// Wraps the sync server web API. Each instance holds at most one sync session, and Dispose
     /// closes it before the HTTP client is released.
     /// </summary>
-    internal class SyncSessionClient : ServiceClientBase, IDocumentClient, IDisposable
+    internal class SyncServerConnection : ServiceClientBase, IServerRestClient, IDisposable
     {
         /// <summary>
         /// The sync session of this server connection or Guid.Empty if none open.
@@ -22,7 +25,7 @@ namespace App.Contracts
         /// </summary>
         private bool mIsUnitTestingMode;
 
-        public SyncSessionClient(string host, string port, bool isUnitTestingMode)
+        public SyncServerConnection(string host, string port, bool isUnitTestingMode)
             : base(host, port, Resources.SYNCSERVER_API_URI)
         {
             mIsUnitTestingMode = isUnitTestingMode;
@@ -35,9 +38,9 @@ namespace App.Contracts
         /// </summary>
         /// <param name="applicationVersion">The application version sent to the sync server.</param>
         /// <param name="databaseId">The database to sync.</param>
-        public void OpenSession(string applicationVersion, Guid databaseId)
+        public void AddAuthentication(string applicationVersion, Guid databaseId)
         {
-            // Only one session per client. A second OpenSession call throws until the first
+            // Only one session per client. A second AddAuthentication call throws until the first
             // session is closed by disposing.
             if (mSyncSessionId != Guid.Empty)
             {
@@ -49,7 +52,7 @@ namespace App.Contracts
                 ApplicationVersion = applicationVersion,
                 DatabaseId = databaseId,
             };
-            var openSyncSessionUri = new Uri(BaseUri + $"/OpenSyncSession");
+            var openSyncSessionUri = new Uri(BaseUri + SyncRoutes.OpenSyncSessionRoute);
             var openSyncSessionResponse = PostJsonAndReceive<OpenSyncSessionRequest, OpenSyncSessionResponse>(openSyncSessionUri, openSyncSession);
             // The id is stored before the success check. If the server returns an id with a
             // failure flag, Dispose will still try to close that session.
@@ -68,19 +71,19 @@ namespace App.Contracts
         }
 
         /// <summary>
-        /// GET /AnalyzeAndRepairDatabase
+        /// GET downloaddatabase
         /// </summary>
-        public HttpResponseMessage GetAll()
+        public HttpResponseMessage GetServerStatus()
         {
-            return GetResponse(new Uri(BaseUri + $"/AnalyzeAndRepairDatabase"));
+            return GetResponse(new Uri(BaseUri + SyncRoutes.DownloadDatabaseRoute));
         }
 
         /// <summary>
-        /// POST /DeleteTestDatabase
+        /// POST postdatabaseline
         /// </summary>
-        public void CreateFolder(string testDatabasePattern)
+        public void SetServerName(string testDatabasePattern)
         {
-            var apiUri = new Uri(BaseUri + $"/DeleteTestDatabase");
+            var apiUri = new Uri(BaseUri + SyncRoutes.PostDatabaseLineRoute);
             var httpMessage = new HttpRequestMessage()
             {
                 Method = HttpMethod.Post,
@@ -94,20 +97,20 @@ namespace App.Contracts
         }
 
         /// <summary>
-        /// GET /GetZipForNextCommit
+        /// GET doesattachmentexist
         /// </summary>
-        public HttpResponseMessage GetAttachment(Guid databaseId, Guid toCommitId)
+        public HttpResponseMessage GetRecord(Guid databaseId, Guid toCommitId)
         {
-            var apiUri = CreateCommitPostPushActionApiUri("GetZipForNextCommit", databaseId, toCommitId);
+            var apiUri = CreateCommitPostPushActionApiUri(SyncRoutes.DoesAttachmentExistRoute, databaseId, toCommitId);
             var response = Client.GetAsync(apiUri).Result;
             response.EnsureSuccessStatusCode();
             return response;
         }
 
         /// <summary>
-        /// GET /GetZipForNextPreview
+        /// GET downloadattachment
         /// </summary>
-        public HttpResponseMessage DownloadFile(Guid databaseId, Guid toCommitId)
+        public HttpResponseMessage DeleteRecord(Guid databaseId, Guid toCommitId)
         {
             // Outside unit test mode this returns null without calling the server, so callers must
             // handle a null response.
@@ -116,18 +119,18 @@ namespace App.Contracts
                 return null;
             }
 
-            var apiUri = CreateCommitPostPushActionApiUri("GetZipForNextPreview", databaseId, toCommitId);
+            var apiUri = CreateCommitPostPushActionApiUri(SyncRoutes.DownloadAttachmentRoute, databaseId, toCommitId);
             var response = Client.GetAsync(apiUri).Result;
             response.EnsureSuccessStatusCode();
             return response;
         }
 
         /// <summary>
-        /// POST /PostNextCommit
+        /// POST uploadattachment
         /// </summary>
         public void UploadFile(Guid databaseId, Guid toCommitId, Stream zipStream)
         {
-            var apiUri = CreateCommitPostPushActionApiUri("PostNextCommit", databaseId, toCommitId);
+            var apiUri = CreateCommitPostPushActionApiUri(SyncRoutes.UploadAttachmentRoute, databaseId, toCommitId);
             // The zip is sent as the single part of a multipart body.
             var zipContent = new MultipartContent();
             zipContent.Add(new StreamContent(zipStream));
@@ -141,107 +144,107 @@ namespace App.Contracts
         }
 
         /// <summary>
-        /// GET /GetCommitRows
+        /// GET doesdatabasesettingsexist
         /// </summary>
-        public HttpResponseMessage GetSummary()
+        public HttpResponseMessage GetDatabases()
         {
-            return GetResponse(new Uri(BaseUri + $"/GetCommitRows"));
+            return GetResponse(new Uri(BaseUri + SyncRoutes.DoesDatabaseSettingsExistRoute));
         }
 
         /// <summary>
-        /// GET /CommitList
+        /// GET getdatabasesettings
         /// </summary>
-        public HttpResponseMessage GetIndex()
+        public HttpResponseMessage GetUserInfo()
         {
-            var commitListUri = new Uri(BaseUri + $"/CommitList");
+            var commitListUri = new Uri(BaseUri + SyncRoutes.GetDatabaseSettingsRoute);
             return GetResponse(commitListUri);
         }
 
         /// <summary>
-        /// POST /QueueCommitForPreview
+        /// POST setdatabasesettings
         /// </summary>
-        public void DeleteByName(string commitRequestJson)
+        public void CreateDatabase(string commitRequestJson)
         {
-            var apiUri = new Uri(BaseUri + $"/QueueCommitForPreview");
+            var apiUri = new Uri(BaseUri + SyncRoutes.SetDatabaseSettingsRoute);
             // Goes through PostText, so the JSON is sent without an explicit JSON media type.
             PostText(apiUri, commitRequestJson);
         }
 
         /// <summary>
-        /// GET /CommitStatus
+        /// GET doestablesettingsexist
         /// </summary>
-        public HttpResponseMessage GetCommitStatus(Guid toCommitId)
+        public HttpResponseMessage GetTable(Guid toCommitId)
         {
-            var apiUri = CreateCommitActionApiUri("CommitStatus", toCommitId);
+            var apiUri = CreateCommitActionApiUri(SyncRoutes.DoesTableSettingsExistRoute, toCommitId);
             return GetResponse(apiUri);
         }
 
         /// <summary>
-        /// GET /PreviewStatus
+        /// GET gettablesettings
         /// </summary>
-        public HttpResponseMessage GetChildren(Guid toCommitId)
+        public HttpResponseMessage GetDatabaseTables(Guid toCommitId)
         {
-            var previewUri = CreateCommitActionApiUri("PreviewStatus", toCommitId);
+            var previewUri = CreateCommitActionApiUri(SyncRoutes.GetTableSettingsRoute, toCommitId);
             return GetResponse(previewUri);
         }
 
         /// <summary>
-        /// POST /ArchiveCommit
+        /// POST settablesettings
         /// </summary>
-        public void RenameItem(Guid toCommitId, string archiveCommitJson)
+        public void RenameTable(Guid toCommitId, string archiveCommitJson)
         {
-            var apiUri = CreateCommitActionApiUri("ArchiveCommit", toCommitId);
+            var apiUri = CreateCommitActionApiUri(SyncRoutes.SetTableSettingsRoute, toCommitId);
             PostText(apiUri, archiveCommitJson);
         }
 
         /// <summary>
-        /// GET /PagePreview
+        /// GET doesformexist
         /// </summary>
-        public HttpResponseMessage GetPagePreview(Guid toCommitId)
+        public HttpResponseMessage GetTableFields(Guid toCommitId)
         {
-            var pagePreviewUri = CreateCommitActionApiUri("PagePreview", toCommitId);
+            var pagePreviewUri = CreateCommitActionApiUri(SyncRoutes.DoesFormExistRoute, toCommitId);
             return GetResponse(pagePreviewUri);
         }
 
         /// <summary>
-        /// GET /CompleteStatus
+        /// GET getform
         /// </summary>
-        public HttpResponseMessage GetPreview(Guid toCommitId)
+        public HttpResponseMessage GetField(Guid toCommitId)
         {
-            var apiUri = CreateCommitActionApiUri("CompleteStatus", toCommitId);
+            var apiUri = CreateCommitActionApiUri(SyncRoutes.GetFormRoute, toCommitId);
             return GetResponse(apiUri);
         }
 
         /// <summary>
-        /// POST /FinalizeCommit
+        /// POST setform
         /// </summary>
-        public void PostFinalizeCommit(Guid commitId, string finalizeCommitJson)
+        public void RenameField(Guid commitId, string finalizeCommitJson)
         {
-            var apiUri = CreateCommitActionApiUri("FinalizeCommit", commitId);
+            var apiUri = CreateCommitActionApiUri(SyncRoutes.SetFormRoute, commitId);
             PostText(apiUri, finalizeCommitJson);
         }
 
-        public HttpResponseMessage Archive(Guid toCommitId)
+        public HttpResponseMessage GetRows(Guid toCommitId)
         {
-            var apiUri = CreateCommitActionApiUri(Resources.API_ARCHIVE, toCommitId);
+            var apiUri = CreateCommitActionApiUri(SyncRoutes.GetViewIdListRoute, toCommitId);
             return GetResponse(apiUri);
         }
 
-        public HttpResponseMessage GetVersion(Guid toCommitId, Guid itemId)
+        public HttpResponseMessage GetChildRows(Guid toCommitId, Guid itemId)
         {
-            var apiUri = CreateCommitItemActionApiUri(Resources.API_GET_VERSION, toCommitId, itemId);
+            var apiUri = CreateCommitItemActionApiUri(SyncRoutes.DoesViewExistRoute, toCommitId, itemId);
             return GetResponse(apiUri);
         }
 
-        public HttpResponseMessage GetLink(Guid toCommitId, Guid itemId)
+        public HttpResponseMessage GetRelatedRows(Guid toCommitId, Guid itemId)
         {
-            var apiUri = CreateCommitItemActionApiUri(Resources.API_GET_LINK, toCommitId, itemId);
+            var apiUri = CreateCommitItemActionApiUri(SyncRoutes.GetViewRoute, toCommitId, itemId);
             return GetResponse(apiUri);
         }
 
-        public void SetNote(Guid toCommitId, Guid itemId, string noteJson)
+        public void UpdateRecord(Guid toCommitId, Guid itemId, string noteJson)
         {
-            var apiUri = CreateCommitItemActionApiUri(Resources.API_SET_NOTE, toCommitId, itemId);
+            var apiUri = CreateCommitItemActionApiUri(SyncRoutes.SetViewRoute, toCommitId, itemId);
             PostText(apiUri, noteJson);
         }
 
@@ -257,13 +260,13 @@ namespace App.Contracts
 
         private Uri CreateCommitActionApiUri(string action, Guid toCommitId)
         {
-            var uriString = BaseUri + action + $"?{Resources.HTTP_VAR_COMMITID}={toCommitId.ToString(Resources.GUID_FORMAT)}";
+            var uriString = BaseUri + action + $"?{Resources.HTTP_VAR_TABLEID}={toCommitId.ToString(Resources.GUID_FORMAT)}";
             return new Uri(uriString);
         }
 
         private Uri CreateCommitItemActionApiUri(string action, Guid toCommitId, Guid itemId)
         {
-            var uriString = BaseUri + action + $"?{Resources.HTTP_VAR_COMMITID}={toCommitId.ToString(Resources.GUID_FORMAT)}&{Resources.HTTP_VAR_ITEMID}={itemId.ToString(Resources.GUID_FORMAT)}";
+            var uriString = BaseUri + action + $"?{Resources.HTTP_VAR_TABLEID}={toCommitId.ToString(Resources.GUID_FORMAT)}&{Resources.HTTP_VAR_ITEMID}={itemId.ToString(Resources.GUID_FORMAT)}";
             return new Uri(uriString);
         }
 
@@ -273,7 +276,7 @@ namespace App.Contracts
         /// </summary>
         private void CloseSyncSession()
         {
-            var closeSyncSessionUri = new Uri(BaseUri + $"/CloseSyncSession");
+            var closeSyncSessionUri = new Uri(BaseUri + SyncRoutes.CloseSyncSessionRoute);
             var closeSyncSession = new CloseSyncSessionRequest { SyncSessionId = mSyncSessionId };
             PostJson(closeSyncSessionUri, closeSyncSession);
 
@@ -300,7 +303,7 @@ namespace App.Contracts
                     catch (Exception ex)
                     {
                         ActivityLog.Current.Write(Resources.ERR_CLOSING_SYNC_SESSION);
-                        ActivityLog.Current.WriteException(ex);
+                        ActivityLog.Current.LogException(ex);
                     }
                 }
             }

@@ -1,12 +1,14 @@
-namespace App.Contracts
+using ActivityLog = Support.LogWriter;
+
+namespace Support
 {
     /// <summary>
-    /// Class UdpBroadcastListener.
+    /// Class SyncBroadcastListener.
     /// Implements the <see cref="System.IDisposable" />
     /// </summary>
     /// <seealso cref="System.IDisposable" />
     [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-    internal class UdpBroadcastListener : System.IDisposable
+    internal class SyncBroadcastListener : System.IDisposable
     {
         private int port;
         private System.Net.Sockets.UdpClient udpClient;
@@ -17,15 +19,15 @@ namespace App.Contracts
         private object syncLock = new object();
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="UdpBroadcastListener" /> class.
+        /// Initializes a new instance of the <see cref="SyncBroadcastListener" /> class.
         /// </summary>
         /// <param name="port">The port.</param>
         /// <param name="eventAction">The event action.</param>
-        public UdpBroadcastListener(int port, System.Action<string> eventAction)
+        public SyncBroadcastListener(int port, System.Action<string> eventAction)
         {
             this.port = port;
             // The socket is bound to the port here, so constructing a second listener on the same
-            // port throws before Start is ever called.
+            // port throws before StartListening is ever called.
             udpClient = new System.Net.Sockets.UdpClient(port);
             this.eventAction = eventAction;
         }
@@ -33,9 +35,9 @@ namespace App.Contracts
         /// <summary>
         /// Starts the listener.
         /// </summary>
-        public void Start()
+        public void StartListening()
         {
-            // Start is only effective once per instance, which keeps a single receive pending at a
+            // StartListening is only effective once per instance, which keeps a single receive pending at a
             // time.
             if (started)
             {
@@ -71,7 +73,7 @@ namespace App.Contracts
 
                     try
                     {
-                        var dataResponse = new BroadcastMessage(requestString, ep.Address);
+                        var dataResponse = new CymeNex.Sync.Web.SyncServerBroadcastMessage(requestString, ep.Address);
                         eventAction.Invoke(dataResponse.Content);
                     }
                     catch (System.Exception ex)
