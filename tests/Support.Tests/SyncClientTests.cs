@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -127,6 +129,108 @@ namespace Support.Tests
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             return port;
+        }
+    }
+
+    public class SyncLocationTests : IDisposable
+    {
+        readonly string root = Path.Combine(Path.GetTempPath(), "h9sync-" + Guid.NewGuid().ToString("N"));
+
+        public SyncLocationTests()
+        {
+            Directory.CreateDirectory(Path.Combine(root, "local"));
+            Directory.CreateDirectory(Path.Combine(root, "remote"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(root, true);
+        }
+
+        string DbFile(string side)
+        {
+            return Path.Combine(root, side, side + ".db");
+        }
+
+        class Permission : IEditPermission
+        {
+            public bool CanEdit { get { return false; } }
+        }
+
+        [Fact]
+        public void SynchronisingWithAFolderStopsOnTheRemoteHeadersGuidFormat()
+        {
+            // The other database's file starts with its header command: the name (id 43601) and
+            // the database id, whose GUID format is hidden (id 8457).
+            File.WriteAllText(DbFile("remote"), StringTable.GetString(43601) + "|" + Guid.NewGuid().ToString() + "\n", new UTF8Encoding(false));
+            var location = new SyncLocation("  Laptop ", DbFile("remote"), false, true, false, true);
+            var local = new DatabaseContext(Guid.NewGuid()) { Store = new FileStore(DbFile("local"), FileStore.Mode.Append) };
+            var synchroniser = new DatabaseSynchroniser(local, location);
+
+            // A folder is not downloaded first; only the chosen settings steps are run.
+            Assert.Equal(new[] {
+                DatabaseSynchroniser.SyncStep.MergeRemoteIntoLocal, DatabaseSynchroniser.SyncStep.LoadRemote,
+                DatabaseSynchroniser.SyncStep.MergeLocalIntoRemote, DatabaseSynchroniser.SyncStep.SynchroniseTableSettings,
+                DatabaseSynchroniser.SyncStep.SynchroniseViews, DatabaseSynchroniser.SyncStep.ReloadLocal },
+                synchroniser.Steps.Select(x => x.SyncStep));
+
+            var reported = new List<DatabaseSynchroniser.SyncStep>();
+            Assert.Throws<FormatException>(() => synchroniser.Synchronise(new Permission(), (step, percent) => { reported.Add(step); return false; }));
+            Assert.Equal(new[] { DatabaseSynchroniser.SyncStep.MergeRemoteIntoLocal }, reported);
+            local.Dispose();
+        }
+
+        [Theory]
+        [InlineData(" ", "folder")]
+        [InlineData("Laptop", " ")]
+        public void ALocationNeedsANameAndAPath(string name, string path)
+        {
+            Assert.Throws<ReportDisabledException>(() => new SyncLocation(name, path, true, true, true, true));
+        }
+
+        [Fact]
+        public void ALocationNameIsTrimmedAndAtMostAHundredCharacters()
+        {
+            Assert.Equal("Laptop", new SyncLocation(" Laptop ", "f", true, true, true, true).Name);
+            new SyncLocation(new string('x', 100), "f", true, true, true, true);
+            Assert.Throws<ReportDisabledException>(() => new SyncLocation(new string('x', 101), "f", true, true, true, true));
+        }
+
+        [Fact]
+        public void DatabaseSettingsAreCopiedToTheSideWithoutThemAndTheNewerDateStopsOnItsFormat()
+        {
+            using (var local = new FileStore(DbFile("local"), FileStore.Mode.Append))
+            using (var remote = new FileStore(DbFile("remote"), FileStore.Mode.Append))
+            {
+                string settings = "<" + DatabaseSettingsWriter.RootElement + " />";
+                using (var w = remote.OpenOutputWriter()) w.Write(settings);
+
+                var percents = new List<int>();
+                Assert.Equal(1u, new DatabaseSettingsSynchroniser(local, remote).Synchronise(p => { percents.Add(p); return false; }));
+                using (var r = local.OpenInputReader()) Assert.Equal(settings, r.ReadToEnd());
+                Assert.Equal(new[] { 100 }, percents);
+
+                // Both sides without a last-saved date are equal: nothing is copied.
+                Assert.Equal(0u, new DatabaseSettingsSynchroniser(local, remote).Synchronise(p => false));
+
+                // A last-saved date is read in the settings' culture, whose name is hidden (id 3052).
+                using (var w = local.OpenOutputWriter()) w.Write("<" + DatabaseSettingsWriter.RootElement + " " + DatabaseSettingsWriter.LastSavedAttribute + "=\"2026-12-13\" />");
+                Assert.Throws<CultureNotFoundException>(() => new DatabaseSettingsSynchroniser(local, remote).Synchronise(p => false));
+            }
+        }
+
+        [Fact]
+        public void TableSettingsFormsAndViewsStopOnTheCultureOfTheirFileNames()
+        {
+            // Their file names hold the table id, formatted in the file culture (hidden, id 3052).
+            IReadOnlyList<Guid> tables = new[] { Guid.NewGuid() };
+            using (var local = new FileStore(DbFile("local"), FileStore.Mode.Append))
+            using (var remote = new FileStore(DbFile("remote"), FileStore.Mode.Append))
+            {
+                Assert.Throws<CultureNotFoundException>(() => new TableSettingsSynchroniser(tables, local, remote).Synchronise(p => false));
+                Assert.Throws<CultureNotFoundException>(() => new FormSynchroniser(tables, local, remote).Synchronise(p => false));
+                Assert.Throws<CultureNotFoundException>(() => new ViewSynchroniser(tables, local, remote).Synchronise(p => false));
+            }
         }
     }
 }
