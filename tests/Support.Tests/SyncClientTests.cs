@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using App.Catalog;
+using CymeNex.Sync;
+using CymeNex.Sync.Web;
+using CymeNex.Sync.Web.Server;
+using Support;
+using Xunit;
+
+namespace Support.Tests
+{
+    public class SyncBeaconTests
+    {
+        [Fact]
+        public void ABeaconSentToThisMachineGivesTheServerAddressAndPort()
+        {
+            // The listener's port is the client broadcast receiver port of the options; here a free
+            // port of this machine, and the beacon goes to 127.0.0.1.
+            int port = FreeUdpPort();
+            var received = new List<string>();
+            using (var got = new ManualResetEventSlim())
+            using (var listener = new SyncBroadcastListener(port, xml => { lock (received) received.Add(xml); got.Set(); }))
+            {
+                listener.StartListening();
+                using (var sender = new UdpClient())
+                {
+                    byte[] beacon = Encoding.ASCII.GetBytes(new BroadcastMessage(49051, "Cars").MessageText);
+                    sender.Send(beacon, beacon.Length, new IPEndPoint(IPAddress.Loopback, port));
+                }
+                Assert.True(got.Wait(5000));
+            }
+
+            var server = new SyncServerBroadcastMessage(received[0]);
+            Assert.Equal(49051, server.PortNumber);
+            Assert.Equal("127.0.0.1", server.IPAddress);
+        }
+
+        static int FreeUdpPort()
+        {
+            using (var u = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                return ((IPEndPoint)u.Client.LocalEndPoint).Port;
+            }
+        }
+    }
+
+    [Collection("ServerHost")]
+    public class SyncServerClientTests
+    {
+        class Served : IServerDatabase
+        {
+            public Guid DatabaseId { get; set; }
+            public string Name { get; set; }
+        }
+
+        class Registry : IServerDatabaseRegistry
+        {
+            public IList<IServerDatabase> Databases { get; } = new List<IServerDatabase>();
+            // The database file cannot be read here (its header id has the hidden GUID format, id
+            // 8457), so no database is open to be served.
+            public DatabaseCache GetDatabase(Guid databaseId) { return null; }
+        }
+
+        class Log : ILogSink
+        {
+            public readonly List<string> Lines = new List<string>();
+            public void Write(string message) { lock (Lines) Lines.Add(message); }
+        }
+
+        [Fact]
+        public void TheClientReachesTheServerOnThisMachineAsFarAsTheCodeRuns()
+        {
+            int port = FreeTcpPort();
+            var registry = new Registry();
+            registry.Databases.Add(new Served { DatabaseId = Guid.NewGuid(), Name = "Cars" });
+            var log = new Log();
+            ServerHost.Instance.Start("http://127.0.0.1:" + port + "/", registry, log, "test");
+            try
+            {
+                // The session request reaches the server's opensyncsession route, and its refusal
+                // of a database it does not serve comes back to the user.
+                Guid databaseId = Guid.NewGuid();
+                var connection = new SyncServerConnection("127.0.0.1", port.ToString(), true);
+                var refused = Assert.Throws<ReportDisabledException>(() => connection.AddAuthentication("2.0", databaseId));
+                Assert.Contains(databaseId.ToString() + " is not served by this sync server (test)", refused.Message);
+
+                // Without a session the download of the server's database is refused: the server
+                // logs the missing header first, and its log file name stops on the hidden GUID
+                // format (id 8457), so the answer is 500 rather than 400.
+                using (var remote = new SyncRemoteConnection(connection))
+                {
+                    Assert.True(remote.IsExportable);
+                    Assert.Equal(StringTable.GetString(43879), remote.ExportName);
+                    var e = Assert.Throws<HttpRequestException>(() => remote.SetExportOptions(p => false));
+                    Assert.Equal(HttpStatusCode.InternalServerError, e.StatusCode);
+                }
+
+                // The database reader's api path and route are hidden strings (ids 43816, 43618):
+                // the server does not know them, and the reader's log of that failure stops on the
+                // log file name (id 8457) before it can report the database unavailable.
+                Assert.Throws<FormatException>(() => new SyncServerDatabaseReader("127.0.0.1", port.ToString()));
+            }
+            finally
+            {
+                ServerHost.Instance.Stop(log);
+            }
+        }
+
+        [Theory]
+        [InlineData("localhost", "49051")]
+        [InlineData("127.0.0.1", "port")]
+        public void OnlyAnAddressAndANumericPortAreAccepted(string host, string port)
+        {
+            Assert.Throws<ReportDisabledException>(() => new SyncServerConnection(host, port, true));
+        }
+
+        static int FreeTcpPort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+    }
+
+    public class SyncLocationTests : IDisposable
+    {
+        readonly string root = Path.Combine(Path.GetTempPath(), "h9sync-" + Guid.NewGuid().ToString("N"));
+
+        public SyncLocationTests()
+        {
+            Directory.CreateDirectory(Path.Combine(root, "local"));
+            Directory.CreateDirectory(Path.Combine(root, "remote"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(root, true);
+        }
+
+        string DbFile(string side)
+        {
+            return Path.Combine(root, side, side + ".db");
+        }
+
+        class Permission : IEditPermission
+        {
+            public bool CanEdit { get { return false; } }
+        }
+
+        [Fact]
+        public void SynchronisingWithAFolderStopsOnTheRemoteHeadersGuidFormat()
+        {
+            // The other database's file starts with its header command: the name (id 43601) and
+            // the database id, whose GUID format is hidden (id 8457).
+            File.WriteAllText(DbFile("remote"), StringTable.GetString(43601) + "|" + Guid.NewGuid().ToString() + "\n", new UTF8Encoding(false));
+            var location = new SyncLocation("  Laptop ", DbFile("remote"), false, true, false, true);
+            var local = new DatabaseContext(Guid.NewGuid()) { Store = new FileStore(DbFile("local"), FileStore.Mode.Append) };
+            var synchroniser = new DatabaseSynchroniser(local, location);
+
+            // A folder is not downloaded first; only the chosen settings steps are run.
+            Assert.Equal(new[] {
+                DatabaseSynchroniser.SyncStep.MergeRemoteIntoLocal, DatabaseSynchroniser.SyncStep.LoadRemote,
+                DatabaseSynchroniser.SyncStep.MergeLocalIntoRemote, DatabaseSynchroniser.SyncStep.SynchroniseTableSettings,
+                DatabaseSynchroniser.SyncStep.SynchroniseViews, DatabaseSynchroniser.SyncStep.ReloadLocal },
+                synchroniser.Steps.Select(x => x.SyncStep));
+
+            var reported = new List<DatabaseSynchroniser.SyncStep>();
+            Assert.Throws<FormatException>(() => synchroniser.Synchronise(new Permission(), (step, percent) => { reported.Add(step); return false; }));
+            Assert.Equal(new[] { DatabaseSynchroniser.SyncStep.MergeRemoteIntoLocal }, reported);
+            local.Dispose();
+        }
+
+        [Theory]
+        [InlineData(" ", "folder")]
+        [InlineData("Laptop", " ")]
+        public void ALocationNeedsANameAndAPath(string name, string path)
+        {
+            Assert.Throws<ReportDisabledException>(() => new SyncLocation(name, path, true, true, true, true));
+        }
+
+        [Fact]
+        public void ALocationNameIsTrimmedAndAtMostAHundredCharacters()
+        {
+            Assert.Equal("Laptop", new SyncLocation(" Laptop ", "f", true, true, true, true).Name);
+            new SyncLocation(new string('x', 100), "f", true, true, true, true);
+            Assert.Throws<ReportDisabledException>(() => new SyncLocation(new string('x', 101), "f", true, true, true, true));
+        }
+
+        [Fact]
+        public void DatabaseSettingsAreCopiedToTheSideWithoutThemAndTheNewerDateStopsOnItsFormat()
+        {
+            using (var local = new FileStore(DbFile("local"), FileStore.Mode.Append))
+            using (var remote = new FileStore(DbFile("remote"), FileStore.Mode.Append))
+            {
+                string settings = "<" + DatabaseSettingsWriter.RootElement + " />";
+                using (var w = remote.OpenOutputWriter()) w.Write(settings);
+
+                var percents = new List<int>();
+                Assert.Equal(1u, new DatabaseSettingsSynchroniser(local, remote).Synchronise(p => { percents.Add(p); return false; }));
+                using (var r = local.OpenInputReader()) Assert.Equal(settings, r.ReadToEnd());
+                Assert.Equal(new[] { 100 }, percents);
+
+                // Both sides without a last-saved date are equal: nothing is copied.
+                Assert.Equal(0u, new DatabaseSettingsSynchroniser(local, remote).Synchronise(p => false));
+
+                // A last-saved date is read in the settings' culture, whose name is hidden (id 3052).
+                using (var w = local.OpenOutputWriter()) w.Write("<" + DatabaseSettingsWriter.RootElement + " " + DatabaseSettingsWriter.LastSavedAttribute + "=\"2026-12-13\" />");
+                Assert.Throws<CultureNotFoundException>(() => new DatabaseSettingsSynchroniser(local, remote).Synchronise(p => false));
+            }
+        }
+
+        [Fact]
+        public void TableSettingsFormsAndViewsStopOnTheCultureOfTheirFileNames()
+        {
+            // Their file names hold the table id, formatted in the file culture (hidden, id 3052).
+            IReadOnlyList<Guid> tables = new[] { Guid.NewGuid() };
+            using (var local = new FileStore(DbFile("local"), FileStore.Mode.Append))
+            using (var remote = new FileStore(DbFile("remote"), FileStore.Mode.Append))
+            {
+                Assert.Throws<CultureNotFoundException>(() => new TableSettingsSynchroniser(tables, local, remote).Synchronise(p => false));
+                Assert.Throws<CultureNotFoundException>(() => new FormSynchroniser(tables, local, remote).Synchronise(p => false));
+                Assert.Throws<CultureNotFoundException>(() => new ViewSynchroniser(tables, local, remote).Synchronise(p => false));
+            }
+        }
+    }
+}
