@@ -25,9 +25,9 @@ namespace App.Contracts
         {
             var fileName = StringTable.GetString(29569) + aKitbase.Id.ToString("D") + StringTable.GetString(29621);
             // ExportPath is set before writing, so it is available even if the export throws.
-            ExportPath = AppContext.Instance.LogStorage.GetFolderPath(TEMPORARY_DIRECTORY_NAME) + fileName;
+            ExportPath = AppContext.Instance.LogStorage.ResolvePath(TEMPORARY_DIRECTORY_NAME) + fileName;
 
-            using (var streamWriter = AppContext.Instance.LogStorage.CreateStreamWriter(TEMPORARY_DIRECTORY_NAME, fileName))
+            using (var streamWriter = AppContext.Instance.LogStorage.CreateTextWriter(TEMPORARY_DIRECTORY_NAME, fileName))
             {
                 using (var xmlWriter = XmlRecordWriter.CreateXmlWriter(streamWriter))
                 {
