@@ -115,6 +115,22 @@ namespace Support.Tests
         }
 
         [Fact]
+        public void ASavedTableSettingsDocumentIsReadOnFirstUse()
+        {
+            Table table = NewTable("Kits");
+            memory.Documents["Item:" + table.Id] = "<ViewData " + Token(85570) + "=\"" + Token(2762) + "\" " + Token(85622) + "=\": \" "
+                + Token(85959) + "=\"Guide\" " + Token(85795) + "=\"3\"><CombinedColumnsListIds><AlternateColumnId Id=\"Boxes\" />"
+                + "</CombinedColumnsListIds></ViewData>";
+            Assert.True(table.AssociatedStorage.IsActive);
+            Assert.False(table.AssociatedStorage.ArchivedFlag);
+            Assert.Equal(": ", table.AssociatedStorage.Group);
+            ViewSettings properties = table.AssociatedStorage.Storage.GetSyncContext();
+            Assert.Equal("Guide", properties.Layout);
+            Assert.Equal(3, properties.ColumnCount);
+            Assert.Equal(new[] { "Boxes" }, properties.FieldNames);
+        }
+
+        [Fact]
         public void TablePropertiesAreACopyUntilSetBack()
         {
             Table table = NewTable("Kits");

@@ -506,7 +506,7 @@ namespace IxbeFen.UserControls.TabContent
                 {
                     // Change history is for admins only. Non-admins get a message, and no form
                     // opens.
-                    if (mTable.AssociatedStorage.UserIsAdmin == false)
+                    if (mTable.ParentDatabase.IsLinked == false)
                     {
                         MessageBox.Show(Support.Language.Current.GetString(Support.Language.StringId.YouMustBeASystemAdministratorToViewRecordChangeHistory),Support.Language.Current.GetString(Support.Language.StringId.Details), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
                         return;
