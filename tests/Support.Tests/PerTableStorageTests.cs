@@ -222,6 +222,19 @@ namespace Support.Tests
         }
 
         [Fact]
+        public void SavedFormsAndViewsAreNotReadPastTheHiddenGuidFormat()
+        {
+            Table table = NewTable("Kits");
+            Guid viewId = Guid.NewGuid();
+            memory.Documents["Locked:" + table.Id] = "<Form _tableId=\"" + table.Id + "\"><Groups><Group Name=\"Details\" /></Groups></Form>";
+            memory.Documents["Linked:" + table.Id + ":" + viewId] = "<" + ViewXmlWriter.ViewElementName + " />";
+            Assert.True(table.AssociatedStorage.HasForm);
+            // Every id in these documents is read with the format of id 8457.
+            Assert.Throws<FormatException>(() => table.AssociatedStorage.LoadForm());
+            Assert.Throws<FormatException>(() => table.AssociatedStorage.LoadView(viewId));
+        }
+
+        [Fact]
         public void FormLayoutRulesHoldForFieldsAndGroups()
         {
             Table table = NewTable("Kits");
