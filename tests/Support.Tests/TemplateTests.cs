@@ -1,0 +1,324 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using CymeNex.Database;
+using CymeNex.DatabaseTemplate;
+using CymeNex.DatabaseTemplate.Base;
+using CymeNex.DatabaseTemplate.File;
+using CymeNex.DatabaseTemplate.Web;
+using Support;
+using Xunit;
+
+namespace Support.Tests
+{
+    public class TemplateTests
+    {
+        /// <summary>
+        /// A database session kept in memory: command lines are dropped, and the texts the storage
+        /// writes (settings, views, forms) are kept under the ids they were written with, so that
+        /// the matching reader and the existence checks find them again.
+        /// </summary>
+        public class MemorySession : DispatchProxy
+        {
+            readonly Dictionary<string, string> texts = new Dictionary<string, string>();
+
+            internal static ISyncSession Create() { return DispatchProxy.Create<ISyncSession, MemorySession>(); }
+
+            static string Kind(string name)
+            {
+                foreach (string part in new[] { "Open", "Writer", "Reader", "Is" }) name = name.Replace(part, "");
+                if (name == "Input") return "Output";
+                if (name == "Exists") return "Item";
+                return name;
+            }
+
+            static string Key(string kind, object[] args) { return kind + ":" + string.Join(",", args ?? new object[0]); }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                string name = method.Name;
+                if (name == "ListIds")
+                {
+                    string prefix = Key("Linked", args) + ",";
+                    return (IReadOnlyList<Guid>)texts.Keys.Where(k => k.StartsWith(prefix)).Select(k => Guid.Parse(k.Substring(prefix.Length))).ToList();
+                }
+                if (name.StartsWith("Open") && name.EndsWith("Writer"))
+                {
+                    string key = Key(Kind(name), args);
+                    return new StoringWriter(text => texts[key] = text);
+                }
+                if (name.StartsWith("Open") && name.EndsWith("Reader"))
+                {
+                    return new StringReader(texts[Key(Kind(name), args)]);
+                }
+                if (method.ReturnType == typeof(bool) && (name == "Exists" || name.StartsWith("Is") && args != null && args.Length > 0))
+                {
+                    return texts.ContainsKey(Key(Kind(name), args));
+                }
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            }
+
+            class StoringWriter : StringWriter
+            {
+                readonly Action<string> store;
+                public StoringWriter(Action<string> store) { this.store = store; }
+                protected override void Dispose(bool disposing) { store(ToString()); base.Dispose(disposing); }
+            }
+        }
+
+        /// <summary>
+        /// Creates databases the way the program does (DocumentFactory.CreateDocument), on a session
+        /// held in memory.
+        /// </summary>
+        class MemoryDocuments : DocumentFactory
+        {
+            internal override ISyncSession CreateProvider() { return MemorySession.Create(); }
+        }
+
+        /// <summary>
+        /// The template list setting: not active, so the list is read from DisplayName.
+        /// </summary>
+        class TemplateListSetting : IActivatableItem
+        {
+            public bool IsActive { get { return false; } }
+            public string DisplayName { get; set; }
+        }
+
+        /// <summary>
+        /// Serves one text for every path on 127.0.0.1 until disposed.
+        /// </summary>
+        sealed class LocalTextServer : IDisposable
+        {
+            readonly HttpListener listener = new HttpListener();
+            public readonly List<string> Paths = new List<string>();
+            public string Root { get; private set; }
+
+            public LocalTextServer(Func<string, string> answer)
+            {
+                Root = "http://127.0.0.1:" + FreePort() + "/";
+                listener.Prefixes.Add(Root);
+                listener.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            HttpListenerContext context = listener.GetContext();
+                            lock (Paths) Paths.Add(context.Request.RawUrl);
+                            byte[] body = Encoding.UTF8.GetBytes(answer(context.Request.RawUrl));
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                            context.Response.Close();
+                        }
+                    }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public static int FreePort()
+            {
+                var socket = new TcpListener(IPAddress.Loopback, 0);
+                socket.Start();
+                int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+                socket.Stop();
+                return port;
+            }
+
+            public void Dispose() { listener.Close(); }
+        }
+
+        static string T(int id) { return StringTable.GetString(id); }
+
+        static string TempFile(string name)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, name);
+        }
+
+        const string Header = "template_major_version\t2\ntemplate_minor_version\t3\ntemplate_description\tCollection of stamps\n";
+
+        [Fact]
+        public void TheBuiltInTemplatesAreListedModelTemplatesFirst()
+        {
+            IReadOnlyList<DatabaseTemplate> templates = new DatabaseTemplateRegistry().Templates;
+            Assert.IsType<DatabaseTemplate_ScaleModel>(templates[0]);
+            Assert.IsType<DatabaseTemplate_DieCast>(templates[1]);
+            Assert.IsType<DatabaseTemplate_CollectionOther>(templates[2]);
+            Assert.IsType<ImageOrientationTemplate>(templates[3]);
+            // The sample and the six stress-test templates are offered only in the temporary-data
+            // mode.
+            Assert.Equal(AppContext.Instance.IsPathOverridden ? 11 : 4, templates.Count);
+        }
+
+        [Fact]
+        public void TheDownloadedListComesFirstAndEachTemplateIsReadOnFirstUse()
+        {
+            using (var server = new LocalTextServer(path => path == "/list" ? "http://127.0.0.1/t/Stamp_Album (v2).kit2t" : Header))
+            {
+                IReadOnlyList<DatabaseTemplate> templates;
+                Assert.True(new TemplateLoader().TryLoad(new TemplateListSetting { DisplayName = server.Root + "list" }, out templates));
+
+                var web = Assert.IsType<DatabaseTemplateWeb>(templates[0]);
+                Assert.IsType<DatabaseTemplate_CollectionOther>(templates[1]);
+                Assert.Equal("Stamp Album (v2)", web.Name);
+                Assert.Equal("Stamp Album", web.DefaultNewDatabaseFilename);
+                // Only the list has been fetched so far.
+                Assert.Single(server.Paths);
+            }
+        }
+
+        [Fact]
+        public void AWebTemplateReadsItsHeaderFirstAndTheWholeTemplateForANewDatabase()
+        {
+            string suffix = T(1596);
+            using (var server = new LocalTextServer(path => path.EndsWith(suffix) ? Header : Header + "template_database_settings\t<settings/>\n"))
+            {
+                var web = new DatabaseTemplateWeb(server.Root + "stamps.kit2t");
+                Assert.Equal("Collection of stamps", web.Description);
+
+                DatabaseContext database = new MemoryDocuments().CreateDocument(web, null, 2, 5);
+                using (TextReader reader = database.Store.OpenInputReader())
+                {
+                    Assert.Equal("<settings/>", reader.ReadToEnd());
+                }
+                // The header is fetched with the header suffix appended, the whole template
+                // without it; the compatibility check reuses the header already read.
+                Assert.Equal(new[] { "/stamps.kit2t" + suffix, "/stamps.kit2t" }, server.Paths);
+            }
+        }
+
+        [Fact]
+        public void AFailedListDownloadStopsOnTheLogFileName()
+        {
+            // The failure is logged before the loader gives up, and the log file is named with the
+            // hidden GUID format (id 8457), so the built-in list is not reached.
+            IReadOnlyList<DatabaseTemplate> templates;
+            var setting = new TemplateListSetting { DisplayName = "http://127.0.0.1:" + LocalTextServer.FreePort() + "/list" };
+            Assert.Throws<FormatException>(() => new TemplateLoader().TryLoad(setting, out templates));
+        }
+
+        [Theory]
+        [InlineData(1, 9, false)]
+        [InlineData(3, 0, false)]
+        [InlineData(2, 2, false)]
+        [InlineData(2, 3, true)]
+        public void ATemplateNeedsTheSameMajorVersionAndAtLeastItsMinor(int major, int minor, bool compatible)
+        {
+            string message;
+            var template = new DatabaseTemplateFile("stamps.kit2t", "", 2, 3);
+            Assert.Equal(compatible, template.IsCompatibleWithApplicationVersion(major, minor, out message));
+            Assert.Equal(compatible, message == "");
+        }
+
+        [Fact]
+        public void AnIncompatibleTemplateIsRefusedBeforeItIsRead()
+        {
+            string path = TempFile("Stamps (old).kit2t");
+            File.WriteAllText(path, Header + "not a command\n");
+            DatabaseTemplateFile template = new FileTemplateReader(path).ReadTemplateFile();
+            Assert.Throws<ReportDisabledException>(() => new MemoryDocuments().CreateDocument(template, null, 3, 0));
+        }
+
+        [Fact]
+        public void ATemplateFileIsReadIntoANewDatabase()
+        {
+            string path = TempFile("Stamps (2024).kit2t");
+            File.WriteAllText(path, Header + "template_database_settings\t<settings/>\n");
+
+            DatabaseTemplateFile template = new FileTemplateReader(path).ReadTemplateFile();
+            Assert.Equal("Stamps (2024)", template.Name);
+            Assert.Equal("Stamps", template.DefaultNewDatabaseFilename);
+            Assert.Equal("Collection of stamps", template.Description);
+
+            DatabaseContext database = new MemoryDocuments().CreateDocument(template, null, 2, 3);
+            using (TextReader reader = database.Store.OpenInputReader())
+            {
+                Assert.Equal("<settings/>", reader.ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public void ATemplateFileLineOfAnotherKindIsReplayedAsACommand()
+        {
+            string path = TempFile("Stamps.kit2t");
+            File.WriteAllText(path, Header + "template_unknown\tx\n");
+            DatabaseTemplateFile template = new FileTemplateReader(path).ReadTemplateFile();
+            var error = Assert.Throws<ApplicationException>(() => new MemoryDocuments().CreateDocument(template, null, 2, 3));
+            Assert.Equal(T(83541) + "template_unknown\tx", error.Message);
+        }
+
+        [Fact]
+        public void AVersionThatIsNotANumberStopsTheRead()
+        {
+            string path = TempFile("Stamps.kit2t");
+            File.WriteAllText(path, "template_major_version\ttwo\n");
+            var error = Assert.Throws<InvalidCastException>(() => new FileTemplateReader(path).ReadTemplateFile());
+            Assert.EndsWith("two", error.Message);
+        }
+
+        [Fact]
+        public void TheSampleTemplateBuildsItsFirstTableBeforeItsFirstView()
+        {
+            DatabaseContext database = new MemoryDocuments().CreateEmptyDocument();
+            // The view is written as XML with the hidden GUID format (id 8457).
+            Assert.Throws<FormatException>(() => new SampleDatabaseTemplate().ApplyTo(database, 2, 3));
+
+            Table table = database.GetTable(new Guid(T(78141)));
+            Assert.Equal(T(78296), table.Name);
+            Assert.Equal(5, table.AllFields.Count());
+            Assert.Equal(6, table.TableRows.Count());
+            Field name = table.GetTableField(new Guid(T(78273)));
+            Field derived = table.GetTableField(new Guid(T(78316)));
+            foreach (Row row in table.TableRows)
+            {
+                Assert.Equal(row.Values[name.Id].StoredValueLatest + T(77370), row.Values[derived.Id].StoredValueLatest);
+            }
+        }
+        [Theory]
+        [InlineData(typeof(DatabaseTemplate_ScaleModel))]
+        [InlineData(typeof(DatabaseTemplate_DieCast))]
+        [InlineData(typeof(DatabaseTemplate_CollectionOther))]
+        [InlineData(typeof(ImageOrientationTemplate))]
+        public void ACollectionTemplateStopsOnItsFirstDatabaseSetting(Type type)
+        {
+            // Database settings are saved as XML in the hidden file culture (id 3052), and each of
+            // these templates sets one before it adds any table.
+            DatabaseContext database = new MemoryDocuments().CreateEmptyDocument();
+            var template = (DatabaseTemplate)Activator.CreateInstance(type);
+            Assert.Throws<CultureNotFoundException>(() => template.ApplyTo(database, 2, 3));
+            Assert.Empty(database.ListTables());
+        }
+
+        [Fact]
+        public void TheStressTemplateBuildsItsTablesBeforeItsRandomDates()
+        {
+            DatabaseContext database = new MemoryDocuments().CreateEmptyDocument();
+            // Random dates are stored in the hidden file culture (id 3052).
+            Assert.Throws<CultureNotFoundException>(() => new DatabaseTemplate_StressTest(100).ApplyTo(database, 2, 3));
+
+            Assert.Equal(3, database.ListTables().Count);
+            Table root = database.ListTables().Select(item => database.GetTable(item.Id)).Single(table => table.Name == T(78296));
+            Assert.Equal(6, root.TableRows.Count());
+            Table main = database.ListTables().Select(item => database.GetTable(item.Id)).Single(table => table.Name == T(66037));
+            Assert.Equal(9, main.AllFields.Count());
+        }
+
+        [Fact]
+        public void WritingATemplateFileStopsOnItsFirstLine()
+        {
+            // The version number is written in the hidden file culture (id 3052).
+            string path = TempFile("Stamps.kit2t");
+            DatabaseContext database = new MemoryDocuments().CreateEmptyDocument();
+            Assert.Throws<CultureNotFoundException>(() => new DatabaseTemplateWriter(database).WriteTemplateFile(path, 2, 3));
+            Assert.Equal("", File.ReadAllText(path));
+        }
+    }
+}
