@@ -196,13 +196,14 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void AFailedListDownloadStopsOnTheLogFileName()
+        public void TheProgramsTemplateListStopsOnTheLogFileName()
         {
-            // The failure is logged before the loader gives up, and the log file is named with the
-            // hidden GUID format (id 8457), so the built-in list is not reached.
+            // The options read the list from the hidden default source (id 65983), which is no
+            // address, so the download fails. The failure is logged before the loader gives up,
+            // and the log file is named with the hidden GUID format (id 8457), so the built-in
+            // list is not reached.
             IReadOnlyList<DatabaseTemplate> templates;
-            var setting = new TemplateListSetting { DisplayName = "http://127.0.0.1:" + LocalTextServer.FreePort() + "/list" };
-            Assert.Throws<FormatException>(() => new TemplateLoader().TryLoad(setting, out templates));
+            Assert.Throws<FormatException>(() => new TemplateLoader().TryLoad(ApplicationOptions.CreateUnshared(), out templates));
         }
 
         [Theory]
