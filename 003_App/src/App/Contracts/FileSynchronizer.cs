@@ -2,23 +2,23 @@ using System;
 using System.IO;
 using IRecordWriter = Support.ISyncSession;
 
-namespace App.Contracts
+namespace Support
 {
     /// <summary>
-    /// Copies an entry between two stores, with the newer modified time winning. CopyCount counts
+    /// Copies an entry between two stores, with the newer modified time winning. Progress counts
     /// the copies actually made.
     /// </summary>
-    internal abstract class FileSynchronizer
+    internal abstract class TwoWaySyncStep
     {
-        protected IRecordWriter leftStore;
-        protected IRecordWriter rightStore;
+        protected IRecordWriter _repo1;
+        protected IRecordWriter _repo2;
         private uint mFileCopyCount;
 
-        protected abstract DateTime GetModifiedTime(IRecordWriter kitBase, Guid entryId);
+        protected abstract DateTime ReadTimestamp(IRecordWriter kitBase, Guid entryId);
         protected abstract TextReader OpenReader(IRecordWriter kitBase, Guid entryId);
         protected abstract TextWriter OpenWriter(IRecordWriter kitBase, Guid entryId);
 
-        protected uint CopyCount
+        protected uint Progress
         {
             get
             {
@@ -30,25 +30,25 @@ namespace App.Contracts
             }
         }
 
-        protected FileSynchronizer(IRecordWriter firstKitBase, IRecordWriter secondKitBase)
+        protected TwoWaySyncStep(IRecordWriter firstKitBase, IRecordWriter secondKitBase)
         {
-            leftStore = firstKitBase;
-            rightStore = secondKitBase;
+            _repo1 = firstKitBase;
+            _repo2 = secondKitBase;
         }
 
-        protected void SyncByTimestamp(IRecordWriter firstKitBase, IRecordWriter secondKitBase, Guid entryId)
+        protected void ifNewerReplaceWith(IRecordWriter firstKitBase, IRecordWriter secondKitBase, Guid entryId)
         {
-            var firstModifiedTime = GetModifiedTime(firstKitBase, entryId);
-            var secondModifiedTime = GetModifiedTime(secondKitBase, entryId);
+            var firstModifiedTime = ReadTimestamp(firstKitBase, entryId);
+            var secondModifiedTime = ReadTimestamp(secondKitBase, entryId);
 
-            // Equal times copy nothing and leave CopyCount unchanged.
+            // Equal times copy nothing and leave Progress unchanged.
             if (firstModifiedTime > secondModifiedTime)
             {
-                CopyContent(firstKitBase, secondKitBase, entryId);
+                replaceWith(firstKitBase, secondKitBase, entryId);
             }
             else if (firstModifiedTime < secondModifiedTime)
             {
-                CopyContent(secondKitBase, firstKitBase, entryId);
+                replaceWith(secondKitBase, firstKitBase, entryId);
             }
             // Else if times are equal, skip, the content is expected to be equal too.
         }
@@ -58,7 +58,7 @@ namespace App.Contracts
         /// is not held open while writing. The count rises only after the write completes without
         /// throwing.
         /// </summary>
-        protected void CopyContent(IRecordWriter srcBase, IRecordWriter destBase, Guid entryId)
+        protected void replaceWith(IRecordWriter srcBase, IRecordWriter destBase, Guid entryId)
         {
             string content;
             using (var srcEntryReader = OpenReader(srcBase, entryId))
@@ -71,7 +71,7 @@ namespace App.Contracts
                 destEntryWriter.Write(content);
             }
 
-            CopyCount++;
+            Progress++;
         }
     }
 }
