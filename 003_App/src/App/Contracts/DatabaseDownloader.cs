@@ -7,7 +7,7 @@ namespace Support
     /// Downloads the database of the sync service into a temporary file.
     /// </summary>
     /// <seealso cref="IExportSource" />
-    internal class SyncRemoteConnection : IExportSource, System.IDisposable
+    public class SyncRemoteConnection : IExportSource, System.IDisposable
     {
         internal const string TempFolderName = "temp";
         internal const string SyncFolderName = "sync";
@@ -26,7 +26,7 @@ namespace Support
         /// Initializes a new instance of the <see cref="SyncRemoteConnection" /> class.
         /// </summary>
         /// <param name="sessionClient">The sync session client.</param>
-        public SyncRemoteConnection(SyncServerConnection sessionClient)
+        internal SyncRemoteConnection(SyncServerConnection sessionClient)
         {
             syncSessionClient = sessionClient;
         }
