@@ -92,6 +92,25 @@ namespace Support.Tests
                 var refused = Assert.Throws<ReportDisabledException>(() => connection.AddAuthentication("2.0", databaseId));
                 Assert.Contains(databaseId.ToString() + " is not served by this sync server (test)", refused.Message);
 
+                // Every other call reaches an action of the server (a route it does not serve would
+                // answer 404, a wrong verb 405); each is refused for want of a session.
+                Guid t = Guid.NewGuid(), v = Guid.NewGuid();
+                var calls = new Action[] {
+                    () => connection.GetServerStatus(), () => connection.SetServerName("line"),
+                    () => connection.GetRecord(t, v), () => connection.DeleteRecord(t, v),
+                    () => connection.UploadFile(t, v, new MemoryStream(new byte[] { 1 })),
+                    () => connection.GetDatabases(), () => connection.GetUserInfo(), () => connection.CreateDatabase("s"),
+                    () => connection.GetTable(t), () => connection.GetDatabaseTables(t), () => connection.RenameTable(t, "s"),
+                    () => connection.GetTableFields(t), () => connection.GetField(t), () => connection.RenameField(t, "f"),
+                    () => connection.GetRows(t), () => connection.GetChildRows(t, v), () => connection.GetRelatedRows(t, v),
+                    () => connection.UpdateRecord(t, v, "v") };
+                foreach (var call in calls)
+                {
+                    var e = Assert.ThrowsAny<Exception>(call);
+                    var http = Assert.IsType<HttpRequestException>(e is AggregateException ? e.InnerException : e);
+                    Assert.Equal(HttpStatusCode.InternalServerError, http.StatusCode);
+                }
+
                 // Without a session the download of the server's database is refused: the server
                 // logs the missing header first, and its log file name stops on the hidden GUID
                 // format (id 8457), so the answer is 500 rather than 400.
