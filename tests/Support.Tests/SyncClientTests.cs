@@ -93,7 +93,9 @@ namespace Support.Tests
                 Assert.Contains(databaseId.ToString() + " is not served by this sync server (test)", refused.Message);
 
                 // Every other call reaches an action of the server (a route it does not serve would
-                // answer 404, a wrong verb 405); each is refused for want of a session.
+                // answer 404, a wrong verb 405); each is refused for want of a session: the server
+                // logs the missing header first, and its log file name stops on the hidden GUID
+                // format (id 8457), so the answer is 500 rather than 400.
                 Guid t = Guid.NewGuid(), v = Guid.NewGuid();
                 var calls = new Action[] {
                     () => connection.GetServerStatus(), () => connection.SetServerName("line"),
@@ -111,16 +113,19 @@ namespace Support.Tests
                     Assert.Equal(HttpStatusCode.InternalServerError, http.StatusCode);
                 }
 
-                // Without a session the download of the server's database is refused: the server
-                // logs the missing header first, and its log file name stops on the hidden GUID
-                // format (id 8457), so the answer is 500 rather than 400.
+                // Synchronising the open database with the server starts by downloading it, which
+                // is refused in the same way.
+                string file = Path.Combine(Path.GetTempPath(), "h9local-" + Guid.NewGuid().ToString("N") + ".db");
                 using (var remote = new SyncRemoteConnection(connection))
+                using (var local = new DatabaseContext(databaseId) { Store = new FileStore(file, FileStore.Mode.Append) })
                 {
-                    Assert.True(remote.IsExportable);
                     Assert.Equal(StringTable.GetString(43879), remote.ExportName);
-                    var e = Assert.Throws<HttpRequestException>(() => remote.SetExportOptions(p => false));
+                    var synchroniser = new DatabaseSynchroniser(local, remote, new SyncLocation("s", "f", false, false, false, false));
+                    Assert.Equal(DatabaseSynchroniser.SyncStep.DowloadRemoteIntoTemp, synchroniser.Steps[0].SyncStep);
+                    var e = Assert.Throws<HttpRequestException>(() => synchroniser.Synchronise(null, (step, p) => false));
                     Assert.Equal(HttpStatusCode.InternalServerError, e.StatusCode);
                 }
+                File.Delete(file);
 
                 // The database reader's api path and route are hidden strings (ids 43816, 43618):
                 // the server does not know them, and the reader's log of that failure stops on the
