@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using CymeNex.Database;
+using CymeNex.Design.View;
 using Support;
 using Xunit;
 
@@ -14,6 +19,11 @@ namespace Support.Tests
         {
             public readonly List<string> Lines = new List<string>();
             protected override void WriteCommand(string txt) { Lines.Add(txt); }
+        }
+
+        class Replayer : CommandApplier
+        {
+            public void Run(string line) { ExecuteCommand(line, new DatabaseContext(Guid.NewGuid()), null); }
         }
 
         [Fact]
@@ -41,6 +51,34 @@ namespace Support.Tests
             // The GUID format of the file is a hidden string (id 8457).
             Assert.Throws<FormatException>(() => CommandFormat.ParseGuid(Guid.NewGuid().ToString()));
         }
+
+        [Theory]
+        [InlineData("", 84468)]
+        [InlineData("H|x", 84463)]
+        [InlineData("nosuchcommand|x", 83541)]
+        [InlineData("T84436", 83529)]
+        public void ReplayRefusesMalformedLines(string line, int messageId)
+        {
+            line = line.Replace("H", T(43601)).Replace("T84436", T(84436));
+            var e = Assert.Throws<ApplicationException>(() => new Replayer().Run(line));
+            Assert.StartsWith(T(messageId), e.Message);
+        }
+
+        [Fact]
+        public void AWellFormedLineStopsOnTheHiddenGuidFormat()
+        {
+            // Adding a table: command name and table id.
+            Assert.Throws<FormatException>(() => new Replayer().Run(T(84436) + "|" + Guid.NewGuid()));
+        }
+
+        [Fact]
+        public void FieldDefinitionPairsSkipBlankFieldsAndNeedOneSeparator()
+        {
+            var replayer = new Replayer();
+            Assert.Empty(replayer.ParseFieldValues(new[] { "c", " ", "" }, 1));
+            var e = Assert.Throws<ApplicationException>(() => replayer.ParseFieldValues(new[] { "a=b=c" }, 0));
+            Assert.Equal(T(83504), e.Message);
+        }
     }
 
     public class MessageLogTests
@@ -57,6 +95,286 @@ namespace Support.Tests
             log.Clear();
             Assert.False(log.HasErrors);
             Assert.Equal("", log.LogText);
+        }
+    }
+
+    /// <summary>
+    /// The application's folders are process-wide; these tests move them to a folder of their own
+    /// and run one at a time.
+    /// </summary>
+    [CollectionDefinition("Application folders", DisableParallelization = true)]
+    public class ApplicationFoldersCollection { }
+
+    [Collection("Application folders")]
+    public class DatabaseFileTests : IDisposable
+    {
+        static string T(int id) { return StringTable.GetString(id); }
+
+        readonly string dir = Path.Combine(Path.GetTempPath(), "kb-db-" + Guid.NewGuid().ToString("N"));
+
+        public DatabaseFileTests()
+        {
+            Directory.CreateDirectory(dir);
+            AppContext.instance = null;
+            AppContext.Instance.SetBasePath("kb-test-" + Guid.NewGuid().ToString("N"));
+            ApplicationOptions.ResetInstance();
+            MobileOptions.ResetInstance();
+            LicenseManager.ResetInstance();
+        }
+
+        public void Dispose()
+        {
+            foreach (string folder in new[] { dir, AppContext.Instance.LogStorage.RootDirectory, AppContext.Instance.SettingsStore.DefaultLocation })
+            {
+                foreach (string f in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+                    File.SetAttributes(f, FileAttributes.Normal);
+                Directory.Delete(folder, true);
+            }
+            AppContext.instance = null;
+            ApplicationOptions.ResetInstance();
+            MobileOptions.ResetInstance();
+            LicenseManager.ResetInstance();
+        }
+
+        static void WriteXml(StreamWriter stream, string root, params (string element, string[] attributes)[] children)
+        {
+            using (XmlWriter w = XmlWriter.Create(stream))
+            {
+                w.WriteStartElement(root);
+                foreach (var child in children)
+                {
+                    if (child.element != null)
+                        w.WriteStartElement(child.element);
+                    for (int i = 0; i < child.attributes.Length; i += 2)
+                        w.WriteAttributeString(child.attributes[i], child.attributes[i + 1]);
+                    if (child.element != null)
+                        w.WriteEndElement();
+                }
+                w.WriteEndElement();
+            }
+        }
+
+        [Fact]
+        public void OptionsAreReadFromTheLocalSettingsFile()
+        {
+            string yes = T(2762), no = T(2760);
+            using (var file = AppContext.Instance.LogStorage.CreateTextWriter(T(112846)))
+                WriteXml(file, SettingsXmlWriter.RootElementName,
+                    (null, new[] { SettingsXmlWriter.VersionAttributeName, "", SettingsXmlWriter.FlagAttributeName, yes }),
+                    (SettingsXmlWriter.ColoursElementName, new[] { SettingsXmlWriter.WidthAttributeName, "13", SettingsXmlWriter.HeightAttributeName, "7", SettingsXmlWriter.ScaleAttributeName, "2" }),
+                    (SettingsXmlWriter.GeneralElementName, new[] { SettingsXmlWriter.PathAttributeName, "1234", SettingsXmlWriter.EnabledAttributeName, no }),
+                    (SettingsXmlWriter.SynchroniseElementName, new[] { SettingsXmlWriter.SynchroniseModeAttributeName, "1235", SettingsXmlWriter.SynchroniseViewsAttributeName, no }),
+                    (SettingsXmlWriter.FormsElementName, new[] { SettingsXmlWriter.ShowHiddenAttributeName, no, SettingsXmlWriter.LabelAttributeName, "de" }));
+
+            var options = ApplicationOptions.Instance;
+            Assert.True(options.AutoSaveEnabled);
+            Assert.Equal(new uint[] { 13, 7, 2 }, new[] { options.FontSize, options.CellPadding, options.BorderWidth });
+            Assert.Equal(1234, options.ListenPort);
+            Assert.Equal(49051, options.SecondaryPort);
+            Assert.False(options.ShowHiddenTables);
+            Assert.Equal(1235, options.RetryCount);
+            Assert.False(options.SynchroniseViews);
+            Assert.True(options.SynchroniseForms);
+            Assert.False(options.ShowTips);
+            Assert.Equal("de", options.Language);
+            Assert.Contains(13u, options.FontSizeOptions);
+
+            var mobileFile = AppContext.Instance.LogStorage.CreateTextWriter(T(112989));
+            using (mobileFile)
+                WriteXml(mobileFile, MobileOptionsWriter.RootElementName,
+                    (null, new[] { MobileOptionsWriter.EnabledAttributeName, yes }),
+                    (MobileOptionsWriter.SettingsElementName, new[] { MobileOptionsWriter.PortAttributeName, "50000", MobileOptionsWriter.SyncFormsAttributeName, no }));
+            Assert.True(MobileOptions.Instance.Enabled);
+            Assert.Equal(50000, MobileOptions.Instance.Port);
+            Assert.False(MobileOptions.Instance.SynchroniseForms);
+        }
+
+        [Fact]
+        public void SavingOptionsStopsOnTheHiddenNumberCulture()
+        {
+            // Only the shared options may be saved.
+            Assert.Throws<ApplicationException>(() => ApplicationOptions.CreateUnshared().Save());
+            // Numbers in the settings files are written in a culture whose name is hidden (id 3052).
+            Assert.Throws<CultureNotFoundException>(() => ApplicationOptions.Instance.Save());
+        }
+
+        [Fact]
+        public void AnUnknownElementInTheOptionsFileIsReported()
+        {
+            using (var file = AppContext.Instance.LogStorage.CreateTextWriter(T(112846)))
+                WriteXml(file, SettingsXmlWriter.RootElementName, ("other", new string[0]));
+            var e = Assert.Throws<ApplicationException>(() => ApplicationOptions.Instance);
+            Assert.Equal(T(112895), e.Message);
+            Assert.StartsWith(T(86710) + "other", e.InnerException.Message);
+        }
+
+        [Fact]
+        public void TheRecentListKeepsTenPathsNewestFirstAndIsReadBack()
+        {
+            var recent = new RecentDatabases();
+            for (int i = 0; i <= 10; i++)
+                recent.Promote("/db/" + i);
+            recent.Promote(" /DB/3");
+            recent.Remove("/db/10");
+
+            var expected = new[] { " /DB/3", "/db/9", "/db/8", "/db/7", "/db/6", "/db/5", "/db/4", "/db/2", "/db/1" };
+            Assert.Equal(expected, recent.Items.Select(r => r.FullPath));
+            Assert.Equal(expected, new RecentDatabases().Items.Select(r => r.FullPath));
+            Assert.Equal("9", recent.Items[1].Name);
+        }
+
+        [Fact]
+        public void TheDevelopmentSwitchMovesTheDataFoldersOnce()
+        {
+            string basePath = AppContext.Instance.BasePath;
+            TempFolderState.EnsureTempFolder();
+            TempFolderState.EnsureTempFolder();
+            Assert.True(TempFolderState.IsTempFolderCreated);
+            Assert.Equal(basePath + "_DEV__TEMP", AppContext.Instance.BasePath);
+            Assert.EndsWith(basePath + "_DEV__TEMP" + Path.DirectorySeparatorChar, TempFolderState.LogDirectory);
+            Assert.EndsWith(basePath + "_DEV__TEMP" + Path.DirectorySeparatorChar, TempFolderState.DataDirectory);
+        }
+
+        [Fact]
+        public void TheLogStopsOnTheHiddenGuidFormat()
+        {
+            // The log file is named with the GUID format (id 8457) before it is opened.
+            Assert.Throws<FormatException>(() => LogWriter.Current);
+            Assert.Empty(Directory.GetFiles(LogWriter.LogDirectory));
+        }
+
+        [Fact]
+        public void ANewDatabaseIsCheckedBeforeItsFolderIsMade()
+        {
+            Assert.Throws<ReportDisabledException>(() => new DatabaseCreation(dir, " ").CreateEmptyDocument());
+            Assert.Throws<ReportDisabledException>(() => new DatabaseCreation(dir, new string('a', 51)).CreateEmptyDocument());
+
+            var creation = new DatabaseCreation(dir, "Cars");
+            string folder = Path.Combine(dir, "Cars") + Path.DirectorySeparatorChar;
+            Assert.Equal(folder, creation.DatabaseFolder);
+            Assert.Equal(folder + "Cars" + T(84731), creation.DatabaseFilePath);
+            // The folder must lie in a known document location; the path forms that count as one
+            // are hidden (ids 83634, 10585), so no folder qualifies here.
+            var e = Assert.Throws<ReportDisabledException>(() => creation.CreateEmptyDocument());
+            Assert.Equal(T(84816) + folder, e.Message);
+            Assert.False(Directory.Exists(folder));
+        }
+
+        [Fact]
+        public void TheDatabaseFileIsCreatedOnceAndReopenedForAppending()
+        {
+            string path = Path.Combine(dir, "db" + T(84731));
+            using (var store = new FileStore(path, FileStore.Mode.CreateNew))
+            {
+                // The id of a new database is its first line; writing it stops on the culture (id 3052).
+                Assert.Throws<CultureNotFoundException>(() => new DatabaseContext(Guid.NewGuid(), store));
+            }
+            Assert.Equal(0, new FileInfo(path).Length);
+            Assert.Throws<ReportDisabledException>(() => new FileStore(path, FileStore.Mode.CreateNew));
+
+            File.WriteAllText(path, "first\n");
+            using (var store = new FileStore(path, FileStore.Mode.Append))
+                store.WriteLine("second");
+            Assert.Equal(new[] { "first", "second" }, File.ReadAllLines(path));
+        }
+
+        [Fact]
+        public void SettingsCommandsAndDocumentationLieBesideTheDatabaseFile()
+        {
+            string path = Path.Combine(dir, "db" + T(84731));
+            using (var store = new FileStore(path, FileStore.Mode.CreateNew))
+            {
+                Assert.False(store.IsOpen);
+                Assert.False(store.IsDirty);
+                // Without a command script the fixed text is given.
+                Assert.Equal(T(87), store.TargetName);
+
+                using (var w = store.OpenOutputWriter()) w.Write("settings");
+                using (var w = store.OpenDefaultWriter()) w.Write("locations");
+                using (var w = store.OpenLogWriter()) w.Write("documentation");
+                Assert.True(store.IsOpen);
+                Assert.True(store.IsDirty);
+                using (var r = store.OpenInputReader()) Assert.Equal("settings", r.ReadToEnd());
+                using (var r = store.OpenDefaultReader()) Assert.Equal("locations", r.ReadToEnd());
+                Assert.StartsWith(dir + Path.DirectorySeparatorChar + T(84531), store.RootPath);
+                Assert.Equal("documentation", File.ReadAllText(store.RootPath));
+            }
+        }
+
+        [Fact]
+        public void ReopeningReadsTheHeaderFirst()
+        {
+            string path = Path.Combine(dir, "db" + T(84731));
+            var reader = new CommandFileReader();
+            var progress = new List<int>();
+            DelegateHolder.IntMatcher report = p => { progress.Add(p); return false; };
+
+            File.WriteAllText(path, "");
+            Assert.Equal(T(83995), Assert.Throws<ApplicationException>(() => reader.ReadDatabaseId(path)).Message);
+
+            File.WriteAllText(path, T(84436) + "|x\n");
+            Assert.Equal(T(83995), Assert.Throws<ApplicationException>(() => reader.OpenForAppend(path, null, report)).Message);
+
+            // A right header stops on the hidden GUID format (id 8457); the file is not reopened.
+            File.WriteAllText(path, T(43601) + "|" + Guid.NewGuid() + "\n");
+            Assert.Throws<FormatException>(() => reader.OpenForAppend(path, LicenseManager.Instance, report));
+            Assert.Equal(new[] { 0, 0 }, progress);
+
+            Guid id;
+            Assert.Equal(T(84091), Assert.Throws<ReportException>(() => reader.ReadCommandsWithId(path, p => p > 0, out id)).Message);
+        }
+
+        [Fact]
+        public void AnAttachmentIsReadFromItsFileAndItsCopyStopsOnTheHiddenGuidFormat()
+        {
+            string source = Path.Combine(dir, "photo.jpg");
+            Assert.Throws<ApplicationException>(() => new FileAttachment(source));
+            File.WriteAllBytes(source, new byte[] { 1, 2, 3 });
+            var attachment = new FileAttachment(source);
+            Assert.Equal("photo.jpg", attachment.ContentType);
+            using (var r = attachment.OpenReader())
+                Assert.Equal(new byte[] { 1, 2, 3 }, r.ReadBytes(10));
+
+            var db = new DatabaseContext(Guid.NewGuid());
+            Row row = db.GetOrAddTable(Guid.NewGuid()).GetOrAddRow(Guid.NewGuid());
+            db.Store = new FileStore(Path.Combine(dir, "db" + T(84731)), FileStore.Mode.CreateNew);
+            // The copy's folder is named after the formatted ids (id 8457).
+            var e = Assert.Throws<ApplicationException>(() => row.AddAttachment(attachment));
+            Assert.IsType<FormatException>(e.InnerException);
+            Assert.Empty(row.GetAttachments(false));
+            db.Dispose();
+        }
+
+        [Fact]
+        public void AnUnlicensedDatabaseRefusesThe31stRowAndExports()
+        {
+            // No licence key is stored, so the licence does not allow editing.
+            Assert.False(LicenseManager.Instance.IsValid);
+            Assert.False(((IEditPermission)LicenseManager.Instance).CanEdit);
+
+            var db = new DatabaseContext(Guid.NewGuid());
+            Table full = db.GetOrAddTable(Guid.NewGuid());
+            Table below = db.GetOrAddTable(Guid.NewGuid());
+            for (int i = 0; i < 30; i++)
+                full.GetOrAddRow(Guid.NewGuid());
+            for (int i = 0; i < 29; i++)
+                below.GetOrAddRow(Guid.NewGuid());
+            db.Store = new FileStore(Path.Combine(dir, "db" + T(84731)), FileStore.Mode.CreateNew);
+            db.Link = LicenseManager.Instance;
+
+            Assert.False(db.IsLinked);
+            Assert.Throws<ReportDisabledException>(() => full.AddRow());
+            Assert.Equal(30, full.TableRows.Count());
+            // The 30th row passes the licence check; writing its command stops on the culture (id 3052).
+            Assert.Throws<CultureNotFoundException>(() => below.AddRow());
+            Assert.Equal(30, below.TableRows.Count());
+
+            var view = new View(full);
+            var csv = new StringWriter();
+            Assert.Throws<ReportDisabledException>(() => new ViewCsvExporter(view).WriteCsv(csv, new SortOptions(false)));
+            Assert.Throws<ReportDisabledException>(() => new XmlReportWriter(DateTime.Now).WriteReport(csv, view, new SortOptions(false)));
+            Assert.Equal("", csv.ToString());
+            db.Dispose();
         }
     }
 }
