@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using CymeNex.Database;
+using CymeNex.Database.FieldDefinitions;
 using CymeNex.Design.View;
 using Support;
 using Xunit;
@@ -336,12 +337,35 @@ namespace Support.Tests
                 Assert.Equal(new byte[] { 1, 2, 3 }, r.ReadBytes(10));
 
             var db = new DatabaseContext(Guid.NewGuid());
-            Row row = db.GetOrAddTable(Guid.NewGuid()).GetOrAddRow(Guid.NewGuid());
+            Table table = db.GetOrAddTable(Guid.NewGuid());
+            Row row = table.GetOrAddRow(Guid.NewGuid());
+            // As when the database file is read: the attachment is known, its data stays in the file store.
+            RowAttachment replayed = row.GetOrAddAttachment(Guid.NewGuid(), null);
             db.Store = new FileStore(Path.Combine(dir, "db" + T(84731)), FileStore.Mode.CreateNew);
             // The copy's folder is named after the formatted ids (id 8457).
             var e = Assert.Throws<ApplicationException>(() => row.AddAttachment(attachment));
             Assert.IsType<FormatException>(e.InnerException);
-            Assert.Empty(row.GetAttachments(false));
+            Assert.Equal(new[] { replayed }, row.GetAttachments(false));
+            Assert.Throws<FormatException>(() => new AttachmentExporter(db).ExportAttachment(table.Id, row.Id, replayed.Id));
+            db.Dispose();
+        }
+
+        [Fact]
+        public void AnEditedValueIsKeptAndItsCommandStopsOnTheHiddenCulture()
+        {
+            var db = new DatabaseContext(Guid.NewGuid());
+            Table table = db.GetOrAddTable(Guid.NewGuid());
+            Field name = table.GetOrAddField(Guid.NewGuid());
+            name.ApplyFieldDefinitionUpdate(Guid.NewGuid(), DateTime.UtcNow, new FieldDefinition_Text());
+            Row row = table.GetOrAddRow(Guid.NewGuid());
+            db.Store = new FileStore(Path.Combine(dir, "db" + T(84731)), FileStore.Mode.CreateNew);
+
+            // The value is kept, then its command is written: that stops on the culture (id 3052).
+            Assert.Throws<CultureNotFoundException>(() => row.AddValueUpdate(name, DateTime.UtcNow, "Wheel"));
+            Assert.Equal("Wheel", row.Values[name.Id].StoredValueLatest);
+            // The same value again records and writes nothing.
+            row.AddValueUpdate(name, DateTime.UtcNow, "Wheel");
+            Assert.Single(row.Values[name.Id].Updates);
             db.Dispose();
         }
 
