@@ -323,6 +323,19 @@ namespace Support.Tests
 
             Guid id;
             Assert.Equal(T(84091), Assert.Throws<ReportException>(() => reader.ReadCommandsWithId(path, p => p > 0, out id)).Message);
+
+            // Another database's file is read only as UTF-8.
+            var db = new DatabaseContext(Guid.NewGuid());
+            Assert.Equal(T(84172), Assert.Throws<ApplicationException>(() => reader.ApplyCommandFile(db, new Latin1File(path), report)).Message);
+            Assert.Throws<FormatException>(() => reader.ApplyCommandFile(db, new ReadOnlyFileStore(path), report));
+        }
+
+        class Latin1File : IFileSource
+        {
+            readonly string path;
+            public Latin1File(string path) { this.path = path; }
+            public StreamReader OpenTextReader() { return new StreamReader(path, System.Text.Encoding.Latin1); }
+            public IBinaryDataSource GetBinaryData(Guid tableId, Guid rowId) { return null; }
         }
 
         [Fact]
@@ -372,9 +385,14 @@ namespace Support.Tests
         [Fact]
         public void AnUnlicensedDatabaseRefusesThe31stRowAndExports()
         {
-            // No licence key is stored, so the licence does not allow editing.
+            // No licence key is stored, so the licence does not allow editing; a malformed key is
+            // refused before anything is saved.
             Assert.False(LicenseManager.Instance.IsValid);
             Assert.False(((IEditPermission)LicenseManager.Instance).CanEdit);
+            string message;
+            Assert.Throws<ReportDisabledException>(() => LicenseManager.Instance.ActivateKeys(new[] { "1234" }, out message));
+            Assert.Equal("", ApplicationOptions.Instance.DefaultDatabasePath);
+            Assert.False(LicenseManager.Instance.IsValid);
 
             var db = new DatabaseContext(Guid.NewGuid());
             Table full = db.GetOrAddTable(Guid.NewGuid());
