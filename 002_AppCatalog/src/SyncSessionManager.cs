@@ -43,7 +43,7 @@ namespace App.Catalog
                 throw new SyncSessionException("Database " + databaseId.ToString() + " is not served by this sync server (" + source + ").");
             }
 
-            SyncSession session = new SyncSession(Guid.NewGuid(), applicationVersion, database);
+            SyncSession session = new SyncSession(Guid.NewGuid(), database);
             lock (syncRoot)
             {
                 sessions.Add(session.Id, session);
