@@ -261,4 +261,77 @@ namespace Support.Tests
             Assert.Equal(StringTable.GetString(0x9dfd) + StringTable.GetString(0x9d78) + "Colour" + StringTable.GetString(0x9d78) + "Size", list.ColumnNames);
         }
     }
+
+    public class MigrationMatchingTests
+    {
+        class ImporterProbe : ImporterBase
+        {
+            internal Row Find(Table table, Guid fieldId, string text) { return FindRow(table, fieldId, text); }
+            internal void Verify(object oldValue, Row row, Guid fieldId, string header) { VerifyStoredValue(oldValue, row, fieldId, header); }
+            internal void Map(int oldId, Guid newId) { AddMapping(oldId, newId); }
+        }
+
+        readonly Table table;
+        readonly Field description;
+        readonly Field flag;
+        readonly Row gift;
+        readonly Row bought;
+
+        public MigrationMatchingTests()
+        {
+            table = new DatabaseContext(Guid.NewGuid()).GetOrAddTable(Guid.NewGuid());
+            table.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, "Acquired");
+            description = NewField(new FieldDefinition_Text(), "Description");
+            flag = NewField(new FieldDefinition_CheckBox(), "Cash");
+            gift = NewRow("Gift", "");
+            bought = NewRow("Bought", "1");
+        }
+
+        Field NewField(FieldDefinition definition, string name)
+        {
+            Field field = table.GetOrAddField(Guid.NewGuid());
+            field.ApplyFieldDefinitionUpdate(Guid.NewGuid(), DateTime.UtcNow, definition);
+            field.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, name);
+            return field;
+        }
+
+        Row NewRow(string text, string flagValue)
+        {
+            Row row = table.GetOrAddRow(Guid.NewGuid());
+            row.ApplyValueUpdate(description, Guid.NewGuid(), DateTime.UtcNow, text);
+            row.ApplyValueUpdate(flag, Guid.NewGuid(), DateTime.UtcNow, flagValue);
+            return row;
+        }
+
+        [Fact]
+        public void OldRowIsMatchedToTheExistingRecordByItsText()
+        {
+            var probe = new ImporterProbe();
+            Assert.Same(bought, probe.Find(table, description.Id, "Bought"));
+            var ex = Assert.Throws<ApplicationException>(() => probe.Find(table, description.Id, "Swap"));
+            Assert.EndsWith("\"Swap\" for Items of Acquired", ex.Message);
+        }
+
+        [Fact]
+        public void OldFlagMustEqualTheRecordsFlag()
+        {
+            var probe = new ImporterProbe();
+            probe.Verify(true, bought, flag.Id, "row 2");
+            probe.Verify(false, gift, flag.Id, "row 1");
+            var ex = Assert.Throws<ApplicationException>(() => probe.Verify(false, bought, flag.Id, "row 2"));
+            Assert.Equal("row 2 is Cash", ex.Message);
+            Assert.Throws<InvalidCastException>(() => probe.Verify(DBNull.Value, bought, flag.Id, "row 2"));
+        }
+
+        [Fact]
+        public void EachOldIdMapsToOneNewRecord()
+        {
+            var probe = new ImporterProbe();
+            probe.Map(7, bought.Id);
+            Assert.Throws<ArgumentException>(() => probe.Map(7, gift.Id));
+            Assert.Throws<KeyNotFoundException>(() => probe.GetGuidString(8));
+            // The reference value is written in the hidden storage culture (id 3052).
+            Assert.Throws<CultureNotFoundException>(() => probe.GetGuidString(7));
+        }
+    }
 }
