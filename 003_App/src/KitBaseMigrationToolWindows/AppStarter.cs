@@ -1,12 +1,13 @@
 using System.IO;
 using System.Reflection;
 using Microsoft.Win32;
+using Support;
 
 namespace App.Contracts
 {
     /// <summary>
     /// Start-up helpers of the migration tool: whether it runs from a development build, and the
-    /// registration of the old database files with this program.
+    /// registration of the new database files with the product that opens them.
     /// </summary>
     internal static class AppStarter
     {
@@ -20,22 +21,16 @@ namespace App.Contracts
         }
 
         /// <summary>
-        /// Opens files of the old database's type with this program, for the current user.
+        /// Database files (the extension DatabaseCreation gives them) open in the product installed
+        /// beside this program, with the arguments the main window starts it with, for the current
+        /// user.
         /// </summary>
         public static void SetAssociation()
         {
-            string extension = Path.GetExtension(KitImporter.FileFilterPattern);
-            string programId = typeof(AppStarter).Assembly.GetName().Name;
-            using (RegistryKey classes = Registry.CurrentUser.CreateSubKey(@"Software\Classes"))
+            string product = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "KitBaseConsoleForGrid.exe");
+            using (RegistryKey command = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + StringTable.GetString(84731) + @"\shell\open\command"))
             {
-                using (RegistryKey extensionKey = classes.CreateSubKey(extension))
-                {
-                    extensionKey.SetValue("", programId);
-                }
-                using (RegistryKey command = classes.CreateSubKey(programId + @"\shell\open\command"))
-                {
-                    command.SetValue("", "\"" + System.Environment.ProcessPath + "\" \"%1\"");
-                }
+                command.SetValue("", "\"" + product + "\" -OpenThis \"%1\"");
             }
         }
     }
