@@ -125,7 +125,7 @@ namespace Support.Tests
             var ex = Assert.Throws<ReportDisabledException>(() => LicenseValidator.Instance.SaveKeys(new[] { UnknownKey }, out message));
             Assert.Equal(StringTable.GetString(29206) + UnknownKey, ex.Message);
             Assert.Equal(before, ApplicationOptions.Instance.DefaultDatabasePath);
-            Assert.False(LicenseValidator.Instance.CanEdit);
+            Assert.False(LicenseValidator.Instance.IsValid);
         }
 
         [Fact]
@@ -143,7 +143,7 @@ namespace Support.Tests
             // file culture (id 3052).
             Assert.Throws<CultureNotFoundException>(() => slots.CombineSlots(out message));
             Assert.Equal(Resources.MSG_NODL_ADV, message);
-            Assert.False(LicenseValidator.Instance.CanEdit);
+            Assert.False(LicenseValidator.Instance.IsValid);
         }
 
         [Fact]

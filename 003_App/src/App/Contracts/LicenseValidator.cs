@@ -96,9 +96,14 @@ namespace App.Contracts
             ApplicationOptions.Instance.Save();
         }
 
-        public bool CanEdit
+        public bool IsValid
         {
             get { return mIsValid; }
+        }
+
+        bool IEditPermission.CanEdit
+        {
+            get { return IsValid; }
         }
 
         private void Update(IReadOnlyList<string> serverList, out string errorText)
