@@ -21,7 +21,7 @@ namespace IxbeFen.UserControls
 			InitializeComponent();
 		}
 
-		public void Attach(GridSplitter gridSplitter, RowDefinition row, bool collapseUp)
+		public void Attach(GridSplitter gridSplitter, RowDefinition row, bool collapseUp = false)
 		{
 
 			this._myAttachedRow = row;
