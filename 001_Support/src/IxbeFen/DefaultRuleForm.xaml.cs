@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CymeNex.DataEntry;
 using CymeNex.Database;
-using CymeNex.Layout;
 using IxbeFen.UserControls.DataEntry;
 using Support;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using IxbeFen.Services;
+using IxbeFen.UserInterface;
 using Support;
 
 namespace IxbeFen.UserControls

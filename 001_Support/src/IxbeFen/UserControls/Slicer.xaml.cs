@@ -21,7 +21,7 @@ namespace IxbeFen.UserControls
 			InitializeComponent();
 		}
 
-		public void Load(Table table)
+		public void Load(CymeNex.Database.Table table)
 		{
 
 			objSlicerManager = new Support.ReferenceFieldHelper(table);
