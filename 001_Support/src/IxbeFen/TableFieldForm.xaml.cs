@@ -178,11 +178,10 @@ namespace IxbeFen
         private void PopulateCboFieldTypes(System.Guid selectedFieldTypeId)
         {
             cboType.ItemsSource = FieldDefinitionRegistry.Instance.ListItems;
-            // Only the member names come from FieldDefinitionProperty. The items in ListItems need
-            // public properties with these names, and ParameterValueId must hold a Guid for the
-            // casts elsewhere.
-            cboType.SelectedValuePath = nameof(FieldDefinitionProperty.ParameterValueId);
-            cboType.DisplayMemberPath = nameof(FieldDefinitionProperty.ParameterValueText);
+            // The items in ListItems are IdentifierListItems; Id holds a Guid for the casts
+            // elsewhere.
+            cboType.SelectedValuePath = nameof(IdentifierListItem.Id);
+            cboType.DisplayMemberPath = nameof(IdentifierListItem.Name);
             if (selectedFieldTypeId != Guid.Empty)
             {
                 cboType.SelectedValue = selectedFieldTypeId;
@@ -228,8 +227,8 @@ namespace IxbeFen
                 cbo.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
                 cbo.ItemsSource = fieldDefinition.GetParameterValueList(_table, fieldDefinition.FieldDefinitionProperties,
                     property.ParameterId, property.ParameterValueId);
-                cbo.SelectedValuePath = nameof(FieldDefinitionProperty.ParameterValueId);
-                cbo.DisplayMemberPath = nameof(FieldDefinitionProperty.ParameterValueText);
+                cbo.SelectedValuePath = nameof(IdentifierListItem.Id);
+                cbo.DisplayMemberPath = nameof(IdentifierListItem.Name);
                 // The value is selected before the handler is attached, so this first selection
                 // does not trigger UpdatePropertyLookups.
                 cbo.SelectedValue = property.ParameterValueId;

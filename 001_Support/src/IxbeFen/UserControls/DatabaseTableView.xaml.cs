@@ -23,6 +23,12 @@ namespace IxbeFen.UserControls
         private const string MessageTextIfSearchFails = "Unable to find the text you are looking for.";
         private const string MessageTextIfCaptionIsSearchButton = "Find";
 
+        // The sync server's switches for its listening port, its broadcast port and the firewall
+        // set-up, passed when the server is started on this database.
+        internal const string LegacySettingsSql1 = "/PORT {0}";
+        internal const string LegacySettingsSql2 = "/BROADCASTPORT {0}";
+        internal const string LegacySettingsSql3 = "/FIREWALL";
+
         private readonly Window _owningWindow;
         private readonly Table _selectedTable;
         private bool _dataLoaded;

@@ -8,7 +8,7 @@ namespace IxbeFen.UserControls.TabContent.Interfaces
 	/// </summary>
 	public interface IViewSelectorPopupParent
 	{
-		void ClosePopup(bool viewSelectionChanged);
+		void ClosePopup(bool dialogResultOk);
 
 		Guid DefaultViewId { get; set; }
 	}
