@@ -136,8 +136,8 @@ namespace IxbeFen.UserControls
             // Shortcut Target - path to the running executable
             shortcut.TargetPath = Assembly.GetEntryAssembly().Location;
 
-            // Shortcut Arguments - path to database
-            shortcut.Arguments = Strings.PathQuoteEncapsulation + this.database.Description + Strings.PathQuoteEncapsulation;
+            // Shortcut Arguments - the main window's open command and the path to database
+            shortcut.Arguments = "open " + Strings.PathQuoteEncapsulation + this.database.Description + Strings.PathQuoteEncapsulation;
 
             // Shortcut Description
             shortcut.Description = shortcutName;
@@ -738,9 +738,9 @@ namespace IxbeFen.UserControls
                     {
                         externalProcess.StartInfo.FileName = externalExeLocation;
                         // The database path is wrapped in quotes so a path with spaces stays a
-                        // single argument. The three settings strings follow the action prefix,
-                        // joined by the separator.
-                        externalProcess.StartInfo.Arguments = Strings.PathQuoteEncapsulation + pathToDatabase + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedPrefix + sql1 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql2 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql3;
+                        // single argument after the server's open switch. The three settings
+                        // strings follow the action prefix, joined by the separator.
+                        externalProcess.StartInfo.Arguments = "/OPEN " + Strings.PathQuoteEncapsulation + pathToDatabase + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedPrefix + sql1 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql2 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql3;
                         externalProcess.StartInfo.Verb = Strings.ExternalKitBase2SyncExeVerbRunAs;
                         externalProcess.Start();
                     }
