@@ -270,6 +270,17 @@ namespace Support.Tests
         }
 
         [Fact]
+        public void ReportTotalOfANumberColumnStopsOnTheStorageCulture()
+        {
+            View view = KitsView(out Field name, out Field scale);
+            Field count = ImportExportData.NewField(view.ParentTable, new FieldDefinition_Integer(), "Count");
+            view.AddColumn(new ViewColumn(count, true));
+            foreach (Row row in view.ParentTable.TableRows) { row.ApplyValueUpdate(count, Guid.NewGuid(), DateTime.UtcNow, "3"); }
+            // Summing is done in stored form, whose culture is string 3052.
+            Assert.Throws<CultureNotFoundException>(() => new XmlReportWriter().WriteReportTo(new StringWriter(), view, new SortOptions(false), false));
+        }
+
+        [Fact]
         public void ReportFileIsNamedWithTheHiddenGuidFormat()
         {
             View view = KitsView(out _, out _);
