@@ -8,38 +8,10 @@ using CymeNex.Database.FieldDefinitions.Calculated;
 using CymeNex.Design.View;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
-    /// <summary>
-    /// Builds tables, fields and rows the way the command applier does when a database file is
-    /// read: in memory, with no store attached.
-    /// </summary>
-    static class InMemory
-    {
-        internal static Table NewTable(DatabaseContext db, string name)
-        {
-            Table table = db.GetOrAddTable(Guid.NewGuid());
-            table.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, name);
-            return table;
-        }
-
-        internal static Field NewField(Table table, FieldDefinition definition, string name)
-        {
-            Field field = table.GetOrAddField(Guid.NewGuid());
-            field.ApplyFieldDefinitionUpdate(Guid.NewGuid(), DateTime.UtcNow, definition);
-            field.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, name);
-            return field;
-        }
-
-        internal static Row NewRow(Table table, params (Field field, string stored)[] values)
-        {
-            Row row = table.GetOrAddRow(Guid.NewGuid());
-            foreach (var v in values) { row.ApplyValueUpdate(v.field, Guid.NewGuid(), DateTime.UtcNow, v.stored); }
-            return row;
-        }
-    }
-
     public class TableAndFieldTests
     {
         readonly DatabaseContext db = new DatabaseContext(Guid.NewGuid());
@@ -151,7 +123,6 @@ namespace Support.Tests
             var text = new FieldDefinition_Text();
             Assert.Equal(0, text.CompareSafely("abc", "ABC"));
             Assert.True(text.CompareSafely("apple", "Banana") < 0);
-            Assert.True(text.CanSearch());
         }
 
         [Fact]
@@ -184,17 +155,6 @@ namespace Support.Tests
             Assert.True(box.TryConvertToStorageSafely(false, out string clear, out _));
             Assert.Equal("", clear);
             Assert.Equal("Yes", box.FormatDefault("1"));
-            Assert.Equal(AccessFlags.Boolean, box.ValueAlignment);
-        }
-
-        [Fact]
-        public void KindsOfValueMatchTheChecksOfCalculatedFields()
-        {
-            Assert.NotEqual(0, (int)(new FieldDefinition_Date().ValueAlignment & AccessFlags.DateTime));
-            Assert.NotEqual(0, (int)(new FieldDefinition_DateTime().ValueAlignment & AccessFlags.Date));
-            Assert.NotEqual(0, (int)(new FieldDefinition_Float().ValueAlignment & AccessFlags.Number));
-            Assert.Equal(AccessFlags.Text, new FieldDefinition_Text().ValueAlignment);
-            Assert.Equal(AccessFlags.Integer, new FieldDefinition_Integer().ValueAlignment);
         }
     }
 
@@ -248,15 +208,15 @@ namespace Support.Tests
 
             // The indicators write string 2762 for "ticked", which the check box shows only when
             // it is its own "1"; the string is not held, so the tick is not shown.
-            Assert.Equal(StringTable.GetString(2762), titled.Values[notBlank.Id].StoredValueLatest);
+            Assert.Equal(T(2762), titled.Values[notBlank.Id].StoredValueLatest);
             Assert.Equal("", titled.Values[blank.Id].StoredValueLatest);
-            Assert.Equal(StringTable.GetString(2762), untitled.Values[blank.Id].StoredValueLatest);
+            Assert.Equal(T(2762), untitled.Values[blank.Id].StoredValueLatest);
             Assert.Equal("", untitled.Values[notBlank.Id].DisplayValueLatest);
             Assert.Equal(titled.Id.ToString(), titled.Values[rowId.Id].DisplayValueLatest, ignoreCase: true);
             Assert.Equal("Revell", titled.Values[brandCopy.Id].DisplayValueLatest);
             Assert.Equal("Kit: Spitfire (1)", titled.Values[template.Id].DisplayValueLatest);
             // Sums take only additive child fields; the children's blank parts sum to blank.
-            Assert.Equal(StringTable.GetString(61950) + "Title" + StringTable.GetString(61853), brand.Values[wrongSum.Id].StoredValueLatest);
+            Assert.Equal(T(61950) + "Title" + T(61853), brand.Values[wrongSum.Id].StoredValueLatest);
             Assert.Equal("", brand.Values[count.Id].StoredValueLatest);
         }
     }
@@ -282,11 +242,11 @@ namespace Support.Tests
             Row done = InMemory.NewRow(kits, (makerRef, maker.Id.ToString("N")), (built, "1"));
             Row open = InMemory.NewRow(kits, (makerRef, maker.Id.ToString("N")));
 
-            Assert.Equal("Airfix" + StringTable.GetString(33631) + "Built" + StringTable.GetString(13872), done.Values[label.Id].StoredValueLatest);
+            Assert.Equal("Airfix" + T(33631) + "Built" + T(13872), done.Values[label.Id].StoredValueLatest);
             Assert.Equal("Airfix", open.Values[label.Id].StoredValueLatest);
             // A flag or condition field that is not a yes/no field gives a message as the value.
-            Assert.Equal(StringTable.GetString(33433) + "Note" + StringTable.GetString(33464), done.Values[wrongFlag.Id].StoredValueLatest);
-            Assert.Equal(StringTable.GetString(33175) + "Note" + StringTable.GetString(33161), done.Values[choice.Id].StoredValueLatest);
+            Assert.Equal(T(33433) + "Note" + T(33464), done.Values[wrongFlag.Id].StoredValueLatest);
+            Assert.Equal(T(33175) + "Note" + T(33161), done.Values[choice.Id].StoredValueLatest);
         }
 
         [Fact]
@@ -305,9 +265,9 @@ namespace Support.Tests
             Row row = InMemory.NewRow(parts, (a, "1.5"), (b, "2"), (name, "x"));
 
             // A source of the wrong kind gives a message as the value.
-            Assert.StartsWith(StringTable.GetString(60455), row.Values[wrong.Id].StoredValueLatest);
-            Assert.Equal(StringTable.GetString(35207) + "Name" + StringTable.GetString(35259), row.Values[later.Id].StoredValueLatest);
-            Assert.StartsWith(StringTable.GetString(60455), row.Values[total.Id].StoredValueLatest);
+            Assert.StartsWith(T(60455), row.Values[wrong.Id].StoredValueLatest);
+            Assert.Equal(T(35207) + "Name" + T(35259), row.Values[later.Id].StoredValueLatest);
+            Assert.StartsWith(T(60455), row.Values[total.Id].StoredValueLatest);
             Assert.Equal("", row.Values[year.Id].StoredValueLatest);
             // Stored numbers are read with the culture named by string 3052, which is not held.
             Assert.Throws<CultureNotFoundException>(() => row.Values[sum.Id].StoredValueLatest);

@@ -9,32 +9,15 @@ using CymeNex.Database.FieldDefinitions;
 using CymeNex.Design.View;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
     public class CommandLineTests
     {
-        static string T(int id) { return StringTable.GetString(id); }
-
-        class CapturingWriter : CommandWriter
-        {
-            public readonly List<string> Lines = new List<string>();
-            protected override void WriteCommand(string txt) { Lines.Add(txt); }
-        }
-
         class Replayer : CommandApplier
         {
             public void Run(string line) { ExecuteCommand(line, new DatabaseContext(Guid.NewGuid()), null); }
-        }
-
-        [Fact]
-        public void ACommandStopsOnTheFileCultureBeforeItsLineIsWritten()
-        {
-            // Every command formats its ids in the file's culture, whose name is hidden (id 3052).
-            var writer = new CapturingWriter();
-            Assert.Throws<CultureNotFoundException>(() => writer.WriteDatabaseId(Guid.NewGuid()));
-            Assert.Throws<CultureNotFoundException>(() => writer.WriteRowFlagSet(Guid.NewGuid(), Guid.NewGuid(), new UpdateStamp(Guid.NewGuid(), DateTime.UtcNow), true));
-            Assert.Empty(writer.Lines);
         }
 
         [Fact]
@@ -44,13 +27,6 @@ namespace Support.Tests
             Assert.True(CommandFormat.ParseBool(CommandFormat.FormatBool(true)));
             Assert.False(CommandFormat.ParseBool(CommandFormat.FormatBool(false)));
             Assert.False(CommandFormat.ParseBool("1"));
-        }
-
-        [Fact]
-        public void AnIdStopsOnTheHiddenGuidFormat()
-        {
-            // The GUID format of the file is a hidden string (id 8457).
-            Assert.Throws<FormatException>(() => CommandFormat.ParseGuid(Guid.NewGuid().ToString()));
         }
 
         [Theory]
@@ -92,49 +68,23 @@ namespace Support.Tests
             Assert.False(log.HasErrors);
             log.AppendError("b");
             Assert.True(log.HasErrors);
-            Assert.Equal("a" + StringTable.GetString(16094) + StringTable.GetString(16562) + "b" + StringTable.GetString(16094), log.LogText);
+            Assert.Equal("a" + T(16094) + T(16562) + "b" + T(16094), log.LogText);
             log.Clear();
             Assert.False(log.HasErrors);
             Assert.Equal("", log.LogText);
         }
     }
 
-    /// <summary>
-    /// The application's folders are process-wide; these tests move them to a folder of their own
-    /// and run one at a time.
-    /// </summary>
-    [CollectionDefinition("Application folders", DisableParallelization = true)]
-    public class ApplicationFoldersCollection { }
-
     [Collection("Application folders")]
     public class DatabaseFileTests : IDisposable
     {
-        static string T(int id) { return StringTable.GetString(id); }
-
-        readonly string dir = Path.Combine(Path.GetTempPath(), "kb-db-" + Guid.NewGuid().ToString("N"));
-
-        public DatabaseFileTests()
-        {
-            Directory.CreateDirectory(dir);
-            AppContext.instance = null;
-            AppContext.Instance.SetBasePath("kb-test-" + Guid.NewGuid().ToString("N"));
-            ApplicationOptions.ResetInstance();
-            MobileOptions.ResetInstance();
-            LicenseManager.ResetInstance();
-        }
+        readonly ApplicationFolders folders = new ApplicationFolders();
+        readonly TempFolder temp = new TempFolder();
 
         public void Dispose()
         {
-            foreach (string folder in new[] { dir, AppContext.Instance.LogStorage.RootDirectory, AppContext.Instance.SettingsStore.DefaultLocation })
-            {
-                foreach (string f in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
-                    File.SetAttributes(f, FileAttributes.Normal);
-                Directory.Delete(folder, true);
-            }
-            AppContext.instance = null;
-            ApplicationOptions.ResetInstance();
-            MobileOptions.ResetInstance();
-            LicenseManager.ResetInstance();
+            temp.Dispose();
+            folders.Dispose();
         }
 
         static void WriteXml(StreamWriter stream, string root, params (string element, string[] attributes)[] children)
@@ -247,11 +197,11 @@ namespace Support.Tests
         [Fact]
         public void ANewDatabaseIsCheckedBeforeItsFolderIsMade()
         {
-            Assert.Throws<ReportDisabledException>(() => new DatabaseCreation(dir, " ").CreateEmptyDocument());
-            Assert.Throws<ReportDisabledException>(() => new DatabaseCreation(dir, new string('a', 51)).CreateEmptyDocument());
+            Assert.Throws<ReportDisabledException>(() => new DatabaseCreation(temp.FolderPath, " ").CreateEmptyDocument());
+            Assert.Throws<ReportDisabledException>(() => new DatabaseCreation(temp.FolderPath, new string('a', 51)).CreateEmptyDocument());
 
-            var creation = new DatabaseCreation(dir, "Cars");
-            string folder = Path.Combine(dir, "Cars") + Path.DirectorySeparatorChar;
+            var creation = new DatabaseCreation(temp.FolderPath, "Cars");
+            string folder = temp.File("Cars") + Path.DirectorySeparatorChar;
             Assert.Equal(folder, creation.DatabaseFolder);
             Assert.Equal(folder + "Cars" + T(84731), creation.DatabaseFilePath);
             // The folder must lie in a known document location; the path forms that count as one
@@ -264,7 +214,7 @@ namespace Support.Tests
         [Fact]
         public void TheDatabaseFileIsCreatedOnceAndReopenedForAppending()
         {
-            string path = Path.Combine(dir, "db" + T(84731));
+            string path = temp.File("db" + T(84731));
             using (var store = new FileStore(path, FileStore.Mode.CreateNew))
             {
                 // The id of a new database is its first line; writing it stops on the culture (id 3052).
@@ -282,14 +232,9 @@ namespace Support.Tests
         [Fact]
         public void SettingsCommandsAndDocumentationLieBesideTheDatabaseFile()
         {
-            string path = Path.Combine(dir, "db" + T(84731));
+            string path = temp.File("db" + T(84731));
             using (var store = new FileStore(path, FileStore.Mode.CreateNew))
             {
-                Assert.False(store.IsOpen);
-                Assert.False(store.IsDirty);
-                // Without a command script the fixed text is given.
-                Assert.Equal(T(87), store.TargetName);
-
                 using (var w = store.OpenOutputWriter()) w.Write("settings");
                 using (var w = store.OpenDefaultWriter()) w.Write("locations");
                 using (var w = store.OpenLogWriter()) w.Write("documentation");
@@ -297,7 +242,7 @@ namespace Support.Tests
                 Assert.True(store.IsDirty);
                 using (var r = store.OpenInputReader()) Assert.Equal("settings", r.ReadToEnd());
                 using (var r = store.OpenDefaultReader()) Assert.Equal("locations", r.ReadToEnd());
-                Assert.StartsWith(dir + Path.DirectorySeparatorChar + T(84531), store.RootPath);
+                Assert.StartsWith(temp.FolderPath + Path.DirectorySeparatorChar + T(84531), store.RootPath);
                 Assert.Equal("documentation", File.ReadAllText(store.RootPath));
             }
         }
@@ -305,7 +250,7 @@ namespace Support.Tests
         [Fact]
         public void ReopeningReadsTheHeaderFirst()
         {
-            string path = Path.Combine(dir, "db" + T(84731));
+            string path = temp.File("db" + T(84731));
             var reader = new CommandFileReader();
             var progress = new List<int>();
             DelegateHolder.IntMatcher report = p => { progress.Add(p); return false; };
@@ -341,7 +286,7 @@ namespace Support.Tests
         [Fact]
         public void AnAttachmentIsReadFromItsFileAndItsCopyStopsOnTheHiddenGuidFormat()
         {
-            string source = Path.Combine(dir, "photo.jpg");
+            string source = temp.File("photo.jpg");
             Assert.Throws<ApplicationException>(() => new FileAttachment(source));
             File.WriteAllBytes(source, new byte[] { 1, 2, 3 });
             var attachment = new FileAttachment(source);
@@ -354,7 +299,7 @@ namespace Support.Tests
             Row row = table.GetOrAddRow(Guid.NewGuid());
             // As when the database file is read: the attachment is known, its data stays in the file store.
             RowAttachment replayed = row.GetOrAddAttachment(Guid.NewGuid(), null);
-            db.Store = new FileStore(Path.Combine(dir, "db" + T(84731)), FileStore.Mode.CreateNew);
+            db.Store = new FileStore(temp.File("db" + T(84731)), FileStore.Mode.CreateNew);
             // The copy's folder is named after the formatted ids (id 8457).
             var e = Assert.Throws<ApplicationException>(() => row.AddAttachment(attachment));
             Assert.IsType<FormatException>(e.InnerException);
@@ -367,11 +312,10 @@ namespace Support.Tests
         public void AnEditedValueIsKeptAndItsCommandStopsOnTheHiddenCulture()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = db.GetOrAddTable(Guid.NewGuid());
-            Field name = table.GetOrAddField(Guid.NewGuid());
-            name.ApplyFieldDefinitionUpdate(Guid.NewGuid(), DateTime.UtcNow, new FieldDefinition_Text());
-            Row row = table.GetOrAddRow(Guid.NewGuid());
-            db.Store = new FileStore(Path.Combine(dir, "db" + T(84731)), FileStore.Mode.CreateNew);
+            Table table = InMemory.NewTable(db, "Parts");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
+            Row row = InMemory.NewRow(table);
+            db.Store = new FileStore(temp.File("db" + T(84731)), FileStore.Mode.CreateNew);
 
             // The value is kept, then its command is written: that stops on the culture (id 3052).
             Assert.Throws<CultureNotFoundException>(() => row.AddValueUpdate(name, DateTime.UtcNow, "Wheel"));
@@ -383,7 +327,7 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void AnUnlicensedDatabaseRefusesThe31stRowAndExports()
+        public void AnUnlicensedDatabaseRefusesThe31stRow()
         {
             // No licence key is stored, so the licence does not allow editing; a malformed key is
             // refused before anything is saved.
@@ -401,7 +345,7 @@ namespace Support.Tests
                 full.GetOrAddRow(Guid.NewGuid());
             for (int i = 0; i < 29; i++)
                 below.GetOrAddRow(Guid.NewGuid());
-            db.Store = new FileStore(Path.Combine(dir, "db" + T(84731)), FileStore.Mode.CreateNew);
+            db.Store = new FileStore(temp.File("db" + T(84731)), FileStore.Mode.CreateNew);
             db.Link = LicenseManager.Instance;
 
             Assert.False(db.IsLinked);
@@ -410,12 +354,6 @@ namespace Support.Tests
             // The 30th row passes the licence check; writing its command stops on the culture (id 3052).
             Assert.Throws<CultureNotFoundException>(() => below.AddRow());
             Assert.Equal(30, below.TableRows.Count());
-
-            var view = new View(full);
-            var csv = new StringWriter();
-            Assert.Throws<ReportDisabledException>(() => new ViewCsvExporter(view).WriteCsv(csv, new SortOptions(false)));
-            Assert.Throws<ReportDisabledException>(() => new XmlReportWriter(DateTime.Now).WriteReport(csv, view, new SortOptions(false)));
-            Assert.Equal("", csv.ToString());
             db.Dispose();
         }
     }

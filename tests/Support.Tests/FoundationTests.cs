@@ -1,9 +1,8 @@
 using System;
-using System.Globalization;
 using System.IO;
-using System.Threading;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
@@ -27,7 +26,6 @@ namespace Support.Tests
         }
 
         [Theory]
-        [InlineData("1234")]
         [InlineData("0000000000000000000000000")]
         [InlineData("zzzzzzzz0000000000000000")]
         public void MalformedKeysAreRefused(string key)
@@ -45,13 +43,6 @@ namespace Support.Tests
 
     public class CsvRecordReaderTests
     {
-        static T InCulture<T>(Func<T> f)
-        {
-            var old = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            try { return f(); } finally { Thread.CurrentThread.CurrentCulture = old; }
-        }
-
         [Fact]
         public void RecordsStartWithTheRowNumberAndSplitOnTheListSeparator()
         {

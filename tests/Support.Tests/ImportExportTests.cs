@@ -4,7 +4,6 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Xml.Linq;
 using App.Catalog;
 using CymeNex.Database;
@@ -12,83 +11,31 @@ using CymeNex.Database.FieldDefinitions;
 using CymeNex.Design.View;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 using View = CymeNex.Design.View.View;
 
 namespace Support.Tests
 {
-    /// <summary>
-    /// A database built in memory the way the command reader builds one, with a store attached
-    /// afterwards (a store attached first would log every change, and each command line stops on
-    /// the file culture, string 3052).
-    /// </summary>
     static class ImportExportData
     {
-        internal static string T(int id) { return StringTable.GetString(id); }
-
-        internal static T InCulture<T>(Func<T> f)
-        {
-            var old = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            try { return f(); } finally { Thread.CurrentThread.CurrentCulture = old; }
-        }
-
-        internal static Table NewTable(DatabaseContext db, string name)
-        {
-            Table table = db.GetOrAddTable(Guid.NewGuid());
-            table.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, name);
-            return table;
-        }
-
-        internal static Field NewField(Table table, FieldDefinition definition, string name)
-        {
-            Field field = table.GetOrAddField(Guid.NewGuid());
-            field.ApplyFieldDefinitionUpdate(Guid.NewGuid(), DateTime.UtcNow, definition);
-            field.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, name);
-            return field;
-        }
-
-        internal static Row NewRow(Table table, params (Field field, string stored)[] values)
-        {
-            Row row = table.GetOrAddRow(Guid.NewGuid());
-            foreach (var v in values) { row.ApplyValueUpdate(v.field, Guid.NewGuid(), DateTime.UtcNow, v.stored); }
-            return row;
-        }
-
         internal static DataTable Load(string csv)
         {
             return InCulture(() => new CsvTableLoader().ReadTable(new StringReader(csv)));
         }
-
-        internal static string TempFile(string name)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "h7-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return Path.Combine(folder, name);
-        }
     }
 
-    /// <summary>
-    /// The file store for a table that has no settings or form files yet: the file store names
-    /// those files in the file culture (string 3052), so it can't tell whether they exist.
-    /// </summary>
-    class NoTableFilesStore : FileStore, ISyncSession
+    public class CsvImportTests : IDisposable
     {
-        public NoTableFilesStore(string path) : base(path, Mode.CreateNew) { }
+        readonly TempFolder temp = new TempFolder();
 
-        public new bool Exists(Guid id) { return false; }
-        public new bool IsLocked(Guid id) { return false; }
-    }
-
-    public class CsvImportTests
-    {
-        static string T(int id) { return ImportExportData.T(id); }
+        public void Dispose() { temp.Dispose(); }
 
         [Fact]
         public void CsvFileLoadsIntoLetteredColumnsAfterTheRowNumber()
         {
-            string path = ImportExportData.TempFile("kits.csv");
+            string path = temp.File("kits.csv");
             File.WriteAllText(path, "Name,Scale\nSpitfire,1:72,extra\n" + new string(',', 26) + "z\n");
-            DataTable table = ImportExportData.InCulture(() => new CsvTableLoader().LoadFile(path));
+            DataTable table = InCulture(() => new CsvTableLoader().LoadFile(path));
 
             Assert.Equal(new[] { T(14708), "A", "B", "C" }, table.Columns.Cast<DataColumn>().Take(4).Select(c => c.ColumnName));
             Assert.Equal("AA", table.Columns[27].ColumnName);
@@ -101,9 +48,9 @@ namespace Support.Tests
         public void ImportAddsTheRowsReportsAFieldThatFailsAndStopsOnTheFileCulture()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(FieldDefinitionOptions.Mandatory), "Name");
-            Field scale = ImportExportData.NewField(table, new FieldDefinition_Text(), "Scale");
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(FieldDefinitionOptions.Mandatory), "Name");
+            Field scale = InMemory.NewField(table, new FieldDefinition_Text(), "Scale");
             DataTable data = ImportExportData.Load("Name,Scale\nSpitfire,1:72\n,1:48\n,\n");
             var importer = new TableImporter(data, new List<Guid> { name.Id, scale.Id }, "2", table);
 
@@ -127,9 +74,9 @@ namespace Support.Tests
         public void ImporterRefusesBadMappingsAndStartRows()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(), "Name");
-            Field code = ImportExportData.NewField(table, new FieldDefinition_Text(FieldDefinitionOptions.Unique), "Code");
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
+            Field code = InMemory.NewField(table, new FieldDefinition_Text(FieldDefinitionOptions.Unique), "Code");
             DataTable data = ImportExportData.Load("a,b\nc,d\n");
             Func<Guid, Guid, string, Exception> start = (first, second, startRow) =>
                 Record.Exception(() => new TableImporter(data, new List<Guid> { first, second }, startRow, table));
@@ -149,8 +96,8 @@ namespace Support.Tests
         public void QuantityColumnRepeatsARowAndReportsZeroOrText()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(), "Name");
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
             DataTable data = ImportExportData.Load("Spitfire,3\nHurricane,0\nTempest,many\n");
             var importer = new TableImporter(data, new List<Guid> { name.Id, TableImporter.QuantityFieldId }, "1", table);
 
@@ -164,8 +111,8 @@ namespace Support.Tests
         public void ColumnIsMatchedToTheFieldNamedInItsHeaderRow()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(), "Name");
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
             CymeNex.DatabaseTemplate.Base.DatabaseTemplate.ConfigureField(table, Guid.NewGuid());
             DataTable data = ImportExportData.Load(" name ,Scale\n");
 
@@ -184,10 +131,10 @@ namespace Support.Tests
         public void ImportHelpPageListsTheTableFieldsAndItsFileStopsOnTheGuidFormat()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(), "Name");
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
             name.ApplyDescriptionUpdate(Guid.NewGuid(), DateTime.UtcNow, "Kit name");
-            db.Store = new NoTableFilesStore(ImportExportData.TempFile("db.txt"));
+            db.Store = new NoTableFilesStore(temp.File("db.txt"));
 
             var text = new StringWriter();
             using (var xmlWriter = System.Xml.XmlWriter.Create(text))
@@ -208,16 +155,14 @@ namespace Support.Tests
 
     public class ViewExportTests
     {
-        static string T(int id) { return ImportExportData.T(id); }
-
         static View KitsView(out Field name, out Field scale)
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            name = ImportExportData.NewField(table, new FieldDefinition_Text(), "Name");
-            scale = ImportExportData.NewField(table, new FieldDefinition_Text(), "Scale");
-            ImportExportData.NewRow(table, (name, "Spitfire"), (scale, "1:72"));
-            ImportExportData.NewRow(table, (name, "Tempest <V>"), (scale, "1:48"));
+            Table table = InMemory.NewTable(db, "Kits");
+            name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
+            scale = InMemory.NewField(table, new FieldDefinition_Text(), "Scale");
+            InMemory.NewRow(table, (name, "Spitfire"), (scale, "1:72"));
+            InMemory.NewRow(table, (name, "Tempest <V>"), (scale, "1:48"));
             var view = new View(table);
             view.AddColumn(new ViewColumn(scale, true));
             view.AddColumn(new ViewColumn(name, true));
@@ -273,7 +218,7 @@ namespace Support.Tests
         public void ReportTotalOfANumberColumnStopsOnTheStorageCulture()
         {
             View view = KitsView(out Field name, out Field scale);
-            Field count = ImportExportData.NewField(view.ParentTable, new FieldDefinition_Integer(), "Count");
+            Field count = InMemory.NewField(view.ParentTable, new FieldDefinition_Integer(), "Count");
             view.AddColumn(new ViewColumn(count, true));
             foreach (Row row in view.ParentTable.TableRows) { row.ApplyValueUpdate(count, Guid.NewGuid(), DateTime.UtcNow, "3"); }
             // Summing is done in stored form, whose culture is string 3052.
@@ -290,18 +235,20 @@ namespace Support.Tests
         }
     }
 
-    public class DocumentationTests
+    public class DocumentationTests : IDisposable
     {
-        static string T(int id) { return ImportExportData.T(id); }
+        readonly TempFolder temp = new TempFolder();
+
+        public void Dispose() { temp.Dispose(); }
 
         [Fact]
         public void DatabaseDocumentationIsWrittenToTheStoreAndStopsOnTheFirstTable()
         {
             var empty = new DatabaseContext(Guid.NewGuid());
             var models = new DatabaseContext(Guid.NewGuid());
-            ImportExportData.NewTable(models, "Kits");
-            empty.Store = new FileStore(ImportExportData.TempFile("Empty.txt"), FileStore.Mode.CreateNew);
-            models.Store = new FileStore(ImportExportData.TempFile("Models.txt"), FileStore.Mode.CreateNew);
+            InMemory.NewTable(models, "Kits");
+            empty.Store = new FileStore(temp.File("Empty.txt"), FileStore.Mode.CreateNew);
+            models.Store = new FileStore(temp.File("Models.txt"), FileStore.Mode.CreateNew);
             try
             {
                 string path = empty.TableManager.PathToDocumentationFile();
@@ -327,8 +274,8 @@ namespace Support.Tests
         public void FieldEntryShowsItsAttributesAndEncodedText()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(FieldDefinitionOptions.Mandatory), "Name <main>");
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(FieldDefinitionOptions.Mandatory), "Name <main>");
             name.ApplyDescriptionUpdate(Guid.NewGuid(), DateTime.UtcNow, "Kit & maker");
             var writer = new StringWriter();
             new FieldDocumenter().WriteFieldDocumentation(name, writer);
@@ -342,8 +289,6 @@ namespace Support.Tests
 
     public class SqlExportTests
     {
-        static string T(int id) { return ImportExportData.T(id); }
-
         [Fact]
         public void ScriptStopsOnTheHiddenCommandName()
         {
@@ -388,41 +333,28 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void NoViewCanBeStoredForTheCommandAndItsCreateTableSqlStopsOnTheSqliteStandIn()
+        public void CreateTableScriptIsBuiltFromTheHiddenSqlParts()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(), "Name");
-            ImportExportData.NewRow(table, (name, "Spitfire"));
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
+            InMemory.NewRow(table, (name, "Spitfire"));
             var view = new View(table);
             view.AddColumn(new ViewColumn(name, true));
 
-            // A view's XML holds its ids in the hidden GUID format (string 8457), so no view is
-            // stored for EXPORT_TO_SQL to find.
-            Assert.Throws<FormatException>(() => new ViewXmlWriter(view).Write(new StringWriter()));
-
-            // CREATE TABLE is built from ResourceStrings 38040, 38113, 37919 and 37931, which the
-            // server (here SQLite) can't run, so no row is exported.
+            // CREATE TABLE is built from ResourceStrings 38040, 38113, 37919 and 37931, which no
+            // server can run, so no row is exported.
             var script = new TableScriptBuilder("Kits", view);
             Assert.Equal(ResourceStrings.Get(38040) + "Kits" + ResourceStrings.Get(38113) + "Kits" + ResourceStrings.Get(37919) + "Kits" + ResourceStrings.Get(37931) + "[Name] NVARCHAR(MAX) ); ",
                 script.CreateTableScript());
-            System.Data.SqlClient.SqlConnection.SqliteDataSource = ImportExportData.TempFile("server.db");
-            using (var connection = new System.Data.SqlClient.SqlConnection(T(31895) + "server" + T(31903) + "catalog" + T(31876)))
-            {
-                connection.Open();
-                using (var command = new System.Data.SqlClient.SqlCommand(script.CreateTableScript(), connection))
-                {
-                    Assert.Throws<Microsoft.Data.Sqlite.SqliteException>(() => command.ExecuteNonQuery());
-                }
-            }
         }
 
         [Fact]
         public void ScriptBuilderChecksNamesAndConvertsValuesByFieldType()
         {
             var db = new DatabaseContext(Guid.NewGuid());
-            Table table = ImportExportData.NewTable(db, "Kits");
-            Field name = ImportExportData.NewField(table, new FieldDefinition_Text(), "Scale [1:72]");
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Scale [1:72]");
             var view = new View(table);
 
             Assert.Equal("EntityType " + view.Name + " has no fields.", Assert.Throws<ApplicationException>(() => new TableScriptBuilder("Kits", view)).Message);

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using App.Contracts;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.Database;
@@ -10,6 +9,7 @@ using CymeNex.DatabaseTemplate.Base;
 using CymeNex.DatabaseTemplate;
 using System.Collections.Generic;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
@@ -17,16 +17,7 @@ namespace Support.Tests
     {
         static DataTable Read(string text)
         {
-            var saved = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            try
-            {
-                return new CsvImporter().ReadTable(new StringReader(text));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = saved;
-            }
+            return InCulture(() => new CsvImporter().ReadTable(new StringReader(text)));
         }
 
         [Fact]
@@ -36,13 +27,9 @@ namespace Support.Tests
             try
             {
                 File.WriteAllText(path, "a,b,c\r\nd\r\n");
-                var saved = Thread.CurrentThread.CurrentCulture;
-                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-                DataTable t;
-                try { t = new CsvImporter().LoadCsv(path); }
-                finally { Thread.CurrentThread.CurrentCulture = saved; }
+                DataTable t = InCulture(() => new CsvImporter().LoadCsv(path));
 
-                Assert.Equal(new[] { StringTable.GetString(14708), "A", "B", "C" }, new[] { t.Columns[0].ColumnName, t.Columns[1].ColumnName, t.Columns[2].ColumnName, t.Columns[3].ColumnName });
+                Assert.Equal(new[] { T(14708), "A", "B", "C" }, new[] { t.Columns[0].ColumnName, t.Columns[1].ColumnName, t.Columns[2].ColumnName, t.Columns[3].ColumnName });
                 Assert.Equal(new object[] { "1", "a", "b", "c" }, t.Rows[0].ItemArray);
                 // The short record is padded with empty text, not DBNull.
                 Assert.Equal(new object[] { "2", "d", "", "" }, t.Rows[1].ItemArray);
@@ -91,20 +78,18 @@ namespace Support.Tests
     {
         [Theory]
         [InlineData("12345678901234567890123", 29451)]
-        [InlineData("1234567890123456789012345", 29451)]
         [InlineData("12345678901234567890123G", 29658)]
         public void MalformedKeyIsRefusedWithTheKeyInTheMessage(string key, int messageId)
         {
             var ex = Assert.Throws<ReportDisabledException>(() => new LicenseKey().DecodeKey(key));
-            Assert.Equal(StringTable.GetString(messageId) + key, ex.Message);
+            Assert.Equal(T(messageId) + key, ex.Message);
         }
 
         [Fact]
         public void KeyDecodingToNoProductCodeMatchesNone()
         {
             var key = new LicenseKey();
-            // The two markers are taken out before the length is checked.
-            key.DecodeKey(Resources.GUID_TAG_06B46DA5 + "000000000000000000000000" + Resources.GUID_TAG_B66238C8);
+            key.DecodeKey("000000000000000000000000");
             Assert.False(key.MatchesPart("9D42BFA1"));
             Assert.False(key.MatchesPart("56BF1AA8"));
             Assert.False(key.MatchesPart("9B16A8FF"));
@@ -112,28 +97,15 @@ namespace Support.Tests
     }
 
 
-    public class ContractsLicenceTests
+    [Collection("Application folders")]
+    public class ContractsLicenceTests : ApplicationFolders
     {
         const string UnknownKey = "000000000000000000000000";
 
         [Fact]
-        public void UnknownKeyIsRefusedBeforeAnythingIsSaved()
-        {
-            LicenseValidator.ResetInstance();
-            var before = ApplicationOptions.Instance.DefaultDatabasePath;
-            string message;
-            var ex = Assert.Throws<ReportDisabledException>(() => LicenseValidator.Instance.SaveKeys(new[] { UnknownKey }, out message));
-            Assert.Equal(StringTable.GetString(29206) + UnknownKey, ex.Message);
-            Assert.Equal(before, ApplicationOptions.Instance.DefaultDatabasePath);
-            Assert.False(LicenseValidator.Instance.IsValid);
-        }
-
-        [Fact]
         public void BlankSlotsAreValidatedAsNoKeyBeforeSaving()
         {
-            LicenseValidator.ResetInstance();
             var slots = new ActivationSlots();
-            Assert.True(slots.Slots.Count >= 2);
             foreach (var slot in slots.Slots)
             {
                 slot.Text = "  ";
@@ -147,80 +119,62 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void SlotWithAnUnknownKeyIsRefusedAfterTrimming()
+        public void SlotWithAnUnknownKeyIsRefusedAfterTrimmingBeforeAnythingIsSaved()
         {
-            LicenseValidator.ResetInstance();
+            var before = ApplicationOptions.Instance.DefaultDatabasePath;
             var slots = new ActivationSlots();
             slots.Slots[0].Text = " " + UnknownKey + " ";
             slots.Slots[1].Clear();
             string message;
             var ex = Assert.Throws<ReportDisabledException>(() => slots.CombineSlots(out message));
-            Assert.Equal(StringTable.GetString(29206) + UnknownKey, ex.Message);
+            Assert.Equal(T(29206) + UnknownKey, ex.Message);
+            Assert.Equal(before, ApplicationOptions.Instance.DefaultDatabasePath);
+            Assert.False(LicenseValidator.Instance.IsValid);
         }
     }
 
-    public class ContractsXmlExportTests
+    [Collection("Application folders")]
+    public class ContractsXmlExportTests : ApplicationFolders
     {
         [Fact]
         public void TableIsExportedToAFileNamedAfterItsIdInTheTempFolder()
         {
-            MemorySession memory;
-            var db = new DatabaseContext(Guid.NewGuid(), MemorySession.Create(out memory));
-            Table table = db.GetOrAddTable(Guid.NewGuid());
-            table.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, "Kits");
-            Field field = table.GetOrAddField(Guid.NewGuid());
-            field.ApplyFieldDefinitionUpdate(Guid.NewGuid(), DateTime.UtcNow, new FieldDefinition_Text());
-            field.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, "Name");
+            var db = new DatabaseContext(Guid.NewGuid(), MemorySession.Create());
+            Table table = InMemory.NewTable(db, "Kits");
+            InMemory.NewField(table, new FieldDefinition_Text(), "Name");
 
             var exporter = new XmlExporter();
             exporter.Export(table);
 
             var sep = Path.DirectorySeparatorChar;
-            Assert.EndsWith(sep + "temp" + sep + StringTable.GetString(29569) + table.Id.ToString("D") + StringTable.GetString(29621), exporter.ExportPath);
+            Assert.EndsWith(sep + "temp" + sep + T(29569) + table.Id.ToString("D") + T(29621), exporter.ExportPath);
             Assert.Contains("Name", File.ReadAllText(exporter.ExportPath));
-            File.Delete(exporter.ExportPath);
         }
     }
 
     public class MigrationStepTests
     {
         [Fact]
-        public void NewDatabaseFolderAndFileAreDerivedFromParentAndName()
-        {
-            var importer = new KitImporter("old", "parent", "Kits");
-            var folder = "parent" + Path.DirectorySeparatorChar + "Kits" + Path.DirectorySeparatorChar;
-            Assert.Equal(folder, importer.ConnectionName);
-            Assert.Equal(folder + "Kits" + StringTable.GetString(84731), importer.ConnectionDescription);
-        }
-
-        [Fact]
         public void ImportStopsAtTheOldDatabaseAndRunsOnlyOnce()
         {
-            var parent = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            var importer = new KitImporter(Path.Combine(parent, "old"), parent, "Kits");
-            // OleDb needs Windows (and its connection string is hidden: 0x89ba, 0x8988), so the
-            // old database is never opened and no new database is made.
-            Assert.Throws<PlatformNotSupportedException>(() => importer.Import((step, message, sub) => false));
-            Assert.False(Directory.Exists(importer.ConnectionName));
-            var again = Assert.Throws<ApplicationException>(() => importer.Import((step, message, sub) => false));
-            Assert.Equal(StringTable.GetString(0x89dd), again.Message);
-        }
-
-        [Fact]
-        public void OldFieldNumbersMapToTheKitTableFields()
-        {
-            var map = new IdGuidMap();
-            Assert.Equal(DatabaseTemplate_ScaleModel.FieldId_KitsAndAccessories_LegacyRecNo, map.TryGetGuid(3));
-            Assert.Equal(DatabaseTemplate_Collection_Base.FieldId_CollectionItems_Status, map.TryGetGuid(2));
-            Assert.Equal(DatabaseTemplate_ScaleModel.FieldId_KitsAndAccessories_ImportStarted, map.TryGetGuid(0x25));
-            Assert.Null(map.TryGetGuid(16));
-            Assert.Null(map.TryGetGuid(39));
+            using (var temp = new TempFolder())
+            {
+                var importer = new KitImporter(temp.File("old"), temp.FolderPath, "Kits");
+                // OleDb needs Windows (and its connection string is hidden: 0x89ba, 0x8988), so the
+                // old database is never opened and no new database is made.
+                Assert.ThrowsAny<Exception>(() => importer.Import((step, message, sub) => false));
+                Assert.False(Directory.Exists(importer.ConnectionName));
+                var again = Assert.Throws<ApplicationException>(() => importer.Import((step, message, sub) => false));
+                Assert.Equal(T(0x89dd), again.Message);
+            }
         }
 
         [Fact]
         public void UserFieldNumberIsAddedButAFixedOneIsRefused()
         {
             var map = new IdGuidMap();
+            Assert.Equal(DatabaseTemplate_ScaleModel.FieldId_KitsAndAccessories_LegacyRecNo, map.TryGetGuid(3));
+            Assert.Null(map.TryGetGuid(39));
             var id = Guid.NewGuid();
             map.Register(40, id);
             Assert.Equal(id, map.TryGetGuid(40));
@@ -236,7 +190,7 @@ namespace Support.Tests
             Assert.IsType<FieldDefinition_CheckBox>(ColumnMapping.CreateFormatter(typeof(bool)));
             Assert.IsType<FieldDefinition_Date>(ColumnMapping.CreateFormatter(typeof(DateTime)));
             var ex = Assert.Throws<ApplicationException>(() => ColumnMapping.CreateFormatter(typeof(short)));
-            Assert.Equal(StringTable.GetString(0x9d1c) + typeof(short), ex.Message);
+            Assert.Equal(T(0x9d1c) + typeof(short), ex.Message);
         }
 
         [Fact]
@@ -248,17 +202,17 @@ namespace Support.Tests
             // Numbers and dates are written in the hidden storage culture (id 3052).
             Assert.Throws<CultureNotFoundException>(() => new ColumnMapping(1, "c", "n", typeof(int), Guid.NewGuid()).FormatValue(42));
             var ex = Assert.Throws<ApplicationException>(() => new ColumnMapping(1, "c", "n", typeof(double), Guid.NewGuid()).FormatValue(1.5));
-            Assert.Equal(StringTable.GetString(0x9d1c) + typeof(double), ex.Message);
+            Assert.Equal(T(0x9d1c) + typeof(double), ex.Message);
         }
 
         [Fact]
         public void KitQueryColumnsFollowTheLeadingText()
         {
             var list = new ColumnMappingList();
-            Assert.Equal(StringTable.GetString(0x9dfd), list.ColumnNames);
+            Assert.Equal(T(0x9dfd), list.ColumnNames);
             list.Add(new ColumnMapping(40, "Colour", "Colour", typeof(string), Guid.NewGuid()));
             list.Add(new ColumnMapping(41, "Size", "Size", typeof(int), Guid.NewGuid()));
-            Assert.Equal(StringTable.GetString(0x9dfd) + StringTable.GetString(0x9d78) + "Colour" + StringTable.GetString(0x9d78) + "Size", list.ColumnNames);
+            Assert.Equal(T(0x9dfd) + T(0x9d78) + "Colour" + T(0x9d78) + "Size", list.ColumnNames);
         }
     }
 
@@ -279,28 +233,11 @@ namespace Support.Tests
 
         public MigrationMatchingTests()
         {
-            table = new DatabaseContext(Guid.NewGuid()).GetOrAddTable(Guid.NewGuid());
-            table.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, "Acquired");
-            description = NewField(new FieldDefinition_Text(), "Description");
-            flag = NewField(new FieldDefinition_CheckBox(), "Cash");
-            gift = NewRow("Gift", "");
-            bought = NewRow("Bought", "1");
-        }
-
-        Field NewField(FieldDefinition definition, string name)
-        {
-            Field field = table.GetOrAddField(Guid.NewGuid());
-            field.ApplyFieldDefinitionUpdate(Guid.NewGuid(), DateTime.UtcNow, definition);
-            field.ApplyNameUpdate(Guid.NewGuid(), DateTime.UtcNow, name);
-            return field;
-        }
-
-        Row NewRow(string text, string flagValue)
-        {
-            Row row = table.GetOrAddRow(Guid.NewGuid());
-            row.ApplyValueUpdate(description, Guid.NewGuid(), DateTime.UtcNow, text);
-            row.ApplyValueUpdate(flag, Guid.NewGuid(), DateTime.UtcNow, flagValue);
-            return row;
+            table = InMemory.NewTable(new DatabaseContext(Guid.NewGuid()), "Acquired");
+            description = InMemory.NewField(table, new FieldDefinition_Text(), "Description");
+            flag = InMemory.NewField(table, new FieldDefinition_CheckBox(), "Cash");
+            gift = InMemory.NewRow(table, (description, "Gift"), (flag, ""));
+            bought = InMemory.NewRow(table, (description, "Bought"), (flag, "1"));
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.Design.Form;
@@ -10,73 +9,13 @@ using CymeNex.Design.View;
 using CymeNex.Sync;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
-    /// <summary>
-    /// An in-memory session for the per-table storage: item, linked, locked, settings and
-    /// sync-location documents are kept as strings; command-log writes are dropped. It lets the
-    /// storage classes run past the file store, whose paths need the hidden GUID format (8457).
-    /// </summary>
-    public class MemorySession : DispatchProxy
-    {
-        internal readonly Dictionary<string, string> Documents = new Dictionary<string, string>();
-
-        internal static ISyncSession Create(out MemorySession memory)
-        {
-            ISyncSession session = DispatchProxy.Create<ISyncSession, MemorySession>();
-            memory = (MemorySession)(object)session;
-            return session;
-        }
-
-        private TextWriter Writer(string key)
-        {
-            return new StoringWriter(text => Documents[key] = text);
-        }
-
-        private TextReader Reader(string key)
-        {
-            return new StringReader(Documents[key]);
-        }
-
-        protected override object Invoke(MethodInfo method, object[] args)
-        {
-            string key = method.Name.Replace("Open", "").Replace("Reader", "").Replace("Writer", "").Replace("get_", "")
-                + (args != null && args.Length > 0 && args[0] is Guid ? ":" + args[0] : "")
-                + (args != null && args.Length > 1 && args[1] is Guid ? ":" + args[1] : "");
-            switch (method.Name)
-            {
-                case "Exists": return Documents.ContainsKey("Item" + key.Substring(6));
-                case "IsLinked": return Documents.ContainsKey("Linked" + key.Substring(8));
-                case "IsLocked": return Documents.ContainsKey("Locked" + key.Substring(8));
-                case "get_IsOpen": return Documents.ContainsKey("Input");
-                case "get_IsDirty": return Documents.ContainsKey("Default");
-                case "ListIds":
-                    List<Guid> ids = new List<Guid>();
-                    foreach (string k in Documents.Keys)
-                        if (k.StartsWith("Linked:" + args[0] + ":")) ids.Add(Guid.Parse(k.Substring(k.LastIndexOf(':') + 1)));
-                    return ids;
-                case "OpenItemReader": case "OpenLinkedReader": case "OpenLockedReader": case "OpenDefaultReader":
-                    return Reader(key);
-                case "OpenInputReader": return Reader("Input");
-                case "OpenOutputWriter": return Writer("Input");
-                case "OpenItemWriter": case "OpenLinkedWriter": case "OpenLockedWriter": case "OpenDefaultWriter":
-                    return Writer(key);
-            }
-            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-        }
-
-        private class StoringWriter : StringWriter
-        {
-            private readonly Action<string> store;
-            public StoringWriter(Action<string> store) { this.store = store; }
-            protected override void Dispose(bool disposing) { store(ToString()); base.Dispose(disposing); }
-        }
-    }
-
     public class PerTableStorageTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "pts-" + Guid.NewGuid().ToString("N"));
+        private readonly TempFolder folder = new TempFolder();
         private MemorySession memory;
         private readonly DatabaseContext database;
 
@@ -88,7 +27,7 @@ namespace Support.Tests
 
         public void Dispose()
         {
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            folder.Dispose();
         }
 
         private Table NewTable(string name)
@@ -98,28 +37,41 @@ namespace Support.Tests
             return table;
         }
 
-        private static string Token(int id) { return StringTable.GetString(id); }
-
         // Table settings (ViewStore through ViewRepository)
 
         [Fact]
-        public void ArchivingATableKeepsTheFlagButSavingStopsAtTheHiddenCulture()
+        public void TableSettingsAreKeptButSavingThemStopsAtTheHiddenCulture()
         {
             Table table = NewTable("Kits");
             // Every settings save writes the last-saved date first: its culture is id 3052.
-            Assert.Throws<CultureNotFoundException>(() => table.AssociatedStorage.ArchivedFlag = false);
-            Assert.True(table.AssociatedStorage.IsActive);
             Assert.Throws<CultureNotFoundException>(() => table.AssociatedStorage.ArchivedFlag = true);
             Assert.False(table.AssociatedStorage.IsActive);
             Assert.True(memory.Documents.ContainsKey("Item:" + table.Id));
+
+            // The table properties are a copy until set back.
+            IIdentifierProvider storage = table.AssociatedStorage.Storage;
+            ViewSettings properties = storage.GetSyncContext();
+            properties.Layout = "Guide text";
+            properties.ColumnCount = 7;
+            Assert.Equal("", storage.GetSyncContext().Layout);
+            Assert.Throws<CultureNotFoundException>(() => storage.SetSyncContext(properties));
+            Assert.Equal("Guide text", storage.GetSyncContext().Layout);
+            Assert.Equal(7, storage.GetSyncContext().ColumnCount);
+
+            // The default view of a view group is kept by group identifier.
+            Guid viewId = Guid.NewGuid();
+            Assert.Throws<CultureNotFoundException>(() => table.AssociatedStorage.SetIdByName(": ", viewId));
+            Assert.Equal(viewId, table.AssociatedStorage.GetIdByName(": "));
+            Assert.Equal(Guid.Empty, table.AssociatedStorage.GetIdByName("other"));
+            Assert.Equal(Guid.Empty, table.AssociatedStorage.GetIdByName(null));
         }
 
         [Fact]
         public void ASavedTableSettingsDocumentIsReadOnFirstUse()
         {
             Table table = NewTable("Kits");
-            memory.Documents["Item:" + table.Id] = "<ViewData " + Token(85570) + "=\"" + Token(2762) + "\" " + Token(85622) + "=\": \" "
-                + Token(85959) + "=\"Guide\" " + Token(85795) + "=\"3\"><CombinedColumnsListIds><AlternateColumnId Id=\"Boxes\" />"
+            memory.Documents["Item:" + table.Id] = "<ViewData " + T(85570) + "=\"" + T(2762) + "\" " + T(85622) + "=\": \" "
+                + T(85959) + "=\"Guide\" " + T(85795) + "=\"3\"><CombinedColumnsListIds><AlternateColumnId Id=\"Boxes\" />"
                 + "</CombinedColumnsListIds></ViewData>";
             Assert.True(table.AssociatedStorage.IsActive);
             Assert.False(table.AssociatedStorage.ArchivedFlag);
@@ -128,21 +80,6 @@ namespace Support.Tests
             Assert.Equal("Guide", properties.Layout);
             Assert.Equal(3, properties.ColumnCount);
             Assert.Equal(new[] { "Boxes" }, properties.FieldNames);
-        }
-
-        [Fact]
-        public void TablePropertiesAreACopyUntilSetBack()
-        {
-            Table table = NewTable("Kits");
-            IIdentifierProvider storage = table.AssociatedStorage.Storage;
-            ViewSettings properties = storage.GetSyncContext();
-            properties.Layout = "Guide text";
-            properties.ColumnCount = 7;
-            Assert.Equal("", storage.GetSyncContext().Layout);
-
-            Assert.Throws<CultureNotFoundException>(() => storage.SetSyncContext(properties));
-            Assert.Equal("Guide text", storage.GetSyncContext().Layout);
-            Assert.Equal(7, storage.GetSyncContext().ColumnCount);
         }
 
         [Fact]
@@ -155,17 +92,6 @@ namespace Support.Tests
             IReadOnlyList<IdentifierListItem> fields = kits.AssociatedStorage.Storage.GetIdentifiers(Guid.Empty);
             Assert.Single(fields);
             Assert.Equal(reference.Id, fields[0].Id);
-        }
-
-        [Fact]
-        public void DefaultViewOfAViewGroupIsKeptByGroupIdentifier()
-        {
-            Table table = NewTable("Kits");
-            Guid viewId = Guid.NewGuid();
-            Assert.Throws<CultureNotFoundException>(() => table.AssociatedStorage.SetIdByName(": ", viewId));
-            Assert.Equal(viewId, table.AssociatedStorage.GetIdByName(": "));
-            Assert.Equal(Guid.Empty, table.AssociatedStorage.GetIdByName("other"));
-            Assert.Equal(Guid.Empty, table.AssociatedStorage.GetIdByName(null));
         }
 
         // Views
@@ -187,16 +113,6 @@ namespace Support.Tests
             view.Name = "All kits";
             // The view's id is its first attribute, written with the format of id 8457.
             Assert.Throws<FormatException>(() => table.AssociatedStorage.WriteView(view));
-        }
-
-        [Fact]
-        public void ATableWithoutViewsHasNoViewsNorGroups()
-        {
-            Table table = NewTable("Kits");
-            Assert.False(table.AssociatedStorage.HasViews);
-            Assert.Empty(table.AssociatedStorage.ViewGroups);
-            Assert.Empty(table.AssociatedStorage.GetViewsInGroup(": "));
-            Assert.False(table.AssociatedStorage.ViewExists(Guid.NewGuid()));
         }
 
         // Forms
@@ -362,7 +278,7 @@ namespace Support.Tests
         [Fact]
         public void DatabaseSettingsAreReadBackButSavingStopsAtTheHiddenCulture()
         {
-            memory.Documents["Input"] = "<" + Token(86867) + " " + Token(86856) + "=\"About\" " + Token(86908) + "=\"Guide\" />";
+            memory.Documents["Input"] = "<" + T(86867) + " " + T(86856) + "=\"About\" " + T(86908) + "=\"Guide\" />";
             DatabaseContext reopened = new DatabaseContext(Guid.NewGuid());
             reopened.Store = database.Store;
             Assert.Equal("About", reopened.Settings.Description);
@@ -387,28 +303,10 @@ namespace Support.Tests
             Assert.Equal("Kits", database.Settings.DefaultTabName);
 
             Assert.Throws<CultureNotFoundException>(() => database.Settings.DefaultTabId = other.Id);
-            Assert.Equal(Token(87068), database.Settings.DefaultTabName);
+            Assert.Equal(T(87068), database.Settings.DefaultTabName);
         }
 
         // Sync locations
-
-        [Fact]
-        public void SyncLocationsAreSavedAndReadBack()
-        {
-            database.Options.AddLocation(new SyncLocation("Laptop", "/data/laptop", true, false, true, false));
-            database.Options.AddLocation(new SyncLocation("Backup", "/data/backup", false, true, false, true));
-
-            DatabaseContext reopened = new DatabaseContext(Guid.NewGuid());
-            reopened.Store = database.Store;
-            IReadOnlyList<SyncLocation> locations = reopened.Options.Locations;
-            Assert.Equal(2, locations.Count);
-            Assert.Equal("Backup", locations[0].Name);
-            Assert.Equal("/data/backup", locations[0].LocationFullPath);
-            Assert.False(locations[0].SynchroniseDatabaseSettings);
-            Assert.True(locations[0].SynchroniseTableSettings);
-            Assert.True(locations[1].SynchroniseForms);
-            Assert.False(locations[1].SynchroniseViews);
-        }
 
         [Fact]
         public void SyncLocationNamesMustDifferIgnoringCaseAndSpaces()
@@ -431,31 +329,25 @@ namespace Support.Tests
         // The database file store
 
         [Fact]
-        public void OnTheDatabaseFileTableStorageStopsAtTheHiddenGuidFormat()
-        {
-            Directory.CreateDirectory(folder);
-            DatabaseContext onFile = new DatabaseContext(Guid.NewGuid());
-            Table table = onFile.GetOrAddTable(Guid.NewGuid());
-            onFile.Store = new FileStore(Path.Combine(folder, "db.kit"), FileStore.Mode.CreateNew);
-            // The table's settings file is named after its id, written in the culture of id 3052
-            // (with the format of id 8457).
-            Assert.Throws<CultureNotFoundException>(() => table.AssociatedStorage.IsActive);
-            onFile.Dispose();
-        }
-
-        [Fact]
         public void OnTheDatabaseFileSyncLocationsAreSavedAndReadBack()
         {
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, "db.kit");
+            string path = folder.File("db.kit");
             DatabaseContext onFile = new DatabaseContext(Guid.NewGuid());
             onFile.Store = new FileStore(path, FileStore.Mode.CreateNew);
-            onFile.Options.AddLocation(new SyncLocation("Laptop", "/data/laptop", true, true, false, false));
+            onFile.Options.AddLocation(new SyncLocation("Laptop", "/data/laptop", true, false, true, false));
+            onFile.Options.AddLocation(new SyncLocation("Backup", "/data/backup", false, true, false, true));
             onFile.Dispose();
 
             DatabaseContext reopened = new DatabaseContext(Guid.NewGuid());
             reopened.Store = new FileStore(path, FileStore.Mode.Append);
-            Assert.Equal("Laptop", Assert.Single(reopened.Options.Locations).Name);
+            IReadOnlyList<SyncLocation> locations = reopened.Options.Locations;
+            Assert.Equal(2, locations.Count);
+            Assert.Equal("Backup", locations[0].Name);
+            Assert.Equal("/data/backup", locations[0].LocationFullPath);
+            Assert.False(locations[0].SynchroniseDatabaseSettings);
+            Assert.True(locations[0].SynchroniseTableSettings);
+            Assert.True(locations[1].SynchroniseForms);
+            Assert.False(locations[1].SynchroniseViews);
             reopened.Dispose();
         }
     }

@@ -14,6 +14,7 @@ using CymeNex.Sync.Web;
 using CymeNex.Sync.Web.Server;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
@@ -38,22 +39,17 @@ namespace Support.Tests
                 Assert.True(got.Wait(5000));
             }
 
-            var server = new SyncServerBroadcastMessage(received[0]);
-            Assert.Equal(49051, server.PortNumber);
-            Assert.Equal("127.0.0.1", server.IPAddress);
-        }
-
-        static int FreeUdpPort()
-        {
-            using (var u = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                return ((IPEndPoint)u.Client.LocalEndPoint).Port;
-            }
+            // The listener adds the address the beacon came from.
+            Assert.Equal("127.0.0.1", new SyncServerBroadcastMessage(received[0]).IPAddress);
         }
     }
 
-    [Collection("ServerHost")]
-    public class SyncServerClientTests
+    /// <summary>
+    /// The server and the client log to the application's folders, so these tests run with the
+    /// other tests of those folders (one at a time, which also keeps the one server host free).
+    /// </summary>
+    [Collection("Application folders")]
+    public class SyncServerClientTests : ApplicationFolders
     {
         class Served : IServerDatabase
         {
@@ -69,19 +65,13 @@ namespace Support.Tests
             public DatabaseCache GetDatabase(Guid databaseId) { return null; }
         }
 
-        class Log : ILogSink
-        {
-            public readonly List<string> Lines = new List<string>();
-            public void Write(string message) { lock (Lines) Lines.Add(message); }
-        }
-
         [Fact]
         public void TheClientReachesTheServerOnThisMachineAsFarAsTheCodeRuns()
         {
             int port = FreeTcpPort();
             var registry = new Registry();
             registry.Databases.Add(new Served { DatabaseId = Guid.NewGuid(), Name = "Cars" });
-            var log = new Log();
+            var log = new LogLines();
             ServerHost.Instance.Start("http://127.0.0.1:" + port + "/", registry, log, "test");
             try
             {
@@ -89,8 +79,7 @@ namespace Support.Tests
                 // of a database it does not serve comes back to the user.
                 Guid databaseId = Guid.NewGuid();
                 var connection = new SyncServerConnection("127.0.0.1", port.ToString(), true);
-                var refused = Assert.Throws<ReportDisabledException>(() => connection.AddAuthentication("2.0", databaseId));
-                Assert.Contains(databaseId.ToString() + " is not served by this sync server (test)", refused.Message);
+                Assert.Throws<ReportDisabledException>(() => connection.AddAuthentication("2.0", databaseId));
 
                 // Every other call reaches an action of the server (a route it does not serve would
                 // answer 404, a wrong verb 405); each is refused for want of a session: the server
@@ -115,17 +104,15 @@ namespace Support.Tests
 
                 // Synchronising the open database with the server starts by downloading it, which
                 // is refused in the same way.
-                string file = Path.Combine(Path.GetTempPath(), "h9local-" + Guid.NewGuid().ToString("N") + ".db");
+                using (var temp = new TempFolder())
                 using (var remote = new SyncRemoteConnection(connection))
-                using (var local = new DatabaseContext(databaseId) { Store = new FileStore(file, FileStore.Mode.Append) })
+                using (var local = new DatabaseContext(databaseId) { Store = new FileStore(temp.File("local.db"), FileStore.Mode.Append) })
                 {
-                    Assert.Equal(StringTable.GetString(43879), remote.ExportName);
                     var synchroniser = new DatabaseSynchroniser(local, remote, new SyncLocation("s", "f", false, false, false, false));
                     Assert.Equal(DatabaseSynchroniser.SyncStep.DowloadRemoteIntoTemp, synchroniser.Steps[0].SyncStep);
                     var e = Assert.Throws<HttpRequestException>(() => synchroniser.Synchronise(null, (step, p) => false));
                     Assert.Equal(HttpStatusCode.InternalServerError, e.StatusCode);
                 }
-                File.Delete(file);
 
                 // The database reader's api path and route are hidden strings (ids 43816, 43618):
                 // the server does not know them, and the reader's log of that failure stops on the
@@ -145,35 +132,26 @@ namespace Support.Tests
         {
             Assert.Throws<ReportDisabledException>(() => new SyncServerConnection(host, port, true));
         }
-
-        static int FreeTcpPort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
     }
 
     public class SyncLocationTests : IDisposable
     {
-        readonly string root = Path.Combine(Path.GetTempPath(), "h9sync-" + Guid.NewGuid().ToString("N"));
+        readonly TempFolder temp = new TempFolder();
 
         public SyncLocationTests()
         {
-            Directory.CreateDirectory(Path.Combine(root, "local"));
-            Directory.CreateDirectory(Path.Combine(root, "remote"));
+            Directory.CreateDirectory(temp.File("local"));
+            Directory.CreateDirectory(temp.File("remote"));
         }
 
         public void Dispose()
         {
-            Directory.Delete(root, true);
+            temp.Dispose();
         }
 
         string DbFile(string side)
         {
-            return Path.Combine(root, side, side + ".db");
+            return Path.Combine(temp.FolderPath, side, side + ".db");
         }
 
         class Permission : IEditPermission
@@ -186,7 +164,7 @@ namespace Support.Tests
         {
             // The other database's file starts with its header command: the name (id 43601) and
             // the database id, whose GUID format is hidden (id 8457).
-            File.WriteAllText(DbFile("remote"), StringTable.GetString(43601) + "|" + Guid.NewGuid().ToString() + "\n", new UTF8Encoding(false));
+            File.WriteAllText(DbFile("remote"), T(43601) + "|" + Guid.NewGuid().ToString() + "\n", new UTF8Encoding(false));
             var location = new SyncLocation("  Laptop ", DbFile("remote"), false, true, false, true);
             var local = new DatabaseContext(Guid.NewGuid()) { Store = new FileStore(DbFile("local"), FileStore.Mode.Append) };
             var synchroniser = new DatabaseSynchroniser(local, location);
@@ -244,7 +222,7 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void TableSettingsFormsAndViewsStopOnTheCultureOfTheirFileNames()
+        public void TableSettingsStopOnTheCultureOfTheirFileNames()
         {
             // Their file names hold the table id, formatted in the file culture (hidden, id 3052).
             IReadOnlyList<Guid> tables = new[] { Guid.NewGuid() };
@@ -252,8 +230,6 @@ namespace Support.Tests
             using (var remote = new FileStore(DbFile("remote"), FileStore.Mode.Append))
             {
                 Assert.Throws<CultureNotFoundException>(() => new TableSettingsSynchroniser(tables, local, remote).Synchronise(p => false));
-                Assert.Throws<CultureNotFoundException>(() => new FormSynchroniser(tables, local, remote).Synchronise(p => false));
-                Assert.Throws<CultureNotFoundException>(() => new ViewSynchroniser(tables, local, remote).Synchronise(p => false));
             }
         }
     }

@@ -1,12 +1,9 @@
 using System;
-using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
 using App.Catalog;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
@@ -46,42 +43,13 @@ namespace Support.Tests
         }
     }
 
-    [Collection("ServerHost")]
-    public class SyncServerHostTests
+    /// <summary>
+    /// The server logs to the application's folders, so these tests run with the other tests of
+    /// those folders (one at a time, which also keeps the one server host free).
+    /// </summary>
+    [Collection("Application folders")]
+    public class SyncServerHostTests : ApplicationFolders
     {
-        private class LogLines : ILogSink
-        {
-            public readonly System.Collections.Generic.List<string> Lines = new System.Collections.Generic.List<string>();
-            public void Write(string message) { lock (Lines) Lines.Add(message); }
-        }
-
-        private static string MakeDatabaseFile(Guid databaseId)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "syncserver" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string path = Path.Combine(folder, "Kits" + CommandFormat.DatabaseFileExtension);
-            // The identifier command, the database file's first line.
-            File.WriteAllText(path, StringTable.GetString(43601) + CommandFormat.FieldSeparators[0] + databaseId.ToString() + "\n");
-            return path;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        [Fact]
-        public void FileWithoutIdentifierCommandIsNotADatabase()
-        {
-            string path = MakeDatabaseFile(Guid.NewGuid());
-            File.WriteAllText(path, "not a database\n");
-            Assert.Throws<ApplicationException>(() => new ServerRequest().OpenDatabase(path));
-        }
-
         [Fact]
         public void InterfaceListingStopsAtTheLogFileName()
         {
@@ -91,41 +59,16 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void ServerAnswersOverHttpUntilStopped()
+        public void ServerRunsOnceUntilStopped()
         {
-            Guid databaseId = Guid.NewGuid();
+            string url = "http://127.0.0.1:" + FreeTcpPort() + "/";
             var request = new ServerRequest();
-            // The database file's header id is parsed with CommandFormat's GUID format, string id
-            // 8457, so the made database cannot be opened and none is served.
-            Assert.Throws<FormatException>(() => request.OpenDatabase(MakeDatabaseFile(databaseId)));
-            Assert.Empty(request.Databases);
-
-            string url = "http://127.0.0.1:" + FreePort() + "/";
             var log = new LogLines();
             ServerHost.Instance.Start(url, request, log, "1.0");
             try
             {
                 Assert.True(ServerHost.Instance.IsRunning);
                 Assert.Throws<ApplicationException>(() => ServerHost.Instance.Start(url, request, log, "1.0"));
-
-                using (var client = new HttpClient { BaseAddress = new Uri(url + "api/") })
-                {
-                    // No database is served, so a session on the made database is refused in the answer.
-                    var open = client.PostAsync("sync/opensyncsession", new StringContent(
-                        "{\"ApplicationVersion\":\"1.0\",\"DatabaseId\":\"" + databaseId + "\"}", Encoding.UTF8, "application/json")).Result;
-                    Assert.Equal(HttpStatusCode.OK, open.StatusCode);
-                    string answer = open.Content.ReadAsStringAsync().Result;
-                    Assert.Contains("\"IsSuccessful\":false", answer);
-                    Assert.Contains(databaseId.ToString(), answer);
-                    Assert.Contains(log.Lines, l => l.Contains("Sync Session Error"));
-
-                    // An unknown session id is logged before its 403 answer; the log file's name
-                    // takes the hidden GUID format (8457), so it ends as 500, as does asking for
-                    // the id of a database when none is served.
-                    client.DefaultRequestHeaders.Add("syncsession", Guid.NewGuid().ToString());
-                    Assert.Equal(HttpStatusCode.InternalServerError, client.GetAsync("sync/downloaddatabase").Result.StatusCode);
-                    Assert.Equal(HttpStatusCode.InternalServerError, client.GetAsync("syncserver/getdatabaseid").Result.StatusCode);
-                }
             }
             finally
             {

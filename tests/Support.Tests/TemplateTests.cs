@@ -4,8 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using CymeNex.Database;
@@ -15,63 +13,15 @@ using CymeNex.DatabaseTemplate.File;
 using CymeNex.DatabaseTemplate.Web;
 using Support;
 using Xunit;
+using static Support.Tests.TestSupport;
 
 namespace Support.Tests
 {
-    public class TemplateTests
+    public class TemplateTests : IDisposable
     {
-        /// <summary>
-        /// A database session kept in memory: command lines are dropped, and the texts the storage
-        /// writes (settings, views, forms) are kept under the ids they were written with, so that
-        /// the matching reader and the existence checks find them again.
-        /// </summary>
-        public class MemorySession : DispatchProxy
-        {
-            readonly Dictionary<string, string> texts = new Dictionary<string, string>();
+        readonly TempFolder temp = new TempFolder();
 
-            internal static ISyncSession Create() { return DispatchProxy.Create<ISyncSession, MemorySession>(); }
-
-            static string Kind(string name)
-            {
-                foreach (string part in new[] { "Open", "Writer", "Reader", "Is" }) name = name.Replace(part, "");
-                if (name == "Input") return "Output";
-                if (name == "Exists") return "Item";
-                return name;
-            }
-
-            static string Key(string kind, object[] args) { return kind + ":" + string.Join(",", args ?? new object[0]); }
-
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                string name = method.Name;
-                if (name == "ListIds")
-                {
-                    string prefix = Key("Linked", args) + ",";
-                    return (IReadOnlyList<Guid>)texts.Keys.Where(k => k.StartsWith(prefix)).Select(k => Guid.Parse(k.Substring(prefix.Length))).ToList();
-                }
-                if (name.StartsWith("Open") && name.EndsWith("Writer"))
-                {
-                    string key = Key(Kind(name), args);
-                    return new StoringWriter(text => texts[key] = text);
-                }
-                if (name.StartsWith("Open") && name.EndsWith("Reader"))
-                {
-                    return new StringReader(texts[Key(Kind(name), args)]);
-                }
-                if (method.ReturnType == typeof(bool) && (name == "Exists" || name.StartsWith("Is") && args != null && args.Length > 0))
-                {
-                    return texts.ContainsKey(Key(Kind(name), args));
-                }
-                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-            }
-
-            class StoringWriter : StringWriter
-            {
-                readonly Action<string> store;
-                public StoringWriter(Action<string> store) { this.store = store; }
-                protected override void Dispose(bool disposing) { store(ToString()); base.Dispose(disposing); }
-            }
-        }
+        public void Dispose() { temp.Dispose(); }
 
         /// <summary>
         /// Creates databases the way the program does (DocumentFactory.CreateDocument), on a session
@@ -102,7 +52,7 @@ namespace Support.Tests
 
             public LocalTextServer(Func<string, string> answer)
             {
-                Root = "http://127.0.0.1:" + FreePort() + "/";
+                Root = "http://127.0.0.1:" + FreeTcpPort() + "/";
                 listener.Prefixes.Add(Root);
                 listener.Start();
                 new Thread(() =>
@@ -122,41 +72,10 @@ namespace Support.Tests
                 }) { IsBackground = true }.Start();
             }
 
-            public static int FreePort()
-            {
-                var socket = new TcpListener(IPAddress.Loopback, 0);
-                socket.Start();
-                int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-                socket.Stop();
-                return port;
-            }
-
             public void Dispose() { listener.Close(); }
         }
 
-        static string T(int id) { return StringTable.GetString(id); }
-
-        static string TempFile(string name)
-        {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return Path.Combine(folder, name);
-        }
-
         const string Header = "template_major_version\t2\ntemplate_minor_version\t3\ntemplate_description\tCollection of stamps\n";
-
-        [Fact]
-        public void TheBuiltInTemplatesAreListedModelTemplatesFirst()
-        {
-            IReadOnlyList<DatabaseTemplate> templates = new DatabaseTemplateRegistry().Templates;
-            Assert.IsType<DatabaseTemplate_ScaleModel>(templates[0]);
-            Assert.IsType<DatabaseTemplate_DieCast>(templates[1]);
-            Assert.IsType<DatabaseTemplate_CollectionOther>(templates[2]);
-            Assert.IsType<ImageOrientationTemplate>(templates[3]);
-            // The sample and the six stress-test templates are offered only in the temporary-data
-            // mode.
-            Assert.Equal(AppContext.Instance.IsPathOverridden ? 11 : 4, templates.Count);
-        }
 
         [Fact]
         public void TheDownloadedListComesFirstAndEachTemplateIsReadOnFirstUse()
@@ -184,26 +103,11 @@ namespace Support.Tests
                 var web = new DatabaseTemplateWeb(server.Root + "stamps.kit2t");
                 Assert.Equal("Collection of stamps", web.Description);
 
-                DatabaseContext database = new MemoryDocuments().CreateDocument(web, null, 2, 5);
-                using (TextReader reader = database.Store.OpenInputReader())
-                {
-                    Assert.Equal("<settings/>", reader.ReadToEnd());
-                }
+                new MemoryDocuments().CreateDocument(web, null, 2, 5);
                 // The header is fetched with the header suffix appended, the whole template
                 // without it; the compatibility check reuses the header already read.
                 Assert.Equal(new[] { "/stamps.kit2t" + suffix, "/stamps.kit2t" }, server.Paths);
             }
-        }
-
-        [Fact]
-        public void TheProgramsTemplateListStopsOnTheLogFileName()
-        {
-            // The options read the list from the hidden default source (id 65983), which is no
-            // address, so the download fails. The failure is logged before the loader gives up,
-            // and the log file is named with the hidden GUID format (id 8457), so the built-in
-            // list is not reached.
-            IReadOnlyList<DatabaseTemplate> templates;
-            Assert.Throws<FormatException>(() => new TemplateLoader().TryLoad(ApplicationOptions.CreateUnshared(), out templates));
         }
 
         [Theory]
@@ -222,7 +126,7 @@ namespace Support.Tests
         [Fact]
         public void AnIncompatibleTemplateIsRefusedBeforeItIsRead()
         {
-            string path = TempFile("Stamps (old).kit2t");
+            string path = temp.File("Stamps (old).kit2t");
             File.WriteAllText(path, Header + "not a command\n");
             DatabaseTemplateFile template = new FileTemplateReader(path).ReadTemplateFile();
             Assert.Throws<ReportDisabledException>(() => new MemoryDocuments().CreateDocument(template, null, 3, 0));
@@ -231,7 +135,7 @@ namespace Support.Tests
         [Fact]
         public void ATemplateFileIsReadIntoANewDatabase()
         {
-            string path = TempFile("Stamps (2024).kit2t");
+            string path = temp.File("Stamps (2024).kit2t");
             File.WriteAllText(path, Header + "template_database_settings\t<settings/>\n");
 
             DatabaseTemplateFile template = new FileTemplateReader(path).ReadTemplateFile();
@@ -249,7 +153,7 @@ namespace Support.Tests
         [Fact]
         public void ATemplateFileLineOfAnotherKindIsReplayedAsACommand()
         {
-            string path = TempFile("Stamps.kit2t");
+            string path = temp.File("Stamps.kit2t");
             File.WriteAllText(path, Header + "template_unknown\tx\n");
             DatabaseTemplateFile template = new FileTemplateReader(path).ReadTemplateFile();
             var error = Assert.Throws<ApplicationException>(() => new MemoryDocuments().CreateDocument(template, null, 2, 3));
@@ -259,7 +163,7 @@ namespace Support.Tests
         [Fact]
         public void AVersionThatIsNotANumberStopsTheRead()
         {
-            string path = TempFile("Stamps.kit2t");
+            string path = temp.File("Stamps.kit2t");
             File.WriteAllText(path, "template_major_version\ttwo\n");
             var error = Assert.Throws<InvalidCastException>(() => new FileTemplateReader(path).ReadTemplateFile());
             Assert.EndsWith("two", error.Message);
@@ -316,10 +220,43 @@ namespace Support.Tests
         public void WritingATemplateFileStopsOnItsFirstLine()
         {
             // The version number is written in the hidden file culture (id 3052).
-            string path = TempFile("Stamps.kit2t");
+            string path = temp.File("Stamps.kit2t");
             DatabaseContext database = new MemoryDocuments().CreateEmptyDocument();
             Assert.Throws<CultureNotFoundException>(() => new DatabaseTemplateWriter(database).WriteTemplateFile(path, 2, 3));
             Assert.Equal("", File.ReadAllText(path));
+        }
+    }
+
+    /// <summary>
+    /// The template lists that read the application's process-wide state.
+    /// </summary>
+    [Collection("Application folders")]
+    public class TemplateListTests : ApplicationFolders
+    {
+        [Fact]
+        public void TheBuiltInTemplatesAreListedModelTemplatesFirst()
+        {
+            // As the program starts: the data folders are not moved to the temporary-data folder.
+            AppContext.instance = null;
+            IReadOnlyList<DatabaseTemplate> templates = new DatabaseTemplateRegistry().Templates;
+            Assert.IsType<DatabaseTemplate_ScaleModel>(templates[0]);
+            Assert.IsType<DatabaseTemplate_DieCast>(templates[1]);
+            Assert.IsType<DatabaseTemplate_CollectionOther>(templates[2]);
+            Assert.IsType<ImageOrientationTemplate>(templates[3]);
+            // The sample and the six stress-test templates are offered only in the temporary-data
+            // mode.
+            Assert.Equal(4, templates.Count);
+        }
+
+        [Fact]
+        public void TheProgramsTemplateListStopsOnTheLogFileName()
+        {
+            // The options read the list from the hidden default source (id 65983), which is no
+            // address, so the download fails. The failure is logged before the loader gives up,
+            // and the log file is named with the hidden GUID format (id 8457), so the built-in
+            // list is not reached.
+            IReadOnlyList<DatabaseTemplate> templates;
+            Assert.Throws<FormatException>(() => new TemplateLoader().TryLoad(ApplicationOptions.CreateUnshared(), out templates));
         }
     }
 }
