@@ -1,3 +1,4 @@
+// Resource class written for this build: the sources name it but do not hold it (README, "Resources written for this build").
 namespace CymeNex.Download
 {
     /// <summary>
