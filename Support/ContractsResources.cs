@@ -17,15 +17,21 @@ namespace App.Contracts
         internal static string ERR_DL_CONFLICT_1 => StringTable.GetString(29221);
         internal static string ERR_DL_NO_V1_TAG => StringTable.GetString(29350);
 
-        // The sync client's names (SyncServerConnection, ServiceClientBase). The api base and the
-        // session header are the route names SyncRoutes holds; the query variables are the
-        // parameter names of the server's actions; the messages are their own names.
+        // The sync client's names (SyncServerConnection, ServiceClientBase); the messages are their
+        // own names.
+        // The sync controller's base path (KitBase2SyncService SyncController, api/sync).
         internal static string SYNCSERVER_API_URI => SyncRoutes.SyncApiBase;
+        // The request header the server reads the session id from ("syncsession",
+        // BaseController.RequestSyncSessionId).
         internal static string HTTP_HEADER_SYNC_SESSION_ID => SyncRoutes.SyncSessionRoute;
         internal static string HTTP_SCHEME => "http://";
+        // Parameter rowid of doesattachmentexist, downloadattachment and uploadattachment.
         internal static string HTTP_VAR_DBID => "rowid";
+        // Parameter rowattachmentid of doesattachmentexist, downloadattachment and uploadattachment.
         internal static string HTTP_VAR_COMMITID => "rowattachmentid";
+        // Parameter tableid of the table settings, form and view actions.
         internal static string HTTP_VAR_TABLEID => "tableid";
+        // Parameter viewid of doesviewexist, getview and setview.
         internal static string HTTP_VAR_ITEMID => "viewid";
         internal static string GUID_FORMAT => "N";
         internal static string ERR_INVALID_HTTP_PORT => nameof(ERR_INVALID_HTTP_PORT);

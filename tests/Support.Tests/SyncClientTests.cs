@@ -98,14 +98,14 @@ namespace Support.Tests
                 // format (id 8457), so the answer is 500 rather than 400.
                 Guid t = Guid.NewGuid(), v = Guid.NewGuid();
                 var calls = new Action[] {
-                    () => connection.GetServerStatus(), () => connection.SetServerName("line"),
-                    () => connection.GetRecord(t, v), () => connection.DeleteRecord(t, v),
+                    () => connection.GetAll(), () => connection.SetServerName("line"),
+                    () => connection.GetRecord(t, v), () => connection.DownloadFile(t, v),
                     () => connection.UploadFile(t, v, new MemoryStream(new byte[] { 1 })),
-                    () => connection.GetDatabases(), () => connection.GetUserInfo(), () => connection.CreateDatabase("s"),
-                    () => connection.GetTable(t), () => connection.GetDatabaseTables(t), () => connection.RenameTable(t, "s"),
-                    () => connection.GetTableFields(t), () => connection.GetField(t), () => connection.RenameField(t, "f"),
+                    () => connection.GetDatabases(), () => connection.GetSettings(), () => connection.CreateDatabase("s"),
+                    () => connection.GetTable(t), () => connection.GetItem(t), () => connection.RenameTable(t, "s"),
+                    () => connection.IsLocked(t), () => connection.GetField(t), () => connection.RenameField(t, "f"),
                     () => connection.GetRows(t), () => connection.GetChildRows(t, v), () => connection.GetRelatedRows(t, v),
-                    () => connection.UpdateRecord(t, v, "v") };
+                    () => connection.SaveLinkedData(t, v, "v") };
                 foreach (var call in calls)
                 {
                     var e = Assert.ThrowsAny<Exception>(call);

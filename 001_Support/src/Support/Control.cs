@@ -98,28 +98,28 @@ namespace Support
         /// Calls returning an HttpResponseMessage hand the raw response to the caller, who reads
         /// the status code and content and disposes the message.
         /// </summary>
-        System.Net.Http.HttpResponseMessage GetServerStatus();
+        System.Net.Http.HttpResponseMessage GetAll();
         void SetServerName(string serverName);
         System.Net.Http.HttpResponseMessage GetRecord(Guid tableId, Guid rowId);
-        System.Net.Http.HttpResponseMessage DeleteRecord(Guid tableId, Guid rowId);
+        System.Net.Http.HttpResponseMessage DownloadFile(Guid tableId, Guid rowId);
         /// <summary>
-        /// Unlike the read and delete calls, upload, create, rename and update return nothing, so
+        /// Unlike the read and download calls, upload, create, rename and save return nothing, so
         /// their callers never see an HttpResponseMessage from them.
         /// </summary>
         void UploadFile(Guid tableId, Guid rowId, System.IO.Stream content);
         System.Net.Http.HttpResponseMessage GetDatabases();
-        System.Net.Http.HttpResponseMessage GetUserInfo();
+        System.Net.Http.HttpResponseMessage GetSettings();
         void CreateDatabase(string name);
         System.Net.Http.HttpResponseMessage GetTable(Guid tableId);
-        System.Net.Http.HttpResponseMessage GetDatabaseTables(Guid databaseId);
+        System.Net.Http.HttpResponseMessage GetItem(Guid tableId);
         void RenameTable(Guid tableId, string name);
-        System.Net.Http.HttpResponseMessage GetTableFields(Guid tableId);
+        System.Net.Http.HttpResponseMessage IsLocked(Guid tableId);
         System.Net.Http.HttpResponseMessage GetField(Guid fieldId);
         void RenameField(Guid fieldId, string name);
         System.Net.Http.HttpResponseMessage GetRows(Guid tableId);
         System.Net.Http.HttpResponseMessage GetChildRows(Guid tableId, Guid parentRowId);
         System.Net.Http.HttpResponseMessage GetRelatedRows(Guid tableId, Guid rowId);
-        void UpdateRecord(Guid tableId, Guid rowId, string content);
+        void SaveLinkedData(Guid tableId, Guid rowId, string content);
     }
 
     internal interface IServerDatabaseRegistry

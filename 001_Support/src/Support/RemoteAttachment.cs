@@ -41,7 +41,7 @@ namespace Support
 		{
 			try
 			{
-				HttpResponseMessage a = this.client.DeleteRecord(this.ownerId, this.attachmentId);
+				HttpResponseMessage a = this.client.DownloadFile(this.ownerId, this.attachmentId);
 
 				if (a == null)
 					return null;

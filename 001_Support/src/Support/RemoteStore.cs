@@ -100,7 +100,7 @@ namespace Support
 		/// </summary>
 		public System.IO.TextWriter OpenLinkedWriter(System.Guid a, System.Guid b)
 		{
-			CallbackStringWriter.WriteCallback d = delegate(string c) { this.client.UpdateRecord(a, b, c); };
+			CallbackStringWriter.WriteCallback d = delegate(string c) { this.client.SaveLinkedData(a, b, c); };
 			return new CallbackStringWriter(d);
 		}
 
@@ -114,7 +114,7 @@ namespace Support
 
 		public System.IO.TextReader OpenInputReader()
 		{
-			return new System.IO.StringReader(this.client.GetUserInfo().Content.ReadAsStringAsync().Result);
+			return new System.IO.StringReader(this.client.GetSettings().Content.ReadAsStringAsync().Result);
 		}
 
 		public System.IO.TextWriter OpenOutputWriter()
@@ -130,7 +130,7 @@ namespace Support
 
 		public System.IO.TextReader OpenItemReader(System.Guid a)
 		{
-			return new System.IO.StringReader(this.client.GetDatabaseTables(a).Content.ReadAsStringAsync().Result);
+			return new System.IO.StringReader(this.client.GetItem(a).Content.ReadAsStringAsync().Result);
 		}
 
 		public System.IO.TextWriter OpenItemWriter(System.Guid a)
@@ -141,7 +141,7 @@ namespace Support
 
 		public bool IsLocked(System.Guid a)
 		{
-			return Boolean.Parse(this.client.GetTableFields(a).Content.ReadAsStringAsync().Result);
+			return Boolean.Parse(this.client.IsLocked(a).Content.ReadAsStringAsync().Result);
 		}
 
 		public System.IO.TextReader OpenLockedReader(Guid a)

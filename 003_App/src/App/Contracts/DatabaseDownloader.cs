@@ -65,7 +65,7 @@ namespace Support
             // only one download is on disk at a time.
             ClearTempFolder();
 
-            var response = syncSessionClient.GetServerStatus();
+            var response = syncSessionClient.GetAll();
 
             var buFileName = GenerateTempPath();
 

@@ -73,7 +73,7 @@ namespace Support
         /// <summary>
         /// GET downloaddatabase
         /// </summary>
-        public HttpResponseMessage GetServerStatus()
+        public HttpResponseMessage GetAll()
         {
             return GetResponse(new Uri(BaseUri + SyncRoutes.DownloadDatabaseRoute));
         }
@@ -110,7 +110,7 @@ namespace Support
         /// <summary>
         /// GET downloadattachment
         /// </summary>
-        public HttpResponseMessage DeleteRecord(Guid databaseId, Guid toCommitId)
+        public HttpResponseMessage DownloadFile(Guid databaseId, Guid toCommitId)
         {
             // Outside unit test mode this returns null without calling the server, so callers must
             // handle a null response.
@@ -154,7 +154,7 @@ namespace Support
         /// <summary>
         /// GET getdatabasesettings
         /// </summary>
-        public HttpResponseMessage GetUserInfo()
+        public HttpResponseMessage GetSettings()
         {
             var commitListUri = new Uri(BaseUri + SyncRoutes.GetDatabaseSettingsRoute);
             return GetResponse(commitListUri);
@@ -182,7 +182,7 @@ namespace Support
         /// <summary>
         /// GET gettablesettings
         /// </summary>
-        public HttpResponseMessage GetDatabaseTables(Guid toCommitId)
+        public HttpResponseMessage GetItem(Guid toCommitId)
         {
             var previewUri = CreateCommitActionApiUri(SyncRoutes.GetTableSettingsRoute, toCommitId);
             return GetResponse(previewUri);
@@ -200,7 +200,7 @@ namespace Support
         /// <summary>
         /// GET doesformexist
         /// </summary>
-        public HttpResponseMessage GetTableFields(Guid toCommitId)
+        public HttpResponseMessage IsLocked(Guid toCommitId)
         {
             var pagePreviewUri = CreateCommitActionApiUri(SyncRoutes.DoesFormExistRoute, toCommitId);
             return GetResponse(pagePreviewUri);
@@ -242,7 +242,7 @@ namespace Support
             return GetResponse(apiUri);
         }
 
-        public void UpdateRecord(Guid toCommitId, Guid itemId, string noteJson)
+        public void SaveLinkedData(Guid toCommitId, Guid itemId, string noteJson)
         {
             var apiUri = CreateCommitItemActionApiUri(SyncRoutes.SetViewRoute, toCommitId, itemId);
             PostText(apiUri, noteJson);
