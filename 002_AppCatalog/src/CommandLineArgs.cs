@@ -41,7 +41,7 @@ namespace App.Catalog
         /// <summary>
         /// Constant for database filename.
         /// </summary>
-        private const string c_constDATABASE_FILENAME = "/OPEN";
+        internal const string c_constDATABASE_FILENAME = "/OPEN";
 
         /// <summary>
         /// Constant for port number.

@@ -374,7 +374,7 @@ namespace BriteVan {
             try {
 
                 var udpClient = new UdpClient();
-                var ip = new IPEndPoint(IPAddress.Broadcast, broadcastPortNumber);
+                var ip = new IPEndPoint(IPAddress.Parse(Properties.Settings.Default.BroadcastAddress), broadcastPortNumber);
 
                 // One datagram per second until cancelled. ASCII encoding turns any non-ASCII
                 // character in the message, such as one in the database name, into '?'.

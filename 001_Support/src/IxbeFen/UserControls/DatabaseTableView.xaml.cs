@@ -23,10 +23,10 @@ namespace IxbeFen.UserControls
         private const string MessageTextIfSearchFails = "Unable to find the text you are looking for.";
         private const string MessageTextIfCaptionIsSearchButton = "Find";
 
-        // The sync server's switches for its listening port, its broadcast port and the firewall
+        // The sync server's switches for its broadcast port, its listening port and the firewall
         // set-up, passed when the server is started on this database.
-        internal const string LegacySettingsSql1 = "/PORT {0}";
-        internal const string LegacySettingsSql2 = "/BROADCASTPORT {0}";
+        internal const string LegacySettingsSql1 = "/BROADCASTPORT {0}";
+        internal const string LegacySettingsSql2 = "/PORT {0}";
         internal const string LegacySettingsSql3 = "/FIREWALL";
 
         private readonly Window _owningWindow;

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using IxbeFen.UserInterface;
 using IxbeFen.Utility;
+using App.Catalog;
 using CymeNex.Database;
 using CymeNex.DatabaseTemplate.File;
 using CymeNex.Sync;
@@ -740,7 +741,7 @@ namespace IxbeFen.UserControls
                         // The database path is wrapped in quotes so a path with spaces stays a
                         // single argument after the server's open switch. The three settings
                         // strings follow the action prefix, joined by the separator.
-                        externalProcess.StartInfo.Arguments = "/OPEN " + Strings.PathQuoteEncapsulation + pathToDatabase + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedPrefix + sql1 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql2 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql3;
+                        externalProcess.StartInfo.Arguments = CommandLineArgs.c_constDATABASE_FILENAME + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + Strings.PathQuoteEncapsulation + pathToDatabase + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedPrefix + sql1 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql2 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql3;
                         externalProcess.StartInfo.Verb = Strings.ExternalKitBase2SyncExeVerbRunAs;
                         externalProcess.Start();
                     }

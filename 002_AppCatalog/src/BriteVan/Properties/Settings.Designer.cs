@@ -12,5 +12,18 @@ namespace BriteVan.Properties {
                 return defaultInstance;
             }
         }
+        
+        /// <summary>
+        /// Address the sync server's UDP beacon is sent to: the broadcast address, or this machine
+        /// (127.0.0.1) for a run or test.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("255.255.255.255")]
+        public string BroadcastAddress {
+            get {
+                return ((string)(this["BroadcastAddress"]));
+            }
+        }
     }
 }
