@@ -108,7 +108,7 @@ namespace App.Catalog
                 {
                     using (FileStore store = OpenStore())
                     {
-                        return store.IsOpen;
+                        return store.HasSettings;
                     }
                 }
             }

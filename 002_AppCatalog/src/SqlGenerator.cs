@@ -29,7 +29,7 @@ namespace App.Catalog
             }
 
             // The flag checks run in a fixed order, and the first flag set wins. A field with both
-            // Timestamp and Date flags is typed as a timestamp.
+            // DateTime and Date flags is typed as a date-time.
             if ((type.ValueAlignment & AccessFlags.DateTime) != 0)
             {
                 return ResourceStrings.Get(38310);

@@ -190,8 +190,8 @@ namespace Support.Tests
         [Fact]
         public void KindsOfValueMatchTheChecksOfCalculatedFields()
         {
-            Assert.NotEqual(0, (int)(new FieldDefinition_Date().ValueAlignment & AccessFlags.DateTime));
-            Assert.NotEqual(0, (int)(new FieldDefinition_DateTime().ValueAlignment & AccessFlags.Date));
+            Assert.Equal(0, (int)(new FieldDefinition_Date().ValueAlignment & AccessFlags.DateTime));
+            Assert.Equal(0, (int)(new FieldDefinition_DateTime().ValueAlignment & AccessFlags.Date));
             Assert.NotEqual(0, (int)(new FieldDefinition_Float().ValueAlignment & AccessFlags.Number));
             Assert.Equal(AccessFlags.Text, new FieldDefinition_Text().ValueAlignment);
             Assert.Equal(AccessFlags.Integer, new FieldDefinition_Integer().ValueAlignment);

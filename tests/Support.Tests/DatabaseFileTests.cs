@@ -285,20 +285,20 @@ namespace Support.Tests
             string path = Path.Combine(dir, "db" + T(84731));
             using (var store = new FileStore(path, FileStore.Mode.CreateNew))
             {
-                Assert.False(store.IsOpen);
-                Assert.False(store.IsDirty);
+                Assert.False(store.HasSettings);
+                Assert.False(store.HasLog);
                 // Without a command script the fixed text is given.
-                Assert.Equal(T(87), store.TargetName);
+                Assert.Equal(T(87), store.OutputText);
 
                 using (var w = store.OpenOutputWriter()) w.Write("settings");
                 using (var w = store.OpenDefaultWriter()) w.Write("locations");
                 using (var w = store.OpenLogWriter()) w.Write("documentation");
-                Assert.True(store.IsOpen);
-                Assert.True(store.IsDirty);
+                Assert.True(store.HasSettings);
+                Assert.True(store.HasLog);
                 using (var r = store.OpenInputReader()) Assert.Equal("settings", r.ReadToEnd());
                 using (var r = store.OpenDefaultReader()) Assert.Equal("locations", r.ReadToEnd());
-                Assert.StartsWith(dir + Path.DirectorySeparatorChar + T(84531), store.RootPath);
-                Assert.Equal("documentation", File.ReadAllText(store.RootPath));
+                Assert.StartsWith(dir + Path.DirectorySeparatorChar + T(84531), store.OutputFilePath);
+                Assert.Equal("documentation", File.ReadAllText(store.OutputFilePath));
             }
         }
 
@@ -345,7 +345,7 @@ namespace Support.Tests
             Assert.Throws<ApplicationException>(() => new FileAttachment(source));
             File.WriteAllBytes(source, new byte[] { 1, 2, 3 });
             var attachment = new FileAttachment(source);
-            Assert.Equal("photo.jpg", attachment.ContentType);
+            Assert.Equal("photo.jpg", attachment.FileName);
             using (var r = attachment.OpenReader())
                 Assert.Equal(new byte[] { 1, 2, 3 }, r.ReadBytes(10));
 

@@ -305,7 +305,7 @@ namespace Support.Tests
             try
             {
                 string path = empty.TableManager.PathToDocumentationFile();
-                Assert.Equal(((FileStore)empty.Store).RootPath, path);
+                Assert.Equal(((FileStore)empty.Store).OutputFilePath, path);
                 string[] lines = File.ReadAllLines(path);
                 Assert.Equal(T(82588), lines[0]);
                 Assert.Contains(T(114011) + "Empty" + T(114037), lines);
@@ -314,7 +314,7 @@ namespace Support.Tests
                 // A table's entry reads the table's settings, whose file is named in the file
                 // culture (string 3052); the lines before it are on file.
                 Assert.Throws<CultureNotFoundException>(() => models.TableManager.PathToDocumentationFile());
-                Assert.Equal(T(114062), File.ReadAllLines(((FileStore)models.Store).RootPath).Last());
+                Assert.Equal(T(114062), File.ReadAllLines(((FileStore)models.Store).OutputFilePath).Last());
             }
             finally
             {

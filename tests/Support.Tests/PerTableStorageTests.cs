@@ -49,8 +49,8 @@ namespace Support.Tests
                 case "Exists": return Documents.ContainsKey("Item" + key.Substring(6));
                 case "IsLinked": return Documents.ContainsKey("Linked" + key.Substring(8));
                 case "IsLocked": return Documents.ContainsKey("Locked" + key.Substring(8));
-                case "get_IsOpen": return Documents.ContainsKey("Input");
-                case "get_IsDirty": return Documents.ContainsKey("Default");
+                case "get_HasSettings": return Documents.ContainsKey("Input");
+                case "get_HasLog": return Documents.ContainsKey("Default");
                 case "ListIds":
                     List<Guid> ids = new List<Guid>();
                     foreach (string k in Documents.Keys)

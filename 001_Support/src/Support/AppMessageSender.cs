@@ -37,7 +37,7 @@ namespace Support
                 poster.AddField(StringTable.GetString(3394), address);
                 poster.AddField(StringTable.GetString(3404), source);
                 poster.AddField(StringTable.GetString(3444), title);
-                poster.AddField(StringTable.GetString(3452), AppContext.Instance.SystemInfo.ApplicationPath);
+                poster.AddField(StringTable.GetString(3452), AppContext.Instance.SystemInfo.OperatingSystemDescription);
                 poster.AddField(StringTable.GetString(3436), content);
                 poster.Post(StringTable.GetString(3344));
             } catch (WebException ex) {

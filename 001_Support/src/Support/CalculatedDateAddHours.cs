@@ -121,7 +121,7 @@ namespace Support
 		internal override string CalculateStoredValue(IValueHistory row, uint callDepth)
 		{
 			FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
-			if ((dateField.FieldDefinition.ValueAlignment & AccessFlags.Date) == 0)
+			if ((dateField.FieldDefinition.ValueAlignment & AccessFlags.DateTime) == 0)
 			{
 				return StringTable.GetString(35207) + dateField.Name + StringTable.GetString(35259);
 			}
@@ -160,7 +160,7 @@ namespace Support
 		{
 			if(parameterId==DateParameterId)
 			{
-				return GetIdentifiersByDataType(table, AccessFlags.Date, currentParameterValue);
+				return GetIdentifiersByDataType(table, AccessFlags.DateTime, currentParameterValue);
 			}
 			if(parameterId==HoursParameterId)
 			{
@@ -207,7 +207,7 @@ namespace Support
 			return dateTimeDefinition.TryConvertToStorage(value, out storedValue, out errorMessage, callDepth);
 		}
 
-		internal override AccessFlags ValueAlignment => AccessFlags.Date;
+		internal override AccessFlags ValueAlignment => AccessFlags.DateTime;
 
 		internal override DateTime? ParseDate(string value, out bool success)
 		{

@@ -224,8 +224,8 @@ namespace Support
 
     public interface IBinaryDataSource
     {
-        string ContentType { get; }
-        bool IsCompressed { get; }
+        string FileName { get; }
+        bool Exists { get; }
         System.IO.BinaryReader OpenReader();
     }
 
@@ -267,13 +267,14 @@ namespace Support
         /// </summary>
         Import = 1 << 5,
         // The kind of value a field definition holds (FieldDefinition.ValueAlignment); names that
-        // callers use for the same kind share one bit. Text fields hold no kind bit.
+        // callers use for the same kind share one bit, while dates and date-times are two kinds.
+        // Text fields hold no kind bit.
         Text = None,
         Boolean = 1 << 6, CheckBox = Boolean, YesNo = Boolean,
         Integer = 1 << 7, Right = Integer,
         Float = 1 << 8, FloatA = Float, Number = Float,
         Currency = 1 << 9, CurrencyA = Currency,
-        Date = 1 << 10, DateTime = Date
+        Date = 1 << 10, DateTime = 1 << 11
     }
 
     internal interface IActivatableItem
@@ -319,7 +320,7 @@ namespace Support
         void WriteAttachmentAddition(Guid tableId, Guid rowId, Guid attachmentId);
         void WriteAttachmentTextUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, string value);
         void WriteAttachmentFlagUpdate(Guid tableId, Guid rowId, Guid attachmentId, UpdateStamp stamp, bool value);
-        string TargetName { get; }
+        string OutputText { get; }
     }
 
     internal interface IStorageAccess
@@ -328,7 +329,7 @@ namespace Support
         bool AttachmentExists(Guid tableId, Guid rowId);
         System.IO.Stream OpenStream(Guid tableId, Guid rowId);
         string ReadText(Guid tableId, Guid rowId);
-        bool IsOpen { get; }
+        bool HasSettings { get; }
         System.IO.TextReader OpenInputReader();
         System.IO.TextWriter OpenOutputWriter();
         bool Exists(Guid id);
@@ -344,11 +345,11 @@ namespace Support
         bool IsLocked(Guid id);
         System.IO.TextReader OpenLockedReader(Guid id);
         System.IO.TextWriter OpenLockedWriter(Guid id);
-        bool IsDirty { get; }
+        bool HasLog { get; }
         System.IO.TextReader OpenDefaultReader();
         System.IO.TextWriter OpenDefaultWriter();
         System.IO.TextWriter OpenLogWriter();
-        string RootPath { get; }
+        string OutputFilePath { get; }
     }
 
     public interface IIdentifierProvider
@@ -396,8 +397,8 @@ namespace Support
 
     internal interface IPathConfiguration
     {
-        string ApplicationPath { get; }
-        string DataPath { get; }
+        string OperatingSystemDescription { get; }
+        string OperatingSystemDetails { get; }
     }
 
     /// <summary>

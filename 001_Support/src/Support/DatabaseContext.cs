@@ -138,7 +138,7 @@ namespace Support
                 {
                     throw new ApplicationException(StringTable.GetString(47644));
                 }
-                return Store.TargetName;
+                return Store.OutputText;
             }
         }
 

@@ -25,8 +25,8 @@ namespace Support
         /// </summary>
         internal UInt32 Synchronise(DelegateHolder.IntMatcher progressUpdate_IsCancelled)
         {
-            bool exists1 = _repo1.IsOpen;
-            bool exists2 = _repo2.IsOpen;
+            bool exists1 = _repo1.HasSettings;
+            bool exists2 = _repo2.HasSettings;
 
             if (exists1)
             {

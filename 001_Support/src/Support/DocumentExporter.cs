@@ -21,21 +21,21 @@ namespace Support
         // Interface
 
         /// <summary>
-        /// Write a textual representation of the entire database and return the storage root path.
+        /// Write a textual representation of the entire database and return the path of the file written.
         /// </summary>
         public string PathToDocumentationFile()
         {
-            // The writer is disposed before RootPath is read, so the text is flushed before the
+            // The writer is disposed before OutputFilePath is read, so the text is flushed before the
             // path is handed back.
             using (TextWriter writer = this.session.OpenLogWriter())
             {
                 this.documenter.WriteDocument(writer);
             }
 
-            return this.session.RootPath;
+            return this.session.OutputFilePath;
         }
         /// <summary>
-        /// Export the entire database and return the root path followed by the display name of a single table.
+        /// Export the entire database and return the file's path followed by the display name of a single table.
         /// </summary>
         public string PathToDocumentationFile(CymeNex.Database.Table table)
         {

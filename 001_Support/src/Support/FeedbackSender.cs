@@ -23,7 +23,7 @@ namespace Support
             poster.AddField(StringTable.GetString(2591), subject);
             poster.AddField(StringTable.GetString(2566), message);
             poster.AddField(StringTable.GetString(2574), details);
-            poster.AddField(StringTable.GetString(2568), AppContext.Instance.SystemInfo.ApplicationPath);
+            poster.AddField(StringTable.GetString(2568), AppContext.Instance.SystemInfo.OperatingSystemDescription);
             poster.Post(StringTable.GetString(2616));
         }
     }

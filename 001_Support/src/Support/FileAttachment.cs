@@ -14,7 +14,7 @@ namespace Support
 		{
 			this.filePath = a;
 
-			if (this.IsCompressed == false)
+			if (this.Exists == false)
 				throw new System.ApplicationException(StringTable.GetString(85261) + a);
 		}
 
@@ -25,11 +25,11 @@ namespace Support
 		{
 			this.filePath = a;
 
-			if (b == false && this.IsCompressed == false)
+			if (b == false && this.Exists == false)
 				throw new System.ApplicationException(StringTable.GetString(85261) + a);
 		}
 
-		public string ContentType
+		public string FileName
 		{
 			get
 			{
@@ -37,7 +37,7 @@ namespace Support
 			}
 		}
 
-		public bool IsCompressed
+		public bool Exists
 		{
 			get
 			{

@@ -250,7 +250,7 @@ namespace Support
 			return new StreamWriter(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(9954) + CommandFormat.FormatGuid(b) + StringTable.GetString(87273)));
 		}
 
-		public bool IsOpen
+		public bool HasSettings
 		{
 			get
 			{
@@ -298,7 +298,7 @@ namespace Support
 			return new StreamWriter(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(a) + StringTable.GetString(87178)));
 		}
 
-		public bool IsDirty
+		public bool HasLog
 		{
 			get
 			{
@@ -358,10 +358,10 @@ namespace Support
 
 		public TextWriter OpenLogWriter()
 		{
-			return new StreamWriter(this.RootPath);
+			return new StreamWriter(this.OutputFilePath);
 		}
 
-		public String RootPath
+		public String OutputFilePath
 		{
 			get
 			{
@@ -369,7 +369,7 @@ namespace Support
 			}
 		}
 
-		public String TargetName
+		public String OutputText
 		{
 			get
 			{

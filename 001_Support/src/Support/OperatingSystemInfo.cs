@@ -10,7 +10,7 @@ namespace Support
 		/// <summary>
 		/// Gets a string that describes the platform that this process is running on.
 		/// </summary>
-		public string ApplicationPath
+		public string OperatingSystemDescription
 		{
 			// Joins platform, major, minor and build numbers and service pack with string-table
 			// separators; the service pack may be empty.
@@ -26,9 +26,9 @@ namespace Support
 		/// <summary>
 		/// Gets a string that describes the platform that this process is running on.
 		/// </summary>
-		public string DataPath
+		public string OperatingSystemDetails
 		{
-			// Same values as ApplicationPath but with different separators from the
+			// Same values as OperatingSystemDescription but with different separators from the
 			// string table.
 			get
 			{

@@ -20,7 +20,7 @@ namespace Support
 			attachmentId = c;
 		}
 
-		public string ContentType
+		public string FileName
 		{
 			get
 			{
@@ -28,7 +28,7 @@ namespace Support
 			}
 		}
 
-		public bool IsCompressed
+		public bool Exists
 		{
 			get
 			{

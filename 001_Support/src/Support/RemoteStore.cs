@@ -104,7 +104,7 @@ namespace Support
 			return new CallbackStringWriter(d);
 		}
 
-		public bool IsOpen
+		public bool HasSettings
 		{
 			get
 			{
@@ -158,7 +158,7 @@ namespace Support
 		/// <summary>
 		/// The remote store holds no sync-location file, so this is always false.
 		/// </summary>
-		public bool IsDirty
+		public bool HasLog
 		{
 			get
 			{
@@ -181,7 +181,7 @@ namespace Support
 			throw new System.NotSupportedException();
 		}
 
-		public string RootPath
+		public string OutputFilePath
 		{
 			get
 			{
@@ -189,7 +189,7 @@ namespace Support
 			}
 		}
 
-		public string TargetName
+		public string OutputText
 		{
 			get
 			{

@@ -15,9 +15,9 @@ namespace Support
 
         internal SyncLocationStore(ISyncSession session)
         {
-            // The file is read only when the session reports IsDirty; otherwise the list starts
+            // The file is read only when the session reports HasLog; otherwise the list starts
             // empty.
-            if(session.IsDirty)
+            if(session.HasLog)
             {
                 try
                 {

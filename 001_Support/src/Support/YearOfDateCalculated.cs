@@ -74,7 +74,7 @@ namespace Support
             FieldDefinition.IncrementAndCheckCallDepth(ref callDepth);
             // The source field's type is checked on every calculation because it can change after
             // setup.
-            if ((_sourceField.FieldDefinition.ValueAlignment & AccessFlags.DateTime) == 0) return StringTable.GetString(61313) + _sourceField.Name + StringTable.GetString(61370);
+            if ((_sourceField.FieldDefinition.ValueAlignment & AccessFlags.Date) == 0) return StringTable.GetString(61313) + _sourceField.Name + StringTable.GetString(61370);
             var val = row.GetStoredValueLatest(_sourceField.Id, callDepth);
             bool isValid;
             var n = _sourceField.FieldDefinition.ParseDateTime(val, out isValid) ;
@@ -89,7 +89,7 @@ namespace Support
 
         public override IReadOnlyList<IdentifierListItem> GetParameterValueList(Table table, IEnumerable<FieldDefinitionProperty> properties, Guid parameterId, Guid currentParameterValue)
         {
-            if (parameterId == SourceParameterId) return GetIdentifiersByDataType(table, AccessFlags.DateTime, currentParameterValue);
+            if (parameterId == SourceParameterId) return GetIdentifiersByDataType(table, AccessFlags.Date, currentParameterValue);
             else throw new ApplicationException(StringTable.GetString(45526));
         }
 

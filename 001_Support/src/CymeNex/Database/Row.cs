@@ -271,8 +271,8 @@ namespace CymeNex.Database
         {
             if (ChangeLog == null) { throw new ApplicationException("A row attachment cannot be added when no database is open"); }
             if (attachmentSource == null) { throw new ApplicationException("A null RowAttachmentSource was passed"); }
-            if (!attachmentSource.IsCompressed) { throw new ApplicationException("The file specified as part of the RowAttachmentSource does not exist"); }
-            string attachmentName = attachmentSource.ContentType;
+            if (!attachmentSource.Exists) { throw new ApplicationException("The file specified as part of the RowAttachmentSource does not exist"); }
+            string attachmentName = attachmentSource.FileName;
             // Names over MaxNameLength are cut down rather than rejected. Only a blank name can
             // still fail validation.
             if (attachmentName.Length > RowAttachment.MaxNameLength) { attachmentName = attachmentName.Substring(0, RowAttachment.MaxNameLength); }
@@ -294,7 +294,7 @@ namespace CymeNex.Database
             RowAttachment returnAttachment;
             if (_attachmentIds.ContainsKey(attachmentRowId))
             {
-                if (ChangeLog != null && !ChangeLog.AttachmentExists(Id, attachmentRowId) && attachmentSource.IsCompressed)
+                if (ChangeLog != null && !ChangeLog.AttachmentExists(Id, attachmentRowId) && attachmentSource.Exists)
                 {
                     using (BinaryReader reader = attachmentSource.OpenReader())
                     {
@@ -310,7 +310,7 @@ namespace CymeNex.Database
             }
             else
             {
-                if (ChangeLog != null && attachmentSource.IsCompressed)
+                if (ChangeLog != null && attachmentSource.Exists)
                 {
                     using (BinaryReader reader = attachmentSource.OpenReader())
                     {

@@ -26,9 +26,9 @@ namespace CymeNex.DatabasePersistence
             // save happens.
             this.lastDateTimeSaved = new System.DateTime(1, 1, 1, 1, 1, 1, System.DateTimeKind.Utc);
 
-            // A session that is not open is given no read, so the settings keep their empty
+            // A session that has no settings is given no read, so the settings keep their empty
             // defaults.
-            if(session.IsOpen)
+            if(session.HasSettings)
             {
                 try
                 {
