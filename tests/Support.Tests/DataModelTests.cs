@@ -260,13 +260,13 @@ namespace Support.Tests
             Field wrong = InMemory.NewField(parts, new FieldDefinitionCalculated_FloatAdd(a, name), "Wrong");
             Field made = InMemory.NewField(parts, new FieldDefinition_Date(), "Made");
             Field year = InMemory.NewField(parts, new YearOfDateCalculated(made), "Year");
-            Field later = InMemory.NewField(parts, new CalculatedDateAddHours(name, a), "Later");
+            Field later = InMemory.NewField(parts, new CalculatedDateAddHours(made, a), "Later");
             Field total = InMemory.NewField(parts, new FieldDefinitionCalculated_CurrencyAdd(InMemory.NewField(parts, new FieldDefinition_Currency(), "Price"), name), "Total");
             Row row = InMemory.NewRow(parts, (a, "1.5"), (b, "2"), (name, "x"));
 
             // A source of the wrong kind gives a message as the value.
             Assert.StartsWith(T(60455), row.Values[wrong.Id].StoredValueLatest);
-            Assert.Equal(T(35207) + "Name" + T(35259), row.Values[later.Id].StoredValueLatest);
+            Assert.Equal(T(35207) + "Made" + T(35259), row.Values[later.Id].StoredValueLatest);
             Assert.StartsWith(T(60455), row.Values[total.Id].StoredValueLatest);
             Assert.Equal("", row.Values[year.Id].StoredValueLatest);
             // Stored numbers are read with the culture named by string 3052, which is not held.

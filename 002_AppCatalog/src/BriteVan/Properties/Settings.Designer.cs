@@ -14,12 +14,12 @@ namespace BriteVan.Properties {
         }
         
         /// <summary>
-        /// Address the sync server's UDP beacon is sent to: the broadcast address, or this machine
-        /// (127.0.0.1) for a run or test.
+        /// Address the sync server's UDP beacon is sent to: this machine (127.0.0.1) unless the
+        /// config sets the network's broadcast address.
         /// </summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("255.255.255.255")]
+        [global::System.Configuration.DefaultSettingValueAttribute("127.0.0.1")]
         public string BroadcastAddress {
             get {
                 return ((string)(this["BroadcastAddress"]));
