@@ -66,24 +66,12 @@ namespace App.Catalog
 
         public bool RowAttachmentExists(Guid rowId, Guid rowAttachmentId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                {
-                    return store.AttachmentExists(rowId, rowAttachmentId);
-                }
-            }
+            return WithStore(store => store.AttachmentExists(rowId, rowAttachmentId));
         }
 
         public Stream OpenRowAttachment(Guid rowId, Guid rowAttachmentId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                {
-                    return store.OpenStream(rowId, rowAttachmentId);
-                }
-            }
+            return WithStore(store => store.OpenStream(rowId, rowAttachmentId));
         }
 
         /// <summary>
@@ -91,167 +79,109 @@ namespace App.Catalog
         /// </summary>
         public string GetRowAttachmentPath(Guid rowId, Guid rowAttachmentId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                {
-                    return store.ReadText(rowId, rowAttachmentId);
-                }
-            }
+            return WithStore(store => store.ReadText(rowId, rowAttachmentId));
         }
 
         public bool DatabaseSettingsExist
         {
-            get
-            {
-                lock (syncRoot)
-                {
-                    using (FileStore store = OpenStore())
-                    {
-                        return store.HasSettings;
-                    }
-                }
-            }
+            get { return WithStore(store => store.HasSettings); }
         }
 
         public string GetDatabaseSettings()
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                using (TextReader reader = store.OpenInputReader())
-                {
-                    return reader.ReadToEnd();
-                }
-            }
+            return Read(store => store.OpenInputReader());
         }
 
         public void SetDatabaseSettings(string data)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                using (TextWriter writer = store.OpenOutputWriter())
-                {
-                    writer.Write(data);
-                }
-            }
+            Write(store => store.OpenOutputWriter(), data);
         }
 
         public bool TableSettingsExist(Guid tableId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                {
-                    return store.Exists(tableId);
-                }
-            }
+            return WithStore(store => store.Exists(tableId));
         }
 
         public string GetTableSettings(Guid tableId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                using (TextReader reader = store.OpenItemReader(tableId))
-                {
-                    return reader.ReadToEnd();
-                }
-            }
+            return Read(store => store.OpenItemReader(tableId));
         }
 
         public void SetTableSettings(Guid tableId, string data)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                using (TextWriter writer = store.OpenItemWriter(tableId))
-                {
-                    writer.Write(data);
-                }
-            }
+            Write(store => store.OpenItemWriter(tableId), data);
         }
 
         public bool FormExists(Guid tableId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                {
-                    return store.IsLocked(tableId);
-                }
-            }
+            return WithStore(store => store.IsLocked(tableId));
         }
 
         public string GetForm(Guid tableId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                using (TextReader reader = store.OpenLockedReader(tableId))
-                {
-                    return reader.ReadToEnd();
-                }
-            }
+            return Read(store => store.OpenLockedReader(tableId));
         }
 
         public void SetForm(Guid tableId, string json)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                using (TextWriter writer = store.OpenLockedWriter(tableId))
-                {
-                    writer.Write(json);
-                }
-            }
+            Write(store => store.OpenLockedWriter(tableId), json);
         }
 
         public IReadOnlyList<Guid> GetViewIds(Guid tableId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                {
-                    return store.ListIds(tableId);
-                }
-            }
+            return WithStore(store => store.ListIds(tableId));
         }
 
         public bool ViewExists(Guid tableId, Guid viewId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                {
-                    return store.IsLinked(tableId, viewId);
-                }
-            }
+            return WithStore(store => store.IsLinked(tableId, viewId));
         }
 
         public string GetView(Guid tableId, Guid viewId)
         {
-            lock (syncRoot)
-            {
-                using (FileStore store = OpenStore())
-                using (TextReader reader = store.OpenLinkedReader(tableId, viewId))
-                {
-                    return reader.ReadToEnd();
-                }
-            }
+            return Read(store => store.OpenLinkedReader(tableId, viewId));
         }
 
         public void SetView(Guid tableId, Guid viewId, string json)
         {
+            Write(store => store.OpenLinkedWriter(tableId, viewId), json);
+        }
+
+        /// <summary>
+        /// Runs one call on the database file's store, one caller at a time.
+        /// </summary>
+        private T WithStore<T>(Func<FileStore, T> call)
+        {
             lock (syncRoot)
             {
                 using (FileStore store = OpenStore())
-                using (TextWriter writer = store.OpenLinkedWriter(tableId, viewId))
                 {
-                    writer.Write(json);
+                    return call(store);
                 }
             }
+        }
+
+        private string Read(Func<FileStore, TextReader> open)
+        {
+            return WithStore(store =>
+            {
+                using (TextReader reader = open(store))
+                {
+                    return reader.ReadToEnd();
+                }
+            });
+        }
+
+        private void Write(Func<FileStore, TextWriter> open, string text)
+        {
+            WithStore(store =>
+            {
+                using (TextWriter writer = open(store))
+                {
+                    writer.Write(text);
+                }
+                return true;
+            });
         }
 
         /// <summary>
