@@ -19,11 +19,8 @@ namespace System.Data.SqlClient
 
         public SqlConnection(string connectionString)
         {
-            ConnectionString = connectionString;
             Connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = SqliteDataSource }.ToString());
         }
-
-        public string ConnectionString { get; private set; }
 
         public void Open()
         {

@@ -46,17 +46,17 @@ namespace App.Catalog
         /// <summary>
         /// Constant for port number.
         /// </summary>
-        private const string c_constPORT = "/PORT";
+        internal const string c_constPORT = "/PORT";
 
         /// <summary>
         /// Constant for broadcast port number.
         /// </summary>
-        private const string c_constBROADCAST_PORT = "/BROADCASTPORT";
+        internal const string c_constBROADCAST_PORT = "/BROADCASTPORT";
 
         /// <summary>
         /// Constant for the configure firewall flag.
         /// </summary>
-        private const string c_constFIREWALL = "/FIREWALL";
+        internal const string c_constFIREWALL = "/FIREWALL";
         #endregion
 
         #region Messages

@@ -14,11 +14,11 @@ namespace App.Catalog
         private List<IServerDatabase> databases = new List<IServerDatabase>();
 
         /// <summary>
-        /// Reads the database file and adds it to the served databases.
+        /// Adds a database that DatabaseCacheLoaderForm has read to the served databases.
         /// </summary>
-        public void OpenDatabase(string path)
+        public void OpenDatabase(DatabaseCache database)
         {
-            databases.Add(new DatabaseCache(path, null));
+            databases.Add(database);
         }
 
         public IList<IServerDatabase> Databases

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using CymeNex.Database;
 using CymeNex.Database.FieldDefinitions;
 using CymeNex.Database.FieldDefinitions.Calculated;
@@ -30,6 +32,20 @@ namespace Support.Tests
             Assert.Equal("Big wheel", table.GetTableRow(row.Id).Values[name.Id].DisplayValueLatest);
             Assert.Equal(2, row.Values[name.Id].Updates.Count());
             Assert.Equal("", row.Values[InMemory.NewField(table, new FieldDefinition_Text(), "Empty").Id].DisplayValueLatest);
+        }
+
+        [Fact]
+        public void TheGridsBindingPathReadsARowsFieldValue()
+        {
+            Table table = InMemory.NewTable(db, "Kits");
+            Field name = InMemory.NewField(table, new FieldDefinition_Text(), "Name");
+            Row row = InMemory.NewRow(table, (name, "Spitfire"));
+
+            // FilteredDataGrid binds "[<field id>].DisplayValueLatest": the row's indexer, its
+            // argument converted from the id's text as a binding converts it.
+            PropertyInfo indexer = typeof(Row).GetProperties().Single(p => p.GetIndexParameters().Length == 1);
+            object id = TypeDescriptor.GetConverter(indexer.GetIndexParameters()[0].ParameterType).ConvertFromInvariantString(name.Id.ToString());
+            Assert.Equal("Spitfire", ((Value)indexer.GetValue(row, new[] { id })).DisplayValueLatest);
         }
 
         [Fact]

@@ -42,13 +42,6 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void AWellFormedLineStopsOnTheHiddenGuidFormat()
-        {
-            // Adding a table: command name and table id.
-            Assert.Throws<FormatException>(() => new Replayer().Run(T(84436) + "|" + Guid.NewGuid()));
-        }
-
-        [Fact]
         public void FieldDefinitionPairsSkipBlankFieldsAndNeedOneSeparator()
         {
             var replayer = new Replayer();

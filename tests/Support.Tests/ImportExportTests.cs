@@ -224,15 +224,6 @@ namespace Support.Tests
             // Summing is done in stored form, whose culture is string 3052.
             Assert.Throws<CultureNotFoundException>(() => new XmlReportWriter().WriteReportTo(new StringWriter(), view, new SortOptions(false), false));
         }
-
-        [Fact]
-        public void ReportFileIsNamedWithTheHiddenGuidFormat()
-        {
-            View view = KitsView(out _, out _);
-            var service = new ViewExportService();
-            Assert.Throws<FormatException>(() => service.ExportView(view, new SortOptions(false)));
-            Assert.Null(service.FilePath);
-        }
     }
 
     public class DocumentationTests : IDisposable

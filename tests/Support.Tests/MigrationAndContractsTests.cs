@@ -162,7 +162,7 @@ namespace Support.Tests
                 var importer = new KitImporter(temp.File("old"), temp.FolderPath, "Kits");
                 // OleDb needs Windows (and its connection string is hidden: 0x89ba, 0x8988), so the
                 // old database is never opened and no new database is made.
-                Assert.ThrowsAny<Exception>(() => importer.Import((step, message, sub) => false));
+                Assert.Throws<PlatformNotSupportedException>(() => importer.Import((step, message, sub) => false));
                 Assert.False(Directory.Exists(importer.ConnectionName));
                 var again = Assert.Throws<ApplicationException>(() => importer.Import((step, message, sub) => false));
                 Assert.Equal(T(0x89dd), again.Message);
@@ -199,8 +199,6 @@ namespace Support.Tests
             Assert.Equal("", new ColumnMapping(1, "c", "n", typeof(int), Guid.NewGuid()).FormatValue(DBNull.Value));
             Assert.Equal("text", new ColumnMapping(1, "c", "n", typeof(string), Guid.NewGuid()).FormatValue("text"));
             Assert.Equal("1", new ColumnMapping(1, "c", "n", typeof(bool), Guid.NewGuid()).FormatValue(true));
-            // Numbers and dates are written in the hidden storage culture (id 3052).
-            Assert.Throws<CultureNotFoundException>(() => new ColumnMapping(1, "c", "n", typeof(int), Guid.NewGuid()).FormatValue(42));
             var ex = Assert.Throws<ApplicationException>(() => new ColumnMapping(1, "c", "n", typeof(double), Guid.NewGuid()).FormatValue(1.5));
             Assert.Equal(T(0x9d1c) + typeof(double), ex.Message);
         }

@@ -105,16 +105,6 @@ namespace Support.Tests
             Assert.False(table.AssociatedStorage.ViewExists(view.Id));
         }
 
-        [Fact]
-        public void WritingAViewStopsAtTheHiddenGuidFormat()
-        {
-            Table table = NewTable("Kits");
-            View view = new View(table);
-            view.Name = "All kits";
-            // The view's id is its first attribute, written with the format of id 8457.
-            Assert.Throws<FormatException>(() => table.AssociatedStorage.WriteView(view));
-        }
-
         // Forms
 
         [Fact]

@@ -220,17 +220,5 @@ namespace Support.Tests
                 Assert.Throws<CultureNotFoundException>(() => new DatabaseSettingsSynchroniser(local, remote).Synchronise(p => false));
             }
         }
-
-        [Fact]
-        public void TableSettingsStopOnTheCultureOfTheirFileNames()
-        {
-            // Their file names hold the table id, formatted in the file culture (hidden, id 3052).
-            IReadOnlyList<Guid> tables = new[] { Guid.NewGuid() };
-            using (var local = new FileStore(DbFile("local"), FileStore.Mode.Append))
-            using (var remote = new FileStore(DbFile("remote"), FileStore.Mode.Append))
-            {
-                Assert.Throws<CultureNotFoundException>(() => new TableSettingsSynchroniser(tables, local, remote).Synchronise(p => false));
-            }
-        }
     }
 }

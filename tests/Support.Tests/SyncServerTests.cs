@@ -51,14 +51,6 @@ namespace Support.Tests
     public class SyncServerHostTests : ApplicationFolders
     {
         [Fact]
-        public void InterfaceListingStopsAtTheLogFileName()
-        {
-            // Each network interface is written to the log, whose file name takes the hidden GUID
-            // format (8457).
-            Assert.Throws<FormatException>(() => new NetworkInfoReporter().GetActiveIPv4Addresses());
-        }
-
-        [Fact]
         public void ServerRunsOnceUntilStopped()
         {
             string url = "http://127.0.0.1:" + FreeTcpPort() + "/";

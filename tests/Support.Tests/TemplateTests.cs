@@ -11,6 +11,7 @@ using CymeNex.DatabaseTemplate;
 using CymeNex.DatabaseTemplate.Base;
 using CymeNex.DatabaseTemplate.File;
 using CymeNex.DatabaseTemplate.Web;
+using CymeNex.Design.View;
 using Support;
 using Xunit;
 using static Support.Tests.TestSupport;
@@ -30,15 +31,6 @@ namespace Support.Tests
         class MemoryDocuments : DocumentFactory
         {
             internal override ISyncSession CreateProvider() { return MemorySession.Create(); }
-        }
-
-        /// <summary>
-        /// The template list setting: not active, so the list is read from DisplayName.
-        /// </summary>
-        class TemplateListSetting : IActivatableItem
-        {
-            public bool IsActive { get { return false; } }
-            public string DisplayName { get; set; }
         }
 
         /// <summary>
@@ -82,8 +74,12 @@ namespace Support.Tests
         {
             using (var server = new LocalTextServer(path => path == "/list" ? "http://127.0.0.1/t/Stamp_Album (v2).kit2t" : Header))
             {
+                // The Options window's custom address, with the default online templates off.
+                ApplicationOptions options = ApplicationOptions.CreateUnshared();
+                options.ShowTips = false;
+                options.Language = server.Root + "list";
                 IReadOnlyList<DatabaseTemplate> templates;
-                Assert.True(new TemplateLoader().TryLoad(new TemplateListSetting { DisplayName = server.Root + "list" }, out templates));
+                Assert.True(new TemplateLoader().TryLoad(options, out templates));
 
                 var web = Assert.IsType<DatabaseTemplateWeb>(templates[0]);
                 Assert.IsType<DatabaseTemplate_CollectionOther>(templates[1]);
@@ -187,19 +183,30 @@ namespace Support.Tests
                 Assert.Equal(row.Values[name.Id].StoredValueLatest + T(77370), row.Values[derived.Id].StoredValueLatest);
             }
         }
-        [Theory]
-        [InlineData(typeof(DatabaseTemplate_ScaleModel))]
-        [InlineData(typeof(DatabaseTemplate_DieCast))]
-        [InlineData(typeof(DatabaseTemplate_CollectionOther))]
-        [InlineData(typeof(ImageOrientationTemplate))]
-        public void ACollectionTemplateStopsOnItsFirstDatabaseSetting(Type type)
+
+        [Fact]
+        public void ACollectionTemplateStopsOnItsFirstDatabaseSetting()
         {
-            // Database settings are saved as XML in the hidden file culture (id 3052), and each of
-            // these templates sets one before it adds any table.
+            // Database settings are saved as XML in the hidden file culture (id 3052), and the
+            // built-in templates set one before they add any table.
             DatabaseContext database = new MemoryDocuments().CreateEmptyDocument();
-            var template = (DatabaseTemplate)Activator.CreateInstance(type);
+            DatabaseTemplate template = new DatabaseTemplate_ScaleModel();
             Assert.Throws<CultureNotFoundException>(() => template.ApplyTo(database, 2, 3));
             Assert.Empty(database.ListTables());
+        }
+
+        [Fact]
+        public void TheCollectionTemplatesViewKeysAreTheIdentifiersOfTheirViewGroups()
+        {
+            // The traders' default view group is the ungrouped one, keyed by the separator alone.
+            Table traders = InMemory.NewTable(new DatabaseContext(Guid.NewGuid()), "Traders");
+            Assert.Equal(KitBase.Resources.DatabaseTemplateString_ViewKey_Separator, new View(traders).ViewGroup.Identifier);
+
+            // A status view's key: the status field id in the key's GUID format, the separator and
+            // the status row's stored value (GetStatusViewKey).
+            Field status = traders.GetOrAddField(DatabaseTemplate_Collection_Base.FieldId_CollectionItems_Status);
+            string key = status.Id.ToString(KitBase.Resources.DatabaseTemplateString_ViewKey_GuidFormat) + KitBase.Resources.DatabaseTemplateString_ViewKey_Separator + "row";
+            Assert.Equal(key, new ViewGroupListItem(status, "row").Identifier);
         }
 
         [Fact]
@@ -228,7 +235,7 @@ namespace Support.Tests
     }
 
     /// <summary>
-    /// The template lists that read the application's process-wide state.
+    /// The template list, which reads the application's process-wide state.
     /// </summary>
     [Collection("Application folders")]
     public class TemplateListTests : ApplicationFolders
@@ -246,17 +253,6 @@ namespace Support.Tests
             // The sample and the six stress-test templates are offered only in the temporary-data
             // mode.
             Assert.Equal(4, templates.Count);
-        }
-
-        [Fact]
-        public void TheProgramsTemplateListStopsOnTheLogFileName()
-        {
-            // The options read the list from the hidden default source (id 65983), which is no
-            // address, so the download fails. The failure is logged before the loader gives up,
-            // and the log file is named with the hidden GUID format (id 8457), so the built-in
-            // list is not reached.
-            IReadOnlyList<DatabaseTemplate> templates;
-            Assert.Throws<FormatException>(() => new TemplateLoader().TryLoad(ApplicationOptions.CreateUnshared(), out templates));
         }
     }
 }

@@ -34,7 +34,7 @@ namespace IxbeFen
         /// Stays null unless OK built a connection, so callers read it only after a true
         /// DialogResult.
         /// </summary>
-        internal SyncRemoteConnection DatabaseSynchroniserRemote
+        public SyncRemoteConnection DatabaseSynchroniserRemote
         {
             get
             {

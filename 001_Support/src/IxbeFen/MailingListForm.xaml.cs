@@ -77,7 +77,7 @@ namespace IxbeFen
                 System.Windows.Documents.Hyperlink lnk = (System.Windows.Documents.Hyperlink)sender;
                 // The hyperlink sender is cast but not used; the URL always comes from the fixed
                 // value.
-                System.Diagnostics.Process.Start(CymeNex.Download.FixedUrls.PrivacyPolicy);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(CymeNex.Download.FixedUrls.PrivacyPolicy) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -736,7 +736,7 @@ namespace IxbeFen
         {
             try
             {
-                Process.Start(StringTable.GetString(10330));
+                Process.Start(new ProcessStartInfo(StringTable.GetString(10330)) { UseShellExecute = true });
             }
             catch (Exception generatedExceptionName)
             {

@@ -41,7 +41,7 @@ namespace IxbeFen
         /// Builds a new connection on every read from the panel's current address and port,
         /// authenticated with the id of the copied database.
         /// </summary>
-        internal SyncRemoteConnection DatabaseSynchroniserRemote
+        public SyncRemoteConnection DatabaseSynchroniserRemote
         {
             get
             {

@@ -135,25 +135,24 @@ namespace Support
         }
 
 		/// <summary>
-		/// The options hold no template source of their own, so templates are always listed from
-		/// the default source.
+		/// The Options window's "default online templates" choice, kept in ShowTips.
 		/// </summary>
 		bool IActivatableItem.IsActive
 		{
 			get
 			{
-				return true;
+				return this.ShowTips;
 			}
 		}
 
 		/// <summary>
-		/// Template source used when IsActive is false; the options hold none.
+		/// Template source used when IsActive is false: the custom address, kept in Language.
 		/// </summary>
 		string IActivatableItem.DisplayName
 		{
 			get
 			{
-				return "";
+				return this.Language;
 			}
 		}
 

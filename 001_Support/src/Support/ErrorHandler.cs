@@ -66,7 +66,7 @@ namespace Support
 		public void OpenSupportPage()
 		{
 			// The log file path is passed as the argument to the started process.
-			Process.Start("https://git.io/vS7sg", LogWriter.Current.LogFilePath);
+			Process.Start(new ProcessStartInfo("https://git.io/vS7sg", LogWriter.Current.LogFilePath) { UseShellExecute = true });
 		}
 	}
 

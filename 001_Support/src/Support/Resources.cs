@@ -104,8 +104,8 @@ namespace KitBase
         internal const string DatabaseTemplateString_Table_Traders__Plural = "Traders";
         internal const string DatabaseTemplateString_Table_Traders__Singular = "Trader";
         internal const string DatabaseTemplateString_Value__TrueText = "1";
-        internal const string DatabaseTemplateString_ViewKey_GuidFormat = "D";
-        internal const string DatabaseTemplateString_ViewKey_Separator = ":";
+        internal const string DatabaseTemplateString_ViewKey_GuidFormat = "B";
+        internal const string DatabaseTemplateString_ViewKey_Separator = ": ";
         internal const string DatabaseTemplateString_View_Acquired = "Acquired";
         internal const string DatabaseTemplateString_View_Acquisitions = "Acquisitions";
         internal const string DatabaseTemplateString_View_ByTrader = "By Trader";

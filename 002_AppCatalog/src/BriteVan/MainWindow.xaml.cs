@@ -213,9 +213,16 @@ namespace BriteVan {
                     this.Write( "Leaving firewall configuration unchanged...\n" );
                 }
 
+                // load the database with progress and cancel; a cancel or failure leaves the server unstarted
+                var loader = new DatabaseCacheLoaderForm( databaseFilename ) { Owner = this };
+                if ( loader.ShowDialog() != true ) {
+                    this.ShowFailure( "Database not loaded" );
+                    return;
+                }
+
                 // create the request that opens the database
                 var request = new ServerRequest();
-                request.OpenDatabase( databaseFilename );
+                request.OpenDatabase( loader.LoadedDatabaseCache );
 
                 // start the sync server
                 ServerHost.Instance.Start( url, request, this, Utility.VersionHelper.VersionString );

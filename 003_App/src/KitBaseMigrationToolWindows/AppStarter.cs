@@ -30,7 +30,7 @@ namespace App.Contracts
             string product = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "KitBaseConsoleForGrid.exe");
             using (RegistryKey command = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + StringTable.GetString(84731) + @"\shell\open\command"))
             {
-                command.SetValue("", "\"" + product + "\" -OpenThis \"%1\"");
+                command.SetValue("", "\"" + product + "\" open \"%1\"");
             }
         }
     }

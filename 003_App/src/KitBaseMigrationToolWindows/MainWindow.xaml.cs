@@ -179,7 +179,7 @@ namespace KitBaseMigrationToolWindows
                         // The path is wrapped in quotes so folders with spaces stay one argument.
                         // If not in development mode, a trailing space and an empty string are
                         // passed.
-                        System.Diagnostics.Process.Start(startProgram, "-OpenThis \"" + message.DestinationDatabaseFileFullPath + "\" " + developmentMode);
+                        System.Diagnostics.Process.Start(startProgram, "open \"" + message.DestinationDatabaseFileFullPath + "\" " + developmentMode);
                     }
                     catch (Exception ex)
                     {

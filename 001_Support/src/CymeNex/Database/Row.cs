@@ -354,6 +354,11 @@ namespace CymeNex.Database
 
         public RowValues Values => _values;
 
+        /// <summary>
+        /// The value of one field, as the grids bind it ("[fieldId].DisplayValueLatest").
+        /// </summary>
+        public Value this[Guid fieldId] => _values[fieldId];
+
         public bool IsDeleted
         {
             get

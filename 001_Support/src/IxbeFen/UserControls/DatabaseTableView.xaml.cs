@@ -25,9 +25,9 @@ namespace IxbeFen.UserControls
 
         // The sync server's switches for its broadcast port, its listening port and the firewall
         // set-up, passed when the server is started on this database.
-        internal const string LegacySettingsSql1 = "/BROADCASTPORT {0}";
-        internal const string LegacySettingsSql2 = "/PORT {0}";
-        internal const string LegacySettingsSql3 = "/FIREWALL";
+        internal const string LegacySettingsSql1 = global::App.Catalog.CommandLineArgs.c_constBROADCAST_PORT + " {0}";
+        internal const string LegacySettingsSql2 = global::App.Catalog.CommandLineArgs.c_constPORT + " {0}";
+        internal const string LegacySettingsSql3 = global::App.Catalog.CommandLineArgs.c_constFIREWALL;
 
         private readonly Window _owningWindow;
         private readonly Table _selectedTable;

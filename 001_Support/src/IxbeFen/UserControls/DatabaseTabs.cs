@@ -135,7 +135,7 @@ namespace IxbeFen.UserControls
             IWshRuntimeLibrary.IWshShortcut shortcut = (IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(shortcutPath);
 
             // Shortcut Target - path to the running executable
-            shortcut.TargetPath = Assembly.GetEntryAssembly().Location;
+            shortcut.TargetPath = Environment.ProcessPath;
 
             // Shortcut Arguments - the main window's open command and the path to database
             shortcut.Arguments = "open " + Strings.PathQuoteEncapsulation + this.database.Description + Strings.PathQuoteEncapsulation;
@@ -743,6 +743,7 @@ namespace IxbeFen.UserControls
                         // strings follow the action prefix, joined by the separator.
                         externalProcess.StartInfo.Arguments = CommandLineArgs.c_constDATABASE_FILENAME + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + Strings.PathQuoteEncapsulation + pathToDatabase + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedPrefix + sql1 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql2 + Strings.ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator + sql3;
                         externalProcess.StartInfo.Verb = Strings.ExternalKitBase2SyncExeVerbRunAs;
+                        externalProcess.StartInfo.UseShellExecute = true;
                         externalProcess.Start();
                     }
                 }
@@ -862,7 +863,7 @@ namespace IxbeFen.UserControls
         {
             try
             {
-                Process.Start((string)((Button)sender).Tag);
+                Process.Start(new ProcessStartInfo((string)((Button)sender).Tag) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -27,7 +27,7 @@ namespace IxbeFen.UserControls
 			objSlicerManager = new Support.ReferenceFieldHelper(table);
 
 			referenceFieldCombo.SelectedValuePath = "Id";
-			referenceFieldCombo.DisplayMemberPath = "DisplayValue";
+			referenceFieldCombo.DisplayMemberPath = "Name";
 			referenceFieldCombo.ItemsSource = objSlicerManager.GetFieldItems();
 			// The field must be selected before the value list is filled, because SelectedFieldId
 			// reads the combo's selected item. A null selection throws.

@@ -323,7 +323,7 @@ namespace IxbeFen.UserControls
 
 			try
 			{
-				Process.Start(((Hyperlink)sender).NavigateUri.ToString());
+				Process.Start(new ProcessStartInfo(((Hyperlink)sender).NavigateUri.ToString()) { UseShellExecute = true });
 			}
 			catch (Exception ex)
 			{
@@ -339,7 +339,7 @@ namespace IxbeFen.UserControls
 			{
 				// The button's Tag holds an address set in the markup. Process.Start hands it to
 				// the shell, which opens the default browser.
-				Process.Start((string)((Button)sender).Tag);
+				Process.Start(new ProcessStartInfo((string)((Button)sender).Tag) { UseShellExecute = true });
 			}
 			catch (Exception ex)
 			{

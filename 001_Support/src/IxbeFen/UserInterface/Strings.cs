@@ -21,8 +21,8 @@ namespace IxbeFen.UserInterface
         internal static string MessageCreateTemplateFromDatabase { get { return "Create template from database"; } }
         internal static string MultiFileTypingAppliesToTemplateNamesIncludingPath { get { return "|*"; } }
         internal static string MessageDatabaseTemplateSuccessfullyCreatedFromDatabase { get { return "The database template was successfully created from the database."; } }
-        internal static string KitBase2SyncBinExe { get { return "\\KitBase2Sync.exe"; } }
-        internal static string KitBase2SyncRelativeToBin { get { return "\\KitBase2Sync\\bin\\"; } }
+        internal static string KitBase2SyncBinExe { get { return "\\BriteVan.exe"; } }
+        internal static string KitBase2SyncRelativeToBin { get { return "\\BriteVan\\bin\\"; } }
         internal static string ExternalKitBase2SyncExeArgumentActionSpecifiedPrefix { get { return "\" "; } }
         internal static string ExternalKitBase2SyncExeArgumentActionSpecifiedSeperator { get { return " "; } }
         internal static string ExternalKitBase2SyncExeVerbRunAs { get { return "runas"; } }

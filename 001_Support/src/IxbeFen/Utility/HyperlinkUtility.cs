@@ -27,7 +27,7 @@ namespace IxbeFen.Utility
 						url = "http://" + url;
 				}
 
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
