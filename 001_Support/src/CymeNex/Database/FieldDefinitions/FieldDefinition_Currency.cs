@@ -273,10 +273,9 @@ namespace CymeNex.Database.FieldDefinitions
 
         internal override bool TryParseValue(string value, out string storedValue, out string report, bool serverSide)
         {
-            // Commas and the local currency symbol are removed before parsing, so "$1,234.50"
-            // becomes 1234.50; in cultures that use a comma as decimal separator this also removes
-            // it.
-            value = value.Replace(",", "");
+            // Local group separators and the local currency symbol are removed before parsing, so
+            // "$1,234.50" becomes 1234.50 where commas group digits; a decimal comma is kept.
+            value = value.Replace(CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator, "");
             value = value.Replace(CultureInfo.CurrentCulture.NumberFormat.CurrencySymbol, "");
             if (IsMandatory && value.Trim() == "")
             {
