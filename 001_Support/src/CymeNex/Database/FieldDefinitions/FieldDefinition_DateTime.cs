@@ -51,8 +51,8 @@ namespace CymeNex.Database.FieldDefinitions
 
         public override string DescriptionForImport
         {
-            // Note that the "Compulsory" wording is returned when the field is not mandatory.
-            get { return IsMandatory ? "Date, Time" : "Date - Time . Compulsory"; }
+            // Note that the "Compulsory" wording is returned when the field is mandatory.
+            get { return IsMandatory ? "Date - Time . Compulsory" : "Date, Time"; }
         }
 
         /// <summary>
