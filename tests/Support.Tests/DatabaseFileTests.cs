@@ -310,12 +310,14 @@ namespace Support.Tests
             Row row = InMemory.NewRow(table);
             db.Store = new FileStore(temp.File("db" + T(84731)), FileStore.Mode.CreateNew);
 
-            // The value is kept, then its command is written: that stops on the culture (id 3052).
-            Assert.Throws<CultureNotFoundException>(() => row.AddValueUpdate(name, DateTime.UtcNow, "Wheel"));
+            // The value is kept with its given time, then its command is written: that stops on
+            // the culture (id 3052).
+            var edited = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+            Assert.Throws<CultureNotFoundException>(() => row.AddValueUpdate(name, edited, "Wheel"));
             Assert.Equal("Wheel", row.Values[name.Id].StoredValueLatest);
             // The same value again records and writes nothing.
             row.AddValueUpdate(name, DateTime.UtcNow, "Wheel");
-            Assert.Single(row.Values[name.Id].Updates);
+            Assert.Equal(edited, Assert.Single(row.Values[name.Id].Updates).Timestamp);
             db.Dispose();
         }
 

@@ -256,7 +256,7 @@ namespace CymeNex.Database
             if (field.IsCalculated) { throw new ApplicationException("A row update cannot be registered on a Field that cannot be edited"); }
             // Writing the current latest value again records nothing.
             if (storedValue == _values[field.Id].StoredValueLatest) { return; }
-            ApplyValueUpdate(field, Guid.NewGuid(), DateTime.UtcNow, storedValue);
+            ApplyValueUpdate(field, Guid.NewGuid(), updateDateTime, storedValue);
         }
 
         internal void ApplyValueUpdate(Field field, Guid updateId, DateTime updateDateTime, string storedValue)
