@@ -503,9 +503,10 @@ namespace CymeNex.DatabaseTemplate.Base
             viewMainOwned.AddColumn(new ViewColumn(tableCollectionItems.GetTableField(FieldId_CollectionItems_AmountPaid), true));
             viewMainOwned.AddColumn(new ViewColumn(tableCollectionItems.GetTableField(FieldId_CollectionItems_ShippingPaidAcquisition), true));
             viewMainOwned.AddColumn(new ViewColumn(tableCollectionItems.GetTableField(FieldId_CollectionItems_TotalPaid), true));
-            // This view is written but not registered with SetIdByName, unlike the main views for
+            // This view is written and registered with SetIdByName, like the main views for
             // the third to sixth status rows.
             tableCollectionItems.AssociatedStorage.WriteView(viewMainOwned);
+            tableCollectionItems.AssociatedStorage.SetIdByName(GetStatusViewKey(SampleDatabaseBuilder.SecondRowId), viewMainOwned.Id);
             
             View viewMainDisposed = new View(tableCollectionItems);
             viewMainDisposed.ViewGroupFieldId = FieldId_CollectionItems_Status;
