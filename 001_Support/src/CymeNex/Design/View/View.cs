@@ -1705,7 +1705,7 @@ namespace CymeNex.Design.View
                     newPropertyChanged = ((PropertyChangedEventHandler)(global::System.Delegate.Combine(newPropertyChanged, value)));
                 }
                 while ((oldPropertyChanged
-                            != ((PropertyChangedEventHandler)(global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, newPropertyChanged, oldPropertyChanged)))));
+                            != (oldPropertyChanged = ((PropertyChangedEventHandler)(global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, newPropertyChanged, oldPropertyChanged))))));
             }
 
             remove
@@ -1719,7 +1719,7 @@ namespace CymeNex.Design.View
                     newPropertyChanged = ((PropertyChangedEventHandler)(global::System.Delegate.Remove(newPropertyChanged, value)));
                 }
                 while ((oldPropertyChanged
-                            != ((PropertyChangedEventHandler)(global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, newPropertyChanged, oldPropertyChanged)))));
+                            != (oldPropertyChanged = ((PropertyChangedEventHandler)(global::System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this._propertyChanged, newPropertyChanged, oldPropertyChanged))))));
             }
         }
 
