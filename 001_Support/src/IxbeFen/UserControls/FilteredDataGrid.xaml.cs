@@ -485,6 +485,8 @@ namespace IxbeFen.UserControls
                 return;
 
             filteredDataGridViewParameters = viewParameters;
+            if (filteredDataGridView == null)
+                reloadData = false;
             ApplyFormatting(filteredDataGridOptions);
             if (reloadData)
             {
