@@ -143,11 +143,14 @@ namespace IxbeFen.UserControls
         {
             try
             {
-                // The Contains check followed by Add is not atomic. It relies on duplicate
-                // broadcasts arriving one at a time, so each server appears only once.
-                if (!AvailableSyncServers.Contains(xml))
+                // The Contains check followed by Add runs under the collection lock, so each
+                // server appears only once.
+                lock (objLockObject)
                 {
-                    AvailableSyncServers.Add(xml);
+                    if (!AvailableSyncServers.Contains(xml))
+                    {
+                        AvailableSyncServers.Add(xml);
+                    }
                 }
             }
             catch (Exception ex)
