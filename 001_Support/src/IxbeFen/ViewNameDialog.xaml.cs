@@ -153,7 +153,7 @@ namespace IxbeFen
 			{
                 this.view.Name = this.txtViewName.Text.Trim();
                 this.view.GroupByFirstViewField = this.chkGroupByFirstViewField.IsChecked == true;
-				this.view.ViewGroupFieldId = (Guid)this.cboViewGroupField.SelectedValue;
+				this.view.ViewGroupFieldId = this.cboViewGroupField.SelectedValue is Guid ? (Guid)this.cboViewGroupField.SelectedValue : Guid.Empty;
 				this.view.ViewGroupStoredValue = (string)this.cboViewGroupValue.SelectedValue;
                 // Validate runs after the fields are copied into the view; if it throws, the error
                 // is reported and the dialog stays open with those fields already changed.
