@@ -316,6 +316,7 @@ namespace Support.Tests
 
             Assert.Equal(T(32582), check("EXPORT_TO_SQL " + view + " s d t"));
             Assert.Equal(T(32639), check(name + " " + view + " s d"));
+            Assert.Equal(T(32639), check(name.ToUpper() + " " + view + " s d"));
             Assert.Equal(T(32720), check(name + " view s d t"));
             Assert.Equal(T(32748), check(name + " " + view + " \"\" d t"));
             Assert.Equal(T(32684), check(name + " " + view + " s \"\" t"));

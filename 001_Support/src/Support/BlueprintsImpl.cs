@@ -278,7 +278,7 @@ namespace Support
         public ExportToSqlCommand(DatabaseContext localDatabase, ParsedCommand line) : base(localDatabase, line)
         {
             _localDatabase = localDatabase;
-            if (line.Name != StringTable.GetString(32475)) throw new ApplicationException(StringTable.GetString(32582));
+            if (line.Name.ToUpper() != StringTable.GetString(32475).ToUpper()) throw new ApplicationException(StringTable.GetString(32582));
             if (line.Arguments.Count != 4) throw new ApplicationException(StringTable.GetString(32639));
 
             Guid viewId;
