@@ -231,6 +231,8 @@ namespace Support.Tests
             Assert.Equal(titled.Id.ToString(), titled.Values[rowId.Id].DisplayValueLatest, ignoreCase: true);
             Assert.Equal("Revell", titled.Values[brandCopy.Id].DisplayValueLatest);
             Assert.Equal("Kit: Spitfire (1)", titled.Values[template.Id].DisplayValueLatest);
+            // A pattern naming its own field stops at the depth limit instead of overflowing.
+            Assert.Equal("*CIRCULAR REFERENCE", InMemory.NewRow(kits, (pattern, "Kit {Label}")).Values[template.Id].StoredValueLatest);
             // Sums take only additive child fields; the children's blank parts sum to blank.
             Assert.Equal(T(61950) + "Title" + T(61853), brand.Values[wrongSum.Id].StoredValueLatest);
             Assert.Equal("", brand.Values[count.Id].StoredValueLatest);

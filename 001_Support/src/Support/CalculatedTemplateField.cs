@@ -155,9 +155,9 @@ namespace Support
 
                 if (value.IndexOf(ValueToBeReplaced, StringComparison.CurrentCultureIgnoreCase) >= 0)
                 {
-                    // No callDepth is passed, so this lookup does not count toward the recursion
+                    // callDepth is passed, so this lookup counts toward the recursion
                     // limit.
-                    string replacement = TableRow.GetStoredValueLatest(a_TableField.Id);
+                    string replacement = TableRow.GetStoredValueLatest(a_TableField.Id, callDepth);
                     // The name is escaped so characters such as "." or "(" in a column name match
                     // literally; the match evaluator returns the value as is, so "$" in it is not
                     // read as a substitution.
