@@ -70,6 +70,8 @@ namespace Support
                 targetForm.LastDateTimeSaved = ReadUtcDateAttribute(reader, FormLayoutWriter.LastSavedAttribute);
             }
 
+            if (reader.IsEmptyElement) return;
+
             // Loops until the root's end tag. Child readers stop on their own end tags, so this
             // loop resumes after each one. An unknown child element throws instead of being
             // skipped.
@@ -202,8 +204,9 @@ namespace Support
 
             FormGroup destFieldInfo = targetForm.AddGroup(groupName);
 
-            // No IsEmptyElement check here. An empty <Group/> has no end tag, so this loop would
+            // An empty <Group/> has no end tag, so without this return the loop below would
             // keep reading into the following elements.
+            if (reader.IsEmptyElement) return;
             while ((reader.NodeType != XmlNodeType.EndElement || reader.Name != FormLayoutWriter.GroupElement))
             {
                 reader.Read();
