@@ -102,12 +102,11 @@ namespace Support
 		/// <param name="group">Group or null.</param>
 		private static void WriteGroupHeading(TextWriter writer, Form form, FormFieldContainer fieldContainer, FormGroup group)
 		{
-			// The text after the group name depends on whether the form has fields directly under
-			// it, not on this group's own fields.
+			// The text after the group name depends on whether this group has fields of its own.
 			if (group != null)
 			{
 				writer.WriteLine(StringTable.GetString(82998) + HtmlText.HtmlEncodeText(group.Name) + StringTable.GetString(83001));
-			    if (form.Fields.Count > 0) writer.WriteLine(StringTable.GetString(83337) + HtmlText.HtmlEncodeText(group.Name) + StringTable.GetString(83366));
+			    if (fieldContainer.Fields.Count > 0) writer.WriteLine(StringTable.GetString(83337) + HtmlText.HtmlEncodeText(group.Name) + StringTable.GetString(83366));
 			    else writer.WriteLine(StringTable.GetString(83337) + HtmlText.HtmlEncodeText(group.Name) + StringTable.GetString(82452));
 			}
 			else
