@@ -46,6 +46,7 @@ namespace App.Catalog
 
         private void ReadProject(XmlReader xr)
         {
+            bool isEmpty = xr.IsEmptyElement;
             if (XmlSerializerBase.rt(xr, ProjectXmlWriter.ProjectIdAttribute))
             {
                 // The document must belong to this form's source record. A different or missing ID
@@ -65,6 +66,9 @@ namespace App.Catalog
                 this.form.Timestamp = XmlSerializerBase.sb(xr, ProjectXmlWriter.ProjectNameAttribute);
             }
 
+
+            if (isEmpty)
+                return;
 
             // Reads forward until the root's end tag. Each child reader leaves the reader at its
             // own end tag, so the scan resumes after it.
@@ -189,6 +193,7 @@ namespace App.Catalog
 
         private void ReadGroup(XmlReader xr)
         {
+            bool isEmpty = xr.IsEmptyElement;
             string groupName;
             if (XmlSerializerBase.rt(xr, ProjectXmlWriter.GroupNameAttribute))
             {
@@ -202,6 +207,8 @@ namespace App.Catalog
             // The group is added before its items are read, so a failure partway through leaves a
             // partly filled group on the form.
             NamedEntryList group = this.form.AddGroup(groupName);
+            if (isEmpty)
+                return;
             while (xr.NodeType != XmlNodeType.EndElement || xr.Name != ProjectXmlWriter.GroupElement)
             {
                 xr.Read();
