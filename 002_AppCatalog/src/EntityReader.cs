@@ -117,6 +117,10 @@ namespace App.Catalog
             if (pv_only_load_target_remark)
                 return false;
 
+            // A self-closing entity element has no end tag for the loop below to stop on.
+            if (pv_reader.IsEmptyElement)
+                return true;
+
             while (pv_reader.NodeType != XmlNodeType.EndElement || pv_reader.Name != EntityWriter.EntityElement)
             {
                 pv_reader.Read();
