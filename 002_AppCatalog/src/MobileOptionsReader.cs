@@ -46,11 +46,16 @@ namespace App.Catalog
 
         private void LoadRootElement(XmlReader reader)
         {
+            bool isEmptyRoot = reader.IsEmptyElement;
             // Attributes must be read while the reader is still on the root start tag, before the
             // loop moves it.
             if (AttributeExists(reader, MobileOptionsWriter.EnabledAttribute))
             {
                 Options.Enabled = GetAttributeValueBool(reader, MobileOptionsWriter.EnabledAttribute);
+            }
+            if (isEmptyRoot)
+            {
+                return;
             }
 
             // Only details elements are allowed under the root, and each one re-applies its
