@@ -55,6 +55,8 @@ namespace App.Catalog
 
         private void ReadOptions(XmlReader pv_reader)
         {
+            bool lv_is_empty = pv_reader.IsEmptyElement;
+
             // The owner id is optional. If it is present, it must equal the store's ProfileId, and
             // a mismatch throws before any field is changed.
             if (rt(pv_reader, OptionsWriter.ProjectIdAttribute))
@@ -122,7 +124,7 @@ namespace App.Catalog
 
             // Child sections may come in any order, and any of them may be missing. An unknown
             // element throws.
-            while (pv_reader.NodeType != XmlNodeType.EndElement || pv_reader.Name != OptionsWriter.OptionsElement)
+            while (!lv_is_empty && (pv_reader.NodeType != XmlNodeType.EndElement || pv_reader.Name != OptionsWriter.OptionsElement))
             {
                 pv_reader.Read();
                 if (pv_reader.NodeType == XmlNodeType.Element)
