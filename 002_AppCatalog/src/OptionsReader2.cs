@@ -55,6 +55,12 @@ namespace App.Catalog
                 Options.PromptOnSave = GetAttributeValueBool(reader, OptionsWriter2.PromptOnSaveAttribute);
             }
 
+            if (reader.IsEmptyElement)
+            {
+                // Nothing to read, early exit
+                return;
+            }
+
             // Grid, ports, display and paths may appear in any order, and a repeated element
             // overwrites earlier values.
             while ((reader.NodeType != XmlNodeType.EndElement) || (reader.Name != OptionsWriter2.RootElement))
