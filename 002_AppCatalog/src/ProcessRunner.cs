@@ -49,10 +49,11 @@ namespace App.Catalog
                 p.Start();
 
                 // read in the results
+                var standardErrorTask = p.StandardError.ReadToEndAsync();
                 var standardOutput = p.StandardOutput.ReadToEnd();
                 // Output and error are each read to the end before WaitForExit, so this blocks
                 // until the process closes both streams.
-                var standardError = p.StandardError.ReadToEnd();
+                var standardError = standardErrorTask.Result;
 
                 // wait for it to finish
                 p.WaitForExit();

@@ -40,6 +40,12 @@ namespace Support.Tests
             Assert.StartsWith("Run sh with -c", runner.Output);
             Assert.Contains("rule added\n", runner.Output);
             Assert.EndsWith("\ndenied\n", runner.Output);
+            // Error text larger than the pipe's buffer, written before the output ends, is read
+            // while the output is.
+            var flood = new ProcessRunner("sh", "-c \"yes denied | head -c 200000 >&2; echo rule added\"");
+            var run = System.Threading.Tasks.Task.Run(() => flood.Execute());
+            Assert.True(run.Wait(TimeSpan.FromSeconds(20)), "the runner waits on a full error pipe");
+            Assert.Contains("rule added\n", flood.Output);
         }
     }
 
