@@ -79,8 +79,8 @@ namespace App.Catalog
                 lv_writer.WriteStartElement(RootElement);
                 // Attributes must be written before the first child element starts, so both root
                 // attributes come before the items section.
-                lv_writer.WriteAttributeString(ProjectNameAttribute, this.rs(this.root.Timestamp));
-                lv_writer.WriteAttributeString(ProjectIdAttribute, this.rm(this.root.Source.Id));
+                lv_writer.WriteAttributeString(ProjectNameAttribute, rs(this.root.Timestamp));
+                lv_writer.WriteAttributeString(ProjectIdAttribute, rm(this.root.Source.Id));
 
                 // The four sections are always written in this order: items, groups, variables,
                 // references. Each section element is written even when its collection is empty.
