@@ -49,6 +49,13 @@ namespace App.Catalog
 
         private void LoadRootElement(XmlReader reader)
         {
+            // A self-closed root element has no end tag, so the loop below would never find one.
+            if (reader.IsEmptyElement)
+            {
+                // Nothing to read, early exit
+                return;
+            }
+
             // Loops until the root's end tag. Every child element must be the files element.
             while ((reader.NodeType != XmlNodeType.EndElement) || (reader.Name != RecentFilesWriter.RootElement))
             {
