@@ -430,6 +430,7 @@ namespace App.Catalog
             form.AddEntry(FieldId27, 8u, false, true);
             form.AddEntry(FieldId28, 12u, false, true);
             form.AddEntry(FieldId30, 8u, false, true);
+            form.AddEntry(FieldId29, 4u, false, true);
             form.AddEntry(FieldId31, 4u, false, true);
             form.AddEntry(FieldId32, 4u, false, true);
             form.AddEntry(FieldId33, 4u, false, false);
