@@ -254,6 +254,7 @@ namespace App.Catalog
          lSchedule.AddFilter(new ViewFilterEntry(aSheet.GetField(EndFieldId), true));
          lSchedule.AddFilter(new ViewFilterEntry(aSheet.GetField(PeriodFieldId), true));
          aSheet.Proxy.WriteEntry(lSchedule);
+         aSheet.Proxy.RegisterName(ViewName(TaskTableCreator.ScheduleViewId), lSchedule.Id);
 
          // Registered under its name key, unlike the by-contact variant below.
          ViewFilterSet lDetail = new ViewFilterSet(aSheet);
@@ -352,8 +353,7 @@ namespace App.Catalog
          aSheet.Proxy.WriteEntry(lCalendar);
          aSheet.Proxy.RegisterName(ViewName(TaskTableCreator.CalendarViewId), lCalendar.Id);
 
-         // Only the display name is set to the schedule view's name key; RegisterName is not
-         // called for it in this method.
+         // The display name is set to the schedule view's name key, which is registered above.
          aSheet.Proxy.DisplayName = ViewName(TaskTableCreator.ScheduleViewId);
       }
 
