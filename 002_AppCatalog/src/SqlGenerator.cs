@@ -25,7 +25,7 @@ namespace App.Catalog
             // this type whatever flags they carry.
             if ((type is FieldDefinition_Reference) || (type is FieldDefinitionCalculated_RowId))
             {
-                return "MEDIUMTEXT";
+                return "UNIQUEIDENTIFIER";
             }
 
             // The flag checks run in a fixed order, and the first flag set wins. A field with both
@@ -217,8 +217,7 @@ namespace App.Catalog
         public TableScriptBuilder(string tableName, View filterSet)
         {
             this.validator = new IdentifierValidator();
-            // The table name is validated but not sanitized, and it is used unbracketed in the
-            // scripts.
+            // The table name is validated but not sanitized, and the INSERT script brackets it.
             this.validator.Validate(tableName);
             this.sanitizer = new IdentifierSanitizer();
             this.converter = new ValueConverter();
@@ -269,7 +268,7 @@ namespace App.Catalog
         /// </summary>
         public string CreateInsertScript()
         {
-            string result = "INSERT INTO " + this.tableName + " ( ";
+            string result = "INSERT INTO [" + this.tableName + "] ( ";
             for (int i = 0; i < this.filterSet.ViewFields.Count; i++)
             {
                 Field field = this.filterSet.ViewFields[i];

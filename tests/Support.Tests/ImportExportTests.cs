@@ -352,7 +352,7 @@ namespace Support.Tests
             Assert.Equal("EntityType " + view.Name + " has no fields.", Assert.Throws<ApplicationException>(() => new TableScriptBuilder("Kits", view)).Message);
             view.AddColumn(new ViewColumn(name, true));
             Assert.Equal(ResourceStrings.Get(38190) + "Kits-1", Assert.Throws<ApplicationException>(() => new TableScriptBuilder("Kits-1", view)).Message);
-            Assert.Equal("INSERT INTO Kits ( [Scale 172]) VALUES ( " + ResourceStrings.Get(38805) + "@p0 ); ", new TableScriptBuilder("Kits", view).CreateInsertScript());
+            Assert.Equal("INSERT INTO [Kits] ( [Scale 172]) VALUES ( " + ResourceStrings.Get(38805) + "@p0 ); ", new TableScriptBuilder("Kits", view).CreateInsertScript());
 
             var converter = new ValueConverter();
             Assert.Equal(1, converter.ConvertValue(new FieldDefinition_CheckBox(), FieldDefinition_CheckBox.StoredValueFromBool(true)));
@@ -360,6 +360,7 @@ namespace Support.Tests
             Assert.Equal(DBNull.Value, converter.ConvertValue(new FieldDefinition_Text(), "  "));
             Assert.Equal("1:72", converter.ConvertValue(new FieldDefinition_Text(), "1:72"));
             Assert.Equal("NVARCHAR(MAX)", converter.GetSqlType(new FieldDefinition_Text()));
+            Assert.Equal("UNIQUEIDENTIFIER", converter.GetSqlType(new FieldDefinitionCalculated_RowId()));
         }
 
         [Fact]
