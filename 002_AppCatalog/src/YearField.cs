@@ -140,6 +140,8 @@ namespace App.Catalog
         internal override string RenderValue(IRecordMeta record, uint depth)
         {
             FieldType.CheckDepth(ref depth);
+            if (source == null)
+                return "";
             // A source without the date flag renders a message naming it instead of a year.
             if ((source.CurrentLink.FieldFlags & AccessFlags.Date) == 0)
                 return ResourceStrings.Get(9785) + source.DisplayName + ResourceStrings.Get(9810);
