@@ -87,13 +87,24 @@ namespace Support
                         }
                     }
 
-                    // The next receive is queued only after a datagram is handled, so a failing
-                    // EndReceive ends listening for good.
+                    // The next receive is queued after a datagram is handled; a failing
+                    // EndReceive queues it from the handler below.
                     udpClient.BeginReceive(new System.AsyncCallback(OnReceive), null);
                 }
                 catch (System.Exception ex)
                 {
                     ActivityLog.Current.LogException(ex);
+                    if (udpClient != null)
+                    {
+                        try
+                        {
+                            udpClient.BeginReceive(new System.AsyncCallback(OnReceive), null);
+                        }
+                        catch (System.Exception retryEx)
+                        {
+                            ActivityLog.Current.LogException(retryEx);
+                        }
+                    }
                 }
             }
         }
