@@ -57,7 +57,7 @@ namespace CymeNex.Database.FieldDefinitions
 
         public override string DescriptionForImport
         {
-            // Here, unlike the date and number types, "Compulsory" is returned when the field is
+            // As with the date and number types, "Compulsory" is returned when the field is
             // mandatory.
             get { return IsMandatory ? "Cash Value . Compulsory" : "Cash Value"; }
         }

@@ -53,8 +53,8 @@ namespace CymeNex.Database.FieldDefinitions
 
         public override string DescriptionForImport
         {
-            // Note that the "Compulsory" wording is returned when the field is not mandatory.
-            get { return IsMandatory ? "Date" : "Date . Compulsory"; }
+            // Note that the "Compulsory" wording is returned when the field is mandatory.
+            get { return IsMandatory ? "Date . Compulsory" : "Date"; }
         }
 
         /// <summary>

@@ -50,8 +50,8 @@ namespace CymeNex.Database.FieldDefinitions
 
         public override string DescriptionForImport
         {
-            // Note that the "Compulsory" wording is returned when the field is not mandatory.
-            get { return IsMandatory ? "Number with Decimals" : "Number with Decimals . Compulsory"; }
+            // Note that the "Compulsory" wording is returned when the field is mandatory.
+            get { return IsMandatory ? "Number with Decimals . Compulsory" : "Number with Decimals"; }
         }
 
         /// <summary>
