@@ -165,6 +165,13 @@ namespace Support.Tests
             Assert.Equal(expected, recent.Items.Select(r => r.FullPath));
             Assert.Equal(expected, new RecentDatabases().Items.Select(r => r.FullPath));
             Assert.Equal("9", recent.Items[1].Name);
+
+            // A self-closed list has no end tag; it is read as an empty list.
+            using (var file = AppContext.Instance.LogStorage.CreateTextWriter(T(112926)))
+                WriteXml(file, RecentDatabasesXmlWriter.RootElementName);
+            var read = System.Threading.Tasks.Task.Run(() => new RecentDatabases().Items.Count);
+            Assert.True(read.Wait(TimeSpan.FromSeconds(10)), "a self-closed recent list is read past its end");
+            Assert.Equal(0, read.Result);
         }
 
         [Fact]

@@ -80,6 +80,13 @@ namespace Support.Tests
             Assert.Equal("Guide", properties.Layout);
             Assert.Equal(3, properties.ColumnCount);
             Assert.Equal(new[] { "Boxes" }, properties.FieldNames);
+
+            // A self-closed settings document keeps the settings of its attributes.
+            Table other = NewTable("Decals");
+            memory.Documents["Item:" + other.Id] = "<ViewData " + T(85959) + "=\"Guide\" />";
+            var read = System.Threading.Tasks.Task.Run(() => other.AssociatedStorage.Storage.GetSyncContext().Layout);
+            Assert.True(read.Wait(TimeSpan.FromSeconds(10)), "a self-closed settings document is read past its end");
+            Assert.Equal("Guide", read.Result);
         }
 
         [Fact]

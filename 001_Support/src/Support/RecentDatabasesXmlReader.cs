@@ -52,6 +52,12 @@ namespace Support
 		/// </summary>
 		private void ReadRoot(XmlReader xmlReader)
 		{
+			// A self-closed root has no end tag and no list - quick exit
+			if (xmlReader.IsEmptyElement)
+			{
+				return;
+			}
+
 			while (!(xmlReader.NodeType == XmlNodeType.EndElement && xmlReader.Name == RecentDatabasesXmlWriter.RootElementName))
 			{
 				xmlReader.Read();

@@ -44,6 +44,7 @@ namespace Support
 
         private void ReadRoot(XmlReader reader)
         {
+            if (reader.IsEmptyElement) return;
             // Only SyncLocationSet children are allowed under the root. Any other element throws.
             while ((reader.NodeType != XmlNodeType.EndElement || reader.Name != SyncLocationsWriter.SyncRootElement))
             {

@@ -124,7 +124,9 @@ namespace Support
                 formatting.Layout = ReadAttribute(reader, SyncSettingsWriter.OptionExtraTextAttribute);
             }
 
-            while (reader.NodeType != XmlNodeType.EndElement || reader.Name != SyncSettingsWriter.SettingsRootElement)
+            // A self-closed root has no end tag, so the loop below is skipped for it.
+            bool isEmptyRoot = reader.IsEmptyElement;
+            while (!isEmptyRoot && (reader.NodeType != XmlNodeType.EndElement || reader.Name != SyncSettingsWriter.SettingsRootElement))
             {
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.Element)

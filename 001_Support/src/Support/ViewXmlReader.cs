@@ -112,7 +112,9 @@ namespace Support
 				return false;
 
 			// Loops until the matching end tag; an empty view element never produces an EndElement
-			// node, so this relies on the writer always emitting a columns child.
+			// node, so it is read here as a view with no columns.
+			if (reader.IsEmptyElement)
+				return true;
 			while (!(reader.NodeType == XmlNodeType.EndElement && reader.Name == ViewXmlWriter.ViewElementName))
 			{
 				reader.Read();
