@@ -34,8 +34,8 @@ namespace App.Catalog
             {
                 foreach (ParsedCommand command in commandList.Commands)
                 {
-                    // Keywords are matched without regard to case here, but the ExportToSqlCommand
-                    // constructor compares them exactly.
+                    // Keywords are matched without regard to case, here and in the ExportToSqlCommand
+                    // constructor.
                     if (command.Name.ToUpper() == ExportToSqlCommand.CommandKeyword)
                     {
                         commands.Add(new ExportToSqlCommand(session, command));
@@ -156,9 +156,8 @@ namespace App.Catalog
         {
             this.session = session;
 
-            // The comparison is exact and case-sensitive, so a lower-case keyword that passed the
-            // upper-case match in ScriptRunner is rejected here.
-            if (command.Name != ExportToSqlCommand.CommandKeyword)
+            // The keyword is matched upper-cased, as in ScriptRunner.
+            if (command.Name.ToUpper() != ExportToSqlCommand.CommandKeyword)
             {
                 throw new ApplicationException(ResourceStrings.Get(38711));
             }
