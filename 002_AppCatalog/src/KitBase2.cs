@@ -825,9 +825,8 @@ namespace App.Catalog
 			if (namedGroup != null)
 			{
 				writer.WriteLine(ResourceStrings.Get(121097) + HtmlHelper.EncodeHtml(namedGroup.Name) + ResourceStrings.Get(121116));
-				// This checks the entries of the form itself, not of the named group, so the
-				// header style depends on whether the form has entries of its own.
-				if (((EntryListBase)form).Entries.Count > 0)
+				// The header style depends on whether this named group has entries of its own.
+				if (group.Entries.Count > 0)
 				{
 					writer.WriteLine(ResourceStrings.Get(121740) + HtmlHelper.EncodeHtml(namedGroup.Name) + ResourceStrings.Get(121753));
 				}
