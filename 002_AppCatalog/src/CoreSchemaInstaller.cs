@@ -124,7 +124,7 @@ namespace App.Catalog
             }
             // NoteFieldId must be added before SchemaGuid36, whose EmptyField is built from
             // record.GetField(NoteFieldId).
-            TableBuilder.AddKeyedReferenceField(CSchema, record, NoteFieldId, ReferenceTableId, MarkerFieldId, ResourceStrings.dgw(29121), ResourceStrings.dgw(101066), FieldDefinitionOptions.Mandatory);
+            TableBuilder.AddKeyedReferenceField(CSchema, record, NoteFieldId, ReferenceTableId, MarkerFieldId, ResourceStrings.dgw(29121), ResourceStrings.dgw(101066), FieldDefinitionOptions.None);
             // SchemaGuid24 must exist before SchemaGuid37 combines it with SchemaGuid36.
             TableBuilder.AddKeyedReferenceField(CSchema, record, SchemaGuid24, SchemaGuid03, SchemaGuid13, ResourceStrings.dgw(28793), ResourceStrings.dgw(100904), FieldDefinitionOptions.Mandatory);
             TableBuilder.AddKeyedReferenceField(CSchema, record, SchemaGuid25, SchemaGuid04, SchemaGuid14, ResourceStrings.dgw(22418), ResourceStrings.dgw(100953), FieldDefinitionOptions.None);
