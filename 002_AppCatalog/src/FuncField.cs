@@ -991,9 +991,8 @@ namespace App.Catalog
                 // exactly. A token found here in a different case is therefore left in the text.
                 if (text.IndexOf(token, StringComparison.CurrentCultureIgnoreCase) >= 0)
                 {
-                    // Replacement values come from GetText with no nest argument, unlike the
-                    // template read above, which passes the depth counter.
-                    text = text.Replace(token, meta.GetText(field.ItemId));
+                    // Replacement values pass the depth counter, like the template read above.
+                    text = text.Replace(token, meta.GetTextAt(field.ItemId, nest));
                 }
             }
             return text;
