@@ -81,7 +81,7 @@ namespace App.Catalog
 
             // Thi hành.
 
-            AddValue(shape, Guid.NewGuid(), DateTime.UtcNow, storedValue);
+            AddValue(shape, Guid.NewGuid(), updateUtc, storedValue);
 
         }
 
