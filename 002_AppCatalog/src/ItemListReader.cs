@@ -59,6 +59,10 @@ namespace App.Catalog
 
         private void ReadList(XmlReader pv_reader)
         {
+            // A self-closing list element has no end tag for the loop below to stop on.
+            if (pv_reader.IsEmptyElement)
+                return;
+
             // The loop stops only on the list's own end tag. The entries end tag has a different
             // name and does not stop it.
             while (pv_reader.NodeType != XmlNodeType.EndElement || pv_reader.Name != ItemListWriter.ListElement)
