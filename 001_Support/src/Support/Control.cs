@@ -402,12 +402,12 @@ namespace Support
     }
 
     /// <summary>
-    /// A value type: copying a PageCursor copies both fields, so a change made to a copy leaves the
-    /// original position and size unchanged.
+    /// One symbol's code: its canonical code and its length in bits. A value type: copying a
+    /// HuffmanCode copies both fields, so a change made to a copy leaves the original unchanged.
     /// </summary>
-    internal struct PageCursor
+    internal struct HuffmanCode
     {
-        public int CurrentPosition;
-        public int CurrentSize;
+        public int Code;
+        public int Length;
     }
 }

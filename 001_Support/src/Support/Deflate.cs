@@ -224,16 +224,16 @@ namespace Support
                 else if (blockType == FixedBlock)
                 {
                     storedRemaining = 0;
-                    trees = DeflateTables.ctl;
+                    trees = DeflateTables.FixedBlockTrees;
                     blockDone = false;
                 }
                 else if (blockType == DynamicBlock)
                 {
-                    PageCursor[] literalLengths;
-                    PageCursor[] distanceLengths;
+                    HuffmanCode[] literalLengths;
+                    HuffmanCode[] distanceLengths;
                     ReadDynamicTables(reader, out literalLengths, out distanceLengths);
                     storedRemaining = 0;
-                    trees = DeflateTables.ctv(literalLengths, distanceLengths);
+                    trees = DeflateTables.BuildTrees(literalLengths, distanceLengths);
                     blockDone = false;
                 }
                 blockEnd = reader.BitPosition;
@@ -367,7 +367,7 @@ namespace Support
             {
                 int baseLength;
                 int extraBits;
-                DeflateTables.cty(symbol, out baseLength, out extraBits);
+                DeflateTables.GetLengthBase(symbol, out baseLength, out extraBits);
                 if (extraBits > 0)
                 {
                     return baseLength + reader.ReadBits(extraBits);
@@ -378,8 +378,8 @@ namespace Support
             private static int DecodeDistance(BitReader reader, HuffmanNode tree)
             {
                 int symbol = DecodeSymbol(reader, tree);
-                int baseDistance = DeflateTables.ctp[symbol];
-                int extraBits = DeflateTables.ctq[symbol];
+                int baseDistance = DeflateTables.DistanceBases[symbol];
+                int extraBits = DeflateTables.DistanceExtraBits[symbol];
                 if (extraBits <= 0)
                 {
                     return baseDistance;
@@ -389,35 +389,36 @@ namespace Support
 
             /// <summary>
             /// Header counts follow the deflate layout: 257 to 288 literal codes, 1 to 32 distance
-            /// codes, 4 to 19 code-length codes, the last read in the permuted order from ctm.
+            /// codes, 4 to 19 code-length codes, the last read in the permuted order of
+            /// CodeLengthOrder.
             /// </summary>
-            private void ReadDynamicTables(BitReader reader, out PageCursor[] literalLengths, out PageCursor[] distanceLengths)
+            private void ReadDynamicTables(BitReader reader, out HuffmanCode[] literalLengths, out HuffmanCode[] distanceLengths)
             {
                 int literalCount = reader.ReadBits(5) + 257;
                 int distanceCount = reader.ReadBits(5) + 1;
                 int codeLengthCount = reader.ReadBits(4) + 4;
-                int[] order = DeflateTables.ctm;
+                int[] order = DeflateTables.CodeLengthOrder;
                 int[] codeLengths = new int[19];
                 for (int k = 0; k < codeLengthCount; k++)
                 {
                     codeLengths[order[k]] = reader.ReadBits(3);
                 }
-                HuffmanNode codeLengthTree = DeflateTables.ctw(DeflateTables.ctt(codeLengths));
+                HuffmanNode codeLengthTree = DeflateTables.BuildDecodingTree(DeflateTables.CanonicalCodes(codeLengths));
                 // Literal and distance lengths are read as one run, so a repeat code may span both
                 // tables before they are split.
                 int[] lengths = ReadCodeLengths(reader, codeLengthTree, literalCount + distanceCount);
-                literalLengths = new PageCursor[literalCount];
+                literalLengths = new HuffmanCode[literalCount];
                 for (int l = 0; l < literalCount; l++)
                 {
-                    literalLengths[l].CurrentSize = lengths[l];
+                    literalLengths[l].Length = lengths[l];
                 }
-                DeflateTables.ctu(literalLengths);
-                distanceLengths = new PageCursor[distanceCount];
+                DeflateTables.AssignCanonicalCodes(literalLengths);
+                distanceLengths = new HuffmanCode[distanceCount];
                 for (int m = 0; m < distanceCount; m++)
                 {
-                    distanceLengths[m].CurrentSize = lengths[m + literalCount];
+                    distanceLengths[m].Length = lengths[m + literalCount];
                 }
-                DeflateTables.ctu(distanceLengths);
+                DeflateTables.AssignCanonicalCodes(distanceLengths);
             }
 
             /// <summary>

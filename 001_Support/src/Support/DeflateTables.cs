@@ -2,8 +2,8 @@ namespace Support
 {
     /// <summary>
     /// Fixed tables of the deflate format (RFC 1951) and the building of decoding trees from code
-    /// lengths. A PageCursor stands for one symbol: CurrentSize is its code length, CurrentPosition
-    /// its canonical code.
+    /// lengths. A HuffmanCode stands for one symbol: Length is its code length, Code its
+    /// canonical code.
     /// </summary>
     internal static class DeflateTables
     {
@@ -22,7 +22,7 @@ namespace Support
         /// <summary>
         /// Base distance of each distance symbol.
         /// </summary>
-        internal static readonly int[] ctp = new int[]
+        internal static readonly int[] DistanceBases = new int[]
         {
             1, 2, 3, 4, 5, 7, 9, 13, 17, 25, 33, 49, 65, 97, 129, 193,
             257, 385, 513, 769, 1025, 1537, 2049, 3073, 4097, 6145, 8193, 12289, 16385, 24577
@@ -31,7 +31,7 @@ namespace Support
         /// <summary>
         /// Extra bits read after each distance symbol.
         /// </summary>
-        internal static readonly int[] ctq = new int[]
+        internal static readonly int[] DistanceExtraBits = new int[]
         {
             0, 0, 0, 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 6, 6,
             7, 7, 8, 8, 9, 9, 10, 10, 11, 11, 12, 12, 13, 13
@@ -40,7 +40,7 @@ namespace Support
         /// <summary>
         /// Order in which the code lengths of the code-length alphabet are stored.
         /// </summary>
-        internal static readonly int[] ctm = new int[]
+        internal static readonly int[] CodeLengthOrder = new int[]
         {
             16, 17, 18, 0, 8, 7, 9, 6, 10, 5, 11, 4, 12, 3, 13, 2, 14, 1, 15
         };
@@ -49,7 +49,7 @@ namespace Support
         /// Trees of fixed-code blocks: literal/length 0-143 take 8 bits, 144-255 9, 256-279 7,
         /// 280-287 8; the 30 distance symbols take 5 bits.
         /// </summary>
-        internal static readonly HuffmanTrees ctl = FixedTrees();
+        internal static readonly HuffmanTrees FixedBlockTrees = FixedTrees();
 
         private static HuffmanTrees FixedTrees()
         {
@@ -63,37 +63,37 @@ namespace Support
             {
                 distanceLengths[i] = 5;
             }
-            return ctv(ctt(literalLengths), ctt(distanceLengths));
+            return BuildTrees(CanonicalCodes(literalLengths), CanonicalCodes(distanceLengths));
         }
 
         /// <summary>
         /// Base length and extra bits of a length symbol (257 to 285).
         /// </summary>
-        internal static void cty(int symbol, out int baseLength, out int extraBits)
+        internal static void GetLengthBase(int symbol, out int baseLength, out int extraBits)
         {
             baseLength = lengthBases[symbol - 257];
             extraBits = lengthExtraBits[symbol - 257];
         }
 
-        internal static HuffmanTrees ctv(PageCursor[] literalLengths, PageCursor[] distanceLengths)
+        internal static HuffmanTrees BuildTrees(HuffmanCode[] literalLengths, HuffmanCode[] distanceLengths)
         {
             HuffmanTrees trees = new HuffmanTrees();
-            trees.LiteralTree = ctw(literalLengths);
-            trees.DistanceTree = ctw(distanceLengths);
+            trees.LiteralTree = BuildDecodingTree(literalLengths);
+            trees.DistanceTree = BuildDecodingTree(distanceLengths);
             return trees;
         }
 
         /// <summary>
         /// One cursor per symbol with its length and canonical code.
         /// </summary>
-        internal static PageCursor[] ctt(int[] lengths)
+        internal static HuffmanCode[] CanonicalCodes(int[] lengths)
         {
-            PageCursor[] codes = new PageCursor[lengths.Length];
+            HuffmanCode[] codes = new HuffmanCode[lengths.Length];
             for (int i = 0; i < lengths.Length; i++)
             {
-                codes[i].CurrentSize = lengths[i];
+                codes[i].Length = lengths[i];
             }
-            ctu(codes);
+            AssignCanonicalCodes(codes);
             return codes;
         }
 
@@ -101,12 +101,12 @@ namespace Support
         /// Assigns canonical codes (RFC 1951 3.2.2): shorter codes come first, and codes of one
         /// length run consecutively in symbol order. Symbols of length 0 get no code.
         /// </summary>
-        internal static void ctu(PageCursor[] codes)
+        internal static void AssignCanonicalCodes(HuffmanCode[] codes)
         {
             int[] lengthCount = new int[16];
             for (int i = 0; i < codes.Length; i++)
             {
-                lengthCount[codes[i].CurrentSize]++;
+                lengthCount[codes[i].Length]++;
             }
             lengthCount[0] = 0;
             int[] nextCode = new int[16];
@@ -118,9 +118,9 @@ namespace Support
             }
             for (int i = 0; i < codes.Length; i++)
             {
-                if (codes[i].CurrentSize != 0)
+                if (codes[i].Length != 0)
                 {
-                    codes[i].CurrentPosition = nextCode[codes[i].CurrentSize]++;
+                    codes[i].Code = nextCode[codes[i].Length]++;
                 }
             }
         }
@@ -129,15 +129,15 @@ namespace Support
         /// Decoding tree whose paths spell each code from its most significant bit, the order the
         /// bits arrive in.
         /// </summary>
-        internal static HuffmanNode ctw(PageCursor[] codes)
+        internal static HuffmanNode BuildDecodingTree(HuffmanCode[] codes)
         {
             HuffmanNode root = new HuffmanNode();
             for (int i = 0; i < codes.Length; i++)
             {
                 HuffmanNode node = root;
-                for (int bit = codes[i].CurrentSize - 1; bit >= 0; bit--)
+                for (int bit = codes[i].Length - 1; bit >= 0; bit--)
                 {
-                    if (((codes[i].CurrentPosition >> bit) & 1) != 0)
+                    if (((codes[i].Code >> bit) & 1) != 0)
                     {
                         if (node.OneChild == null)
                         {
