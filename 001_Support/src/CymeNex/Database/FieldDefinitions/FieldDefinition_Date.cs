@@ -78,9 +78,9 @@ namespace CymeNex.Database.FieldDefinitions
         /// Gets a string for viewing the given value.
         /// </summary>
         /// <param name="storedValue">The non-null value to convert into a string.</param>
-        internal override string FormatValue(string storedValue, out bool blank, uint callDepth)
+        internal override string FormatValue(string storedValue, out bool isValid, uint callDepth)
         {
-            blank = true;
+            isValid = true;
             if (storedValue.Trim() == "")
             {
                 return "";
@@ -88,7 +88,7 @@ namespace CymeNex.Database.FieldDefinitions
             DateTime dtParsed;
             if (!TryParseStoredValue(storedValue, out dtParsed))
             {
-                blank = false;
+                isValid = false;
                 return storedValue;
             }
             // Unlike date-time values, no conversion to local time is made, so the stored calendar

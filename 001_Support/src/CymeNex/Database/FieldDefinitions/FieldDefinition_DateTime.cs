@@ -76,11 +76,11 @@ namespace CymeNex.Database.FieldDefinitions
         /// Gets a string for viewing the given value.
         /// </summary>
         /// <param name="storedValue">The non-null value to convert into a string.</param>
-        internal override string FormatValue(string storedValue, out bool blank, uint callDepth)
+        internal override string FormatValue(string storedValue, out bool isValid, uint callDepth)
         {
-            // Blank starts true and is cleared only when the stored text cannot be parsed and is
+            // isValid starts true and is cleared only when the stored text cannot be parsed and is
             // shown as it is.
-            blank = true;
+            isValid = true;
             if (storedValue.Trim() == "")
             {
                 return "";
@@ -88,7 +88,7 @@ namespace CymeNex.Database.FieldDefinitions
             DateTime dtParsed;
             if (!TryParseStoredValue(storedValue, out dtParsed))
             {
-                blank = false;
+                isValid = false;
                 return storedValue;
             }
             // Values are stored in UTC and shown in local time, so the displayed time depends on

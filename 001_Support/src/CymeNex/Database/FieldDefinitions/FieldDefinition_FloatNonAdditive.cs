@@ -75,9 +75,9 @@ namespace CymeNex.Database.FieldDefinitions
         /// Gets a string for viewing the given value.
         /// </summary>
         /// <param name="storedValue">The non-null value to convert into a string.</param>
-        internal override string FormatValue(string storedValue, out bool blank, uint callDepth)
+        internal override string FormatValue(string storedValue, out bool isValid, uint callDepth)
         {
-            blank = true;
+            isValid = true;
             if (storedValue.Trim() == "")
             {
                 return "";
@@ -85,7 +85,7 @@ namespace CymeNex.Database.FieldDefinitions
             double dParsed;
             if (!TryParseStoredValue(storedValue, out dParsed))
             {
-                blank = false;
+                isValid = false;
                 return storedValue;
             }
             // FastFormat is used only for display; stored text keeps the full storage culture
