@@ -93,9 +93,7 @@ namespace IxbeFen.UserControls.DataEntry
 
 		public void SetFocus()
 		{
-			bool? isChecked = this.radShowDropDown.IsChecked;
-			bool flag = true;
-			if (isChecked.GetValueOrDefault() == flag && isChecked != null)
+			if (this.radShowDropDown.IsChecked == true)
 			{
 				this.radShowDropDown.Focus();
 				return;
@@ -105,11 +103,9 @@ namespace IxbeFen.UserControls.DataEntry
 
 		private void ShowHideDropDown(object sender, RoutedEventArgs e)
 		{
-			bool? isChecked = this.radHideDropDown.IsChecked;
-			bool flag = true;
 			// The Hide choice makes the list invisible; the other choice resets it with the
 			// default unavailable style.
-			if (isChecked.GetValueOrDefault() == flag && isChecked != null)
+			if (this.radHideDropDown.IsChecked == true)
 			{
 				this.dropDown.ControlAvailability.MarkUnavailableWith(UnavailableStyle.Invisible);
 				return;
