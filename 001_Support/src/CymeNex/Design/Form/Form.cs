@@ -292,9 +292,8 @@ namespace CymeNex.Design.Form
                 int? num = IndexOfGroup(formGroup);
                 // Index 1 is the first Group, since index 0 is the Form itself; a Group there
                 // cannot move above the Form.
-                int num2 = 1;
                 // A Group not found in this Form gives null and cannot be moved.
-                if (num.GetValueOrDefault() > num2 & num.HasValue)
+                if (num > 1)
                 {
                     return true;
                 }
@@ -314,8 +313,7 @@ namespace CymeNex.Design.Form
 
                 int? num = IndexOfGroup(formGroup);
                 // The last entry cannot move down; with groups [Form, A, B], only A (index 1) can.
-                int num2 = groups.Count - 1;
-                if (num.GetValueOrDefault() < num2 & num.HasValue)
+                if (num < groups.Count - 1)
                 {
                     return true;
                 }
@@ -336,10 +334,8 @@ namespace CymeNex.Design.Form
                 int? num = IndexOfGroup(formGroup);
                 if (num.HasValue)
                 {
-                    int? num2 = num;
-                    int num3 = 2;
                     // Indexes 0 and 1 stay put, so a Group is never swapped in front of the Form.
-                    if (!(num2.GetValueOrDefault() < num3 & num2.HasValue))
+                    if (num.Value >= 2)
                     {
                         // Removing and reinserting one place earlier swaps the Group with its
                         // predecessor.
@@ -364,10 +360,8 @@ namespace CymeNex.Design.Form
                 int? num = IndexOfGroup(formGroup);
                 if (num.HasValue)
                 {
-                    int? num2 = num;
-                    int num3 = groups.Count - 1;
                     // The last Group stays put; any other moves one place down.
-                    if (!(num2.GetValueOrDefault() == num3 & num2.HasValue))
+                    if (num.Value != groups.Count - 1)
                     {
                         groups.RemoveAt(num.Value);
                         groups.Insert(num.Value + 1, formGroup);

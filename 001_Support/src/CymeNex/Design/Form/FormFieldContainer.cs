@@ -97,9 +97,8 @@ namespace CymeNex.Design.Form
         public bool CanMoveFieldUp(FormField field)
         {
             int? num = IndexOfField(field);
-            int num2 = 0;
             // A field not in this container gives null and cannot move.
-            return num.GetValueOrDefault() > num2 & num.HasValue;
+            return num > 0;
         }
 
         /// <summary>
@@ -110,10 +109,8 @@ namespace CymeNex.Design.Form
             int? num = IndexOfField(field);
             if (num.HasValue)
             {
-                int? num2 = num;
-                int num3 = 0;
                 // The first field stays put; any other swaps with its predecessor.
-                if (!(num2.GetValueOrDefault() == num3 & num2.HasValue))
+                if (num.Value != 0)
                 {
                     fields.RemoveAt(num.Value);
                     fields.Insert(num.Value - 1, field);
@@ -128,8 +125,7 @@ namespace CymeNex.Design.Form
         public bool CanMoveFieldDown(FormField field)
         {
             int? num = IndexOfField(field);
-            int num2 = fields.Count - 1;
-            return num.GetValueOrDefault() < num2 & num.HasValue;
+            return num < fields.Count - 1;
         }
 
         /// <summary>
@@ -140,10 +136,8 @@ namespace CymeNex.Design.Form
             int? num = IndexOfField(field);
             if (num.HasValue)
             {
-                int? num2 = num;
-                int num3 = fields.Count - 1;
                 // The last field stays put; any other swaps with its successor.
-                if (!(num2.GetValueOrDefault() == num3 & num2.HasValue))
+                if (num.Value != fields.Count - 1)
                 {
                     fields.RemoveAt(num.Value);
                     fields.Insert(num.Value + 1, field);

@@ -169,8 +169,7 @@ namespace IxbeFen.UserControls.DataEntry
 				this.popup.IsOpen = false;
 				RecordSearchForm recordSearchForm = new RecordSearchForm(this.ReferencedTable, this.SelectedRowId);
 				recordSearchForm.Owner = this.owningWindow;
-				bool? flag = recordSearchForm.ShowDialog();
-				if (flag.GetValueOrDefault() && flag != null)
+				if (recordSearchForm.ShowDialog() == true)
 				{
 					this.ResetComboBoxAndSelect(FieldDefinition_Reference.ReferencedTableRowIdToStoredValue(recordSearchForm.SelectedRow.Id));
 				}
