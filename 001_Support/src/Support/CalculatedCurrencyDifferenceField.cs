@@ -111,11 +111,11 @@ namespace Support
             get { return "currency"; }
         }
 
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
-                // A column that is its own operand is read-only, which also keeps the check below
+                // A column that is its own operand is additive, which also keeps the check below
                 // from recursing into this same property.
                 if (FieldB.FieldDefinition == this)
                 {
@@ -125,8 +125,8 @@ namespace Support
                 {
                     return true;
                 }
-                // Editable if either operand is editable; read-only only when both are.
-                return FieldB.FieldDefinition.IsReadOnly && CurrencyFieldA.FieldDefinition.IsReadOnly;
+                // Additive only when both operands are.
+                return FieldB.FieldDefinition.IsAdditive && CurrencyFieldA.FieldDefinition.IsAdditive;
             }
         }
 

@@ -443,7 +443,7 @@ namespace Support
             return referencedTableField.FieldDefinition.FormatDate(DateTimeValue);
         }
 
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
@@ -451,7 +451,7 @@ namespace Support
                 {
                     return false;
                 }
-                return referencedTableField.FieldDefinition.IsReadOnly;
+                return referencedTableField.FieldDefinition.IsAdditive;
             }
         }
 

@@ -152,12 +152,12 @@ namespace Support
         }
 
         /// <summary>
-        /// Values are combined only while the field is read-only; otherwise the combination is
+        /// Values are combined only while the field is additive; otherwise the combination is
         /// empty.
         /// </summary>
         internal override string NormalizeValue(string s1, string s2)
         {
-            if (!IsReadOnly) return "";
+            if (!IsAdditive) return "";
             else return _fieldDefinitionCurrency.NormalizeValue(s1, s2);
         }
 

@@ -109,10 +109,10 @@ namespace Support
         }
 
         /// <summary>
-        /// The field is read-only when it refers to itself through A or B, or when both operands
-        /// are read-only.
+        /// The field is additive when it refers to itself through A or B, or when both operands
+        /// are additive.
         /// </summary>
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
@@ -126,8 +126,8 @@ namespace Support
                     return true;
                 }
 
-                return (CurrencyFieldA.FieldDefinition.IsReadOnly &&
-                         FieldB.FieldDefinition.IsReadOnly);
+                return (CurrencyFieldA.FieldDefinition.IsAdditive &&
+                         FieldB.FieldDefinition.IsAdditive);
             }
         }
     }

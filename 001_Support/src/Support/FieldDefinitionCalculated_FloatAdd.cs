@@ -87,10 +87,10 @@ namespace Support
         }
 
         /// <summary>
-        /// The field is read-only when it refers to itself through either operand, or when both
-        /// operands are read-only.
+        /// The field is additive when it refers to itself through either operand, or when both
+        /// operands are additive.
         /// </summary>
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
@@ -104,8 +104,8 @@ namespace Support
                     return true;
                 }
 
-                return (FloatFieldA.FieldDefinition.IsReadOnly &&
-                         FloatFieldB.FieldDefinition.IsReadOnly);
+                return (FloatFieldA.FieldDefinition.IsAdditive &&
+                         FloatFieldB.FieldDefinition.IsAdditive);
             }
         }
     }

@@ -43,7 +43,7 @@ namespace Support
         }
 
         /// <summary>
-        /// Only read-only fields are accumulated. HasValues becomes true as soon as any such column
+        /// Only additive fields are accumulated. HasValues becomes true as soon as any such column
         /// exists, even if its values are empty.
         /// </summary>
         public void Accumulate(CymeNex.Database.Row row)
@@ -52,7 +52,7 @@ namespace Support
             {
                 ViewColumn column = columns[index];
                 FieldDefinition definition = column.Field.FieldDefinition;
-                if (definition.IsReadOnly)
+                if (definition.IsAdditive)
                 {
                     HasValues = true;
                     // NormalizeValue takes the running total and the row's stored value. Each

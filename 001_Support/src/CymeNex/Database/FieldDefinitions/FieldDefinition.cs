@@ -87,7 +87,7 @@ namespace CymeNex.Database.FieldDefinitions
 		internal IDataEntryControl CreateControlSafely(IControlContainer container, string storedValue, string defaultValue) { try { return CreateControl(container, storedValue, defaultValue, 0); } catch (ReportUnavailableException) { return new FieldDefinition_Text().CreateControlSafely(container, storedValue, defaultValue); } }
 		internal bool TryConvertToStorageSafely(object value, out string storedValue, out string error) { return TryConvertToStorage(value, out storedValue, out error, 0); }
 
-		internal virtual bool IsReadOnly { get { return false; } }
+		internal virtual bool IsAdditive { get { return false; } }
 		internal virtual string NormalizeValue(string value, string previousValue) { return ""; }
 
 		/// <summary>

@@ -194,7 +194,7 @@ namespace CymeNex.Database.FieldDefinitions
             return value.ToString(StorageCulture);
         }
 
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get { return true; }
         }

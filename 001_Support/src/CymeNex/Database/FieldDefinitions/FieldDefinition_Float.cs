@@ -46,7 +46,7 @@ namespace CymeNex.Database.FieldDefinitions
         }
         #endregion
 
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get { return true; }
         }

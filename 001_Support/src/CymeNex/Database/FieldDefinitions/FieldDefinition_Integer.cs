@@ -50,9 +50,9 @@ namespace CymeNex.Database.FieldDefinitions
         }
         
         /// <summary>
-        /// Overrides the inherited value to report this field type as read-only.
+        /// Overrides the inherited value to report this field type as additive.
         /// </summary>
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {

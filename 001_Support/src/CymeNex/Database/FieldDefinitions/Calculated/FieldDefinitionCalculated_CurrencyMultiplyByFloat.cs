@@ -99,10 +99,10 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
         }
 
         /// <summary>
-        /// The field is read-only when it is its own field A, or when A is read-only. B is not
+        /// The field is additive when it is its own field A, or when A is additive. B is not
         /// checked.
         /// </summary>
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
@@ -111,7 +111,7 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
                     return true;
                 }
 
-                return CurrencyFieldA.FieldDefinition.IsReadOnly;
+                return CurrencyFieldA.FieldDefinition.IsAdditive;
             }
         }
     }

@@ -77,9 +77,9 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
         }
 
         /// <summary>
-        /// Only A is checked for read-only, as with the currency multiply.
+        /// Only A is checked for being additive, as with the currency multiply.
         /// </summary>
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
@@ -88,7 +88,7 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
                     return true;
                 }
 
-                return FloatFieldA.FieldDefinition.IsReadOnly;
+                return FloatFieldA.FieldDefinition.IsAdditive;
             }
         }
     }

@@ -88,9 +88,9 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
         }
 
         /// <summary>
-        /// The field is read-only when either operand is this field, or when both are read-only.
+        /// The field is additive when either operand is this field, or when both are additive.
         /// </summary>
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
@@ -104,8 +104,8 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
                     return true;
                 }
 
-                return (FloatFieldA.FieldDefinition.IsReadOnly &&
-                        FloatFieldB.FieldDefinition.IsReadOnly);
+                return (FloatFieldA.FieldDefinition.IsAdditive &&
+                        FloatFieldB.FieldDefinition.IsAdditive);
             }
         }
     }

@@ -104,9 +104,9 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
             // is checked on every calculation.
             var fieldDefinitionReference = _childReferenceField.FieldDefinition as FieldDefinition_Reference;
             if (fieldDefinitionReference == null) return StringTable.GetString(61904) + _childReferenceField.Name + StringTable.GetString(33507);
-            // Only read-only (calculated) child fields are summed; otherwise the message is
+            // Only additive child fields are summed; otherwise the message is
             // returned in place of a total.
-            if (!_childAdditiveField.FieldDefinition.IsReadOnly) return StringTable.GetString(61950) + _childAdditiveField.Name + StringTable.GetString(61853);
+            if (!_childAdditiveField.FieldDefinition.IsAdditive) return StringTable.GetString(61950) + _childAdditiveField.Name + StringTable.GetString(61853);
 
             var childRowIds = fieldDefinitionReference.GetChildIds(_childReferenceField, row.Id);
 
@@ -174,9 +174,9 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
                 var list = new List<IdentifierListItem>();
                 foreach (var f in _childReferenceField.ParentTable.GetTableFields(true))
                 {
-                    // Offers live read-only fields, plus the currently chosen field even if it is
-                    // deleted or writable, so the existing choice stays selectable.
-                    if (f.FieldDefinition.IsReadOnly && !f.IsDeleted || f.Id == currentParameterValue) list.Add(new IdentifierListItem(f.Id, f.Name));
+                    // Offers live additive fields, plus the currently chosen field even if it is
+                    // deleted or not additive, so the existing choice stays selectable.
+                    if (f.FieldDefinition.IsAdditive && !f.IsDeleted || f.Id == currentParameterValue) list.Add(new IdentifierListItem(f.Id, f.Name));
                 }
                 return list;
             }
@@ -214,10 +214,10 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
         }
 
         /// <summary>
-        /// The calculation is writable only when the reference field is a reference and the child
-        /// table differs from the referenced table.
+        /// The sum is additive only when the reference field is a reference, the child table
+        /// differs from the referenced table and the summed field is additive.
         /// </summary>
-        internal override bool IsReadOnly
+        internal override bool IsAdditive
         {
             get
             {
@@ -229,9 +229,9 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
                 var thisFieldChildTable = _childAdditiveField.ParentTable;
 
                 // A self-referential reference makes the sum depend on itself, so the field is
-                // treated as not read-only.
+                // treated as not additive.
                 if (thisFieldParentTable == thisFieldChildTable) return false; // If it's a self referential reference, then all values will be children and parents, which is a cyclic calculation.
-                else return _childAdditiveField.FieldDefinition.IsReadOnly;
+                else return _childAdditiveField.FieldDefinition.IsAdditive;
             }
         }
 

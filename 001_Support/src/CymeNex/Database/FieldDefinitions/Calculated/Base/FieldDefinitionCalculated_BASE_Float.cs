@@ -139,12 +139,12 @@ namespace CymeNex.Database.FieldDefinitions.Calculated.Base
         }
 
         /// <summary>
-        /// Values are combined only while the field is read-only; otherwise the combination is
+        /// Values are combined only while the field is additive; otherwise the combination is
         /// empty.
         /// </summary>
         internal override string NormalizeValue(string s1, string s2)
         {
-            if (!IsReadOnly) return "";
+            if (!IsAdditive) return "";
             else return _fieldDefinitionFloat.NormalizeValue(s1, s2);
         }
 
