@@ -14,14 +14,14 @@ namespace Support
 
 		DatabaseContext database;
 
-		public AttachmentExporter(DatabaseContext a)
+		public AttachmentExporter(DatabaseContext databaseContext)
 		{
-			database = a;
+			database = databaseContext;
 		}
 
-		public string ExportAttachment(Guid a, Guid b, Guid c)
+		public string ExportAttachment(Guid tableId, Guid rowId, Guid attachmentId)
 		{
-			CymeNex.Database.RowAttachment rowAttachment = this.database.GetTable(a).GetTableRow(b).GetAttachment(c);
+			CymeNex.Database.RowAttachment rowAttachment = this.database.GetTable(tableId).GetTableRow(rowId).GetAttachment(attachmentId);
 			string filePath;
 
 			using (Stream privateAttachmentStream = rowAttachment.GetAttachmentStreamReader())
@@ -38,7 +38,7 @@ namespace Support
 					privateAttachmentExtension = StringTable.GetString(85462);
 
 				// The attachment id prefix keeps exports of same-named attachments from colliding.
-				string privateTempFileName = c.ToString(StringTable.GetString(8457)) + StringTable.GetString(9954) + privateAttachmentNameOnly + privateAttachmentExtension;
+				string privateTempFileName = attachmentId.ToString(StringTable.GetString(8457)) + StringTable.GetString(9954) + privateAttachmentNameOnly + privateAttachmentExtension;
 				filePath = AppContext.Instance.LogStorage.ResolvePath(StringTable.GetString(30291)) + privateTempFileName;
 
 				// A previous export is read-only; its attribute is reset so it can be overwritten.
@@ -69,11 +69,11 @@ namespace Support
 		/// Keeps only ASCII letters, digits, space, underscore, hyphen and dot; for example
 		/// "a/b:c.txt" becomes "abc.txt".
 		/// </summary>
-		private string SanitizeFileName(String a)
+		private string SanitizeFileName(String name)
 		{
-			StringBuilder sb = new StringBuilder(a.Length);
+			StringBuilder sb = new StringBuilder(name.Length);
 
-			foreach (char character in a)
+			foreach (char character in name)
 			{
 				if (IsAllowedChar(character))
 					sb.Append(character);
@@ -82,27 +82,27 @@ namespace Support
 			return sb.ToString();
 		}
 
-		private bool IsAllowedChar(Char a)
+		private bool IsAllowedChar(Char character)
 		{
-			if (a >= 'a' && a <= 'z')
+			if (character >= 'a' && character <= 'z')
 				return true;
 
-			if (a >= 'A' && a <= 'Z')
+			if (character >= 'A' && character <= 'Z')
 				return true;
 
-			if (a >= '0' && a <= '9')
+			if (character >= '0' && character <= '9')
 				return true;
 
-			if (a == ' ')
+			if (character == ' ')
 				return true;
 
-			if (a == '_')
+			if (character == '_')
 				return true;
 
-			if (a == '-')
+			if (character == '-')
 				return true;
 
-			if (a == '.')
+			if (character == '.')
 				return true;
 
 			return false;

@@ -10,23 +10,23 @@ namespace Support
 	{
 		String filePath;
 
-		public FileAttachment(String a)
+		public FileAttachment(String path)
 		{
-			this.filePath = a;
+			this.filePath = path;
 
 			if (this.Exists == false)
-				throw new System.ApplicationException(StringTable.GetString(85261) + a);
+				throw new System.ApplicationException(StringTable.GetString(85261) + path);
 		}
 
 		/// <summary>
-		/// With b true the existence check is skipped, for paths that may not exist yet.
+		/// With skipExistenceCheck true the existence check is skipped, for paths that may not exist yet.
 		/// </summary>
-		internal FileAttachment(String a, Boolean b)
+		internal FileAttachment(String path, Boolean skipExistenceCheck)
 		{
-			this.filePath = a;
+			this.filePath = path;
 
-			if (b == false && this.Exists == false)
-				throw new System.ApplicationException(StringTable.GetString(85261) + a);
+			if (skipExistenceCheck == false && this.Exists == false)
+				throw new System.ApplicationException(StringTable.GetString(85261) + path);
 		}
 
 		public string FileName

@@ -23,20 +23,20 @@ namespace Support
 			Append
 		}
 
-		public FileStore(string a, Mode b)
+		public FileStore(string path, Mode mode)
 		{
 			try
 			{
-				rootPath = a;
+				rootPath = path;
 				// AutoFlush makes each command reach the file as soon as it is written.
-				writer = CreateWriter(a, b);
+				writer = CreateWriter(path, mode);
 				this.writer.AutoFlush = true;
 			}
 			catch (Exception e)
 			{
 				// Releases whatever was opened before the failure is reported.
 				this.Dispose();
-				throw new ReportDisabledException(StringTable.GetString(85457) + b.ToString() + StringTable.GetString(85246) + e.Message + StringTable.GetString(85448) + a);
+				throw new ReportDisabledException(StringTable.GetString(85457) + mode.ToString() + StringTable.GetString(85246) + e.Message + StringTable.GetString(85448) + path);
 			}
 		}
 
@@ -65,22 +65,22 @@ namespace Support
 			}
 		}
 
-		private StreamWriter CreateWriter(string a, Mode b)
+		private StreamWriter CreateWriter(string path, Mode mode)
 		{
-			switch (b)
+			switch (mode)
 			{
 				case Mode.CreateNew:
 					// CreateNew never overwrites an existing file.
-					if (File.Exists(a))
-						throw new ReportDisabledException(StringTable.GetString(85503) + a);
+					if (File.Exists(path))
+						throw new ReportDisabledException(StringTable.GetString(85503) + path);
 
-					return new StreamWriter(a);
+					return new StreamWriter(path);
 
 				case Mode.Append:
-					return new StreamWriter(a, true, Encoding.UTF8);
+					return new StreamWriter(path, true, Encoding.UTF8);
 
 				default:
-					throw new System.ApplicationException(StringTable.GetString(85480) + b.ToString());
+					throw new System.ApplicationException(StringTable.GetString(85480) + mode.ToString());
 			}
 		}
 
@@ -109,16 +109,16 @@ namespace Support
 			this.disposed = true;
 		}
 
-		public new void WriteLine(string a)
+		public new void WriteLine(string line)
 		{
-			this.WriteCommand(a);
+			this.WriteCommand(line);
 		}
 
-		protected override void WriteCommand(String a)
+		protected override void WriteCommand(String txt)
 		{
 			try
 			{
-				this.writer.WriteLine(a);
+				this.writer.WriteLine(txt);
 			}
 			catch (System.Exception ex)
 			{
@@ -128,11 +128,11 @@ namespace Support
 			}
 		}
 
-		public void ImportData(System.Guid a, System.Guid b, System.IO.BinaryReader c)
+		public void ImportData(System.Guid tableId, System.Guid rowId, System.IO.BinaryReader reader)
 		{
 			try
 			{
-				string d = BuildAttachmentPath(this.Description, a, b);
+				string d = BuildAttachmentPath(this.Description, tableId, rowId);
 
 				StreamCopier e = new StreamCopier();
 
@@ -144,7 +144,7 @@ namespace Support
 				using (System.IO.FileStream f = new System.IO.FileStream(d, System.IO.FileMode.Create, System.IO.FileAccess.Write))
 				{
 					using (System.IO.BinaryWriter w = new System.IO.BinaryWriter((Stream)f))
-						e.Copy(c, w);
+						e.Copy(reader, w);
 				}
 
 				// Made read-only again after each import.
@@ -152,23 +152,23 @@ namespace Support
 			}
 			catch (System.Exception ex)
 			{
-				throw new System.ApplicationException(StringTable.GetString(85128) + b.ToString() + StringTable.GetString(85246) + ex.Message, ex);
+				throw new System.ApplicationException(StringTable.GetString(85128) + rowId.ToString() + StringTable.GetString(85246) + ex.Message, ex);
 			}
 		}
 
-		public bool AttachmentExists(System.Guid a, System.Guid b)
+		public bool AttachmentExists(System.Guid tableId, System.Guid rowId)
 		{
-			return File.Exists(BuildAttachmentPath(this.Description, a, b));
+			return File.Exists(BuildAttachmentPath(this.Description, tableId, rowId));
 		}
 
-		public System.IO.Stream OpenStream(System.Guid a, System.Guid b)
+		public System.IO.Stream OpenStream(System.Guid tableId, System.Guid rowId)
 		{
-			return new FileStream(BuildAttachmentPath(this.Description, a, b), FileMode.Open, FileAccess.Read);
+			return new FileStream(BuildAttachmentPath(this.Description, tableId, rowId), FileMode.Open, FileAccess.Read);
 		}
 
-		public String ReadText(Guid a, Guid b)
+		public String ReadText(Guid tableId, Guid rowId)
 		{
-			return BuildAttachmentPath(this.Description, a, b);
+			return BuildAttachmentPath(this.Description, tableId, rowId);
 		}
 
 		/// <summary>
@@ -191,9 +191,9 @@ namespace Support
 		/// Splits the formatted id into 16 two-character folder names; assumes the format yields at
 		/// least 32 characters.
 		/// </summary>
-		internal static string BuildGuidDirectory(System.Guid a)
+		internal static string BuildGuidDirectory(System.Guid id)
 		{
-			string guid = a.ToString(StringTable.GetString(8457));
+			string guid = id.ToString(StringTable.GetString(8457));
 			string dir = "";
 
 			for (int i = 0; i <= 30; i += 2)
@@ -208,10 +208,10 @@ namespace Support
 			return dir;
 		}
 
-		public IReadOnlyList<System.Guid> ListIds(System.Guid a)
+		public IReadOnlyList<System.Guid> ListIds(System.Guid parentId)
 		{
 			String path = EnsureDirectory(this.Description, StringTable.GetString(85411));
-			String prefix = CommandFormat.FormatGuid(a);
+			String prefix = CommandFormat.FormatGuid(parentId);
 			String pattern = prefix + StringTable.GetString(85421);
 			String[] files = Directory.GetFiles(path, pattern, SearchOption.TopDirectoryOnly);
 			List<Guid> ret = new List<Guid>();
@@ -235,19 +235,19 @@ namespace Support
 			return ret;
 		}
 
-		public bool IsLinked(System.Guid a, System.Guid b)
+		public bool IsLinked(System.Guid id, System.Guid linkedId)
 		{
-			return File.Exists(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(9954) + CommandFormat.FormatGuid(b) + StringTable.GetString(87273)));
+			return File.Exists(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(id) + StringTable.GetString(9954) + CommandFormat.FormatGuid(linkedId) + StringTable.GetString(87273)));
 		}
 
-		public TextReader OpenLinkedReader(System.Guid a, System.Guid b)
+		public TextReader OpenLinkedReader(System.Guid id, System.Guid linkedId)
 		{
-			return new StreamReader(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(9954) + CommandFormat.FormatGuid(b) + StringTable.GetString(87273)));
+			return new StreamReader(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(id) + StringTable.GetString(9954) + CommandFormat.FormatGuid(linkedId) + StringTable.GetString(87273)));
 		}
 
-		public TextWriter OpenLinkedWriter(System.Guid a, System.Guid b)
+		public TextWriter OpenLinkedWriter(System.Guid id, System.Guid linkedId)
 		{
-			return new StreamWriter(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(9954) + CommandFormat.FormatGuid(b) + StringTable.GetString(87273)));
+			return new StreamWriter(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(id) + StringTable.GetString(9954) + CommandFormat.FormatGuid(linkedId) + StringTable.GetString(87273)));
 		}
 
 		public bool HasSettings
@@ -268,34 +268,34 @@ namespace Support
 			return new StreamWriter(BuildPath(StringTable.GetString(84582), StringTable.GetString(84589)));
 		}
 
-		public bool Exists(System.Guid a)
+		public bool Exists(System.Guid id)
 		{
-			return File.Exists(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(86670)));
+			return File.Exists(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(id) + StringTable.GetString(86670)));
 		}
 
-		public TextReader OpenItemReader(System.Guid a)
+		public TextReader OpenItemReader(System.Guid id)
 		{
-			return new StreamReader(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(86670)));
+			return new StreamReader(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(id) + StringTable.GetString(86670)));
 		}
 
-		public TextWriter OpenItemWriter(System.Guid a)
+		public TextWriter OpenItemWriter(System.Guid id)
 		{
-			return new StreamWriter(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(a) + StringTable.GetString(86670)));
+			return new StreamWriter(BuildPath(StringTable.GetString(85411), CommandFormat.FormatGuid(id) + StringTable.GetString(86670)));
 		}
 
-		public bool IsLocked(System.Guid a)
+		public bool IsLocked(System.Guid id)
 		{
-			return File.Exists(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(a) + StringTable.GetString(87178)));
+			return File.Exists(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(id) + StringTable.GetString(87178)));
 		}
 
-		public TextReader OpenLockedReader(Guid a)
+		public TextReader OpenLockedReader(Guid id)
 		{
-			return new StreamReader(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(a) + StringTable.GetString(87178)));
+			return new StreamReader(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(id) + StringTable.GetString(87178)));
 		}
 
-		public TextWriter OpenLockedWriter(Guid a)
+		public TextWriter OpenLockedWriter(Guid id)
 		{
-			return new StreamWriter(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(a) + StringTable.GetString(87178)));
+			return new StreamWriter(BuildPath(StringTable.GetString(84485), CommandFormat.FormatGuid(id) + StringTable.GetString(87178)));
 		}
 
 		public bool HasLog
@@ -317,11 +317,11 @@ namespace Support
 		}
 
 		/// <summary>
-		/// Returns the directory of a with a trailing separator guaranteed.
+		/// Returns the directory of path with a trailing separator guaranteed.
 		/// </summary>
-		internal static string GetDirectoryPath(String a)
+		internal static string GetDirectoryPath(String path)
 		{
-			String ret = System.IO.Path.GetDirectoryName(a);
+			String ret = System.IO.Path.GetDirectoryName(path);
 
 			if (ret.EndsWith((System.IO.Path.DirectorySeparatorChar).ToString()) == false)
 				ret += System.IO.Path.DirectorySeparatorChar;

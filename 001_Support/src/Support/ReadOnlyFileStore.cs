@@ -12,9 +12,9 @@ namespace Support
 	{
 		private String rootPath;
 
-		public ReadOnlyFileStore(String a)
+		public ReadOnlyFileStore(String path)
 		{
-			this.rootPath = a;
+			this.rootPath = path;
 		}
 
 		public StreamReader OpenTextReader()
@@ -22,9 +22,9 @@ namespace Support
 			return new StreamReader(this.rootPath, Encoding.UTF8);
 		}
 
-		public IBinaryDataSource GetBinaryData(System.Guid a, System.Guid b)
+		public IBinaryDataSource GetBinaryData(System.Guid tableId, System.Guid rowId)
 		{
-			return new FileAttachment(FileStore.BuildAttachmentPath(this.rootPath, a, b), true);
+			return new FileAttachment(FileStore.BuildAttachmentPath(this.rootPath, tableId, rowId), true);
 		}
 
 		protected string RootPath

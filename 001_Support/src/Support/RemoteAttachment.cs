@@ -13,11 +13,11 @@ namespace Support
 		Guid attachmentId;
 		IServerRestClient client;
 
-		public RemoteAttachment(IServerRestClient a, System.Guid b, System.Guid c)
+		public RemoteAttachment(IServerRestClient restClient, System.Guid ownerGuid, System.Guid attachmentGuid)
 		{
-			client = a;
-			ownerId = b;
-			attachmentId = c;
+			client = restClient;
+			ownerId = ownerGuid;
+			attachmentId = attachmentGuid;
 		}
 
 		public string FileName

@@ -10,17 +10,17 @@ namespace Support
 		private const int BufferSize = 65536;
 
 		/// <summary>
-		/// Reads a from its current position to the end and writes every byte to b.
+		/// Reads reader from its current position to the end and writes every byte to writer.
 		/// </summary>
-		public void Copy(BinaryReader a, BinaryWriter b)
+		public void Copy(BinaryReader reader, BinaryWriter writer)
 		{
 			byte[] buffer = new byte[BufferSize];
 			int count;
 
-			while ((count = a.Read(buffer, 0, buffer.Length)) > 0)
-				b.Write(buffer, 0, count);
+			while ((count = reader.Read(buffer, 0, buffer.Length)) > 0)
+				writer.Write(buffer, 0, count);
 
-			b.Flush();
+			writer.Flush();
 		}
 	}
 }

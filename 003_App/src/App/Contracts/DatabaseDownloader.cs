@@ -159,17 +159,17 @@ namespace Support
             }
         }
 
-        private int GetProgressPercent(System.IO.StreamReader a)
+        private int GetProgressPercent(System.IO.StreamReader reader)
         {
             // A length of zero returns 0 and so avoids a division by zero.
-            if (a.BaseStream.Length == 0)
+            if (reader.BaseStream.Length == 0)
             {
                 return 0;
             }
 
             // Position counts bytes the reader has buffered rather than lines written, so the
             // value runs ahead. For example, 512 of 2048 bytes gives 25.
-            return (int)((a.BaseStream.Position * 100) / a.BaseStream.Length);
+            return (int)((reader.BaseStream.Position * 100) / reader.BaseStream.Length);
         }
 
         #region IDisposable Support
