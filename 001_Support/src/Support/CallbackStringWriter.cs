@@ -10,11 +10,11 @@ namespace Support
 	{
 		private WriteCallback callback;
 
-		public delegate void WriteCallback(string a);
+		public delegate void WriteCallback(string text);
 
-		public CallbackStringWriter(WriteCallback a)
+		public CallbackStringWriter(WriteCallback writeCallback)
 		{
-			this.callback = a;
+			this.callback = writeCallback;
 		}
 
 		protected override void Dispose(bool disposing)

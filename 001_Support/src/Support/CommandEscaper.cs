@@ -75,22 +75,22 @@ namespace Support
     /// Replacements run in list order over the whole string; reordering the entries changes the
     /// encoded output.
     /// </summary>
-    public string EncodeCommandValue(string a)
+    public string EncodeCommandValue(string text)
     {
       for (int i = 0 ; i < encodeEntries.Count ; i++)
       {
-        a = a.Replace(encodeEntries[i].Original , encodeEntries[i].Replacement);
+        text = text.Replace(encodeEntries[i].Original , encodeEntries[i].Replacement);
       }
-      return a;
+      return text;
     }
 
-    public string DecodeCommandValue(string a)
+    public string DecodeCommandValue(string text)
     {
       for (int i = 0 ; i < decodeEntries.Count ; i++)
       {
-        a = a.Replace(decodeEntries[i].Original , decodeEntries[i].Replacement);
+        text = text.Replace(decodeEntries[i].Original , decodeEntries[i].Replacement);
       }
-      return a;
+      return text;
     }
 
     private struct EscapeEntry

@@ -190,91 +190,91 @@ namespace Support
     /// <summary>
     /// Convert guid to field that is used internally in database file
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="id"></param>
     /// <returns></returns>
-    public static string FormatGuid(Guid a)
+    public static string FormatGuid(Guid id)
     {
       // The same format string is used for parsing, so writing and reading round-trip exactly.
-      return a.ToString(StringTable.GetString(8457), InvariantCulture);
+      return id.ToString(StringTable.GetString(8457), InvariantCulture);
     }
 
     /// <summary>
     /// Convert the text of database script file to an unique identifier
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="text"></param>
     /// <returns></returns>
-    public static Guid ParseGuid(string a)
+    public static Guid ParseGuid(string text)
     {
       // ParseExact throws on any other format, which the reader reports with the failing line
       // number.
-      return Guid.ParseExact(a , StringTable.GetString(8457));
+      return Guid.ParseExact(text , StringTable.GetString(8457));
     }
 
     /// <summary>
     /// Convert a string to a database script file entry
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="value"></param>
     /// <returns></returns>
-    public static string EscapeValue(string a)
+    public static string EscapeValue(string value)
     {
       // Values must be escaped so they contain no separator or line breaks; the command line split
       // depends on it.
-      return textEscaper.EncodeCommandValue(a);
+      return textEscaper.EncodeCommandValue(value);
     }
 
     /// <summary>
     /// Convert database text entry to a string
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="text"></param>
     /// <returns></returns>
-    public static string UnescapeValue(string a)
+    public static string UnescapeValue(string text)
     {
-      return textEscaper.DecodeCommandValue(a);
+      return textEscaper.DecodeCommandValue(text);
     }
 
     /// <summary>
     /// Convert a date and time to a database script file entry
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="dateTime"></param>
     /// <returns></returns>
-    public static string FormatDate(DateTime a)
+    public static string FormatDate(DateTime dateTime)
     {
       // Writing and parsing share one format and culture so dates round-trip regardless of the
       // user's locale.
-      return a.ToString(StringTable.GetString(3299), InvariantCulture);
+      return dateTime.ToString(StringTable.GetString(3299), InvariantCulture);
     }
 
     /// <summary>
     /// Convert db script file entry to a date time value
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="text"></param>
     /// <returns></returns>
-    public static DateTime ParseDate(string a)
+    public static DateTime ParseDate(string text)
     {
       // Parsed times are treated as UTC and returned as UTC; the kind of the written value is not
       // converted when formatting.
-      return DateTime.ParseExact(a, StringTable.GetString(3299), InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal);
+      return DateTime.ParseExact(text, StringTable.GetString(3299), InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal);
     }
 
     /// <summary>
     /// Convert boolean to db script file format
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="value"></param>
     /// <returns></returns>
-    public static string FormatBool(bool a)
+    public static string FormatBool(bool value)
     {
-      return a ? StringTable.GetString(2762) : StringTable.GetString(2760);
+      return value ? StringTable.GetString(2762) : StringTable.GetString(2760);
     }
 
     /// <summary>
     /// Convert db script file format to a boolean value
     /// </summary>
-    /// <param name="a"></param>
+    /// <param name="text"></param>
     /// <returns></returns>
-    public static bool ParseBool(string a)
+    public static bool ParseBool(string text)
     {
       // Any text other than the true code reads as false, including unexpected values.
-      return a == StringTable.GetString(2762) ? true : false;
+      return text == StringTable.GetString(2762) ? true : false;
     }
 
     /// <summary>

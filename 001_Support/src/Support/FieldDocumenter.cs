@@ -72,9 +72,9 @@ namespace Support
     /// <summary>
     /// Encodes the text, then converts one line-break string and removes another.
     /// </summary>
-    public static string HtmlEncodeText(string a)
+    public static string HtmlEncodeText(string text)
     {
-      return WebUtility.HtmlEncode(a).
+      return WebUtility.HtmlEncode(text).
                             Replace(StringTable.GetString(16094), StringTable.GetString(83805)).
                             Replace(StringTable.GetString(39642), "");
     }

@@ -17,17 +17,17 @@ namespace Support
         /// The base list is updated first; any cached jump list is then dropped so it does not show
         /// stale entries.
         /// </summary>
-        public override void Promote(string a)
+        public override void Promote(string fullPath)
 		{
-			base.Promote(a);
+			base.Promote(fullPath);
 			if (objJumpList != null)
 			{
 				objJumpList = null;
 			}
 		}
-        public override void Remove(string a)
+        public override void Remove(string fullPath)
 		{
-			base.Remove(a);
+			base.Remove(fullPath);
 		}
 
 	}

@@ -13,20 +13,20 @@ namespace Support
 	{
 		private IServerRestClient client;
 
-		public RemoteStore(IServerRestClient a)
+		public RemoteStore(IServerRestClient restClient)
 		{
-			this.client = a;
+			this.client = restClient;
 		}
 
 		/// <summary>
 		/// Failures become ReportStateException carrying only the message, so the inner exception
 		/// is lost.
 		/// </summary>
-		protected override void WriteCommand(String a)
+		protected override void WriteCommand(String txt)
 		{
 			try
 			{
-				this.client.SetServerName(a);
+				this.client.SetServerName(txt);
 			}
 			catch (System.Exception ex)
 			{
@@ -50,57 +50,57 @@ namespace Support
 			}
 		}
 
-		public void ImportData(System.Guid a, System.Guid b, System.IO.BinaryReader c)
+		public void ImportData(System.Guid tableId, System.Guid rowId, System.IO.BinaryReader reader)
 		{
 			try
 			{
 				// The reader's base stream is passed directly; the caller keeps ownership of it.
-				this.client.UploadFile(a, b, c.BaseStream);
+				this.client.UploadFile(tableId, rowId, reader.BaseStream);
 			}
 			catch (System.Exception ex)
 			{
-				throw new System.ApplicationException(StringTable.GetString(85128) + b.ToString() + StringTable.GetString(85246) + ex.Message, ex);
+				throw new System.ApplicationException(StringTable.GetString(85128) + rowId.ToString() + StringTable.GetString(85246) + ex.Message, ex);
 			}
 		}
 
-		public bool AttachmentExists(System.Guid a, System.Guid b)
+		public bool AttachmentExists(System.Guid tableId, System.Guid rowId)
 		{
-			return Boolean.Parse(this.client.GetRecord(a, b).Content.ReadAsStringAsync().Result);
+			return Boolean.Parse(this.client.GetRecord(tableId, rowId).Content.ReadAsStringAsync().Result);
 		}
 
-		public System.IO.Stream OpenStream(System.Guid a, System.Guid b)
-		{
-			throw new System.NotSupportedException();
-		}
-
-		public string ReadText(Guid a, Guid b)
+		public System.IO.Stream OpenStream(System.Guid tableId, System.Guid rowId)
 		{
 			throw new System.NotSupportedException();
 		}
 
-		public IReadOnlyList<System.Guid> ListIds(System.Guid a)
+		public string ReadText(Guid tableId, Guid rowId)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public IReadOnlyList<System.Guid> ListIds(System.Guid parentId)
 		{
 			// The response body is split into ids by GuidListSerializer.
-			return GuidListSerializer.Split(this.client.GetRows(a).Content.ReadAsStringAsync().Result);
+			return GuidListSerializer.Split(this.client.GetRows(parentId).Content.ReadAsStringAsync().Result);
 		}
 
-		public bool IsLinked(System.Guid a, System.Guid b)
+		public bool IsLinked(System.Guid id, System.Guid linkedId)
 		{
-			return Boolean.Parse(this.client.GetChildRows(a, b).Content.ReadAsStringAsync().Result);
+			return Boolean.Parse(this.client.GetChildRows(id, linkedId).Content.ReadAsStringAsync().Result);
 		}
 
-		public System.IO.TextReader OpenLinkedReader(System.Guid a, System.Guid b)
+		public System.IO.TextReader OpenLinkedReader(System.Guid id, System.Guid linkedId)
 		{
-			return new System.IO.StringReader(this.client.GetRelatedRows(a, b).Content.ReadAsStringAsync().Result);
+			return new System.IO.StringReader(this.client.GetRelatedRows(id, linkedId).Content.ReadAsStringAsync().Result);
 		}
 
 		/// <summary>
 		/// Nothing is sent until the returned writer is disposed; the whole buffered text is sent
 		/// in one call then.
 		/// </summary>
-		public System.IO.TextWriter OpenLinkedWriter(System.Guid a, System.Guid b)
+		public System.IO.TextWriter OpenLinkedWriter(System.Guid id, System.Guid linkedId)
 		{
-			CallbackStringWriter.WriteCallback d = delegate(string c) { this.client.SaveLinkedData(a, b, c); };
+			CallbackStringWriter.WriteCallback d = delegate(string c) { this.client.SaveLinkedData(id, linkedId, c); };
 			return new CallbackStringWriter(d);
 		}
 
@@ -123,35 +123,35 @@ namespace Support
 			return new CallbackStringWriter(this.client.CreateDatabase);
 		}
 
-		public bool Exists(System.Guid a)
+		public bool Exists(System.Guid id)
 		{
-			return Boolean.Parse(this.client.GetTable(a).Content.ReadAsStringAsync().Result);
+			return Boolean.Parse(this.client.GetTable(id).Content.ReadAsStringAsync().Result);
 		}
 
-		public System.IO.TextReader OpenItemReader(System.Guid a)
+		public System.IO.TextReader OpenItemReader(System.Guid id)
 		{
-			return new System.IO.StringReader(this.client.GetItem(a).Content.ReadAsStringAsync().Result);
+			return new System.IO.StringReader(this.client.GetItem(id).Content.ReadAsStringAsync().Result);
 		}
 
-		public System.IO.TextWriter OpenItemWriter(System.Guid a)
+		public System.IO.TextWriter OpenItemWriter(System.Guid id)
 		{
-			CallbackStringWriter.WriteCallback b = delegate(string c) { this.client.RenameTable(a, c); };
+			CallbackStringWriter.WriteCallback b = delegate(string c) { this.client.RenameTable(id, c); };
 			return new CallbackStringWriter(b);
 		}
 
-		public bool IsLocked(System.Guid a)
+		public bool IsLocked(System.Guid id)
 		{
-			return Boolean.Parse(this.client.IsLocked(a).Content.ReadAsStringAsync().Result);
+			return Boolean.Parse(this.client.IsLocked(id).Content.ReadAsStringAsync().Result);
 		}
 
-		public System.IO.TextReader OpenLockedReader(Guid a)
+		public System.IO.TextReader OpenLockedReader(Guid id)
 		{
-			return new System.IO.StringReader(this.client.GetField(a).Content.ReadAsStringAsync().Result);
+			return new System.IO.StringReader(this.client.GetField(id).Content.ReadAsStringAsync().Result);
 		}
 
-		public System.IO.TextWriter OpenLockedWriter(Guid a)
+		public System.IO.TextWriter OpenLockedWriter(Guid id)
 		{
-			CallbackStringWriter.WriteCallback b = delegate(string c) { this.client.RenameField(a, c); };
+			CallbackStringWriter.WriteCallback b = delegate(string c) { this.client.RenameField(id, c); };
 			return new CallbackStringWriter(b);
 		}
 

@@ -9,35 +9,35 @@ namespace Support
 	class ViewDateReader : XmlAttributeParser
 	{
 		/// <summary>
-		/// b is the required root element name, c the attribute; a different root throws, and input
-		/// with no element throws.
+		/// rootElementName is the required root element name, attributeName the attribute; a
+		/// different root throws, and input with no element throws.
 		/// </summary>
-		public static System.DateTime ReadDate(TextReader a, string b, string c)
+		public static System.DateTime ReadDate(TextReader textReader, string rootElementName, string attributeName)
 		{
-			using (XmlReader reader = XmlReader.Create(a))
+			using (XmlReader reader = XmlReader.Create(textReader))
 			{
 				while (reader.Read())
 				{
 					if (reader.NodeType == XmlNodeType.Element)
 					{
-						if (reader.Name == b)
-							return ReadDateValue(reader, c);
+						if (reader.Name == rootElementName)
+							return ReadDateValue(reader, attributeName);
 						else
-							throw new System.ApplicationException(StringTable.GetString(86710) + reader.Name + StringTable.GetString(86689) + b);
+							throw new System.ApplicationException(StringTable.GetString(86710) + reader.Name + StringTable.GetString(86689) + rootElementName);
 					}
 				}
 			}
 
-			throw new System.ApplicationException(StringTable.GetString(85024) + b);
+			throw new System.ApplicationException(StringTable.GetString(85024) + rootElementName);
 		}
 
-		private static System.DateTime ReadDateValue(XmlReader a, string b)
+		private static System.DateTime ReadDateValue(XmlReader reader, string attributeName)
 		{
 			// Returned when the attribute is missing.
 			System.DateTime c = new System.DateTime(1, 1, 1, 1, 1, 1, System.DateTimeKind.Utc);
 
-			if (XmlAttributeParser.HasAttribute(a, b))
-				c = XmlAttributeParser.ReadUtcDateAttribute(a, b);
+			if (XmlAttributeParser.HasAttribute(reader, attributeName))
+				c = XmlAttributeParser.ReadUtcDateAttribute(reader, attributeName);
 
 			return c;
 		}

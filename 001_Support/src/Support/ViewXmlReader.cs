@@ -18,17 +18,17 @@ namespace Support
 		private TextReader textReader;
 		private View view;
 
-		public ViewXmlReader(Table a, TextReader b)
+		public ViewXmlReader(Table parentTable, TextReader reader)
 		{
-			this.table = a;
-			this.textReader = b;
+			this.table = parentTable;
+			this.textReader = reader;
 		}
 
 		/// <summary>
-		/// When a is true only the root element's attributes are read and columns are skipped. The
-		/// id attribute must equal b or the read fails.
+		/// When summaryOnly is true only the root element's attributes are read and columns are
+		/// skipped. The id attribute must equal expectedViewId or the read fails.
 		/// </summary>
-		public View ReadView(bool a, System.Guid b)
+		public View ReadView(bool summaryOnly, System.Guid expectedViewId)
 		{
 			this.view = null;
 
@@ -43,7 +43,7 @@ namespace Support
 							// ReadViewElement returns false only in attributes-only mode, so that
 							// mode stops at the first root element; after a full read the loop
 							// keeps scanning to the end of the input.
-							if (this.ReadViewElement(reader, a, b))
+							if (this.ReadViewElement(reader, summaryOnly, expectedViewId))
 								continue;
 
 							return view;
@@ -64,13 +64,13 @@ namespace Support
 		/// Returns true after consuming the whole element including columns, false when only
 		/// attributes were read.
 		/// </summary>
-		private bool ReadViewElement(XmlReader reader, bool a, System.Guid b)
+		private bool ReadViewElement(XmlReader reader, bool summaryOnly, System.Guid expectedViewId)
 		{
 			if (XmlAttributeParser.HasAttribute(reader, ViewXmlWriter.IdAttributeName))
 			{
 				Guid viewId = this.ReadGuidAttribute(reader, ViewXmlWriter.IdAttributeName);
 
-				if (viewId != b)
+				if (viewId != expectedViewId)
 					throw new System.ApplicationException(ViewXmlWriter.IdAttributeName + StringTable.GetString(86794) + ViewXmlWriter.ViewElementName + StringTable.GetString(86843));
 
 				// The view is created only after its id has been checked, so a mismatched document
@@ -108,7 +108,7 @@ namespace Support
 				view.GroupByFirstViewField = this.ReadBoolAttribute(reader, ViewXmlWriter.GroupByFirstAttributeName);
 
 			// Attributes-only mode leaves the reader positioned on the start tag.
-			if (a)
+			if (summaryOnly)
 				return false;
 
 			// Loops until the matching end tag; an empty view element never produces an EndElement
@@ -222,30 +222,31 @@ namespace Support
 		}
 
 		/// <summary>
-		/// Collects attribute c of every child element b inside element a into d, in order. Any
-		/// other child element throws, and a child without the attribute throws.
+		/// Collects attribute attributeName of every child element itemElementName inside element
+		/// listElementName into values, in order. Any other child element throws, and a child
+		/// without the attribute throws.
 		/// </summary>
-		private void ReadValueList(XmlReader reader, String a, String b, String c, List<string> d)
+		private void ReadValueList(XmlReader reader, String listElementName, String itemElementName, String attributeName, List<string> values)
 		{
 			// An empty list element has no end tag to wait for.
 			if (reader.IsEmptyElement)
 				return;
 
-			while (!(reader.NodeType == XmlNodeType.EndElement && reader.Name == a))
+			while (!(reader.NodeType == XmlNodeType.EndElement && reader.Name == listElementName))
 			{
 				reader.Read();
 
 				if (reader.NodeType == XmlNodeType.Element)
 				{
-					if (reader.Name == b)
+					if (reader.Name == itemElementName)
 					{
-						if (XmlAttributeParser.HasAttribute(reader, c))
-							d.Add(this.ReadAttribute(reader, c));
+						if (XmlAttributeParser.HasAttribute(reader, attributeName))
+							values.Add(this.ReadAttribute(reader, attributeName));
 						else
-							throw new System.ApplicationException(c + StringTable.GetString(87001) + b + StringTable.GetString(86984));
+							throw new System.ApplicationException(attributeName + StringTable.GetString(87001) + itemElementName + StringTable.GetString(86984));
 					}
 					else
-						throw new System.ApplicationException(StringTable.GetString(86710) + reader.Name + StringTable.GetString(86689) + b);
+						throw new System.ApplicationException(StringTable.GetString(86710) + reader.Name + StringTable.GetString(86689) + itemElementName);
 				}
 			}
 		}

@@ -40,21 +40,21 @@ namespace Support
 		public static String ValueAttributeName = StringTable.GetString(85981);
 		public static String StoredValueAttributeName = StringTable.GetString(85981);
 
-		public ViewXmlWriter(View a)
+		public ViewXmlWriter(View viewToWrite)
 		{
-			this.view = a;
+			this.view = viewToWrite;
 		}
 
 		/// <summary>
 		/// Every attribute is always written, so the reader's optional checks all see values from
 		/// this writer.
 		/// </summary>
-		public void Write(TextWriter a)
+		public void Write(TextWriter textWriter)
 		{
 			XmlWriterSettings settings = new XmlWriterSettings();
 			settings.Indent = true;
 
-			using (XmlWriter writer = XmlWriter.Create(a, settings))
+			using (XmlWriter writer = XmlWriter.Create(textWriter, settings))
 			{
 				writer.WriteStartDocument();
 				writer.WriteStartElement(ViewXmlWriter.ViewElementName);

@@ -51,11 +51,11 @@ namespace IxbeFen.Utility
 
 		}
 
-        private SolidColorBrush asText(Colour a)
+        private SolidColorBrush asText(Colour colour)
         {
             // The components go through FromScRgb, so they are taken as linear scRGB floats in the
             // range 0 to 1 with full opacity, not as 0 to 255 bytes.
-            return new SolidColorBrush(Color.FromScRgb(1f, a.Red, a.Green, a.Blue));
+            return new SolidColorBrush(Color.FromScRgb(1f, colour.Red, colour.Green, colour.Blue));
         }
     }
 }
