@@ -73,7 +73,7 @@ namespace App.Catalog
             // DBNull.
             if ((type.ValueAlignment & AccessFlags.Boolean) != 0)
             {
-                return new FieldDefinition_CheckBox().IsValidValue(value) ? (object)1 : 0;
+                return new FieldDefinition_CheckBox().IsTrue(value) ? (object)1 : 0;
             }
             // Whitespace-only input is stored as NULL for every non-boolean type. Trim throws if
             // value is null.

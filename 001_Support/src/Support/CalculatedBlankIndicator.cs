@@ -144,9 +144,9 @@ namespace Support
 
 		internal override AccessFlags ValueAlignment => AccessFlags.Boolean;
 
-		internal override bool IsValidValue(string value)
+		internal override bool IsTrue(string value)
 		{
-			return checkBoxDefinition.IsValidValue(value);
+			return checkBoxDefinition.IsTrue(value);
 		}
 
 		internal override string FormatBoolean(bool value)

@@ -141,7 +141,7 @@ namespace Support
 		public override TextAlignment FieldTextAlignment => TextAlignment.Left;
 
 		/// <summary>
-		/// A condition value that IsValidValue rejects, blank included, selects the no branch.
+		/// A condition value that IsTrue rejects, blank included, selects the no branch.
 		/// </summary>
 		internal override string CalculateStoredValue(IValueHistory row, uint callDepth)
 		{
@@ -154,7 +154,7 @@ namespace Support
 			{
 				return StringTable.GetString(33487) + referenceField.Name + StringTable.GetString(33507);
 			}
-			return FieldDefinition_Reference.ReferencedTableRowIdToStoredValue(conditionField.FieldDefinition.IsValidValue(row.GetStoredValueLatest(conditionField.Id, callDepth)) ? valueWhenYes : valueWhenNo);
+			return FieldDefinition_Reference.ReferencedTableRowIdToStoredValue(conditionField.FieldDefinition.IsTrue(row.GetStoredValueLatest(conditionField.Id, callDepth)) ? valueWhenYes : valueWhenNo);
 		}
 
 		public override IReadOnlyList<IdentifierListItem> GetParameterValueList(Table table, IEnumerable<FieldDefinitionProperty> properties, Guid parameterId, Guid currentParameterValue)

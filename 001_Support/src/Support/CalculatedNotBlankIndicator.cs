@@ -145,9 +145,9 @@ namespace Support
 		/// </summary>
 		internal override AccessFlags ValueAlignment => AccessFlags.Boolean;
 
-		internal override bool IsValidValue(string value)
+		internal override bool IsTrue(string value)
 		{
-			return checkBoxDefinition.IsValidValue(value);
+			return checkBoxDefinition.IsTrue(value);
 		}
 
 		internal override string FormatBoolean(bool value)

@@ -326,13 +326,13 @@ namespace Support
             }
         }
 
-        internal override bool IsValidValue(string OtherFieldDefinitionMatchType)
+        internal override bool IsTrue(string storedValue)
         {
             if (referencedTableField == null)
             {
                 return false; //no field to match
             }
-            return referencedTableField.FieldDefinition.IsValidValue(OtherFieldDefinitionMatchType);
+            return referencedTableField.FieldDefinition.IsTrue(storedValue);
         }
 
         /// <summary>

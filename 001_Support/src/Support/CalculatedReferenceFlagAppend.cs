@@ -133,7 +133,7 @@ namespace Support
 			string flagText;
 			// The appended text uses NameOriginal rather than Name, so renaming the flag field
 			// does not change it.
-			if (flagField.FieldDefinition.IsValidValue(flagValue))
+			if (flagField.FieldDefinition.IsTrue(flagValue))
 			{
 				flagText = StringTable.GetString(33631) + flagField.NameOriginal + StringTable.GetString(13872);
 			}

@@ -161,7 +161,7 @@ namespace Support
                 else
                 {
                     string storedCriteria = dataSnapshot.GetStoredValueLatest(_TargetField.Id);
-                    bool predicateTest = _TargetField.FieldDefinition.IsValidValue(storedCriteria);
+                    bool predicateTest = _TargetField.FieldDefinition.IsTrue(storedCriteria);
 
                     if (predicateTest == _ExpectedValue)
                     {

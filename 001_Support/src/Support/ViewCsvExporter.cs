@@ -49,7 +49,7 @@ namespace Support
                     // the stored value passes the definition's validity check.
                     if (viewColumn.Field.FieldDefinition.ValueAlignment == AccessFlags.YesNo)
                     {
-                        if (viewColumn.Field.FieldDefinition.IsValidValue(row.Values[viewColumn.Field.Id].StoredValueLatest))
+                        if (viewColumn.Field.FieldDefinition.IsTrue(row.Values[viewColumn.Field.Id].StoredValueLatest))
                             writer.Write(StringTable.GetString(19287));
                         else
                             writer.Write(StringTable.GetString(19282));

@@ -118,7 +118,7 @@ namespace CymeNex.Database.FieldDefinitions
 		internal virtual bool SupportsSearch(uint callDepth) { return false; }
 		internal virtual bool SupportsDefaults(uint callDepth) { return false; }
 		internal virtual AccessFlags ValueAlignment { get { return AccessFlags.None; } }
-		internal virtual bool IsValidValue(string storedValue) { return false; }
+		internal virtual bool IsTrue(string storedValue) { return false; }
 		internal virtual string FormatBoolean(bool value) { return StringTable.GetString(45373); }
 		internal virtual int? ParseInteger(string storedValue, out bool isValid) { isValid = false; return null; }
 		internal virtual string FormatInteger(int? value) { return StringTable.GetString(45373); }

@@ -147,7 +147,7 @@ namespace CymeNex.Database.FieldDefinitions
         }
 
         /// <summary>
-        /// False is stored as an empty string, never as "0", so a check of IsValidValue on a false
+        /// False is stored as an empty string, never as "0", so a check of IsTrue on a false
         /// box returns false.
         /// </summary>
         internal static string StoredValueFromBool(bool boolValue)
@@ -167,7 +167,7 @@ namespace CymeNex.Database.FieldDefinitions
             get { return AccessFlags.CheckBox; }
         }
 
-        internal override bool IsValidValue(string storedValue)
+        internal override bool IsTrue(string storedValue)
         {
             return storedValue == dbTrue;
         }

@@ -260,7 +260,7 @@ namespace CymeNex.Database.FieldDefinitions.Calculated
         internal override AccessFlags ValueAlignment => _childAdditiveField == null ? AccessFlags.None : _childAdditiveField.FieldDefinition.ValueAlignment;
         
 
-        internal override bool IsValidValue(string value) => _childAdditiveField == null ? false : _childAdditiveField.FieldDefinition.IsValidValue(value);
+        internal override bool IsTrue(string value) => _childAdditiveField == null ? false : _childAdditiveField.FieldDefinition.IsTrue(value);
 
         internal override string FormatBoolean(bool includeQuestionMark) => _childAdditiveField == null ? StringTable.GetString(45373) : _childAdditiveField.FieldDefinition.FormatBoolean(includeQuestionMark);
 
