@@ -35,7 +35,7 @@ namespace Support
             get { return _IsApplied; }
         }
 
-        public void MarkUnavailable()
+        public void MarkAvailable()
         {
             _IsApplied = true;
             OnStateChanged(null);

@@ -140,14 +140,14 @@ namespace Support
         }
 
         /// <summary>
-        /// Ends with exactly one call on the node: MarkUnavailable on the node alone, or
+        /// Ends with exactly one call on the node: MarkAvailable on the node alone, or
         /// MarkUnavailableWith the configured style when the criterion does not match.
         /// </summary>
         internal void ApplyToControl(IValueHistory dataSnapshot, AvailabilityNode visibilitySetter)
         {
             if (_IsEnabled == false)
             {
-                visibilitySetter.MarkUnavailable();
+                visibilitySetter.MarkAvailable();
             }
             else
             {
@@ -156,7 +156,7 @@ namespace Support
                 if ((_TargetField.FieldDefinition.ValueAlignment & AccessFlags.Boolean) == 0)
                 {
                     // not a boolean; give up
-                    visibilitySetter.MarkUnavailable();
+                    visibilitySetter.MarkAvailable();
                 }
                 else
                 {
@@ -165,7 +165,7 @@ namespace Support
 
                     if (predicateTest == _ExpectedValue)
                     {
-                        visibilitySetter.MarkUnavailable();
+                        visibilitySetter.MarkAvailable();
                     }
                     else
                     {

@@ -606,9 +606,9 @@ namespace CymeNex.Design.Form
                     }
                     else
                     {
-                        // A field without an availability rule is made unavailable and is
-                        // therefore not stored when saving.
-                        current2.ControlAvailability.MarkUnavailable();
+                        // A field without an availability rule is made available, with no
+                        // unavailable style, and is therefore stored when saving.
+                        current2.ControlAvailability.MarkAvailable();
                     }
                 }
             }

@@ -103,14 +103,14 @@ namespace IxbeFen.UserControls.DataEntry
 
 		private void ShowHideDropDown(object sender, RoutedEventArgs e)
 		{
-			// The Hide choice makes the list invisible; the other choice resets it with the
-			// default unavailable style.
+			// The Hide choice makes the list invisible; the other choice makes it available
+			// again.
 			if (this.radHideDropDown.IsChecked == true)
 			{
 				this.dropDown.ControlAvailability.MarkUnavailableWith(UnavailableStyle.Invisible);
 				return;
 			}
-			this.dropDown.ControlAvailability.MarkUnavailable();
+			this.dropDown.ControlAvailability.MarkAvailable();
 		}
 	}
 }
