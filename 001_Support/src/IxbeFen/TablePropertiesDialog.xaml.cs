@@ -32,10 +32,10 @@ namespace IxbeFen
 			this.cboAccessoryTypeReferenceField.SelectedValue = tableProperties.Id;
 			this.txtNameOfItemRecord.Text = tableProperties.Name;
 			this.txtNameOfItemAccessoryRecord.Text = tableProperties.Caption;
-			this.chkAccessoryTypeDropDownRadioButtons.IsChecked = tableProperties.IsReadOnly;
+			this.chkAccessoryTypeDropDownRadioButtons.IsChecked = tableProperties.ShowChoicesAsRadioButtons;
 			this.ctlGalleryGroups.Strings = tableProperties.FieldNames;
-			this.chkGalleryVisible.IsChecked = tableProperties.IsHidden;
-			this.chkGalleryAllAttachmentsGroup.IsChecked = tableProperties.IsLocked;
+			this.chkGalleryVisible.IsChecked = tableProperties.ShowGallery;
+			this.chkGalleryAllAttachmentsGroup.IsChecked = tableProperties.ShowAllAttachmentsGroup;
 			this.cboReferenceTable.SelectedValuePath = StringTable.GetString( 15659);
 			this.cboReferenceTable.DisplayMemberPath = StringTable.GetString( 15656);
 			this.cboReferenceTable.ItemsSource = IdentifierLists.WithEmptyFirst(table.ParentDatabase.ListTablesIncluding(tableProperties.ParentId));
@@ -109,10 +109,10 @@ namespace IxbeFen
 				tableProperties.Id = (this.cboAccessoryTypeReferenceField.SelectedValue == null)?Guid.Empty:(System.Guid)this.cboAccessoryTypeReferenceField.SelectedValue;
 				tableProperties.Name = this.txtNameOfItemRecord.Text;
 				tableProperties.Caption = this.txtNameOfItemAccessoryRecord.Text;
-				tableProperties.IsReadOnly = this.chkAccessoryTypeDropDownRadioButtons.IsChecked.Value;
+				tableProperties.ShowChoicesAsRadioButtons = this.chkAccessoryTypeDropDownRadioButtons.IsChecked.Value;
 				tableProperties.FieldNames = this.ctlGalleryGroups.Strings;
-				tableProperties.IsHidden = this.chkGalleryVisible.IsChecked.Value;
-				tableProperties.IsLocked = this.chkGalleryAllAttachmentsGroup.IsChecked.Value;
+				tableProperties.ShowGallery = this.chkGalleryVisible.IsChecked.Value;
+				tableProperties.ShowAllAttachmentsGroup = this.chkGalleryAllAttachmentsGroup.IsChecked.Value;
 				tableProperties.ParentId = (Guid)this.cboReferenceTable.SelectedValue;
 				tableProperties.ColumnCount = (int)this.cboMinimumScore.SelectedValue;
 				tableProperties.Layout = this.txtTableGuide.Text;

@@ -25,9 +25,9 @@ namespace Support
         {
             List<GalleryThumbnail> back = new List<GalleryThumbnail>();
 
-            // Thumbnails are built only when settings.IsHidden is true. Otherwise the list is
+            // Thumbnails are built only when settings.ShowGallery is true. Otherwise the list is
             // empty.
-            if (!settings.IsHidden)
+            if (!settings.ShowGallery)
                 return back;
 
             foreach (string prefix in settings.FieldNames)
@@ -38,7 +38,7 @@ namespace Support
 
             // The blank-prefix thumbnail, which covers all attachments, is added after the prefix
             // ones, so it comes last.
-            if (settings.IsLocked)
+            if (settings.ShowAllAttachmentsGroup)
             {
                 GalleryThumbnail all = new GalleryThumbnail("", row);
                 back.Add(all);

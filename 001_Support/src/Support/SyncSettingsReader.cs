@@ -99,17 +99,17 @@ namespace Support
             if (HasAttribute(reader, SyncSettingsWriter.OptionVisibleAttribute))
             {
                 // The names do not line up: the reader and writer pair OptionVisible with
-                // IsReadOnly, OptionEnabled with IsHidden and OptionActive with IsLocked, so both
-                // sides must keep the same pairing.
-                formatting.IsReadOnly = ReadBoolAttribute(reader, SyncSettingsWriter.OptionVisibleAttribute);
+                // ShowChoicesAsRadioButtons, OptionEnabled with ShowGallery and OptionActive with
+                // ShowAllAttachmentsGroup, so both sides must keep the same pairing.
+                formatting.ShowChoicesAsRadioButtons = ReadBoolAttribute(reader, SyncSettingsWriter.OptionVisibleAttribute);
             }
             if (HasAttribute(reader, SyncSettingsWriter.OptionEnabledAttribute))
             {
-                formatting.IsHidden = ReadBoolAttribute(reader, SyncSettingsWriter.OptionEnabledAttribute);
+                formatting.ShowGallery = ReadBoolAttribute(reader, SyncSettingsWriter.OptionEnabledAttribute);
             }
             if (HasAttribute(reader, SyncSettingsWriter.OptionActiveAttribute))
             {
-                formatting.IsLocked = ReadBoolAttribute(reader, SyncSettingsWriter.OptionActiveAttribute);
+                formatting.ShowAllAttachmentsGroup = ReadBoolAttribute(reader, SyncSettingsWriter.OptionActiveAttribute);
             }
             if (HasAttribute(reader, SyncSettingsWriter.OptionGuidAttribute))
             {

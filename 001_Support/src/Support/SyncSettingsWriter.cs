@@ -38,15 +38,15 @@ namespace Support
                 xw.WriteAttributeString(OptionIdAttribute, FormatGuid(tvf.Id));
                 xw.WriteAttributeString(OptionLabelAttribute, tvf.Name);
                 xw.WriteAttributeString(OptionDescriptionAttribute, tvf.Caption);
-                xw.WriteAttributeString(OptionVisibleAttribute, FormatBool(tvf.IsReadOnly));
+                xw.WriteAttributeString(OptionVisibleAttribute, FormatBool(tvf.ShowChoicesAsRadioButtons));
                 // Group is the only value that is left out when null. The other string values are
                 // written without this check.
                 if (viewStore.Group != null)
                 {
                     xw.WriteAttributeString(SettingsPathAttribute, viewStore.Group);
                 }
-                xw.WriteAttributeString(OptionEnabledAttribute, FormatBool(tvf.IsHidden));
-                xw.WriteAttributeString(OptionActiveAttribute, FormatBool(tvf.IsLocked));
+                xw.WriteAttributeString(OptionEnabledAttribute, FormatBool(tvf.ShowGallery));
+                xw.WriteAttributeString(OptionActiveAttribute, FormatBool(tvf.ShowAllAttachmentsGroup));
                 xw.WriteAttributeString(OptionGuidAttribute, FormatGuid(tvf.ParentId));
                 xw.WriteAttributeString(OptionModeAttribute, FormatInt(tvf.ColumnCount));
                 xw.WriteAttributeString(OptionExtraTextAttribute, tvf.Layout);

@@ -13,8 +13,8 @@ namespace Support
         internal ViewSettings()
         {
             this.IsEnabled = false;
-            // Sets the id, name, caption and read-only flag to their empty defaults; IsHidden,
-            // IsLocked and ParentId keep their type defaults.
+            // Sets the id, name, caption and radio-button flag to their empty defaults; ShowGallery,
+            // ShowAllAttachmentsGroup and ParentId keep their type defaults.
             this.SetEmpty(); // Set empty
 
             // Starts as an empty array rather than null, so the copy constructor can clone it.
@@ -28,7 +28,7 @@ namespace Support
             this.Id = System.Guid.Empty;
             this.Name = Support.StringTable.GetString(55459);
             this.Caption = Support.StringTable.GetString(87217);
-            this.IsReadOnly = false;
+            this.ShowChoicesAsRadioButtons = false;
         }
         internal ViewSettings(ViewSettings other) // Copy constructor
         {
@@ -36,11 +36,11 @@ namespace Support
             this.Id = other.Id;
             this.Name = other.Name;
             this.Caption = other.Caption;
-            this.IsReadOnly = other.IsReadOnly;
-            this.IsHidden = other.IsHidden;
+            this.ShowChoicesAsRadioButtons = other.ShowChoicesAsRadioButtons;
+            this.ShowGallery = other.ShowGallery;
             // The array is cloned so the copy and the original never share field names.
             this.FieldNames = (string[])other.FieldNames.Clone();
-            this.IsLocked = other.IsLocked;
+            this.ShowAllAttachmentsGroup = other.ShowAllAttachmentsGroup;
             this.ParentId = other.ParentId;
             this.ColumnCount = other.ColumnCount;
             this.Layout = other.Layout;
@@ -94,28 +94,28 @@ namespace Support
                 this.caption = value;
             }
         }
-        private bool isReadOnly;
-        public bool IsReadOnly
+        private bool showChoicesAsRadioButtons;
+        public bool ShowChoicesAsRadioButtons
         {
             get
             {
-                return this.isReadOnly;
+                return this.showChoicesAsRadioButtons;
             }
             set
             {
-                this.isReadOnly = value;
+                this.showChoicesAsRadioButtons = value;
             }
         }
-        private bool isHidden;
-        public bool IsHidden
+        private bool showGallery;
+        public bool ShowGallery
         {
             get
             {
-                return this.isHidden;
+                return this.showGallery;
             }
             set
             {
-                this.isHidden = value;
+                this.showGallery = value;
             }
         }
         private string[] fieldNames;
@@ -130,16 +130,16 @@ namespace Support
                 this.fieldNames = value;
             }
         }
-        private bool isLocked;
-        public bool IsLocked
+        private bool showAllAttachmentsGroup;
+        public bool ShowAllAttachmentsGroup
         {
             get
             {
-                return this.isLocked;
+                return this.showAllAttachmentsGroup;
             }
             set
             {
-                this.isLocked = value;
+                this.showAllAttachmentsGroup = value;
             }
         }
         private System.Guid parentId;

@@ -193,12 +193,13 @@ namespace CymeNex.DatabaseTemplate
             // these two strings for image type and missing-file text.
             AddStandardDatabaseComponents(itemsTable, "Image", new string[] { "Image type", "No image file found" });
 
-            // This hidden, locked storage item holds three fixed producer names; it is set up
-            // fully before SetSyncContext is called, the same way as the layout item above.
+            // The table's gallery is shown with three fixed producer groups and the all-attachments
+            // group; it is set up fully before SetSyncContext is called, the same way as the layout
+            // item above.
             var pm = itemsTable.AssociatedStorage.Storage.GetSyncContext();
-            pm.IsHidden = true;
+            pm.ShowGallery = true;
             pm.FieldNames = new string[] { "Producer 1", "Producer 2", "Producer 3" };
-            pm.IsLocked = true;
+            pm.ShowAllAttachmentsGroup = true;
             itemsTable.AssociatedStorage.Storage.SetSyncContext(pm);
 
             AddItemsViews(itemsTable);

@@ -318,18 +318,19 @@ namespace CymeNex.DatabaseTemplate
             // before them.
             this.AddStandardDatabaseComponents(t, "For sale", appendCompletedStatuses);
 
-            // This settings entry is enabled but hidden, read-only and locked. It lists the
-            // statuses that carry the accessory warning text, and its Id ties it to the accessory
-            // type field.
+            // These table settings mark the table as holding items and accessories, show the
+            // accessory type as radio buttons, and show the gallery with its all-attachments group.
+            // They list the statuses that carry the accessory warning text, and their Id ties them
+            // to the accessory type field.
             ViewSettings accessoryStatusAlert = t.AssociatedStorage.Storage.GetSyncContext();
             accessoryStatusAlert.IsEnabled = true;
             accessoryStatusAlert.Id = FieldId_CollectionItems_AccessoryType;
             accessoryStatusAlert.Name = "Normal statuses are not used for accessories. Recommendations:\r\n\r\n• The status can be indicated in the Reference Notes, and ideally by changing the kit accessory type; or\r\n\r\n• If the part has been replaced with a different one from the same set, consider creating another Kit & Accessory that holds the replacement part.";
             accessoryStatusAlert.Caption = "Incomplete Statuses for Accessories";
-            accessoryStatusAlert.IsReadOnly = true;
-            accessoryStatusAlert.IsHidden = true;
+            accessoryStatusAlert.ShowChoicesAsRadioButtons = true;
+            accessoryStatusAlert.ShowGallery = true;
             accessoryStatusAlert.FieldNames = new String[] { "Missing", "Broken", "Fixed", "Replaced", "Rebuilt", "Not with box!" };
-            accessoryStatusAlert.IsLocked = true;
+            accessoryStatusAlert.ShowAllAttachmentsGroup = true;
             t.AssociatedStorage.Storage.SetSyncContext(accessoryStatusAlert);
 
             CreateViews_KitsAndAccessoriesByStatus(t);

@@ -1254,7 +1254,7 @@ namespace IxbeFen.UserControls
             ViewSettings viewListSettings = _selectedTable.AssociatedStorage.Storage.GetSyncContext();
 
             // Create Gallery tab
-            if (viewListSettings.IsHidden)
+            if (viewListSettings.ShowGallery)
             {
                 var tabItem = new TabItem();
                 tabItem.Header = "Multimedia";

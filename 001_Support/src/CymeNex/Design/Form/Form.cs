@@ -546,7 +546,7 @@ namespace CymeNex.Design.Form
             {
                 result = field.Field.CalculatedDefinition.CreateReadOnlyControl(container, field.Field.Name);
             }
-            else if (viewSettings.IsEnabled && viewSettings.Id == field.FieldId && viewSettings.IsReadOnly && field.Field.FieldDefinition is FieldDefinition_Reference)
+            else if (viewSettings.IsEnabled && viewSettings.Id == field.FieldId && viewSettings.ShowChoicesAsRadioButtons && field.Field.FieldDefinition is FieldDefinition_Reference)
             {
                 result = ((FieldDefinition_Reference)field.Field.FieldDefinition).CreateRadioButtonControl(container, field.Field.Name, field.CurrentValueText, viewSettings.Name, viewSettings.Caption, IsCopyingToAccessory);
             }
