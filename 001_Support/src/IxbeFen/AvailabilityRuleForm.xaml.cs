@@ -108,7 +108,7 @@ namespace IxbeFen
         }
         else {
           Field filterField = null;
-          // With no field picked, the rule is registered with a null filter field.
+          // With no field picked, filterField stays null and the rule refuses it with a message.
           if (this.cboField.SelectedValue != null)
           {
             // SelectedValue is the field Id, because SelectedValuePath is Id.
