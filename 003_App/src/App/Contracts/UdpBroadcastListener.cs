@@ -86,24 +86,23 @@ namespace Support
                             ActivityLog.Current.LogException(ex);
                         }
                     }
-
-                    // The next receive is queued after a datagram is handled; a failing
-                    // EndReceive queues it from the handler below.
-                    udpClient.BeginReceive(new System.AsyncCallback(OnReceive), null);
                 }
                 catch (System.Exception ex)
                 {
                     ActivityLog.Current.LogException(ex);
-                    if (udpClient != null)
+                }
+
+                // The next receive is queued after a datagram is handled, and after a failing
+                // EndReceive too, so listening goes on until Dispose.
+                if (udpClient != null)
+                {
+                    try
                     {
-                        try
-                        {
-                            udpClient.BeginReceive(new System.AsyncCallback(OnReceive), null);
-                        }
-                        catch (System.Exception retryEx)
-                        {
-                            ActivityLog.Current.LogException(retryEx);
-                        }
+                        udpClient.BeginReceive(new System.AsyncCallback(OnReceive), null);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        ActivityLog.Current.LogException(ex);
                     }
                 }
             }
