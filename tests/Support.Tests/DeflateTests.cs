@@ -62,6 +62,27 @@ namespace Support.Tests
             Assert.Equal(text.ToString(), Decompress(data));
         }
 
+        // A stream that hands out one byte a call, as a network stream may.
+        private sealed class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] data) : base(data) { }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, System.Math.Min(count, 1));
+            }
+        }
+
+        [Fact]
+        public void StoredBlockComesBackWholeFromAStreamThatGivesOneByteACall()
+        {
+            // Final stored block (1, then 0011 for type 3), length 5 XOR 0x4D2D, then the bytes.
+            byte[] data = { 0x07, 0x28, 0x4D, (byte)'h', (byte)'e', (byte)'l', (byte)'l', (byte)'o' };
+            MemoryStream output = new MemoryStream();
+            Inflater.Decompress(new TrickleStream(data), output);
+            Assert.Equal("hello", Encoding.ASCII.GetString(output.ToArray()));
+        }
+
         [Fact]
         public void LengthSymbolBeyond285IsRejected()
         {

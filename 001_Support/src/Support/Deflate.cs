@@ -247,8 +247,7 @@ namespace Support
                 {
                     if (storedRemaining > 0)
                     {
-                        int length = Math.Min(count, storedRemaining);
-                        reader.ReadBytes(buffer, offset, length);
+                        int length = reader.ReadBytes(buffer, offset, Math.Min(count, storedRemaining));
                         window.Write(buffer, offset, length);
                         offset += length;
                         storedRemaining -= length;
@@ -539,13 +538,14 @@ namespace Support
             }
 
             /// <summary>
-            /// Bypasses the bit buffer, so it is only valid straight after AlignToByte. A short
-            /// stream read is not retried.
+            /// Bypasses the bit buffer, so it is only valid straight after AlignToByte. Returns
+            /// the number of bytes read, which a short stream read makes less than count.
             /// </summary>
-            internal void ReadBytes(byte[] buffer, int offset, int count)
+            internal int ReadBytes(byte[] buffer, int offset, int count)
             {
                 int read = stream.Read(buffer, offset, count);
                 BitPosition += read << 3;
+                return read;
             }
         }
 
