@@ -59,10 +59,10 @@ namespace App.Catalog
             {
                 if (IsMandatory)
                 {
-                    return "Must be a valid date/time or blank";
+                    return "Must be a valid date/time";
                 }
 
-                return "Must be a valid date/time";
+                return "Must be a valid date/time or blank";
             }
         }
 

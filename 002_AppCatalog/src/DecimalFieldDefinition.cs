@@ -55,10 +55,10 @@ namespace App.Catalog
             {
                 if (IsMandatory)
                 {
-                    return "Must be a decimal number (e.g. 1.517) or blank";
+                    return "Must be a decimal number (e.g. 1.517)";
                 }
 
-                return "Must be a decimal number (e.g. 1.517)";
+                return "Must be a decimal number (e.g. 1.517) or blank";
             }
         }
 

@@ -54,10 +54,10 @@ namespace App.Catalog
             {
                 if (IsMandatory)
                 {
-                    return "Must be a whole number (1, 2, 3 etc) or blank";
+                    return "Must be a whole number (1, 2, 3 etc)";
                 }
 
-                return "Must be a whole number (1, 2, 3 etc)";
+                return "Must be a whole number (1, 2, 3 etc) or blank";
             }
         }
 
