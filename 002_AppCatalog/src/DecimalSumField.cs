@@ -41,8 +41,8 @@ namespace App.Catalog
 		}
 
 		/// <summary>
-		/// When only the first operand is empty, the second is formatted through the negated
-		/// decimal formatter, not the plain one. When both are empty the result is empty text, so a
+		/// When only the first operand is empty, the second is formatted unchanged through its own
+		/// field's formatter. When both are empty the result is empty text, so a
 		/// blank row stays blank rather than showing 0.
 		/// </summary>
 		protected override string Evaluate(decimal? v1, decimal? v2)
@@ -53,37 +53,37 @@ namespace App.Catalog
 			}
 			else if (v1 == null)
 			{
-				return NegatedDecimalFieldType.SingleSharedInstance.FormatDecimal(v2);
+				return Second.CurrentLink.FormatDecimal(v2);
 			}
 			else if (v2 == null)
 			{
-				return DecimalFieldType.SingleSharedInstance.FormatDecimal(v1);
+				return First.CurrentLink.FormatDecimal(v1);
 			}
 			else
 			{
 				// Both present: for 2.50 and 1.25 the field shows the formatted 3.75. Decimal
 				// addition overflow is not caught here.
-				return DecimalFieldType.SingleSharedInstance.FormatDecimal(v1.Value + v2.Value);
+				return First.CurrentLink.FormatDecimal(v1.Value + v2.Value);
 			}
 		}
 
 		/// <summary>
-		/// Returns true when this instance is one of the two shared formatters. Otherwise it is
-		/// countable only if both formatters used by Evaluate are countable.
+		/// Returns true when this field is one of its own operands. Otherwise it is countable only
+		/// if both operand fields are countable.
 		/// </summary>
 		internal override bool IsCountable
 		{
 			get
 			{
-				if (this == DecimalFieldType.SingleSharedInstance)
+				if (this == First.CurrentLink)
 				{
 					return true;
 				}
-				else if (this == NegatedDecimalFieldType.SingleSharedInstance)
+				else if (this == Second.CurrentLink)
 				{
 					return true;
 				}
-				return DecimalFieldType.SingleSharedInstance.IsCountable && NegatedDecimalFieldType.SingleSharedInstance.IsCountable;
+				return First.CurrentLink.IsCountable && Second.CurrentLink.IsCountable;
 			}
 		}
 

@@ -34,19 +34,19 @@ namespace App.Catalog
 			else if (v1 == null)
 			{
 				// An empty first operand is treated as zero. The result is then -v2, given to the
-				// negated formatter. For example, an empty first and 4 for the second gives -4
+				// second operand's formatter. For example, an empty first and 4 for the second gives -4
 				// before formatting.
-				return NegatedDoubleFieldType.SingleSharedInstance.FormatDouble(-v2);
+				return Second.CurrentLink.FormatDouble(-v2);
 			}
 			else if (v2 == null)
 			{
 				// An empty second operand is treated as zero, so the first value shows unchanged.
-				return DoubleFieldType.SingleSharedInstance.FormatDouble(v1);
+				return First.CurrentLink.FormatDouble(v1);
 			}
 			else
 			{
 				// Both present: 10 and 4 gives 6.
-				return DoubleFieldType.SingleSharedInstance.FormatDouble(v1.Value - v2.Value);
+				return First.CurrentLink.FormatDouble(v1.Value - v2.Value);
 			}
 		}
 
@@ -54,15 +54,15 @@ namespace App.Catalog
 		{
 			get
 			{
-				if (this == DoubleFieldType.SingleSharedInstance)
+				if (this == First.CurrentLink)
 				{
 					return true;
 				}
-				else if (this == NegatedDoubleFieldType.SingleSharedInstance)
+				else if (this == Second.CurrentLink)
 				{
 					return true;
 				}
-				return DoubleFieldType.SingleSharedInstance.IsCountable && NegatedDoubleFieldType.SingleSharedInstance.IsCountable;
+				return First.CurrentLink.IsCountable && Second.CurrentLink.IsCountable;
 			}
 		}
 

@@ -36,22 +36,22 @@ namespace App.Catalog
 			}
 			else
 			{
-				return DoubleFieldType.SingleSharedInstance.FormatDouble(v1.Value * v2.Value);
+				return First.CurrentLink.FormatDouble(v1.Value * v2.Value);
 			}
 		}
 
 		/// <summary>
-		/// Only the plain double formatter is used, so only its countability matters.
+		/// Only the first operand's formatter is used, so only its countability matters.
 		/// </summary>
 		internal override bool IsCountable
 		{
 			get
 			{
-				if (this == DoubleFieldType.SingleSharedInstance)
+				if (this == First.CurrentLink)
 				{
 					return true;
 				}
-				return DoubleFieldType.SingleSharedInstance.IsCountable;
+				return First.CurrentLink.IsCountable;
 			}
 		}
 

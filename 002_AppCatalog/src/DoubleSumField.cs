@@ -27,8 +27,8 @@ namespace App.Catalog
 		}
 
 		/// <summary>
-		/// One empty operand yields the other operand's value. Only the second operand goes through
-		/// the negated formatter. Both empty yields empty text.
+		/// One empty operand yields the other operand's value, through that operand's formatter.
+		/// Both empty yields empty text.
 		/// </summary>
 		protected override string Evaluate(double? v1, double? v2)
 		{
@@ -38,34 +38,34 @@ namespace App.Catalog
 			}
 			else if (v1 == null)
 			{
-				return NegatedDoubleFieldType.SingleSharedInstance.FormatDouble(v2);
+				return Second.CurrentLink.FormatDouble(v2);
 			}
 			else if (v2 == null)
 			{
-				return DoubleFieldType.SingleSharedInstance.FormatDouble(v1);
+				return First.CurrentLink.FormatDouble(v1);
 			}
 			else
 			{
-				return DoubleFieldType.SingleSharedInstance.FormatDouble(v1.Value + v2.Value);
+				return First.CurrentLink.FormatDouble(v1.Value + v2.Value);
 			}
 		}
 
 		/// <summary>
-		/// Countable only when both formatters that Evaluate can use are countable.
+		/// Countable when it is one of its own operands, else only when both operands are countable.
 		/// </summary>
 		internal override bool IsCountable
 		{
 			get
 			{
-				if (this == DoubleFieldType.SingleSharedInstance)
+				if (this == First.CurrentLink)
 				{
 					return true;
 				}
-				else if (this == NegatedDoubleFieldType.SingleSharedInstance)
+				else if (this == Second.CurrentLink)
 				{
 					return true;
 				}
-				return DoubleFieldType.SingleSharedInstance.IsCountable && NegatedDoubleFieldType.SingleSharedInstance.IsCountable;
+				return First.CurrentLink.IsCountable && Second.CurrentLink.IsCountable;
 			}
 		}
 
