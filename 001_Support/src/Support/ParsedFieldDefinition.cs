@@ -77,8 +77,8 @@ namespace Support
         }
 
         /// <summary>
-        /// The order is: valid parsed values sort first, by CompareParsedValues; then unparsable
-        /// non-blank text, ordinal; then blanks last. For example, "5" &lt; "abc" &lt; "".
+        /// The order is: unparsable non-blank text first, by CompareTo; then blanks; then valid parsed
+        /// values last, by CompareParsedValues. For example, "abc" &lt; "" &lt; "5".
         /// </summary>
         internal override int CompareValues(
             string storedValueA, string storedValueB, uint callDepth = 0)
