@@ -557,7 +557,7 @@ namespace IxbeFen.UserControls.TabContent
         {
             try
             {
-                dgRecords.ReloadView(BuildUIViewFilter());
+                dgRecords.ClearFiltersAndReload(BuildUIViewFilter());
                 ConfigureButtonsBasedOnISelection();
             }
             catch (Exception ex)
